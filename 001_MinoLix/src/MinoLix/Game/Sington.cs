@@ -1,0 +1,3 @@
+namespace MinoLix.Game
+{
+}

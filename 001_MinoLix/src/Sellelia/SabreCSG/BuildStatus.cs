@@ -1,0 +1,19 @@
+namespace Sellelia.SabreCSG
+{
+	/// <summary>
+	/// Both enums default to their first member, Unchanged and Unnecessary.
+	/// </summary>
+	public enum BuildResult
+	{
+		Unchanged,
+		BuiltWithNoChange,
+		Changed
+	}
+
+	public enum BuildStatus
+	{
+		Unnecessary,
+		Started,
+		Complete
+	}
+}
