@@ -1,0 +1,139 @@
+// Stand-in for the Unity player's input module: turns the typed `click` and `type` lines into the
+// pointer and edit events Unity's StandaloneInputModule would send through the EventSystem.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace UnityPlayer
+{
+    internal static class PointerInput
+    {
+        /// <summary>The object the pointer is over since the last click, or null.</summary>
+        private static GameObject s_objEntered;
+
+        /// <summary>
+        /// A left click on the object at the mouse position: exit/enter as the pointer moves onto
+        /// it, then down (with the mouse button down for one frame), up and click, each sent to the
+        /// object or the nearest parent that handles it. The click goes out only when the object
+        /// that took the press also handles the click. Pressing selects the nearest interactable
+        /// Selectable, or clears the selection.
+        /// </summary>
+        public static void Click(GameObject go)
+        {
+            EventSystem eventSystem = EventSystem.current;
+            var data = new PointerEventData(eventSystem)
+            {
+                button = PointerEventData.InputButton.Left,
+                position = Input.mousePosition,
+                pressPosition = Input.mousePosition,
+                clickCount = 1,
+                eligibleForClick = true,
+                rawPointerPress = go
+            };
+            MoveOnto(go, data);
+
+            GameObject objPressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            if (objPressed == null)
+            {
+                objPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            }
+            data.pointerPress = objPressed;
+            if (eventSystem != null)
+            {
+                Selectable selectable = go.GetComponentInParent<Selectable>();
+                bool bSelectable = selectable != null && selectable.IsInteractable();
+                eventSystem.SetSelectedGameObject(bSelectable ? selectable.gameObject : null);
+            }
+            Player.SetMouseButton(0, true);
+            Program.RunFrames(1);
+
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            if (data.pointerPress != null && data.pointerPress == ExecuteEvents.GetEventHandler<IPointerClickHandler>(go))
+            {
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+            }
+            data.pointerPress = null;
+            Player.SetMouseButton(0, false);
+        }
+
+        /// <summary>
+        /// Typing into the object: an InputField gets the text and ends the edit (onValueChanged
+        /// when the text differs, then onEndEdit); a Slider takes the text as its value, a
+        /// Dropdown as its index.
+        /// </summary>
+        public static void Type(GameObject go, string strText)
+        {
+            InputField input = go.GetComponent<InputField>();
+            if (input != null)
+            {
+                if (EventSystem.current != null)
+                {
+                    EventSystem.current.SetSelectedGameObject(go);
+                }
+                input.text = strText;
+                input.onEndEdit.Invoke(input.text);
+                if (EventSystem.current != null)
+                {
+                    EventSystem.current.SetSelectedGameObject(null);
+                }
+                return;
+            }
+            Slider slider = go.GetComponent<Slider>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(strText);
+                return;
+            }
+            Dropdown dropdown = go.GetComponent<Dropdown>();
+            if (dropdown != null)
+            {
+                dropdown.value = int.Parse(strText);
+                return;
+            }
+            throw new System.ArgumentException(go.name + " has no InputField, Slider or Dropdown");
+        }
+
+        /// <summary>
+        /// Sends exit to the objects the pointer leaves and enter to those it comes onto, as Unity
+        /// does: the parents both share get neither.
+        /// </summary>
+        private static void MoveOnto(GameObject go, PointerEventData data)
+        {
+            if (s_objEntered == go)
+            {
+                return;
+            }
+            List<GameObject> oldChain = Chain(s_objEntered);
+            List<GameObject> newChain = Chain(go);
+            foreach (GameObject obj in oldChain)
+            {
+                if (!newChain.Contains(obj))
+                {
+                    ExecuteEvents.Execute(obj, data, ExecuteEvents.pointerExitHandler);
+                }
+            }
+            data.pointerEnter = go;
+            foreach (GameObject obj in newChain)
+            {
+                if (!oldChain.Contains(obj))
+                {
+                    ExecuteEvents.Execute(obj, data, ExecuteEvents.pointerEnterHandler);
+                }
+            }
+            s_objEntered = go;
+        }
+
+        /// <summary>The object and its parents up to the root; empty for a missing (or destroyed) object.</summary>
+        private static List<GameObject> Chain(GameObject go)
+        {
+            var chain = new List<GameObject>();
+            for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
+            {
+                chain.Add(t.gameObject);
+            }
+            return chain;
+        }
+    }
+}
