@@ -1,0 +1,112 @@
+// Stand-in for the Unity engine: UnityEngine.Resources, reading files under
+// Application.dataPath/Resources. Prefabs (Unity's own format) are not read: a prefab or a
+// material asked for is a placeholder that stands for the unwritten asset.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>Loads assets by path (without extension) from the Resources folder.</summary>
+    public static class Resources
+    {
+        private static readonly string[] s_astrImageExt = { ".png", ".jpg", ".jpeg", ".tga", ".bmp" };
+        private static readonly Dictionary<string, Object> s_dicCache = new Dictionary<string, Object>();
+
+        private static string FindFile(string path, string[] exts)
+        {
+            string basePath = Path.Combine(Path.Combine(Application.dataPath, "Resources"), path);
+            foreach (string ext in exts)
+            {
+                if (File.Exists(basePath + ext)) return basePath + ext;
+            }
+            return null;
+        }
+
+        private static string FindAnyFile(string path)
+        {
+            string dir = Path.GetDirectoryName(Path.Combine(Path.Combine(Application.dataPath, "Resources"), path));
+            if (!Directory.Exists(dir)) return null;
+            string name = Path.GetFileName(path);
+            foreach (string f in Directory.GetFiles(dir, name + ".*"))
+            {
+                if (!f.EndsWith(".meta", StringComparison.OrdinalIgnoreCase) && Path.GetFileNameWithoutExtension(f) == name) return f;
+            }
+            return null;
+        }
+
+        private static bool IsImage(string file)
+        {
+            return Array.IndexOf(s_astrImageExt, Path.GetExtension(file).ToLowerInvariant()) >= 0;
+        }
+
+        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject or Material is a placeholder when not shipped; null otherwise.</summary>
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (path == null) return null;
+            string key = systemTypeInstance.FullName + "|" + path;
+            lock (s_dicCache)
+            {
+                Object cached;
+                if (s_dicCache.TryGetValue(key, out cached) && cached != null) return cached;
+                Object asset = LoadUncached(path, systemTypeInstance);
+                if (asset != null) s_dicCache[key] = asset;
+                return asset;
+            }
+        }
+
+        private static Object LoadUncached(string path, Type type)
+        {
+            string assetName = Path.GetFileName(path);
+            string file = FindAnyFile(path);
+            if (file != null && IsImage(file) && (type == typeof(Object) || type.IsAssignableFrom(typeof(Texture2D)) || type == typeof(Sprite)))
+            {
+                Texture2D tex = new Texture2D(2, 2);
+                tex.name = assetName;
+                tex.LoadImage(File.ReadAllBytes(file));
+                if (type == typeof(Sprite))
+                {
+                    Sprite s = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                    s.name = assetName;
+                    return s;
+                }
+                return tex;
+            }
+            if (file != null && !IsImage(file) && (type == typeof(Object) || type == typeof(TextAsset)))
+            {
+                TextAsset ta = new TextAsset(File.ReadAllBytes(file));
+                ta.name = assetName;
+                return ta;
+            }
+            if (type == typeof(GameObject) || type == typeof(Object))
+            {
+                return new GameObject(assetName, true, false);
+            }
+            if (type == typeof(Material))
+            {
+                Material m = new Material((Shader)null);
+                m.name = assetName;
+                return m;
+            }
+            if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                return new GameObject(assetName, true, false).GetComponent(type);
+            }
+            return null;
+        }
+
+        public static Object Load(string path) { return Load(path, typeof(Object)); }
+
+        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
+
+        /// <summary>Forgets the cached assets nothing else holds.</summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            AsyncOperation op = new AsyncOperation();
+            op.m_bDone = true;
+            return op;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+    }
+}

@@ -1,0 +1,338 @@
+// Stand-in for the Unity engine: textures. Texture2D keeps real pixels (decode/encode through
+// StbImageSharp / StbImageWriteSharp); RenderTexture contents are not rendered.
+using System;
+using System.IO;
+using StbImageSharp;
+using StbImageWriteSharp;
+
+namespace UnityEngine
+{
+    public enum TextureFormat
+    {
+        Alpha8 = 1,
+        ARGB4444 = 2,
+        RGB24 = 3,
+        RGBA32 = 4,
+        ARGB32 = 5,
+        RGB565 = 7,
+        BGRA32 = 14,
+        DXT1 = 10,
+        DXT5 = 12
+    }
+
+    public enum FilterMode
+    {
+        Point = 0,
+        Bilinear = 1,
+        Trilinear = 2
+    }
+
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
+        Mirror = 2,
+        MirrorOnce = 3
+    }
+
+    /// <summary>Base of textures: size and sampling settings.</summary>
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+        public TextureWrapMode wrapMode { get; set; }
+        public int anisoLevel { get; set; } = 1;
+    }
+
+    /// <summary>A texture whose pixels live in memory; row 0 is the bottom row, as in Unity.</summary>
+    public class Texture2D : Texture
+    {
+        private Color32[] m_aPixels;
+        private int m_nWidth;
+        private int m_nHeight;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            format = textureFormat;
+            Allocate(width, height);
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
+
+        private void Allocate(int w, int h)
+        {
+            m_nWidth = Math.Max(w, 0);
+            m_nHeight = Math.Max(h, 0);
+            m_aPixels = new Color32[m_nWidth * m_nHeight];
+        }
+
+        public override int width { get { return m_nWidth; } set { } }
+        public override int height { get { return m_nHeight; } set { } }
+        public TextureFormat format { get; private set; }
+
+        public Color GetPixel(int x, int y)
+        {
+            if (m_nWidth == 0 || m_nHeight == 0) return Color.clear;
+            x = Mathf.Clamp(x, 0, m_nWidth - 1);
+            y = Mathf.Clamp(y, 0, m_nHeight - 1);
+            return m_aPixels[y * m_nWidth + x];
+        }
+
+        /// <summary>Bilinear sample at normalized coordinates (clamped).</summary>
+        public Color GetPixelBilinear(float u, float v)
+        {
+            float fx = Mathf.Clamp01(u) * (m_nWidth - 1), fy = Mathf.Clamp01(v) * (m_nHeight - 1);
+            int x0 = (int)fx, y0 = (int)fy;
+            float tx = fx - x0, ty = fy - y0;
+            Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
+            Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
+            return Color.Lerp(a, b, ty);
+        }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x < 0 || y < 0 || x >= m_nWidth || y >= m_nHeight) return;
+            m_aPixels[y * m_nWidth + x] = color;
+        }
+
+        public Color[] GetPixels()
+        {
+            Color[] result = new Color[m_aPixels.Length];
+            for (int i = 0; i < result.Length; i++) result[i] = m_aPixels[i];
+            return result;
+        }
+
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] result = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+            {
+                for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = GetPixel(x + i, y + j);
+            }
+            return result;
+        }
+
+        public Color32[] GetPixels32() { return (Color32[])m_aPixels.Clone(); }
+
+        public void SetPixels(Color[] colors)
+        {
+            for (int i = 0; i < colors.Length && i < m_aPixels.Length; i++) m_aPixels[i] = colors[i];
+        }
+
+        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
+        {
+            for (int j = 0; j < blockHeight; j++)
+            {
+                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
+            }
+        }
+
+        public void SetPixels32(Color32[] colors)
+        {
+            Array.Copy(colors, m_aPixels, Math.Min(colors.Length, m_aPixels.Length));
+        }
+
+        /// <summary>Uploads to the GPU in Unity; nothing to do here.</summary>
+        public void Apply() { }
+        public void Apply(bool updateMipmaps) { }
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
+        /// <summary>Resizes; the pixels become undefined (cleared), as in Unity.</summary>
+        public bool Resize(int width, int height)
+        {
+            Allocate(width, height);
+            return true;
+        }
+
+        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
+        {
+            this.format = format;
+            return Resize(width, height);
+        }
+
+        /// <summary>Reads pixels of the active render target: nothing is rendered here, so the block stays as it was.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
+
+        /// <summary>Decodes PNG/JPG (and other stb formats) into this texture, resizing it; false when data is no image.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            if (data == null || data.Length == 0) return false;
+            ImageResult img;
+            try
+            {
+                img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            if (img == null) return false;
+            Allocate(img.Width, img.Height);
+            for (int y = 0; y < m_nHeight; y++)
+            {
+                int src = (m_nHeight - 1 - y) * m_nWidth * 4;
+                for (int x = 0; x < m_nWidth; x++)
+                {
+                    int s = src + x * 4;
+                    m_aPixels[y * m_nWidth + x] = new Color32(img.Data[s], img.Data[s + 1], img.Data[s + 2], img.Data[s + 3]);
+                }
+            }
+            return true;
+        }
+
+        public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
+
+        private byte[] TopDownRgba()
+        {
+            byte[] data = new byte[m_nWidth * m_nHeight * 4];
+            for (int y = 0; y < m_nHeight; y++)
+            {
+                int dst = (m_nHeight - 1 - y) * m_nWidth * 4;
+                for (int x = 0; x < m_nWidth; x++)
+                {
+                    Color32 c = m_aPixels[y * m_nWidth + x];
+                    int d = dst + x * 4;
+                    data[d] = c.r;
+                    data[d + 1] = c.g;
+                    data[d + 2] = c.b;
+                    data[d + 3] = c.a;
+                }
+            }
+            return data;
+        }
+
+        /// <summary>The texture as a PNG file.</summary>
+        public byte[] EncodeToPNG()
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                new ImageWriter().WritePng(TopDownRgba(), m_nWidth, m_nHeight, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
+                return ms.ToArray();
+            }
+        }
+
+        /// <summary>The texture as a JPG file (quality 1..100).</summary>
+        public byte[] EncodeToJPG(int quality)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                new ImageWriter().WriteJpg(TopDownRgba(), m_nWidth, m_nHeight, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms, quality);
+                return ms.ToArray();
+            }
+        }
+
+        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
+
+        internal override Object CloneAsset()
+        {
+            Texture2D copy = (Texture2D)base.CloneAsset();
+            copy.m_aPixels = (Color32[])m_aPixels.Clone();
+            return copy;
+        }
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0,
+        Depth = 1,
+        ARGBHalf = 2,
+        Default = 7,
+        ARGBFloat = 11
+    }
+
+    /// <summary>A render target; nothing is rendered into it here.</summary>
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+            this.depth = depth;
+        }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
+        {
+            this.format = format;
+        }
+
+        public int depth { get; set; }
+        public RenderTextureFormat format { get; set; }
+        public int antiAliasing { get; set; } = 1;
+
+        /// <summary>The render target GPU reads go to (ReadPixels).</summary>
+        public static RenderTexture active { get; set; }
+
+        public bool Create() { return true; }
+        public void Release() { }
+        public bool IsCreated() { return true; }
+
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
+        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
+
+    /// <summary>A region of a texture drawn by UI images.</summary>
+    public sealed class Sprite : Object
+    {
+        private Sprite() { }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect { get { return rect; } }
+        /// <summary>Pivot in pixels from the rect's corner.</summary>
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; }
+        public Vector4 border { get; private set; }
+        public Bounds bounds
+        {
+            get
+            {
+                Vector2 size = rect.size / pixelsPerUnit;
+                Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
+                return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
+            }
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
+        {
+            Sprite s = new Sprite();
+            s.texture = texture;
+            s.rect = rect;
+            s.pivot = Vector2.Scale(pivot, rect.size);
+            s.pixelsPerUnit = pixelsPerUnit;
+            s.border = border;
+            s.name = texture != null ? texture.name : "";
+            return s;
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
+        {
+            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
+        {
+            return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
+        }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
+        }
+    }
+
+    public enum SpriteMeshType
+    {
+        FullRect = 0,
+        Tight = 1
+    }
+}
