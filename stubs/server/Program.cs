@@ -1,0 +1,484 @@
+// Stand-in for the MinoLix backend server (a game's server, not rebuilt): HTTP on 127.0.0.1 at a
+// port from the command line, answering the endpoints the client calls in the envelope it parses
+// ({errorcode, msg, data}). It answers from the data folder (accounts, version, goods, categories,
+// house models, blueprints, addresses, files) and from what the client uploaded since it started
+// (kept in the state folder). Sign-in accepts only the accounts listed in data/accounts.json.
+//
+// Usage: MinoLixServer [port] [dataFolder] [stateFolder]   (defaults 18480, ./data, ./state)
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Web;
+using Newtonsoft.Json.Linq;
+
+namespace MinoLixServer
+{
+    public class Server : IDisposable
+    {
+        private readonly HttpListener m_Listener = new HttpListener();
+        private readonly string m_strData;
+        private readonly string m_strState;
+        private readonly object m_objSync = new object();
+        private readonly Dictionary<string, JObject> m_dicSessions = new Dictionary<string, JObject>();
+        private readonly RSACryptoServiceProvider m_Rsa = new RSACryptoServiceProvider();
+        private Thread m_Thread;
+
+        public int Port { get; private set; }
+
+        public Server(int nPort, string strData, string strState)
+        {
+            Port = nPort;
+            m_strData = Path.GetFullPath(strData);
+            m_strState = Path.GetFullPath(strState);
+            Directory.CreateDirectory(Path.Combine(m_strState, "files"));
+            m_Rsa.FromXmlString(File.ReadAllText(Path.Combine(m_strData, "rsa_private.xml")));
+            m_Listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
+        }
+
+        public void Start()
+        {
+            m_Listener.Start();
+            m_Thread = new Thread(Loop) { IsBackground = true };
+            m_Thread.Start();
+        }
+
+        public void Dispose()
+        {
+            m_Listener.Close();
+        }
+
+        private void Loop()
+        {
+            while (m_Listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try
+                {
+                    ctx = m_Listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+            }
+        }
+
+        private void Handle(HttpListenerContext ctx)
+        {
+            try
+            {
+                string strPath = ctx.Request.Url.AbsolutePath.TrimEnd('/');
+                Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery);
+                if (strPath.StartsWith("/files/"))
+                {
+                    ServeFile(ctx, strPath.Substring("/files/".Length));
+                    return;
+                }
+                Request req = new Request(ctx.Request);
+                JToken reply = Answer(strPath, req);
+                Write(ctx, 200, "application/json", Encoding.UTF8.GetBytes(reply.ToString(Newtonsoft.Json.Formatting.None)));
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e);
+                Write(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+            }
+        }
+
+        private static void Write(HttpListenerContext ctx, int nStatus, string strType, byte[] arrBody)
+        {
+            ctx.Response.StatusCode = nStatus;
+            ctx.Response.ContentType = strType;
+            ctx.Response.ContentLength64 = arrBody.Length;
+            if (ctx.Request.HttpMethod != "HEAD")
+            {
+                ctx.Response.OutputStream.Write(arrBody, 0, arrBody.Length);
+            }
+            ctx.Response.Close();
+        }
+
+        /// <summary>Files uploaded by the client first, then the shipped ones.</summary>
+        private void ServeFile(HttpListenerContext ctx, string strRel)
+        {
+            strRel = Uri.UnescapeDataString(strRel);
+            foreach (string strRoot in new[] { Path.Combine(m_strState, "files"), Path.Combine(m_strData, "files") })
+            {
+                string strFile = Path.GetFullPath(Path.Combine(strRoot, strRel));
+                if (strFile.StartsWith(strRoot) && File.Exists(strFile))
+                {
+                    Write(ctx, 200, "application/octet-stream", File.ReadAllBytes(strFile));
+                    return;
+                }
+            }
+            Write(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
+        }
+
+        private static JObject Ok(JToken data)
+        {
+            return new JObject { ["errorcode"] = "0", ["msg"] = "ok", ["data"] = data ?? "" };
+        }
+
+        private static JObject Fail(string strCode, string strMsg, JToken data = null)
+        {
+            return new JObject { ["errorcode"] = strCode, ["msg"] = strMsg, ["data"] = data ?? "" };
+        }
+
+        private JToken Load(string strName)
+        {
+            string strState = Path.Combine(m_strState, strName);
+            return JToken.Parse(File.ReadAllText(File.Exists(strState) ? strState : Path.Combine(m_strData, strName)));
+        }
+
+        private void Save(string strName, JToken data)
+        {
+            File.WriteAllText(Path.Combine(m_strState, strName), data.ToString());
+        }
+
+        /// <summary>Turns a data-relative file name into a URL on this server.</summary>
+        private static string FileUrl(Request req, string strFile)
+        {
+            return "http://" + req.Host + "/files/" + strFile;
+        }
+
+        private JToken Answer(string strPath, Request req)
+        {
+            switch (strPath)
+            {
+                case "":
+                    return Ok("MinoLix server stand-in");
+                case "/time":
+                    return Ok(new JObject { ["time"] = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString() });
+                case "/version/check":
+                    {
+                        JToken versions = Load("version.json");
+                        return Ok(versions[req["version_type"] ?? ""] ?? versions["default"]);
+                    }
+                case "/login":
+                    return Login(req);
+                case "/login/token":
+                    {
+                        JObject session = Session(req);
+                        return session == null ? Fail("30004", "login expired, sign in again") : Ok(session);
+                    }
+                case "/logout":
+                    lock (m_objSync)
+                    {
+                        m_dicSessions.Remove(req.Token ?? "");
+                    }
+                    return Ok("");
+                case "/goods/categories":
+                    return Ok(Load("categories.json"));
+                case "/goods/list":
+                    return GoodsList(req);
+                case "/goods/info":
+                    {
+                        JObject goods = FindGoods("guid", req["guid"]) ?? FindGoods("goods_id", req["guid"]);
+                        if (goods == null)
+                        {
+                            return Fail("40004", "no such goods");
+                        }
+                        return Ok(new JObject
+                        {
+                            ["id"] = goods["goods_id"], ["name"] = goods["title"], ["price"] = goods["price"],
+                            ["linkurl"] = goods["linkurl"], ["imgurl"] = FileUrl(req, (string)goods["img"]), ["brand"] = goods["brand"],
+                        });
+                    }
+                case "/resource/details":
+                case "/resource/bygoods":
+                    {
+                        JObject goods = strPath == "/resource/details" ? FindGoods("guid", req["guid"]) : FindGoods("goods_id", req["goods_id"]);
+                        return goods == null ? Fail("40004", "no such resource") : Ok(Resource(req, goods));
+                    }
+                case "/housemodel/details":
+                    {
+                        JObject model = ((JArray)Load("housemodels.json")).OfType<JObject>().FirstOrDefault(m => (string)m["guid"] == req["guid"]);
+                        if (model == null)
+                        {
+                            return Fail("40004", "no such house model");
+                        }
+                        model["imgs"] = new JArray(((JArray)model["imgs"]).Select(i => FileUrl(req, (string)i)));
+                        model["file"] = FileUrl(req, (string)model["file"]);
+                        return Ok(model);
+                    }
+                case "/blueprint/details":
+                    {
+                        JObject print = Blueprints(req).OfType<JObject>().FirstOrDefault(m => (string)m["guid"] == req["guid"]);
+                        if (print == null)
+                        {
+                            return Fail("40004", "no such blueprint");
+                        }
+                        print["file"] = FileUrl(req, (string)print["file"]);
+                        return Ok(print);
+                    }
+                case "/blueprint/remove":
+                    lock (m_objSync)
+                    {
+                        JArray prints = Blueprints(req);
+                        string[] arrGuids = (req["guids"] ?? "").Split(',');
+                        foreach (JToken print in prints.Where(p => arrGuids.Contains((string)p["guid"])).ToList())
+                        {
+                            print.Remove();
+                        }
+                        Save("blueprints.json", prints);
+                        return Ok("");
+                    }
+                case "/blueprint/upload":
+                    return Upload(req);
+                case "/housemodel/guid2d":
+                case "/blueprint/guid3d":
+                    return Ok(Guid.NewGuid().ToString("N"));
+                case "/address":
+                    {
+                        JToken list = Load("address.json")[req["pid"] ?? "0"];
+                        return Ok(list ?? new JArray());
+                    }
+                case "/user/sso":
+                    return Ok(FileUrl(req, "backstage.html") + "?backurl=" + Uri.EscapeDataString(req["backurl"] ?? ""));
+                default:
+                    return Fail("404", "unknown endpoint " + strPath);
+            }
+        }
+
+        /// <summary>
+        /// Checks user and the RSA-encrypted password against data/accounts.json. A refused
+        /// sign-in answers the captcha image address as data.
+        /// </summary>
+        private JToken Login(Request req)
+        {
+            string strPwd;
+            try
+            {
+                strPwd = Encoding.UTF8.GetString(m_Rsa.Decrypt(Convert.FromBase64String(req["pwd"] ?? ""), false));
+            }
+            catch (Exception)
+            {
+                strPwd = null;
+            }
+            JObject account = ((JArray)Load("accounts.json")).OfType<JObject>()
+                .FirstOrDefault(a => (string)a["user"] == req["user"] && (string)a["pwd"] == strPwd);
+            if (account == null)
+            {
+                return Fail("30001", "wrong user name or password", FileUrl(req, "captcha.png"));
+            }
+            byte[] arrRandom = new byte[24];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(arrRandom);
+            }
+            string strHex = BitConverter.ToString(arrRandom).Replace("-", "").ToLowerInvariant();
+            JObject session = new JObject
+            {
+                ["uid"] = account["uid"], ["token"] = strHex.Substring(0, 32), ["token_key"] = strHex.Substring(32, 16),
+                ["nickname"] = account["nickname"],
+            };
+            lock (m_objSync)
+            {
+                m_dicSessions[(string)session["token"]] = session;
+            }
+            return Ok(session);
+        }
+
+        private JObject Session(Request req)
+        {
+            lock (m_objSync)
+            {
+                JObject session;
+                return m_dicSessions.TryGetValue(req.Token ?? "", out session) ? session : null;
+            }
+        }
+
+        private JObject FindGoods(string strKey, string strValue)
+        {
+            return ((JArray)Load("goods.json")).OfType<JObject>().FirstOrDefault(g => (string)g[strKey] == strValue);
+        }
+
+        private JObject Resource(Request req, JObject goods)
+        {
+            JObject res = (JObject)goods.DeepClone();
+            res["img"] = FileUrl(req, (string)goods["img"]);
+            res["asset_file"] = FileUrl(req, (string)goods["asset_file"]);
+            res["low_asset_file"] = FileUrl(req, (string)goods["low_asset_file"]);
+            return res;
+        }
+
+        /// <summary>Goods of a category (cid1 or cid2), matching the keyword, one page of them.</summary>
+        private JToken GoodsList(Request req)
+        {
+            IEnumerable<JObject> goods = ((JArray)Load("goods.json")).OfType<JObject>();
+            if (req["cid1"] != null)
+            {
+                goods = goods.Where(g => (string)g["cid1"] == req["cid1"]);
+            }
+            if (req["cid2"] != null)
+            {
+                goods = goods.Where(g => (string)g["cid2"] == req["cid2"]);
+            }
+            if (!string.IsNullOrEmpty(req["keyword"]))
+            {
+                goods = goods.Where(g => ((string)g["title"]).IndexOf(req["keyword"], StringComparison.OrdinalIgnoreCase) >= 0);
+            }
+            List<JObject> lstAll = goods.ToList();
+            int nPage = Math.Max(1, int.Parse(req["p"] ?? "1"));
+            int nSize = Math.Max(1, int.Parse(req["size"] ?? "10"));
+            JArray list = new JArray(lstAll.Skip((nPage - 1) * nSize).Take(nSize).Select(g =>
+            {
+                JObject item = (JObject)g.DeepClone();
+                item["img"] = FileUrl(req, (string)g["img"]);
+                return item;
+            }));
+            return Ok(new JObject { ["count"] = lstAll.Count.ToString(), ["list"] = list });
+        }
+
+        /// <summary>The blueprints: shipped ones plus those uploaded since, minus deleted ones.</summary>
+        private JArray Blueprints(Request req)
+        {
+            return (JArray)Load("blueprints.json");
+        }
+
+        /// <summary>Keeps an uploaded design (fields guid, title, desc and its file parts).</summary>
+        private JToken Upload(Request req)
+        {
+            string strGuid = req["guid"] ?? Guid.NewGuid().ToString("N");
+            string strFile = null;
+            foreach (KeyValuePair<string, byte[]> file in req.Files)
+            {
+                strFile = "uploads/" + strGuid + "/" + Path.GetFileName(file.Key);
+                Directory.CreateDirectory(Path.Combine(m_strState, "files", "uploads", strGuid));
+                File.WriteAllBytes(Path.Combine(m_strState, "files", strFile), file.Value);
+            }
+            lock (m_objSync)
+            {
+                JArray prints = Blueprints(req);
+                foreach (JToken old in prints.Where(p => (string)p["guid"] == strGuid).ToList())
+                {
+                    old.Remove();
+                }
+                long lNow = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+                prints.Add(new JObject
+                {
+                    ["guid"] = strGuid, ["title"] = req["title"] ?? "", ["desc"] = req["desc"] ?? "",
+                    ["add_time"] = lNow.ToString(), ["mdy_time"] = lNow.ToString(), ["file"] = strFile ?? "",
+                });
+                Save("blueprints.json", prints);
+            }
+            return Ok(strGuid);
+        }
+
+        public static void Main(string[] args)
+        {
+            int nPort = args.Length > 0 ? int.Parse(args[0]) : 18480;
+            string strBase = AppDomain.CurrentDomain.BaseDirectory;
+            string strData = args.Length > 1 ? args[1] : Path.Combine(strBase, "data");
+            string strState = args.Length > 2 ? args[2] : Path.Combine(strBase, "state");
+            using (Server server = new Server(nPort, strData, strState))
+            {
+                server.Start();
+                Console.WriteLine("MinoLix server stand-in on http://127.0.0.1:" + nPort + "/ (data " + strData + ")");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+    }
+
+    /// <summary>The form fields (url-encoded or multipart), files and token of one request.</summary>
+    internal class Request
+    {
+        private readonly Dictionary<string, string> m_dicFields = new Dictionary<string, string>();
+
+        public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
+
+        public string Host { get; private set; }
+
+        /// <summary>The token from the Authorization header the client signs each request with.</summary>
+        public string Token { get; private set; }
+
+        public string this[string strKey]
+        {
+            get
+            {
+                string strValue;
+                return m_dicFields.TryGetValue(strKey, out strValue) ? strValue : null;
+            }
+        }
+
+        public Request(HttpListenerRequest req)
+        {
+            Host = req.Headers["Host"] ?? req.Url.Authority;
+            foreach (string strKey in req.QueryString.AllKeys.Where(k => k != null))
+            {
+                m_dicFields[strKey] = req.QueryString[strKey];
+            }
+            string strAuth = req.Headers["Authorization"];
+            if (strAuth != null)
+            {
+                Token = HttpUtility.ParseQueryString(strAuth)["token"];
+            }
+            byte[] arrBody;
+            using (MemoryStream ms = new MemoryStream())
+            {
+                req.InputStream.CopyTo(ms);
+                arrBody = ms.ToArray();
+            }
+            string strType = req.ContentType ?? "";
+            if (strType.StartsWith("multipart/form-data"))
+            {
+                ParseMultipart(arrBody, "--" + strType.Substring(strType.IndexOf("boundary=") + 9));
+            }
+            else if (arrBody.Length > 0)
+            {
+                var form = HttpUtility.ParseQueryString(Encoding.UTF8.GetString(arrBody));
+                foreach (string strKey in form.AllKeys.Where(k => k != null))
+                {
+                    m_dicFields[strKey] = form[strKey];
+                }
+            }
+        }
+
+        private void ParseMultipart(byte[] arrBody, string strBoundary)
+        {
+            // Latin-1 keeps one char per byte, so offsets in the text are offsets in the body.
+            Encoding latin = Encoding.GetEncoding(28591);
+            string strBody = latin.GetString(arrBody);
+            foreach (string strPart in strBody.Split(new[] { strBoundary }, StringSplitOptions.None))
+            {
+                int nHead = strPart.IndexOf("\r\n\r\n");
+                if (nHead < 0)
+                {
+                    continue;
+                }
+                string strHead = strPart.Substring(0, nHead);
+                string strValue = strPart.Substring(nHead + 4);
+                if (strValue.EndsWith("\r\n"))
+                {
+                    strValue = strValue.Substring(0, strValue.Length - 2);
+                }
+                string strName = Between(strHead, "name=\"", "\"");
+                string strFile = Between(strHead, "filename=\"", "\"");
+                if (strFile != null)
+                {
+                    Files[strFile] = latin.GetBytes(strValue);
+                }
+                else if (strName != null)
+                {
+                    m_dicFields[strName] = Encoding.UTF8.GetString(latin.GetBytes(strValue));
+                }
+            }
+        }
+
+        private static string Between(string strText, string strStart, string strEnd)
+        {
+            int nStart = strText.IndexOf(strStart);
+            if (nStart < 0)
+            {
+                return null;
+            }
+            nStart += strStart.Length;
+            return strText.Substring(nStart, strText.IndexOf(strEnd, nStart) - nStart);
+        }
+    }
+}
