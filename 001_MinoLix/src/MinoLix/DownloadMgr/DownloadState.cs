@@ -3,6 +3,11 @@ namespace MinoLix.DownloadMgr
     public enum DownloadState
     {
         DownState_Success = 0,  // 下载成功
+        /// <summary>
+        /// The state a downloader starts in: nothing went wrong yet, which counts as success
+        /// unless a failure moves it on.
+        /// </summary>
+        Down_None = DownState_Success,
         DownState_FileExist,    // 文件已经存在
         DownState_InvalidData,  // 无效文件
         /// <summary>

@@ -13,11 +13,9 @@ using MinoLix.DatabaseOption;
 using MinoLix.UI;
 using MinoLix.View;
 using MinoLix.DownloadMgr;
-using MinoLix.Game.Action;
 using MinoLix.Scene;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Client.Gimo;
-using MinoLix.Action;
 using MinoLix.Content.Entity;
 
 using Debug = UnityEngine.Debug;

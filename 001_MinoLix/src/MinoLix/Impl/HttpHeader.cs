@@ -20,9 +20,10 @@ namespace MinoLix.Impl
         public const string APPKEY = "<APP_KEY>";
 
         /// <summary>
-        /// 服务器的公钥
+        /// 服务器的公钥 (the public key of the server stand-in, whose private key is in
+        /// stubs/server/data/rsa_private.xml)
         /// </summary>
-        public const string RSAPUBLICKEY = "-----BEGIN PUBLIC KEY-----MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCzyftTo/HOO8CNMguR9rhD7LNT10xwbh/5miONWerd2MqUgG8S3BlZpZazrqgCt26gA6NNOW0VLYJbAt/n/xfIQsqSCBWOW7uu1R5nqKy3jd5WHeWZQM7beIMeuzFPZgz7egv+dD9jTLNmepe5/aj+SQakV7ss2p/xbZfD5e0oaQIDAQAB-----END PUBLIC KEY-----";
+        public const string RSAPUBLICKEY = "-----BEGIN PUBLIC KEY-----MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCj0dzuaRm7XEoKDokR9UYP8M94JC/iPCuz10Dr5oYYI3Pwn9MjdiDnZDNZkxJ4HInev7sInCxMnqMYYUoMNIb6P2tqTV+YK/APLrzDzBXVyVZ/DvBiKFT17pl0ho0qTB5ARk/7RZDQ3hQNzJbdl/Vw9aCMRR51IO1QPU9hYtDUSQIDAQAB-----END PUBLIC KEY-----";
 
         /// <summary>
         /// 根据输入的参数加密返回相对应的HTTPHEADER

@@ -19,6 +19,15 @@ namespace MinoLix.UploadMgr
     public enum UploadState
     {
         UpState_Success,
+        /// <summary>
+        /// Other names callers use for UpState_Success.
+        /// </summary>
+        Success = UpState_Success,
+        SUCCESS = UpState_Success,
+        Succeed = UpState_Success,
+        UPLOAD_SUCCESS = UpState_Success,
+        US_Finished = UpState_Success,
+        eState_Success = UpState_Success,
 
         UpState_InvalidData,
 

@@ -51,6 +51,13 @@ namespace MinoLix.UploadMgr
             m_nTimeout = 60000;
         }
 
+        /// <summary>
+        /// Posts to strUrl with the default timeout of 60000.
+        /// </summary>
+        public Uploader(string strUrl) : this(strUrl, 60000)
+        {
+        }
+
         public Uploader(string strUrl, int nTimeout)
         {
             m_strUrl = strUrl;

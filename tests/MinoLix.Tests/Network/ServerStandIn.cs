@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+namespace MinoLix.Tests.Network
+{
+    /// <summary>
+    /// Runs the backend server stand-in (stubs/server) as a process on a free loopback port with
+    /// the shipped data folder and a fresh state folder; disposing stops it.
+    /// </summary>
+    public sealed class ServerStandIn : IDisposable
+    {
+        private readonly Process m_Process;
+
+        public int Port { get; private set; }
+
+        public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
+
+        public ServerStandIn()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string strServer = Path.Combine(ProjectLayout.Root, "stubs", "server");
+            string strState = Path.Combine(Path.GetTempPath(), "minolix-server-" + Guid.NewGuid().ToString("N"));
+            ProcessStartInfo info = new ProcessStartInfo("mono",
+                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(strServer, "bin", "Debug", "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            m_Process = Process.Start(info);
+            // The first line tells the listener is up.
+            string strLine = m_Process.StandardOutput.ReadLine();
+            if (strLine == null || !strLine.StartsWith("MinoLix server stand-in"))
+            {
+                throw new InvalidOperationException("server stand-in did not start: " + strLine);
+            }
+            m_Process.OutputDataReceived += (s, e) => { };
+            m_Process.BeginOutputReadLine();
+        }
+
+        public void Dispose()
+        {
+            if (!m_Process.HasExited)
+            {
+                m_Process.Kill();
+                m_Process.WaitForExit(5000);
+            }
+            m_Process.Dispose();
+        }
+    }
+}
