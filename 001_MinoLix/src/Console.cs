@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using System.Reflection;
 using System.ComponentModel;
+namespace MinoLix.Game {
 
 /// <summary>
 /// Marks a static method as a console command found by Console.Init.
@@ -101,4 +102,5 @@ internal class Console : Sington<Console> {
 			return info.Name.Equals(strCommand,StringComparison.OrdinalIgnoreCase);
 		});
 	}
+}
 }

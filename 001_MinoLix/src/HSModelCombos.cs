@@ -6,7 +6,6 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.Main;
 using MinoLix.Net;
-using MinoLix.RenderSetting;
 using MinoLix.Game;
 using MinoLix.TileSpace;
 using LitJson;

@@ -9,8 +9,6 @@ namespace MinoLix
         using CameraManager = CameraMgr.CameraManager;
         using UIHelper = MinoLix.Tool.UIHelper;
         using WebPageManager = MinoLix.WebPage.WebPageManager;
-        using PageData = MinoLix.WebPage.PageData;
-        using UserInfo = MinoLix.Tool.UserInfo;
         using PcWindowsSetting = MinoLix.Utility.PcWindowsSetting;
 
 		internal class LoginState : BaseState

@@ -15,11 +15,6 @@ using MinoLix.Game.States;
 
 namespace MinoLix.Game
 {
-    public enum SysOperationType
-    {
-        Logout,
-        ExitApp,
-    }
     /// <summary>
     /// 处理系统级的操作，比如退出，注销等
     /// </summary>

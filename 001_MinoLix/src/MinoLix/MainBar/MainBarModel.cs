@@ -1,6 +1,5 @@
 using UnityEngine;
 using MinoLix.UIMgr;
-using MinoLix.Render;
 namespace MinoLix.MainBar
 {
     /// <summary>

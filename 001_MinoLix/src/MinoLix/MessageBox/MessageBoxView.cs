@@ -8,19 +8,6 @@ using MinoLix.Tool;
 namespace MinoLix.MessageBox
 {
     /// <summary>
-    /// MessageBox的样式，用于MB_TYPE_CUSTOM这种自定义的类型
-    /// </summary>
-    public enum MessageBoxStyle
-    {
-        MB_NONE,
-        MB_YES,
-        MB_YESNO,
-        MB_YESNOCANCEL,
-        MB_OK,
-        MB_OKCANCEL
-    }
-
-    /// <summary>
     /// 一种MessageBox的基本信息
     /// </summary>
     [Serializable]

@@ -1,4 +1,3 @@
-using MinoLix.TimerMgr;
 using UnityEngine;
 
 namespace MinoLix.UIMgr

@@ -2,7 +2,6 @@ using MinoLix.Impl;
 using MinoLix.UIMgr;
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.Res;
 using MinoLix.Tool;
 
 namespace MinoLix.UIMgr

@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
-using MonoSingletonProperty = MinoLix.Utility.MonoSingletonProperty;
 using MinoLix.Tool;
 using Object = UnityEngine.Object;
 using Image = UnityEngine.UI.Image;
 using MinoLix.Impl;
-using MinoLix.Res;
 using BooleanRT;
 using MinoLix.UIMgr;
 namespace MinoLix.Utility

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.Game.HouseDetails;
 using MinoLix.Game.Event;
 using MinoLix.Game;
 using MinoLix.Impl;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.Game.HouseDetails;
 using System.Collections.Generic;
 using MinoLix.Game.Event;
 using MinoLix.Game;

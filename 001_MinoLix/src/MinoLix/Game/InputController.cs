@@ -1,0 +1,130 @@
+using System;
+using MinoLix.StatMgr;
+using MinoLix.UIMgr;
+using UnityEngine;
+
+namespace MinoLix.Game
+{
+    /// <summary>
+    /// Reads the mouse and keyboard once a frame (Tick, from the game loop) and hands each event
+    /// first to the views (UIController, top view first) and, when no view used it, to the current
+    /// state. Also answers where the mouse is, how far it moved this frame and which buttons and
+    /// modifier keys are held.
+    /// </summary>
+    public class InputController : Sington<InputController>
+    {
+        private static readonly KeyCode[] s_AllKeys = (KeyCode[])Enum.GetValues(typeof(KeyCode));
+
+        private Vector2 m_vMousePos = Vector2.zero;
+        private Vector2 m_vMouseDelta = Vector2.zero;
+        private bool m_bFirstTick = true;
+
+        public Vector2 GetMousePos()
+        {
+            return m_vMousePos;
+        }
+
+        /// <summary>
+        /// How far the mouse moved since the last Tick, in pixels; zero on the first frame.
+        /// </summary>
+        public Vector2 GetMouseMoveDelta()
+        {
+            return m_vMouseDelta;
+        }
+
+        public bool OnCtrlKeyState
+        {
+            get { return Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl); }
+        }
+
+        public bool OnAltKeyState
+        {
+            get { return Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt); }
+        }
+
+        /// <summary>
+        /// The held mouse buttons as PressedKey bits (PK_None when none).
+        /// </summary>
+        public PressedKey GetMouseKeyState()
+        {
+            PressedKey eKey = PressedKey.PK_None;
+            if (Input.GetMouseButton(0)) eKey |= PressedKey.PK_LeftMouseButton;
+            if (Input.GetMouseButton(1)) eKey |= PressedKey.PK_RightMouseButton;
+            if (Input.GetMouseButton(2)) eKey |= PressedKey.PK_MiddleMouseButton;
+            return eKey;
+        }
+
+        /// <summary>
+        /// The held Ctrl, Shift and Alt keys as PressedKey bits (PK_None when none).
+        /// </summary>
+        public PressedKey GetKeyState()
+        {
+            PressedKey eKey = PressedKey.PK_None;
+            if (Input.GetKey(KeyCode.LeftControl)) eKey |= PressedKey.PK_LeftCtrl;
+            if (Input.GetKey(KeyCode.RightControl)) eKey |= PressedKey.PK_RightCtrl;
+            if (Input.GetKey(KeyCode.LeftShift)) eKey |= PressedKey.PK_LeftShift;
+            if (Input.GetKey(KeyCode.RightShift)) eKey |= PressedKey.PK_RightShift;
+            if (Input.GetKey(KeyCode.LeftAlt)) eKey |= PressedKey.PK_LeftAlt;
+            if (Input.GetKey(KeyCode.RightAlt)) eKey |= PressedKey.PK_RightAlt;
+            return eKey;
+        }
+
+        /// <summary>
+        /// Reads this frame's input and delivers its events: buttons down, then up, movement,
+        /// scroll, then keys.
+        /// </summary>
+        public void Tick()
+        {
+            Vector2 vPos = Input.mousePosition;
+            m_vMouseDelta = m_bFirstTick ? Vector2.zero : vPos - m_vMousePos;
+            m_vMousePos = vPos;
+            m_bFirstTick = false;
+            Vector3 pos = vPos;
+
+            if (Input.GetMouseButtonDown(0)) Deliver(p => p.OnLButtonDown(pos));
+            if (Input.GetMouseButtonDown(1)) Deliver(p => p.OnRButtonDown(pos));
+            if (Input.GetMouseButtonDown(2)) Deliver(p => p.OnMButtonDown(pos));
+            if (Input.GetMouseButtonUp(0)) Deliver(p => p.OnLButtonUp(pos));
+            if (Input.GetMouseButtonUp(1)) Deliver(p => p.OnRButtonUp(pos));
+            if (Input.GetMouseButtonUp(2)) Deliver(p => p.OnMButtonUp(pos));
+            if (m_vMouseDelta != Vector2.zero)
+            {
+                PressedKey eState = GetMouseKeyState() | GetKeyState();
+                Deliver(p => p.OnMouseMove(pos, eState));
+            }
+            float fScroll = Input.GetAxis("Mouse ScrollWheel");
+            if (fScroll != 0f)
+            {
+                Deliver(p => p.OnMouseScroll(fScroll));
+            }
+            PressedKey eKeyStat = GetKeyState();
+            for (int i = 0; i < s_AllKeys.Length; i++)
+            {
+                KeyCode key = s_AllKeys[i];
+                if ((int)key >= (int)KeyCode.Mouse0 && (int)key <= (int)KeyCode.Mouse0 + 6)
+                {
+                    continue;
+                }
+                if (Input.GetKeyDown(key)) Deliver(p => p.OnKeyDown(key, eKeyStat));
+                else if (Input.GetKeyUp(key)) Deliver(p => p.OnKeyUp(key, eKeyStat));
+                else if (Input.GetKey(key)) Deliver(p => p.OnKeyHold(key, eKeyStat));
+            }
+        }
+
+        /// <summary>
+        /// Offers the event to the views, then to the current state when no view used it.
+        /// </summary>
+        private void Deliver(Func<IEventProcessor, bool> handler)
+        {
+            if (Sington<UIController>.Instance().ProcessEvent(handler))
+            {
+                return;
+            }
+            BaseState state = Sington<StateMgr>.Instance().GetCurState();
+            if (null != state)
+            {
+                handler(state);
+            }
+        }
+    }
+}
