@@ -44,6 +44,16 @@ namespace UnityEngine
         public HeaderAttribute(string header) { this.header = header; }
     }
 
+    /// <summary>Inspector spacing before a field.</summary>
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public class SpaceAttribute : PropertyAttribute
+    {
+        public readonly float height;
+
+        public SpaceAttribute() { height = 8f; }
+        public SpaceAttribute(float height) { this.height = height; }
+    }
+
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : PropertyAttribute
     {

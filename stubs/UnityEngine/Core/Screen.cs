@@ -3,6 +3,14 @@ using System.Diagnostics;
 
 namespace UnityEngine
 {
+    public enum FullScreenMode
+    {
+        ExclusiveFullScreen = 0,
+        FullScreenWindow = 1,
+        MaximizedWindow = 2,
+        Windowed = 3
+    }
+
     /// <summary>Size of the game window, set by the player.</summary>
     public static class Screen
     {
@@ -20,6 +28,11 @@ namespace UnityEngine
             s_nWidth = width;
             s_nHeight = height;
             fullScreen = fullscreen;
+        }
+
+        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
+        {
+            SetResolution(width, height, fullscreenMode != FullScreenMode.Windowed);
         }
     }
 

@@ -163,6 +163,7 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; }
         public float stepOffset { get; set; } = 0.3f;
+        public float skinWidth { get; set; } = 0.08f;
         public float slopeLimit { get; set; } = 45f;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }

@@ -102,6 +102,9 @@ namespace UnityEngine
             return new Vector2(st.z, st.w);
         }
 
+        /// <summary>Activates a pass for GL drawing: nothing is drawn here; true.</summary>
+        public bool SetPass(int pass) { return true; }
+
         public void EnableKeyword(string keyword) { m_setKeywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_setKeywords.Remove(keyword); }
         public bool IsKeywordEnabled(string keyword) { return m_setKeywords.Contains(keyword); }

@@ -184,6 +184,7 @@ namespace UnityEngine
         }
 
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 
         internal override Object CloneAsset()
         {
@@ -313,6 +314,7 @@ namespace UnityEngine
         public string sortingLayerName { get; set; }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public int lightmapIndex { get; set; } = -1;
+        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
 
         public Material sharedMaterial
         {

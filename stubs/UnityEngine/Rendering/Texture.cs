@@ -153,6 +153,49 @@ namespace UnityEngine
             return Resize(width, height);
         }
 
+        /// <summary>Packs textures into this one as an atlas (rows, padding pixels apart, at most maximumAtlasSize wide);
+        /// gives each texture's rect in normalized atlas coordinates.</summary>
+        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
+        {
+            int x = 0, y = 0, rowHeight = 0, width = 0;
+            AtlasSlot[] pos = new AtlasSlot[textures.Length];
+            for (int i = 0; i < textures.Length; i++)
+            {
+                Texture2D t = textures[i];
+                if (x > 0 && x + t.width > maximumAtlasSize)
+                {
+                    x = 0;
+                    y += rowHeight + padding;
+                    rowHeight = 0;
+                }
+                pos[i] = new AtlasSlot(x, y);
+                x += t.width + padding;
+                width = Math.Max(width, x - padding);
+                rowHeight = Math.Max(rowHeight, t.height);
+            }
+            int height = y + rowHeight;
+            Allocate(Mathf.NextPowerOfTwo(Math.Max(width, 1)), Mathf.NextPowerOfTwo(Math.Max(height, 1)));
+            Rect[] rects = new Rect[textures.Length];
+            for (int i = 0; i < textures.Length; i++)
+            {
+                Texture2D t = textures[i];
+                for (int ty = 0; ty < t.height; ty++)
+                {
+                    for (int tx = 0; tx < t.width; tx++) SetPixel(pos[i].x + tx, pos[i].y + ty, t.m_aPixels[ty * t.width + tx]);
+                }
+                rects[i] = new Rect((float)pos[i].x / m_nWidth, (float)pos[i].y / m_nHeight, (float)t.width / m_nWidth, (float)t.height / m_nHeight);
+            }
+            return rects;
+        }
+
+        private struct AtlasSlot
+        {
+            public int x;
+            public int y;
+
+            public AtlasSlot(int x, int y) { this.x = x; this.y = y; }
+        }
+
         /// <summary>Reads pixels of the active render target: nothing is rendered here, so the block stays as it was.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }

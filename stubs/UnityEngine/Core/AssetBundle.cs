@@ -1,0 +1,56 @@
+// Stand-in for the Unity engine: UnityEngine.AssetBundle. Bundles are the engine's own binary
+// format and are not read: a bundle made from bytes holds one placeholder GameObject, which
+// stands for the model the bundle carries.
+namespace UnityEngine
+{
+    /// <summary>A set of assets loaded together.</summary>
+    public class AssetBundle : Object
+    {
+        private Object[] m_aAssets;
+
+        /// <summary>A bundle from bytes (null for no bytes), done at once.</summary>
+        public static AssetBundleCreateRequest LoadFromMemoryAsync(byte[] binary)
+        {
+            AssetBundleCreateRequest req = new AssetBundleCreateRequest();
+            if (binary != null && binary.Length > 0)
+            {
+                AssetBundle bundle = new AssetBundle();
+                bundle.name = "bundle";
+                bundle.m_aAssets = new Object[] { new GameObject("bundle", true, false) };
+                req.assetBundle = bundle;
+            }
+            req.m_bDone = true;
+            return req;
+        }
+
+        public Object[] LoadAllAssets() { return (Object[])m_aAssets.Clone(); }
+
+        public AssetBundleRequest LoadAllAssetsAsync()
+        {
+            AssetBundleRequest req = new AssetBundleRequest();
+            req.allAssets = LoadAllAssets();
+            req.m_bDone = true;
+            return req;
+        }
+
+        /// <summary>Frees the bundle; with unloadAllLoadedObjects its assets too.</summary>
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects)
+            {
+                foreach (Object o in m_aAssets) Object.DestroyImmediate(o);
+            }
+            m_bDestroyed = true;
+        }
+    }
+
+    public class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+    }
+
+    public class AssetBundleRequest : AsyncOperation
+    {
+        public Object[] allAssets { get; internal set; }
+    }
+}
