@@ -7,7 +7,9 @@ namespace Sellelia.SabreCSG
 	{
 		Unchanged,
 		BuiltWithNoChange,
-		Changed
+		Changed,
+		/// <summary>The build job has not finished yet.</summary>
+		Incomplete
 	}
 
 	public enum BuildStatus

@@ -186,6 +186,9 @@ namespace wgModule.wgBSP
 
 			if (m_Builder != null)
 			{
+				// The sibling index gives the brush's position within the parent model. The brush
+				// is created first so its data goes to the new handle, not the one just destroyed.
+				this.innerData = BSPStatic.BrushCreate(this.parentData, base.transform.GetSiblingIndex(), (int)this.builderType, (int)this.brushType, this.gameObject.name);
 				// A subclass returning true keeps its own data, which is pushed with ApplyData;
 				// otherwise the builder starts from defaults.
 				if (OnBuilderCreated())
@@ -197,8 +200,6 @@ namespace wgModule.wgBSP
 					m_Builder.InitData(this.parentData);
 				}
 
-				// The sibling index gives the brush's position within the parent model.
-				this.innerData = BSPStatic.BrushCreate(this.parentData, base.transform.GetSiblingIndex(), (int)this.builderType, (int)this.brushType, this.gameObject.name);
 				Notify(new BrushUpdated());
 				RegisterCached();
 				Debug.Log("Brush build " + this.innerData.ToString());
