@@ -799,11 +799,71 @@ namespace UnityEngine
             return !mb.m_bDestroyed && mb.m_bAwoken && mb.m_bEnabled && IsLive(mb.m_gameObject);
         }
 
-        /// <summary>One frame: Start of new scripts, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
+        private static GameObject s_objMouseOver;
+        private static GameObject s_objMouseDown;
+
+        /// <summary>The main camera if the scene has one (none is made here).</summary>
+        private static Camera FindMainCamera()
+        {
+            foreach (Object o in FindObjectsOfType(typeof(Camera)))
+            {
+                Camera c = (Camera)o;
+                if (c.enabled && c.gameObject.CompareTag("MainCamera")) return c;
+            }
+            return null;
+        }
+
+        /// <summary>Calls a mouse message on every script of go (enabled or not, like SendMessage).</summary>
+        private static void SendMouse(GameObject go, string name)
+        {
+            if (go == null || go.m_bDestroyed) return;
+            foreach (Component c in go.m_lstComponents.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && !mb.m_bDestroyed && mb.m_bAwoken) CallMessage(mb, name);
+            }
+        }
+
+        /// <summary>OnMouseEnter/Exit/Down/Drag/Up for the collider under the mouse, seen from the main camera, as Unity sends them.</summary>
+        private static void SendMouseEvents()
+        {
+            GameObject hitGo = null;
+            Camera cam = FindMainCamera();
+            if (cam != null)
+            {
+                RaycastHit hit;
+                Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+                if (Physics.Raycast(ray, out hit, cam.farClipPlane, cam.cullingMask & Physics.DefaultRaycastLayers)) hitGo = hit.collider.gameObject;
+            }
+            if (hitGo != s_objMouseOver)
+            {
+                if (s_objMouseOver != null) SendMouse(s_objMouseOver, "OnMouseExit");
+                if (hitGo != null) SendMouse(hitGo, "OnMouseEnter");
+                s_objMouseOver = hitGo;
+            }
+            if (Input.GetMouseButtonDown(0) && hitGo != null)
+            {
+                s_objMouseDown = hitGo;
+                SendMouse(hitGo, "OnMouseDown");
+            }
+            else if (Input.GetMouseButton(0) && s_objMouseDown != null)
+            {
+                SendMouse(s_objMouseDown, "OnMouseDrag");
+            }
+            if (Input.GetMouseButtonUp(0) && s_objMouseDown != null)
+            {
+                GameObject down = s_objMouseDown;
+                s_objMouseDown = null;
+                SendMouse(down, "OnMouseUp");
+            }
+        }
+
+        /// <summary>One frame: mouse messages, Start of new scripts, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
         internal static void RunFrame()
         {
             Time.BeginFrame();
             Input.BeginFrame();
+            SendMouseEvents();
             MonoBehaviour[] all = s_lstBehaviours.ToArray();
             foreach (MonoBehaviour mb in all)
             {
