@@ -4,19 +4,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17
-    }
-
     /// <summary>Application paths, state and quitting.</summary>
     public static class Application
     {
@@ -28,15 +15,9 @@ namespace UnityEngine
         public static string dataPath { get { return s_strDataPath; } }
         public static string streamingAssetsPath { get { return s_strStreamingAssetsPath; } }
         public static string persistentDataPath { get { return s_strPersistentDataPath; } }
-        public static string temporaryCachePath { get { return Path.Combine(Path.GetTempPath(), "MinoLix").Replace('\\', '/'); } }
 
         /// <summary>Always true: the code runs in the player.</summary>
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        /// <summary>The desktop platform the program was made for.</summary>
-        public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; }
 
         /// <summary>Ends the player's frame loop after the current frame.</summary>
         public static void Quit()

@@ -21,8 +21,6 @@ namespace UnityEngine
             else base.SetName(value);
         }
 
-        public bool CompareTag(string tag) { return m_gameObject.CompareTag(tag); }
-
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
@@ -40,15 +38,11 @@ namespace UnityEngine
         public Component[] GetComponentsInChildren(Type t, bool includeInactive) { return m_gameObject.GetComponentsInChildren(t, includeInactive); }
         public Component GetComponentInParent(Type t) { return m_gameObject.GetComponentInParent(t); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return m_gameObject.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return m_gameObject.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
         public void SendMessage(string methodName, SendMessageOptions options) { m_gameObject.SendMessage(methodName, options); }
-        public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, parameter, options); }
     }
 
     /// <summary>A component that can be enabled and disabled.</summary>
@@ -79,37 +73,11 @@ namespace UnityEngine
         internal bool m_bStarted;
         internal bool m_bOnEnableCalled;
 
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message) { Debug.Log(message); }
-
         /// <summary>Runs routine as a coroutine: at once up to its first yield, then by the frame loop.</summary>
-        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
-        /// <summary>Starts the coroutine method methodName (no or one argument).</summary>
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            IEnumerator routine = Engine.InvokeByName(this, methodName, value) as IEnumerator;
-            if (routine == null) return null;
-            return Engine.StartCoroutine(this, routine, methodName);
-        }
-
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null, null); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine, null); }
-        public void StopCoroutine(string methodName) { Engine.StopCoroutine(this, null, null, methodName); }
+        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutine(this, routine, null); }
+        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutine(this, null, routine); }
         public void StopAllCoroutines() { Engine.StopAllCoroutines(this); }
-
-        /// <summary>Calls methodName after time seconds.</summary>
-        public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-
-        /// <summary>Calls methodName after time seconds, then every repeatRate seconds.</summary>
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
     }
 }

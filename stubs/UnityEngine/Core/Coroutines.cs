@@ -15,7 +15,6 @@ namespace UnityEngine
         internal MonoBehaviour m_owner;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal IEnumerator m_root;
-        internal string m_strMethod;
         internal bool m_bDone;
         internal Engine.WaitKind m_eWait;
         internal int m_nWaitFrame;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the engine's inner workings — scene registry, component
 // lifecycle dispatch (Awake/OnEnable/Start/Update/LateUpdate/OnDisable/OnDestroy by reflection,
-// as Unity does), coroutines, Invoke, Destroy queue, cloning and placeholders.
+// as Unity does), coroutines, Destroy queue, cloning and placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,14 +20,6 @@ namespace UnityEngine
             Async
         }
 
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour m_owner;
-            public string m_strMethod;
-            public float m_fTime;
-            public float m_fRepeat;
-        }
-
         private sealed class DestroyEntry
         {
             public Object m_obj;
@@ -39,7 +31,6 @@ namespace UnityEngine
         private static readonly List<GameObject> s_lstObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_lstBehaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_lstCoroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_lstInvokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> s_lstDestroy = new List<DestroyEntry>();
         private static readonly Dictionary<string, MethodInfo> s_dicMethods = new Dictionary<string, MethodInfo>();
         internal static readonly object s_lock = new object();
@@ -121,25 +112,6 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e);
             }
-        }
-
-        internal static object InvokeByName(MonoBehaviour mb, string name, object value)
-        {
-            MethodInfo m = FindMethod(mb.GetType(), name, value == null ? 0 : 1) ?? FindMethod(mb.GetType(), name, 1 - (value == null ? 0 : 1));
-            if (m == null)
-            {
-                Debug.LogError("Method " + name + " not found on " + mb.GetType().Name);
-                return null;
-            }
-            try
-            {
-                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { value });
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException ?? e);
-            }
-            return null;
         }
 
         internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options, bool bBroadcast)
@@ -437,7 +409,6 @@ namespace UnityEngine
                 }
                 if (mb.m_bAwoken) CallMessage(mb, "OnDestroy");
                 StopAllCoroutines(mb);
-                CancelInvoke(mb, null);
                 s_lstBehaviours.Remove(mb);
             }
             c.m_bDestroyed = true;
@@ -513,7 +484,6 @@ namespace UnityEngine
             go.m_bActiveSelf = src.m_bActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.isStatic = src.isStatic;
             map[src] = go;
             if (src.m_transform is RectTransform && !(go.m_transform is RectTransform)) ReplaceTransform(go);
             Transform st = src.m_transform, dt = go.m_transform;
@@ -620,7 +590,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!IsLive(owner.m_gameObject))
@@ -631,19 +601,18 @@ namespace UnityEngine
             Coroutine co = new Coroutine();
             co.m_owner = owner;
             co.m_root = routine;
-            co.m_strMethod = methodName;
             co.m_stack.Push(routine);
             s_lstCoroutines.Add(co);
             Advance(co);
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine, string methodName)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine)
         {
             foreach (Coroutine c in s_lstCoroutines)
             {
                 if (c.m_owner != owner) continue;
-                if ((co != null && c == co) || (routine != null && c.m_root == routine) || (methodName != null && c.m_strMethod == methodName))
+                if ((co != null && c == co) || (routine != null && c.m_root == routine))
                 {
                     c.m_bDone = true;
                 }
@@ -758,40 +727,6 @@ namespace UnityEngine
             s_lstCoroutines.RemoveAll(c => c.m_bDone);
         }
 
-        // ---------------------------------------------------------------- invoke
-
-        internal static void AddInvoke(MonoBehaviour mb, string methodName, float time, float repeat)
-        {
-            s_lstInvokes.Add(new InvokeEntry { m_owner = mb, m_strMethod = methodName, m_fTime = Time.time + time, m_fRepeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour mb, string methodName)
-        {
-            s_lstInvokes.RemoveAll(e => ReferenceEquals(e.m_owner, mb) && (methodName == null || e.m_strMethod == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string methodName)
-        {
-            return s_lstInvokes.Exists(e => ReferenceEquals(e.m_owner, mb) && (methodName == null || e.m_strMethod == methodName));
-        }
-
-        private static void RunInvokes()
-        {
-            float now = Time.time;
-            foreach (InvokeEntry e in s_lstInvokes.ToArray())
-            {
-                if (e.m_fTime > now || !s_lstInvokes.Contains(e)) continue;
-                if (e.m_owner.m_bDestroyed)
-                {
-                    s_lstInvokes.Remove(e);
-                    continue;
-                }
-                if (e.m_fRepeat > 0f) e.m_fTime = now + e.m_fRepeat;
-                else s_lstInvokes.Remove(e);
-                if (e.m_owner.isActiveAndEnabled || e.m_fRepeat <= 0f) InvokeByName(e.m_owner, e.m_strMethod, null);
-            }
-        }
-
         // ---------------------------------------------------------------- frame
 
         private static bool IsRunnable(MonoBehaviour mb)
@@ -858,7 +793,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: mouse messages, Start of new scripts, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
+        /// <summary>One frame: mouse messages, Start of new scripts, Update, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
         internal static void RunFrame()
         {
             Time.BeginFrame();
@@ -871,14 +806,13 @@ namespace UnityEngine
                 {
                     mb.m_bStarted = true;
                     IEnumerator routine = CallMessage(mb, "Start") as IEnumerator;
-                    if (routine != null) StartCoroutine(mb, routine, "Start");
+                    if (routine != null) StartCoroutine(mb, routine);
                 }
             }
             foreach (MonoBehaviour mb in all)
             {
                 if (mb.m_bStarted && IsRunnable(mb)) CallMessage(mb, "Update");
             }
-            RunInvokes();
             StepCoroutines(false);
             foreach (MonoBehaviour mb in all)
             {

@@ -57,7 +57,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isStatic { get; set; }
         public string tag { get { return m_strTag; } set { m_strTag = value; } }
 
         /// <summary>Layer 0..31.</summary>
@@ -222,22 +221,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            for (Transform t = m_transform; t != null; t = t.m_parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.m_lstComponents)
-                {
-                    if (!c.m_bDestroyed && c is T) list.Add((T)(object)c);
-                }
-            }
-            return list.ToArray();
-        }
-
         /// <summary>Calls methodName on every MonoBehaviour of this object.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
@@ -248,17 +231,8 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            Engine.SendMessage(this, methodName, parameter, options, true);
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
         /// <summary>The active scene object with this name or hierarchy path ("A/B/C"); null when none.</summary>
         public static GameObject Find(string name) { return Engine.FindInScene(name); }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
         public static GameObject FindGameObjectWithTag(string tag)
         {

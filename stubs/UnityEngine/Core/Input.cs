@@ -18,9 +18,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> s_setUp = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get { return s_vMouse; } }
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-        public static bool anyKey { get { return s_setHeld.Count > 0 || s_abHeld[0] || s_abHeld[1] || s_abHeld[2]; } }
-        public static bool anyKeyDown { get { return s_setDown.Count > 0 || s_abDown[0] || s_abDown[1] || s_abDown[2]; } }
 
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && s_abHeld[button]; }
         /// <summary>True during the frame after the button went down.</summary>
@@ -29,9 +26,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return s_setHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_setDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_setUp.Contains(key); }
-        public static bool GetKey(string name) { return GetKey(ToKeyCode(name)); }
-        public static bool GetKeyDown(string name) { return GetKeyDown(ToKeyCode(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(ToKeyCode(name)); }
 
         /// <summary>"Mouse X"/"Mouse Y": the mouse movement of this frame (pixels / 10); other axes 0.</summary>
         public static float GetAxis(string axisName)
@@ -42,17 +36,6 @@ namespace UnityEngine
                 case "Mouse Y": return s_vMouseDelta.y * 0.1f;
                 default: return 0f;
             }
-        }
-
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-        private static KeyCode ToKeyCode(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return KeyCode.None;
-            if (name.Length == 1 && char.IsLetter(name[0])) return (KeyCode)char.ToLowerInvariant(name[0]);
-            if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-            KeyCode k;
-            return Enum.TryParse(name.Replace(" ", ""), true, out k) ? k : KeyCode.None;
         }
 
         internal static void SetMousePosition(Vector3 p) { s_vMouse = p; }

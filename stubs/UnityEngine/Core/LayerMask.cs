@@ -33,14 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public static string LayerToName(int layer)
-        {
-            lock (s_lstNames)
-            {
-                return layer >= 0 && layer < s_lstNames.Count ? s_lstNames[layer] : "";
-            }
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -76,9 +76,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 
-        /// <summary>Accepted; scenes are never unloaded here.</summary>
-        public static void DontDestroyOnLoad(Object target) { }
-
         /// <summary>A copy of original: for a GameObject or component, its whole hierarchy with components' fields.</summary>
         public static Object Instantiate(Object original)
         {
@@ -127,14 +124,6 @@ namespace UnityEngine
             for (int i = 0; i < found.Count; i++) result[i] = (T)found[i];
             return result;
         }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            List<Object> found = Engine.FindObjectsOfType(type);
-            return found.Count > 0 ? found[0] : null;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
         /// <summary>A shallow copy with a fresh identity, for assets (materials, meshes…).</summary>
         internal virtual Object CloneAsset()

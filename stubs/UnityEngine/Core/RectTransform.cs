@@ -64,21 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get
-            {
-                Vector2 a = anchoredPosition;
-                return new Vector3(a.x, a.y, localPosition.z);
-            }
-            set
-            {
-                anchoredPosition = value;
-                Vector3 p = localPosition;
-                localPosition = new Vector3(p.x, p.y, value.z);
-            }
-        }
-
         /// <summary>The rectangle in local space (its origin at the pivot).</summary>
         public Rect rect
         {
@@ -120,26 +105,6 @@ namespace UnityEngine
             m_vSizeDelta = sd;
         }
 
-        /// <summary>Anchors the rect to one parent edge at inset, with size along that axis.</summary>
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float anchor = end ? 1f : 0f;
-            Vector2 v = m_vAnchorMin;
-            v[axis] = anchor;
-            m_vAnchorMin = v;
-            v = m_vAnchorMax;
-            v[axis] = anchor;
-            m_vAnchorMax = v;
-            Vector2 sd = m_vSizeDelta;
-            sd[axis] = size;
-            m_vSizeDelta = sd;
-            Vector2 ap = anchoredPosition;
-            ap[axis] = end ? -inset - size * (1f - m_vPivot[axis]) : inset + size * m_vPivot[axis];
-            anchoredPosition = ap;
-        }
-
         /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetLocalCorners(Vector3[] fourCornersArray)
         {
@@ -163,7 +128,5 @@ namespace UnityEngine
             Matrix4x4 m = localToWorldMatrix;
             for (int i = 0; i < 4; i++) fourCornersArray[i] = m.MultiplyPoint3x4(fourCornersArray[i]);
         }
-
-        public void ForceUpdateRectTransforms() { }
     }
 }

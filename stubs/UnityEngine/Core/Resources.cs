@@ -106,7 +106,5 @@ namespace UnityEngine
             op.m_bDone = true;
             return op;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         public static int width { get { return s_nWidth; } }
         public static int height { get { return s_nHeight; } }
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
 
         /// <summary>Takes the new size at once.</summary>
         public static void SetResolution(int width, int height, bool fullscreen)
@@ -47,7 +46,6 @@ namespace UnityEngine
 
         public static float time { get { return s_fTime; } }
         public static float deltaTime { get { return s_fDeltaTime * timeScale; } }
-        public static float unscaledDeltaTime { get { return s_fDeltaTime; } }
         public static float realtimeSinceStartup { get { return (float)s_watch.Elapsed.TotalSeconds; } }
         public static int frameCount { get { return s_nFrameCount; } }
         public static float timeScale { get; set; } = 1f;

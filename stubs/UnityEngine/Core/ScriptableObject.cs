@@ -53,7 +53,5 @@ namespace UnityEngine
 
         public bool isDone { get { return m_bDone || (m_funcDone != null && m_funcDone()); } }
         public float progress { get { return isDone ? 1f : (m_funcProgress != null ? m_funcProgress() : 0f); } }
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 }

@@ -32,7 +32,5 @@ namespace UnityEngine
         }
         public static int graphicsMemorySize { get { return 0; } }
         public static string graphicsDeviceName { get { return "Null Device"; } }
-        public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
 }

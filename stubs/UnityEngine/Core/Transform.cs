@@ -109,12 +109,6 @@ namespace UnityEngine
             if (gameObject != null) Engine.SyncHierarchy(gameObject);
         }
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
-
         /// <summary>The index-th child; on a placeholder missing children up to index are created.</summary>
         public Transform GetChild(int index)
         {
@@ -156,8 +150,6 @@ namespace UnityEngine
             return cur;
         }
 
-        public Transform FindChild(string n) { return Find(n); }
-
         public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_lstChildren.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
@@ -168,22 +160,7 @@ namespace UnityEngine
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
         }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_lstChildren.ToArray()) c.SetParent(null, true);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_parent)
-            {
-                if (t == parent) return true;
-            }
-            return false;
-        }
 
         public Vector3 TransformPoint(Vector3 position) { return localToWorldMatrix.MultiplyPoint3x4(position); }
         public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
@@ -192,10 +169,8 @@ namespace UnityEngine
         /// <summary>Rotates a direction to world space (scale ignored).</summary>
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
         public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
         /// <summary>Rotates and scales a vector to world space.</summary>
         public Vector3 TransformVector(Vector3 vector) { return localToWorldMatrix.MultiplyVector(vector); }
-        public Vector3 InverseTransformVector(Vector3 vector) { return worldToLocalMatrix.MultiplyVector(vector); }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 

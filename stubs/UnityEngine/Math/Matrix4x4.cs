@@ -66,26 +66,9 @@ namespace UnityEngine
 
         public Matrix4x4 inverse { get { return Inverse(this); } }
         public Matrix4x4 transpose { get { return Transpose(this); } }
-        public bool isIdentity { get { return this == identity; } }
         public Quaternion rotation { get { return Quaternion.FromMatrix(this); } }
-        public Vector3 lossyScale
-        {
-            get
-            {
-                return new Vector3(GetColumn(0).magnitude, GetColumn(1).magnitude, GetColumn(2).magnitude);
-            }
-        }
 
         public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-        public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-        public void SetRow(int index, Vector4 row)
-        {
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
-        }
 
         /// <summary>Transforms a point, with the perspective divide.</summary>
         public Vector3 MultiplyPoint(Vector3 point)
@@ -124,20 +107,6 @@ namespace UnityEngine
         }
 
         public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-        public static Matrix4x4 Translate(Vector3 vector)
-        {
-            Matrix4x4 m = identity;
-            m.m03 = vector.x; m.m13 = vector.y; m.m23 = vector.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 vector)
-        {
-            Matrix4x4 m = new Matrix4x4();
-            m.m00 = vector.x; m.m11 = vector.y; m.m22 = vector.z; m.m33 = 1f;
-            return m;
-        }
 
         public static Matrix4x4 Rotate(Quaternion q)
         {

@@ -37,36 +37,15 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 v = new Vector2(x, y);
-                v.Normalize();
-                return v;
+                float m = magnitude;
+                return m > kEpsilon ? this / m : zero;
             }
         }
-
-        public void Set(float newX, float newY) { x = newX; y = newY; }
-        public void Normalize()
-        {
-            float m = magnitude;
-            if (m > kEpsilon) this = this / m;
-            else this = zero;
-        }
-        public void Scale(Vector2 scale) { x *= scale.x; y *= scale.y; }
 
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);
             return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t)
-        {
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-        {
-            Vector2 d = target - current;
-            float m = d.magnitude;
-            if (m <= maxDistanceDelta || m == 0f) return target;
-            return current + d / m * maxDistanceDelta;
         }
         public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
         public static float Dot(Vector2 lhs, Vector2 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y; }
@@ -78,25 +57,7 @@ namespace UnityEngine
             float dot = Mathf.Clamp(Dot(from, to) / denom, -1f, 1f);
             return Mathf.Acos(dot) * Mathf.Rad2Deg;
         }
-        /// <summary>Signed angle in degrees, positive counter-clockwise.</summary>
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            float sign = Mathf.Sign(from.x * to.y - from.y * to.x);
-            return Angle(from, to) * sign;
-        }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-        {
-            if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-            return vector;
-        }
-        public static Vector2 Min(Vector2 a, Vector2 b) { return new Vector2(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y)); }
-        public static Vector2 Max(Vector2 a, Vector2 b) { return new Vector2(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y)); }
-        public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
-        {
-            return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
-        }
-        public static Vector2 Perpendicular(Vector2 inDirection) { return new Vector2(-inDirection.y, inDirection.x); }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }

@@ -12,8 +12,6 @@ namespace UnityEngine.Networking
         internal UnityWebRequest m_request;
 
         public byte[] data { get { return m_request != null && m_request.isDone ? m_request.m_transfer.m_aResult : null; } }
-        public string text { get { byte[] d = data; return d != null ? Encoding.UTF8.GetString(d) : null; } }
-        public bool isDone { get { return m_request != null && m_request.isDone; } }
 
         public void Dispose() { }
     }
@@ -28,7 +26,6 @@ namespace UnityEngine.Networking
         internal byte[] m_aData;
 
         public byte[] data { get { return m_aData; } }
-        public string contentType { get; set; }
 
         public void Dispose() { }
     }
@@ -41,7 +38,6 @@ namespace UnityEngine.Networking
     /// <summary>Yielded by SendWebRequest; done when the request is.</summary>
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     /// <summary>An HTTP (or file://) request, sent by SendWebRequest on a worker thread.</summary>
@@ -50,10 +46,6 @@ namespace UnityEngine.Networking
         internal readonly WebTransfer m_transfer = new WebTransfer();
         private DownloadHandler m_download;
         private bool m_bSent;
-
-        public UnityWebRequest() { }
-
-        public UnityWebRequest(string url) { m_transfer.m_strUrl = url; }
 
         public UnityWebRequest(string url, string method)
         {
@@ -67,13 +59,8 @@ namespace UnityEngine.Networking
             this.uploadHandler = uploadHandler;
         }
 
-        public string url { get { return m_transfer.m_strUrl; } set { m_transfer.m_strUrl = value; } }
-        public string method { get { return m_transfer.m_strMethod; } set { m_transfer.m_strMethod = value; } }
-        public int timeout { get { return m_transfer.m_nTimeoutSeconds; } set { m_transfer.m_nTimeoutSeconds = value; } }
         public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
         public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
         public UploadHandler uploadHandler { get; set; }
 
         public DownloadHandler downloadHandler
@@ -89,48 +76,23 @@ namespace UnityEngine.Networking
         public bool isDone { get { return m_bSent && m_transfer.m_bDone; } }
         /// <summary>True when the request failed before an HTTP answer came (connection, file…).</summary>
         public bool isNetworkError { get { return isDone && m_transfer.m_strError != null && m_transfer.m_lStatus == 0; } }
-        public bool isHttpError { get { return isDone && m_transfer.m_lStatus >= 400; } }
         public string error { get { return isDone ? m_transfer.m_strError : null; } }
-        public long responseCode { get { return m_transfer.m_lStatus; } }
         public float downloadProgress { get { return m_bSent ? m_transfer.DownloadProgress : -1f; } }
-        public float uploadProgress { get { return m_bSent ? m_transfer.m_fUploadProgress : -1f; } }
         public ulong downloadedBytes { get { return (ulong)m_transfer.m_lDownloaded; } }
-        public ulong uploadedBytes { get { return uploadHandler != null && uploadHandler.data != null && isDone ? (ulong)uploadHandler.data.Length : 0uL; } }
 
         public void SetRequestHeader(string name, string value) { m_transfer.m_dicHeaders[name] = value; }
-        public string GetRequestHeader(string name) { string v; return m_transfer.m_dicHeaders.TryGetValue(name, out v) ? v : null; }
-
-        public string GetResponseHeader(string name)
-        {
-            string v;
-            return m_transfer.m_dicResponseHeaders.TryGetValue(name.ToUpperInvariant(), out v) ? v : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders() { return m_transfer.m_dicResponseHeaders; }
 
         /// <summary>Starts the request; the operation is done when the answer is in.</summary>
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
-            op.webRequest = this;
-            if (uploadHandler != null)
-            {
-                m_transfer.m_aBody = uploadHandler.data;
-                if (!string.IsNullOrEmpty(uploadHandler.contentType) && GetRequestHeader("Content-Type") == null)
-                {
-                    SetRequestHeader("Content-Type", uploadHandler.contentType);
-                }
-            }
+            if (uploadHandler != null) m_transfer.m_aBody = uploadHandler.data;
             m_bSent = true;
             m_transfer.Start();
             op.m_funcDone = () => m_transfer.m_bDone;
             op.m_funcProgress = () => m_transfer.DownloadProgress;
             return op;
         }
-
-        public UnityWebRequestAsyncOperation Send() { return SendWebRequest(); }
-
-        public void Abort() { }
 
         public void Dispose() { }
 

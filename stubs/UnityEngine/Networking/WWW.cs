@@ -13,10 +13,6 @@ namespace UnityEngine
 
         public WWW(string url) : this(url, null, null) { }
 
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             m_transfer = new WebTransfer();
@@ -34,17 +30,14 @@ namespace UnityEngine
             m_transfer.Start();
         }
 
-        public string url { get { return m_transfer.m_strUrl; } }
         public override bool keepWaiting { get { return !m_transfer.m_bDone; } }
         public bool isDone { get { return m_transfer.m_bDone; } }
         public float progress { get { return m_transfer.DownloadProgress; } }
-        public float uploadProgress { get { return m_transfer.m_fUploadProgress; } }
         public int bytesDownloaded { get { return (int)m_transfer.m_lDownloaded; } }
         /// <summary>Null on success; the failure's text otherwise.</summary>
         public string error { get { return m_transfer.m_bDone ? m_transfer.m_strError : null; } }
         public byte[] bytes { get { return m_transfer.m_bDone ? m_transfer.m_aResult : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public Dictionary<string, string> responseHeaders { get { return m_transfer.m_dicResponseHeaders; } }
 
         /// <summary>The downloaded image as a texture (a new one each call, as Unity does).</summary>
         public Texture2D texture
@@ -57,14 +50,7 @@ namespace UnityEngine
             }
         }
 
-        public Texture2D textureNonReadable { get { return texture; } }
-
-        public void LoadImageIntoTexture(Texture2D texture) { texture.LoadImage(bytes); }
-
         public void Dispose() { }
-
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
     }
 
     /// <summary>Form fields and files for a POST: URL-encoded, or multipart once a file is added.</summary>
@@ -90,8 +76,6 @@ namespace UnityEngine
             m_lstTypes.Add("text/plain; charset=\"utf-8\"");
         }
 
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-
         public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
         {
             m_bMultipart = true;
@@ -100,9 +84,6 @@ namespace UnityEngine
             m_lstFileNames.Add(fileName ?? "file.dat");
             m_lstTypes.Add(string.IsNullOrEmpty(mimeType) ? "application/octet-stream" : mimeType);
         }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, null); }
-        public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, null, null); }
 
         public Dictionary<string, string> headers
         {

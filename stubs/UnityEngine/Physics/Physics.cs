@@ -9,7 +9,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
 
         /// <summary>World-space box around the shape.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
@@ -21,7 +20,7 @@ namespace UnityEngine
             float d;
             Vector3 n;
             if (!enabled || !IntersectWorld(ray, out d, out n) || d > maxDistance) return false;
-            hitInfo = new RaycastHit(this, ray.GetPoint(d), n, d, -1);
+            hitInfo = new RaycastHit(this, ray.GetPoint(d), n, d);
             return true;
         }
 
@@ -32,8 +31,6 @@ namespace UnityEngine
             normal = Vector3.zero;
             return false;
         }
-
-        internal int m_nLastTriangle = -1;
 
         /// <summary>Runs a local-space test for ray and brings the hit back to world space.</summary>
         internal bool IntersectLocal(Ray ray, Func<Vector3, Vector3, Vector3Hit> localTest, out float distance, out Vector3 normal)
@@ -133,8 +130,7 @@ namespace UnityEngine
             if (sharedMesh == null) return false;
             Vector3[] v = sharedMesh.vertices;
             int[] tris = sharedMesh.triangles;
-            int hitTri = -1;
-            bool ok = IntersectLocal(ray, (o, d) =>
+            return IntersectLocal(ray, (o, d) =>
             {
                 Vector3Hit best = new Vector3Hit();
                 for (int i = 0; i + 2 < tris.Length; i += 3)
@@ -146,13 +142,10 @@ namespace UnityEngine
                         best.m_bHit = true;
                         best.m_fT = t;
                         best.m_vNormal = Vector3.Cross(b - a, c - a).normalized;
-                        hitTri = i / 3;
                     }
                 }
                 return best;
             }, out distance, out normal);
-            m_nLastTriangle = hitTri;
-            return ok;
         }
     }
 
@@ -162,24 +155,14 @@ namespace UnityEngine
         public float height { get; set; } = 2f;
         public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; }
-        public float stepOffset { get; set; } = 0.3f;
         public float skinWidth { get; set; } = 0.08f;
-        public float slopeLimit { get; set; } = 45f;
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
 
         /// <summary>Moves by motion (no collision response here).</summary>
         public CollisionFlags Move(Vector3 motion)
         {
             transform.position += motion;
-            velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
             return CollisionFlags.None;
-        }
-
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(speed * Time.deltaTime);
-            return isGrounded;
         }
     }
 
@@ -199,15 +182,13 @@ namespace UnityEngine
         private Vector3 m_Point;
         private Vector3 m_Normal;
         private float m_Distance;
-        private int m_FaceID;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance, int faceId)
+        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
         {
             m_Collider = collider;
             m_Point = point;
             m_Normal = normal;
             m_Distance = distance;
-            m_FaceID = faceId;
         }
 
         public Collider collider { get { return m_Collider; } }
@@ -215,22 +196,14 @@ namespace UnityEngine
         public Vector3 point { get { return m_Point; } set { m_Point = value; } }
         public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        /// <summary>Index of the mesh triangle hit (MeshCollider), else -1.</summary>
-        public int triangleIndex { get { return m_FaceID; } }
     }
 
     /// <summary>Ray queries against the scene's colliders.</summary>
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        public const int IgnoreRaycastLayer = 4;
-        public const int AllLayers = -1;
 
         private static readonly bool[,] s_abIgnore = new bool[32, 32];
-
-        public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesHitBackfaces { get; set; }
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>Every hit of the ray on active, enabled colliders of the layers in layerMask, nearest first.</summary>
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
@@ -239,28 +212,17 @@ namespace UnityEngine
             foreach (Object o in Engine.FindObjectsOfType(typeof(Collider)))
             {
                 Collider c = (Collider)o;
-                if (!c.enabled || (c.isTrigger && !queriesHitTriggers)) continue;
+                if (!c.enabled) continue;
                 if (((1 << c.gameObject.layer) & layerMask) == 0) continue;
                 float d;
                 Vector3 n;
                 if (c.IntersectWorld(ray, out d, out n) && d <= maxDistance)
                 {
-                    hits.Add(new RaycastHit(c, ray.GetPoint(d), n, d, c.m_nLastTriangle));
+                    hits.Add(new RaycastHit(c, ray.GetPoint(d), n, d));
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return RaycastAll(ray, maxDistance, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-        }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            return RaycastAll(new Ray(origin, direction), maxDistance, DefaultRaycastLayers);
         }
 
         /// <summary>Nearest hit of the ray; false when nothing is hit.</summary>
@@ -273,36 +235,6 @@ namespace UnityEngine
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float maxDistance, int layerMask) { RaycastHit h; return Raycast(ray, out h, maxDistance, layerMask); }
-        public static bool Raycast(Ray ray, float maxDistance) { RaycastHit h; return Raycast(ray, out h, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray) { RaycastHit h; return Raycast(ray, out h, float.PositiveInfinity, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-        {
-            RaycastHit h;
-            return Raycast(new Ray(origin, direction), out h, maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            RaycastHit h;
-            return Raycast(new Ray(origin, direction), out h, maxDistance, DefaultRaycastLayers);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction)
-        {
-            RaycastHit h;
-            return Raycast(new Ray(origin, direction), out h, float.PositiveInfinity, DefaultRaycastLayers);
-        }
 
         /// <summary>Collisions between the two layers are ignored (kept for queries that ask).</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
@@ -312,10 +244,7 @@ namespace UnityEngine
             s_abIgnore[layer2, layer1] = ignore;
         }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_abIgnore[layer1, layer2]; }
-
-        /// <summary>Möller–Trumbore ray/triangle test (front faces unless queriesHitBackfaces); t along dir.</summary>
+        /// <summary>Möller–Trumbore ray/triangle test, front faces only (Unity's default); t along dir.</summary>
         internal static bool RayTriangle(Vector3 o, Vector3 d, Vector3 a, Vector3 b, Vector3 c, out float t)
         {
             t = 0f;
@@ -323,7 +252,7 @@ namespace UnityEngine
             Vector3 p = Vector3.Cross(d, e2);
             float det = Vector3.Dot(e1, p);
             // det > 0: the ray meets the front face (clockwise winding, as Unity's).
-            if (queriesHitBackfaces ? Mathf.Abs(det) < 1E-12f : det < 1E-12f) return false;
+            if (det < 1E-12f) return false;
             float inv = 1f / det;
             Vector3 s = o - a;
             float u = Vector3.Dot(s, p) * inv;

@@ -4,15 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     /// <summary>A view of the scene: projection between world, viewport and screen.</summary>
     public class Camera : Behaviour
     {
@@ -23,13 +14,7 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture { get; set; }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
-        public DepthTextureMode depthTextureMode { get; set; }
 
         private Rect m_rect = new Rect(0f, 0f, 1f, 1f);
         private float m_fAspect = -1f;
@@ -62,15 +47,15 @@ namespace UnityEngine
             set { m_fAspect = value; }
         }
 
-        public void ResetAspect() { m_fAspect = -1f; }
-
         /// <summary>World to camera space (camera looks down -Z there, as in Unity/OpenGL); scale ignored.</summary>
         public Matrix4x4 worldToCameraMatrix
         {
             get
             {
                 Matrix4x4 camToWorld = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
-                return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * camToWorld.inverse;
+                Matrix4x4 flipZ = Matrix4x4.identity;
+                flipZ.m22 = -1f;
+                return flipZ * camToWorld.inverse;
             }
         }
 
@@ -91,8 +76,6 @@ namespace UnityEngine
             set { m_projection = value; }
         }
 
-        public void ResetProjectionMatrix() { m_projection = null; }
-
         /// <summary>The main camera: the first enabled camera tagged MainCamera. The scene's main camera
         /// is scene data, so when there is none a placeholder "Main Camera" stands for it.</summary>
         public static Camera main
@@ -109,23 +92,6 @@ namespace UnityEngine
                 return go.GetComponent<Camera>();
             }
         }
-
-        public static Camera current { get { return main; } }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                List<Camera> list = new List<Camera>();
-                foreach (Object o in Engine.FindObjectsOfType(typeof(Camera)))
-                {
-                    if (((Camera)o).enabled) list.Add((Camera)o);
-                }
-                return list.ToArray();
-            }
-        }
-
-        public static int allCamerasCount { get { return allCameras.Length; } }
 
         /// <summary>Viewport (0..1, z = distance in front of the camera) for a world point.</summary>
         public Vector3 WorldToViewportPoint(Vector3 position)
@@ -192,32 +158,5 @@ namespace UnityEngine
 
         /// <summary>Drawing is not rebuilt: accepted, nothing is rendered.</summary>
         public void Render() { }
-
-        public void CopyFrom(Camera other)
-        {
-            fieldOfView = other.fieldOfView;
-            orthographic = other.orthographic;
-            orthographicSize = other.orthographicSize;
-            nearClipPlane = other.nearClipPlane;
-            farClipPlane = other.farClipPlane;
-            depth = other.depth;
-            cullingMask = other.cullingMask;
-            clearFlags = other.clearFlags;
-            backgroundColor = other.backgroundColor;
-            targetTexture = other.targetTexture;
-            m_rect = other.m_rect;
-            m_fAspect = other.m_fAspect;
-            m_projection = other.m_projection;
-            transform.position = other.transform.position;
-            transform.rotation = other.transform.rotation;
-        }
-    }
-
-    [System.Flags]
-    public enum DepthTextureMode
-    {
-        None = 0,
-        Depth = 1,
-        DepthNormals = 2
     }
 }

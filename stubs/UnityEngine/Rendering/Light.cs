@@ -25,21 +25,13 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public int cullingMask { get; set; } = -1;
-        public Vector2 areaSize { get; set; } = Vector2.one;
-        public Texture cookie { get; set; }
     }
 
     /// <summary>Scene-wide render settings.</summary>
     public sealed class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static float ambientIntensity { get; set; } = 1f;
-        public static bool fog { get; set; }
-        public static Material skybox { get; set; }
     }
 }

@@ -15,19 +15,12 @@ namespace UnityEngine
             s.name = name;
             return s;
         }
-
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
-        public static void SetGlobalFloat(string name, float value) { }
-        public static void SetGlobalColor(string name, Color value) { }
-        public static void SetGlobalVector(string name, Vector4 value) { }
-        public static void SetGlobalTexture(string name, Texture value) { }
     }
 
-    /// <summary>Shader plus named properties (colors, floats, vectors, textures, keywords).</summary>
+    /// <summary>Shader plus named properties (colors, floats, vectors, textures).</summary>
     public class Material : Object
     {
         private Dictionary<string, object> m_dicProps = new Dictionary<string, object>();
-        private HashSet<string> m_setKeywords = new HashSet<string>();
 
         public Material(Shader shader)
         {
@@ -40,32 +33,20 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            renderQueue = source.renderQueue;
             m_dicProps = new Dictionary<string, object>(source.m_dicProps);
-            m_setKeywords = new HashSet<string>(source.m_setKeywords);
         }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = -1;
-        public string[] shaderKeywords
-        {
-            get { return new List<string>(m_setKeywords).ToArray(); }
-            set { m_setKeywords = new HashSet<string>(value); }
-        }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
         private T Get<T>(string key, T fallback)
         {
             object v;
             return m_dicProps.TryGetValue(key, out v) && v is T ? (T)v : fallback;
         }
-
-        /// <summary>True once the property has a value.</summary>
-        public bool HasProperty(string name) { return m_dicProps.ContainsKey(name) || m_dicProps.ContainsKey(name + "@ST"); }
 
         public void SetColor(string name, Color value) { m_dicProps[name] = value; }
         public Color GetColor(string name) { return Get(name, Color.white); }
@@ -90,30 +71,8 @@ namespace UnityEngine
             return new Vector2(st.x, st.y);
         }
 
-        public void SetTextureOffset(string name, Vector2 value)
-        {
-            Vector4 st = Get(name + "@ST", new Vector4(1f, 1f, 0f, 0f));
-            m_dicProps[name + "@ST"] = new Vector4(st.x, st.y, value.x, value.y);
-        }
-
-        public Vector2 GetTextureOffset(string name)
-        {
-            Vector4 st = Get(name + "@ST", new Vector4(1f, 1f, 0f, 0f));
-            return new Vector2(st.z, st.w);
-        }
-
         /// <summary>Activates a pass for GL drawing: nothing is drawn here; true.</summary>
         public bool SetPass(int pass) { return true; }
-
-        public void EnableKeyword(string keyword) { m_setKeywords.Add(keyword); }
-        public void DisableKeyword(string keyword) { m_setKeywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return m_setKeywords.Contains(keyword); }
-
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            m_dicProps = new Dictionary<string, object>(mat.m_dicProps);
-            m_setKeywords = new HashSet<string>(mat.m_setKeywords);
-        }
 
         internal override Object CloneAsset()
         {
@@ -127,21 +86,10 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> m_dicProps = new Dictionary<string, object>();
 
-        public bool isEmpty { get { return m_dicProps.Count == 0; } }
         public void Clear() { m_dicProps.Clear(); }
         public void SetColor(string name, Color value) { m_dicProps[name] = value; }
         public void SetFloat(string name, float value) { m_dicProps[name] = value; }
         public void SetVector(string name, Vector4 value) { m_dicProps[name] = value; }
         public void SetTexture(string name, Texture value) { m_dicProps[name] = value; }
-        public Color GetColor(string name) { object v; return m_dicProps.TryGetValue(name, out v) && v is Color ? (Color)v : Color.clear; }
-        public float GetFloat(string name) { object v; return m_dicProps.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-        public Vector4 GetVector(string name) { object v; return m_dicProps.TryGetValue(name, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
-        public Texture GetTexture(string name) { object v; return m_dicProps.TryGetValue(name, out v) ? v as Texture : null; }
-
-        internal void CopyTo(MaterialPropertyBlock other)
-        {
-            other.m_dicProps.Clear();
-            foreach (KeyValuePair<string, object> kv in m_dicProps) other.m_dicProps[kv.Key] = kv.Value;
-        }
     }
 }

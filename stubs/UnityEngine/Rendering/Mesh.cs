@@ -36,21 +36,6 @@ namespace UnityEngine
         public Vector2[] uv2 { get { return (Vector2[])m_aUv2.Clone(); } set { m_aUv2 = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
         public Color[] colors { get { return (Color[])m_aColors.Clone(); } set { m_aColors = value != null ? (Color[])value.Clone() : new Color[0]; } }
 
-        public Color32[] colors32
-        {
-            get
-            {
-                Color32[] r = new Color32[m_aColors.Length];
-                for (int i = 0; i < r.Length; i++) r[i] = m_aColors[i];
-                return r;
-            }
-            set
-            {
-                m_aColors = new Color[value != null ? value.Length : 0];
-                for (int i = 0; i < m_aColors.Length; i++) m_aColors[i] = value[i];
-            }
-        }
-
         /// <summary>All sub-meshes' triangles together; setting makes a single sub-mesh.</summary>
         public int[] triangles
         {
@@ -79,7 +64,6 @@ namespace UnityEngine
         public Bounds bounds { get { return m_bounds; } set { m_bounds = value; } }
 
         public int[] GetTriangles(int submesh) { return (int[])m_lstSubMeshes[submesh].Clone(); }
-        public int[] GetIndices(int submesh) { return GetTriangles(submesh); }
 
         public void SetTriangles(int[] triangles, int submesh)
         {
@@ -88,7 +72,6 @@ namespace UnityEngine
         }
 
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
-        public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetTriangles(indices, submesh); }
 
         public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
         public void SetNormals(List<Vector3> inNormals) { normals = inNormals.ToArray(); }
@@ -97,7 +80,6 @@ namespace UnityEngine
             if (channel == 0) uv = uvs.ToArray();
             else if (channel == 1) uv2 = uvs.ToArray();
         }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
         public void GetVertices(List<Vector3> result) { result.Clear(); result.AddRange(m_aVertices); }
 
         public void Clear() { Clear(true); }
@@ -148,11 +130,6 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             m_aNormals = n;
         }
-
-        public void RecalculateTangents() { }
-        public void Optimize() { }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
 
         /// <summary>Merges the meshes (transformed by each instance's matrix) into this one.</summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
@@ -244,15 +221,6 @@ namespace UnityEngine
         }
     }
 
-    public enum MeshTopology
-    {
-        Triangles = 0,
-        Quads = 2,
-        Lines = 3,
-        LineStrip = 4,
-        Points = 5
-    }
-
     /// <summary>A mesh with its transform, for Mesh.CombineMeshes.</summary>
     public struct CombineInstance
     {
@@ -304,16 +272,11 @@ namespace UnityEngine
     {
         private Material[] m_aSharedMaterials = new Material[0];
         private bool m_bInstanced;
-        private MaterialPropertyBlock m_block;
 
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; }
         public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public int lightmapIndex { get; set; } = -1;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
 
         public Material sharedMaterial
@@ -386,23 +349,6 @@ namespace UnityEngine
                 if (mf == null || mf.sharedMesh == null || mf.sharedMesh.vertexCount == 0) return new Bounds(transform.position, Vector3.zero);
                 return Physics.TransformBounds(mf.sharedMesh.bounds, transform.localToWorldMatrix);
             }
-        }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            if (properties == null)
-            {
-                m_block = null;
-                return;
-            }
-            m_block = new MaterialPropertyBlock();
-            properties.CopyTo(m_block);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            if (m_block != null) m_block.CopyTo(dest);
-            else dest.Clear();
         }
     }
 

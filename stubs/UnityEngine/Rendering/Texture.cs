@@ -20,29 +20,11 @@ namespace UnityEngine
         DXT5 = 12
     }
 
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3
-    }
-
     /// <summary>Base of textures: size and sampling settings.</summary>
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     /// <summary>A texture whose pixels live in memory; row 0 is the bottom row, as in Unity.</summary>
@@ -81,77 +63,14 @@ namespace UnityEngine
             return m_aPixels[y * m_nWidth + x];
         }
 
-        /// <summary>Bilinear sample at normalized coordinates (clamped).</summary>
-        public Color GetPixelBilinear(float u, float v)
-        {
-            float fx = Mathf.Clamp01(u) * (m_nWidth - 1), fy = Mathf.Clamp01(v) * (m_nHeight - 1);
-            int x0 = (int)fx, y0 = (int)fy;
-            float tx = fx - x0, ty = fy - y0;
-            Color a = Color.Lerp(GetPixel(x0, y0), GetPixel(x0 + 1, y0), tx);
-            Color b = Color.Lerp(GetPixel(x0, y0 + 1), GetPixel(x0 + 1, y0 + 1), tx);
-            return Color.Lerp(a, b, ty);
-        }
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x < 0 || y < 0 || x >= m_nWidth || y >= m_nHeight) return;
             m_aPixels[y * m_nWidth + x] = color;
         }
 
-        public Color[] GetPixels()
-        {
-            Color[] result = new Color[m_aPixels.Length];
-            for (int i = 0; i < result.Length; i++) result[i] = m_aPixels[i];
-            return result;
-        }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++) result[j * blockWidth + i] = GetPixel(x + i, y + j);
-            }
-            return result;
-        }
-
-        public Color32[] GetPixels32() { return (Color32[])m_aPixels.Clone(); }
-
-        public void SetPixels(Color[] colors)
-        {
-            for (int i = 0; i < colors.Length && i < m_aPixels.Length; i++) m_aPixels[i] = colors[i];
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
-            }
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            Array.Copy(colors, m_aPixels, Math.Min(colors.Length, m_aPixels.Length));
-        }
-
         /// <summary>Uploads to the GPU in Unity; nothing to do here.</summary>
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-
-        /// <summary>Resizes; the pixels become undefined (cleared), as in Unity.</summary>
-        public bool Resize(int width, int height)
-        {
-            Allocate(width, height);
-            return true;
-        }
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            return Resize(width, height);
-        }
 
         /// <summary>Packs textures into this one as an atlas (rows, padding pixels apart, at most maximumAtlasSize wide);
         /// gives each texture's rect in normalized atlas coordinates.</summary>
@@ -198,7 +117,6 @@ namespace UnityEngine
 
         /// <summary>Reads pixels of the active render target: nothing is rendered here, so the block stays as it was.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 
         /// <summary>Decodes PNG/JPG (and other stb formats) into this texture, resizing it; false when data is no image.</summary>
         public bool LoadImage(byte[] data)
@@ -226,8 +144,6 @@ namespace UnityEngine
             }
             return true;
         }
-
-        public bool LoadImage(byte[] data, bool markNonReadable) { return LoadImage(data); }
 
         private byte[] TopDownRgba()
         {
@@ -278,43 +194,23 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderTextureFormat
-    {
-        ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        Default = 7,
-        ARGBFloat = 11
-    }
-
     /// <summary>A render target; nothing is rendered into it here.</summary>
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth)
+        internal RenderTexture(int width, int height)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth)
-        {
-            this.format = format;
-        }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
 
         /// <summary>The render target GPU reads go to (ReadPixels).</summary>
         public static RenderTexture active { get; set; }
 
         public bool Create() { return true; }
         public void Release() { }
-        public bool IsCreated() { return true; }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height, depthBuffer); }
-        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height, 0); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return new RenderTexture(width, height); }
+        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture(width, height); }
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
@@ -325,57 +221,18 @@ namespace UnityEngine
 
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect { get { return rect; } }
         /// <summary>Pivot in pixels from the rect's corner.</summary>
         public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-        public Vector4 border { get; private set; }
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = rect.size / pixelsPerUnit;
-                Vector2 center = (rect.size * 0.5f - pivot) / pixelsPerUnit;
-                return new Bounds(new Vector3(center.x, center.y, 0f), new Vector3(size.x, size.y, 0f));
-            }
-        }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
+        /// <summary>A sprite over rect of texture; pivot is normalized (0..1) in the rect.</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             Sprite s = new Sprite();
             s.texture = texture;
             s.rect = rect;
             s.pivot = Vector2.Scale(pivot, rect.size);
-            s.pixelsPerUnit = pixelsPerUnit;
-            s.border = border;
             s.name = texture != null ? texture.name : "";
             return s;
         }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
-        }
-    }
-
-    public enum SpriteMeshType
-    {
-        FullRect = 0,
-        Tight = 1
     }
 }
