@@ -28,9 +28,7 @@ namespace UnityPlayer
                 button = PointerEventData.InputButton.Left,
                 position = Input.mousePosition,
                 pressPosition = Input.mousePosition,
-                clickCount = 1,
-                eligibleForClick = true,
-                rawPointerPress = go
+                clickCount = 1
             };
             MoveOnto(go, data);
 

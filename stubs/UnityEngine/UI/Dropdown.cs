@@ -9,7 +9,7 @@ namespace UnityEngine.UI
     /// <summary>A choice among options: a change of value shows the option in captionText and raises onValueChanged.</summary>
     public class Dropdown : Selectable
     {
-        /// <summary>One option: its text and image.</summary>
+        /// <summary>One option: its text.</summary>
         [Serializable]
         public class OptionData
         {
@@ -22,19 +22,20 @@ namespace UnityEngine.UI
                 this.text = text;
             }
 
-            public OptionData(Sprite image)
-            {
-                this.image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                this.text = text;
-                this.image = image;
-            }
-
             public string text { get; set; }
-            public Sprite image { get; set; }
+        }
+
+        /// <summary>A list of options, to hand to <see cref="options"/> at once.</summary>
+        [Serializable]
+        public class OptionDataList
+        {
+            private List<OptionData> m_Options = new List<OptionData>();
+
+            public List<OptionData> options
+            {
+                get { return m_Options; }
+                set { m_Options = value; }
+            }
         }
 
         [Serializable]
@@ -91,7 +92,7 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Shows the chosen option's text in captionText (empty without options).</summary>
-        public void RefreshShownValue()
+        private void RefreshShownValue()
         {
             if (m_CaptionText == null)
             {

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
-        [SerializeField] private Material m_Material;
         [SerializeField] private bool m_RaycastTarget = true;
 
         /// <summary>Tint of the element; white by default.</summary>
@@ -16,13 +15,6 @@ namespace UnityEngine.UI
         {
             get { return m_Color; }
             set { m_Color = value; }
-        }
-
-        /// <summary>The material set on the element, or null for the default one.</summary>
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
         }
 
         /// <summary>Whether the element can be hit by the pointer.</summary>
@@ -68,17 +60,7 @@ namespace UnityEngine.UI
     /// <summary>Shows a sprite.</summary>
     public class Image : MaskableGraphic
     {
-        /// <summary>How the sprite fills the rectangle.</summary>
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Type m_Type = Type.Simple;
         [SerializeField] private float m_FillAmount = 1f;
         private Sprite m_OverrideSprite;
 
@@ -94,12 +76,6 @@ namespace UnityEngine.UI
         {
             get { return m_OverrideSprite == null ? m_Sprite : m_OverrideSprite; }
             set { m_OverrideSprite = value; }
-        }
-
-        public Type type
-        {
-            get { return m_Type; }
-            set { m_Type = value; }
         }
 
         /// <summary>Part shown of a Filled image, kept within 0..1.</summary>
@@ -124,20 +100,12 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         /// <summary>The texture shown, or null.</summary>
         public Texture texture
         {
             get { return m_Texture; }
             set { m_Texture = value; }
-        }
-
-        /// <summary>Part of the texture shown, in 0..1 coordinates; the whole texture by default.</summary>
-        public Rect uvRect
-        {
-            get { return m_UVRect; }
-            set { m_UVRect = value; }
         }
     }
 }

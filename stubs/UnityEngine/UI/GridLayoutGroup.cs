@@ -13,20 +13,12 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         [SerializeField] private Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] private Vector2 m_Spacing = Vector2.zero;
 
         /// <summary>Size of each cell; 100 x 100 by default.</summary>
         public Vector2 cellSize
         {
             get { return m_CellSize; }
             set { m_CellSize = value; }
-        }
-
-        /// <summary>Space between cells.</summary>
-        public Vector2 spacing
-        {
-            get { return m_Spacing; }
-            set { m_Spacing = value; }
         }
     }
 }

@@ -12,26 +12,7 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-
-        /// <summary>Unity's default colours.</summary>
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = new Color32(255, 255, 255, 255),
-                    highlightedColor = new Color32(245, 245, 245, 255),
-                    pressedColor = new Color32(200, 200, 200, 255),
-                    disabledColor = new Color32(200, 200, 200, 128),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
-                };
-            }
-        }
     }
 
     /// <summary>Sprites of a control's states.</summary>
@@ -46,17 +27,7 @@ namespace UnityEngine.UI
     /// <summary>Base of the controls: whether the user may use them, and how their states look.</summary>
     public class Selectable : UIBehaviour
     {
-        /// <summary>How the control shows its state.</summary>
-        public enum Transition
-        {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
-        }
-
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
-        [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] private ColorBlock m_Colors;
         [SerializeField] private SpriteState m_SpriteState;
         [SerializeField] private bool m_Interactable = true;
         private Graphic m_TargetGraphic;
@@ -75,12 +46,6 @@ namespace UnityEngine.UI
             set { m_TargetGraphic = value; }
         }
 
-        public Transition transition
-        {
-            get { return m_Transition; }
-            set { m_Transition = value; }
-        }
-
         public ColorBlock colors
         {
             get { return m_Colors; }
@@ -93,26 +58,10 @@ namespace UnityEngine.UI
             set { m_SpriteState = value; }
         }
 
-        /// <summary>The target graphic when it is an Image, else null.</summary>
-        public Image image
-        {
-            get { return m_TargetGraphic as Image; }
-            set { m_TargetGraphic = value; }
-        }
-
         /// <summary>True while the control is interactable.</summary>
         public virtual bool IsInteractable()
         {
             return m_Interactable;
-        }
-
-        /// <summary>Makes this control the event system's selected object.</summary>
-        public virtual void Select()
-        {
-            if (EventSystem.current != null)
-            {
-                EventSystem.current.SetSelectedGameObject(gameObject);
-            }
         }
     }
 }

@@ -7,21 +7,12 @@ namespace UnityEngine.UI
     /// <summary>A value between minValue and maxValue; a change raises onValueChanged.</summary>
     public class Slider : Selectable
     {
-        public enum Direction
-        {
-            LeftToRight,
-            RightToLeft,
-            BottomToTop,
-            TopToBottom
-        }
-
         [Serializable]
         public class SliderEvent : UnityEvent<float>
         {
         }
 
         [SerializeField] private RectTransform m_HandleRect;
-        [SerializeField] private Direction m_Direction = Direction.LeftToRight;
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private bool m_WholeNumbers;
@@ -33,12 +24,6 @@ namespace UnityEngine.UI
         {
             get { return m_HandleRect; }
             set { m_HandleRect = value; }
-        }
-
-        public Direction direction
-        {
-            get { return m_Direction; }
-            set { m_Direction = value; }
         }
 
         /// <summary>Lower bound; the value is clamped again (and the change reported) when it moves.</summary>
