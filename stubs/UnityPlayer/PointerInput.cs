@@ -17,8 +17,8 @@ namespace UnityPlayer
         /// A left click on the object at the mouse position: exit/enter as the pointer moves onto
         /// it, then down (with the mouse button down for one frame), up and click, each sent to the
         /// object or the nearest parent that handles it. The click goes out only when the object
-        /// that took the press also handles the click. Pressing selects the nearest interactable
-        /// Selectable, or clears the selection.
+        /// that took the press also handles the click. Pressing clears the selection first (a
+        /// control selects itself as it takes the press).
         /// </summary>
         public static void Click(GameObject go)
         {
@@ -32,18 +32,16 @@ namespace UnityPlayer
             };
             MoveOnto(go, data);
 
+            if (eventSystem != null)
+            {
+                eventSystem.SetSelectedGameObject(null);
+            }
             GameObject objPressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
             if (objPressed == null)
             {
                 objPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             }
             data.pointerPress = objPressed;
-            if (eventSystem != null)
-            {
-                Selectable selectable = go.GetComponentInParent<Selectable>();
-                bool bSelectable = selectable != null && selectable.IsInteractable();
-                eventSystem.SetSelectedGameObject(bSelectable ? selectable.gameObject : null);
-            }
             Player.SetMouseButton(0, true);
             Program.RunFrames(1);
 
@@ -63,7 +61,7 @@ namespace UnityPlayer
         /// </summary>
         public static void Type(GameObject go, string strText)
         {
-            InputField input = go.GetComponent<InputField>();
+            InputField input = Find<InputField>(go);
             if (input != null)
             {
                 if (EventSystem.current != null)
@@ -78,13 +76,13 @@ namespace UnityPlayer
                 }
                 return;
             }
-            Slider slider = go.GetComponent<Slider>();
+            Slider slider = Find<Slider>(go);
             if (slider != null)
             {
                 slider.value = float.Parse(strText);
                 return;
             }
-            Dropdown dropdown = go.GetComponent<Dropdown>();
+            Dropdown dropdown = Find<Dropdown>(go);
             if (dropdown != null)
             {
                 dropdown.value = int.Parse(strText);
@@ -121,6 +119,13 @@ namespace UnityPlayer
                 }
             }
             s_objEntered = go;
+        }
+
+        /// <summary>The object's component of type T, or null; unlike GetComponent it adds none to a placeholder.</summary>
+        private static T Find<T>(GameObject go) where T : Component
+        {
+            T[] found = go.GetComponents<T>();
+            return found.Length > 0 ? found[0] : null;
         }
 
         /// <summary>The object and its parents up to the root; empty for a missing (or destroyed) object.</summary>

@@ -24,8 +24,11 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
-    /// <summary>Base of the controls: whether the user may use them, and how their states look.</summary>
-    public class Selectable : UIBehaviour
+    /// <summary>
+    /// Base of the controls: whether the user may use them, and how their states look. A press
+    /// lands on the control itself (so that its click is sent to it) and selects it.
+    /// </summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] private ColorBlock m_Colors;
         [SerializeField] private SpriteState m_SpriteState;
@@ -62,6 +65,19 @@ namespace UnityEngine.UI
         public virtual bool IsInteractable()
         {
             return m_Interactable;
+        }
+
+        /// <summary>A left press on an interactable control makes it the selected object.</summary>
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null)
+            {
+                EventSystem.current.SetSelectedGameObject(gameObject);
+            }
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
         }
     }
 }
