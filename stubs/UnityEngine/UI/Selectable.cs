@@ -61,6 +61,18 @@ namespace UnityEngine.UI
             set { m_SpriteState = value; }
         }
 
+        /// <summary>
+        /// A control on a placeholder (which stands for unwritten prefab data) shows its state with
+        /// its own Image, the graphic Unity's editor assigns to a new control.
+        /// </summary>
+        protected virtual void Awake()
+        {
+            if (m_TargetGraphic == null && gameObject.m_bPlaceholder)
+            {
+                m_TargetGraphic = gameObject.GetComponent<Image>();
+            }
+        }
+
         /// <summary>True while the control is interactable.</summary>
         public virtual bool IsInteractable()
         {

@@ -35,6 +35,16 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>On a placeholder the check mark is a blank Image child named after the field.</summary>
+        protected override void Awake()
+        {
+            base.Awake();
+            if (graphic == null && gameObject.m_bPlaceholder)
+            {
+                graphic = Engine.CreatePlaceholderChild(gameObject, "graphic").GetComponent<Image>();
+            }
+        }
+
         /// <summary>Flips isOn for a left click while active and interactable.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
         {
