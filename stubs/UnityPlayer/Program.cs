@@ -18,7 +18,7 @@ namespace UnityPlayer
         private const string Usage =
             "usage: UnityPlayer.exe [--data DIR] [--persistent DIR] [--start TYPE] [--frames N]\n" +
             "  --data DIR        shipped data folder (Application.dataPath); default: 001_MinoLix/Assets found upward\n" +
-            "  --persistent DIR  writable folder (Application.persistentDataPath); default: run/persistent beside it\n" +
+            "  --persistent DIR  writable folder (Application.persistentDataPath); default: run/persistent in the checkout\n" +
             "  --start TYPE      start component's type in Assembly-CSharp; default SystemManager, else SplashLoad\n" +
             "  --frames N        frames run at start and after each input line; default 5\n" +
             "input lines: click PATH | mouse X Y | down B | up B | key K | type PATH TEXT | frames N | dump [PATH] | quit";
@@ -99,8 +99,20 @@ namespace UnityPlayer
                     RunFrames(s_nFramesPerLine);
                 }
             }
+            // The end of input closes the player like its window: scripts get OnApplicationQuit.
+            if (!Player.QuitRequested)
+            {
+                Quit();
+            }
             Console.Out.Flush();
             return 0;
+        }
+
+        /// <summary>Asks the application to quit and runs the frame that tells the scripts.</summary>
+        private static void Quit()
+        {
+            Application.Quit();
+            Player.RunFrame();
         }
 
         /// <summary>Carries out one input line; empty lines and lines starting with '#' do nothing.</summary>
@@ -140,7 +152,7 @@ namespace UnityPlayer
                     ScreenDump.Dump(strArg.Length == 0 ? null : FindObject(strArg));
                     break;
                 case "quit":
-                    Application.Quit();
+                    Quit();
                     break;
                 default:
                     Console.WriteLine(Usage);
