@@ -5,11 +5,16 @@ namespace MinoLix.Manager.ConfigMgr
 {
     /// <summary>
     /// Singleton holder of the backend endpoint addresses, all read from the "URLConfig"
-    /// configuration file. Every field stays null until InitInfo runs, so InitInfo must be called
-    /// before any request code reads a property.
+    /// configuration file. InitInfo runs when the singleton is first created, so every property
+    /// is filled before any request code reads it.
     /// </summary>
     class URLconfig : Sington<URLconfig>
     {
+        public URLconfig()
+        {
+            InitInfo();
+        }
+
         /// <summary>
         /// 登录接口路径
         /// </summary>
