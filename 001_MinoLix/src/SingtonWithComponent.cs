@@ -14,8 +14,12 @@ public class SingtonWithComponent<T> : MonoBehaviour where T : MonoBehaviour
     {
         if (null == s_Instance)
         {
-            s_Instance = Object.FindObjectOfType<T>();
-            if (null == s_Instance)
+            T[] found = FindObjectsOfType<T>();
+            if (found.Length > 0)
+            {
+                s_Instance = found[0];
+            }
+            else
             {
                 GameObject obj = new GameObject(typeof(T).Name);
                 s_Instance = obj.AddComponent<T>();
