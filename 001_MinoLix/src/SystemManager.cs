@@ -1,0 +1,107 @@
+using System;
+using MinoLix;
+using MinoLix.Game;
+using UnityEngine;
+
+/// <summary>
+/// The program's start component, on the first scene's start object. It makes the game loop
+/// (MinoLix.Game.MainGameLoop, or the plain BaseGameLoop while that type is not in the
+/// assembly), runs its Init on Awake, PostInit on Start, Tick every frame and OnExit on quit,
+/// hosts the coroutines of code that is not a MonoBehaviour, and holds the scene's special cameras
+/// and sun.
+/// </summary>
+public class SystemManager : SingtonWithComponent<SystemManager>
+{
+    private const string m_strGameLoopType = "MinoLix.Game.MainGameLoop";
+
+    [SerializeField]
+    private Camera m_MapCamera = null;
+    [SerializeField]
+    private Camera m_HouseTopCamera = null;
+    [SerializeField]
+    private Camera m_VisualShotCamera = null;
+    /// <summary>
+    /// The sun light object, switched with the level's lighting.
+    /// </summary>
+    public GameObject m_Sun = null;
+
+    private BaseGameLoop m_GameLoop = null;
+    private PerformanceLevel m_ePLevel = PerformanceLevel.PL_HIGH;
+
+    /// <summary>
+    /// Renders the 2D map into its texture; off until a map render switches it on.
+    /// </summary>
+    public Camera MapCamera { get { return m_MapCamera; } }
+    /// <summary>
+    /// Top view of the whole house, used for exports.
+    /// </summary>
+    public Camera HouseTopCamera { get { return m_HouseTopCamera; } }
+    /// <summary>
+    /// Takes the camera-angle shots of the render view.
+    /// </summary>
+    public Camera VisualShotCamera { get { return m_VisualShotCamera; } }
+
+    /// <summary>
+    /// The render quality chosen in the settings.
+    /// </summary>
+    public PerformanceLevel PLevel
+    {
+        get { return m_ePLevel; }
+        set { m_ePLevel = value; }
+    }
+
+    public BaseGameLoop GetGameLoop()
+    {
+        return m_GameLoop;
+    }
+
+    /// <summary>
+    /// Switches the 3D part of the per-frame drawing on or off and returns the previous setting,
+    /// so a caller can put it back.
+    /// </summary>
+    public bool Enable3DRender(bool bEnable)
+    {
+        bool bOld = CameraRender.m_bRender3D;
+        CameraRender.m_bRender3D = bEnable;
+        return bOld;
+    }
+
+    /// <summary>
+    /// Sets the callback drawn after each frame's overlays (null for none) and returns the one it
+    /// replaces.
+    /// </summary>
+    public OnExtraRender SetExtraRender(OnExtraRender cb)
+    {
+        OnExtraRender old = CameraRender.m_cbExtraRender;
+        CameraRender.m_cbExtraRender = cb;
+        return old;
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        Type loopType = Type.GetType(m_strGameLoopType);
+        if (null == loopType)
+        {
+            Debug.LogWarning("[SystemManager] " + m_strGameLoopType + " is not built; running the base game loop.");
+            loopType = typeof(BaseGameLoop);
+        }
+        m_GameLoop = (BaseGameLoop)Activator.CreateInstance(loopType);
+        m_GameLoop.Init();
+    }
+
+    private void Start()
+    {
+        m_GameLoop.PostInit();
+    }
+
+    private void Update()
+    {
+        m_GameLoop.Tick(Time.deltaTime);
+    }
+
+    private void OnApplicationQuit()
+    {
+        m_GameLoop.OnExit();
+    }
+}
