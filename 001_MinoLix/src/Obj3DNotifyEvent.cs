@@ -1,3 +1,4 @@
+using MinoLix;
 /// <summary>
 /// Marker events raised for object lifecycle and edits; they carry no data of their own.
 /// </summary>

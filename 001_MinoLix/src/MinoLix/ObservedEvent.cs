@@ -1,8 +1,8 @@
 namespace MinoLix
 {
     /// <summary>
-    /// Base of the events an IObserved sends to its IObserver; a subclass names the change and
-    /// carries its values.
+    /// Base of the events an IObserved object sends its observers (Notify / OnNotify). An event
+    /// carries no data of its own: observers tell events apart by their type.
     /// </summary>
     public class ObservedEvent
     {
