@@ -266,6 +266,7 @@ namespace UnityEngine
         internal static Component CreateForPlaceholder(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+            if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             return AddComponent(go, type, true);
         }
 
