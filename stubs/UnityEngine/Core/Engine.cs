@@ -270,24 +270,48 @@ namespace UnityEngine
             return AddComponent(go, type, true);
         }
 
-        /// <summary>Fills each null [SerializeField] GameObject/Component field of a placeholder's script with a blank child named after the field.</summary>
+        /// <summary>Fills each null serialized GameObject/Component field ([SerializeField] or public) of a placeholder's script with a
+        /// blank child named after the field; null arrays get empty ones, and [SerializeField] strings, lists and serializable
+        /// classes empty ones, as Unity's deserialization gives.</summary>
         private static void FillSerializedFields(MonoBehaviour mb)
+        {
+            // A script whose fields name its own type (directly or further down) would fill forever.
+            if (!s_setFilling.Add(mb.GetType())) return;
+            try
+            {
+                FillFields(mb);
+            }
+            finally
+            {
+                s_setFilling.Remove(mb.GetType());
+            }
+        }
+
+        private static readonly HashSet<Type> s_setFilling = new HashSet<Type>();
+
+        private static void FillFields(MonoBehaviour mb)
         {
             GameObject go = mb.m_gameObject;
             for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(kInstanceAll | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsDefined(typeof(SerializeField), true) || f.IsInitOnly) continue;
+                    // Unity serializes [SerializeField] fields and public ones (not [NonSerialized]);
+                    // public fields shown nowhere ([HideInInspector]) are left to the code.
+                    bool bDeclared = f.IsDefined(typeof(SerializeField), true);
+                    bool bPublic = f.IsPublic && !f.IsNotSerialized && !f.IsDefined(typeof(HideInInspector), true);
+                    if ((!bDeclared && !bPublic) || f.IsInitOnly || f.IsLiteral) continue;
                     Type ft = f.FieldType;
                     object value = f.GetValue(mb);
                     if (value != null) continue;
+                    if (!bDeclared && !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) || ft.IsArray)) continue;
                     if (ft == typeof(GameObject))
                     {
                         f.SetValue(mb, CreatePlaceholderChild(go, f.Name));
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                     {
+                        if (s_setFilling.Contains(ft)) continue;
                         GameObject child = CreatePlaceholderChild(go, f.Name);
                         f.SetValue(mb, child.GetComponent(ft));
                     }
@@ -301,6 +325,11 @@ namespace UnityEngine
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                    }
+                    else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        // Serialized plain classes (events, settings) are never null in Unity.
                         f.SetValue(mb, Activator.CreateInstance(ft));
                     }
                 }
