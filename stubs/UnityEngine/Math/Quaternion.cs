@@ -102,7 +102,7 @@ namespace UnityEngine
             float sx = Mathf.Clamp(-m12, -1f, 1f);
             float ex = Mathf.Asin(sx);
             float ey, ez;
-            if (Mathf.Abs(sx) < 0.9999f)
+            if (Mathf.Abs(sx) < 0.999999f)
             {
                 ey = Mathf.Atan2(m02, m22);
                 ez = Mathf.Atan2(m10, m11);
