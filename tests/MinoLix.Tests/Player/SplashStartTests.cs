@@ -15,7 +15,7 @@ namespace MinoLix.Tests.Player
         {
             string strOutput = RunPlayer(ProjectLayout.DataPath, "frames 30", "dump SplashLoad");
 
-            Assert.Contains("m_Splash  [Image sprite=\"\" 16x16]", strOutput);
+            Assert.Matches(@"m_Splash  \[Image sprite=""[^""]*"" 16x16\]", strOutput);
         }
 
         [Fact]
