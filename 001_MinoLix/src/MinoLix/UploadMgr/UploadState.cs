@@ -1,24 +1,17 @@
-using UnityEngine;
-using UnityEngine.UI;
-using System.Web;
-using LitJson;
-using BooleanRT;
-using MinoLix.Game;
-using MinoLix.Game.HouseManager;
-using MinoLix.Sqlite;
-using MinoLix.PelvaRo;
-using MinoLix.Impl;
-using MinoLix.OM;
-using MinoLix.Tool;
-using MinoLix.MessageBox;
-using MinoLix.Utility;
-using MinoLix.DatabaseTableObj;
-
 namespace MinoLix.UploadMgr
 {
     public enum UploadState
     {
         UpState_Success,
+        /// <summary>
+        /// Other names callers use for UpState_Success.
+        /// </summary>
+        Success = UpState_Success,
+        SUCCESS = UpState_Success,
+        Succeed = UpState_Success,
+        UPLOAD_SUCCESS = UpState_Success,
+        US_Finished = UpState_Success,
+        eState_Success = UpState_Success,
 
         UpState_InvalidData,
 
