@@ -20,20 +20,13 @@ namespace UnityEngine
             Async
         }
 
-        private sealed class DestroyEntry
-        {
-            public Object m_obj;
-            public float m_fTime;
-        }
-
         private const BindingFlags kInstanceAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         private static readonly List<GameObject> s_lstObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_lstBehaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_lstCoroutines = new List<Coroutine>();
-        private static readonly List<DestroyEntry> s_lstDestroy = new List<DestroyEntry>();
+        private static readonly List<Object> s_lstDestroy = new List<Object>();
         private static readonly Dictionary<string, MethodInfo> s_dicMethods = new Dictionary<string, MethodInfo>();
-        internal static readonly object s_lock = new object();
 
         internal static void RegisterObject(GameObject go)
         {
@@ -58,7 +51,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- messages
 
-        /// <summary>The parameterless instance method name of type or its bases, or null.</summary>
+        /// <summary>The instance method name with nParams parameters of type or its bases (any access), or null.</summary>
         internal static MethodInfo FindMethod(Type type, string name, int nParams)
         {
             string key = type.AssemblyQualifiedName + ":" + name + ":" + nParams;
@@ -383,9 +376,10 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- destroy
 
-        internal static void QueueDestroy(Object obj, float t)
+        /// <summary>Queues obj to be destroyed at the end of the current frame.</summary>
+        internal static void QueueDestroy(Object obj)
         {
-            s_lstDestroy.Add(new DestroyEntry { m_obj = obj, m_fTime = Time.time + t });
+            if (!s_lstDestroy.Contains(obj)) s_lstDestroy.Add(obj);
         }
 
         /// <summary>Destroys at once: OnDisable/OnDestroy of the scripts, children first, detached from its parent.</summary>
@@ -446,12 +440,11 @@ namespace UnityEngine
 
         private static void ProcessDestroyQueue()
         {
-            float now = Time.time;
-            List<DestroyEntry> due = s_lstDestroy.FindAll(e => e.m_fTime <= now);
-            s_lstDestroy.RemoveAll(e => e.m_fTime <= now);
-            foreach (DestroyEntry e in due)
+            Object[] due = s_lstDestroy.ToArray();
+            s_lstDestroy.Clear();
+            foreach (Object o in due)
             {
-                DestroyNow(e.m_obj);
+                DestroyNow(o);
             }
         }
 

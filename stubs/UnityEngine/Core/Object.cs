@@ -58,14 +58,12 @@ namespace UnityEngine
         public static bool operator ==(Object x, Object y) { return CompareBaseObjects(x, y); }
         public static bool operator !=(Object x, Object y) { return !CompareBaseObjects(x, y); }
 
-        /// <summary>Destroys obj at the end of the current frame (or after t seconds).</summary>
-        public static void Destroy(Object obj, float t)
+        /// <summary>Destroys obj at the end of the current frame.</summary>
+        public static void Destroy(Object obj)
         {
             if (obj == null) return;
-            Engine.QueueDestroy(obj, t);
+            Engine.QueueDestroy(obj);
         }
-
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
         /// <summary>Destroys obj at once.</summary>
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)

@@ -99,7 +99,7 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        /// <summary>Forgets the cached assets nothing else holds.</summary>
+        /// <summary>Nothing is freed here (loaded assets stay cached); done at once.</summary>
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation();
