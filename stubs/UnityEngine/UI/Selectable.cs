@@ -12,26 +12,7 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
         public float colorMultiplier { get; set; }
-        public float fadeDuration { get; set; }
-
-        /// <summary>Unity's default colours.</summary>
-        public static ColorBlock defaultColorBlock
-        {
-            get
-            {
-                return new ColorBlock
-                {
-                    normalColor = new Color32(255, 255, 255, 255),
-                    highlightedColor = new Color32(245, 245, 245, 255),
-                    pressedColor = new Color32(200, 200, 200, 255),
-                    disabledColor = new Color32(200, 200, 200, 128),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
-                };
-            }
-        }
     }
 
     /// <summary>Sprites of a control's states.</summary>
@@ -43,20 +24,13 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
-    /// <summary>Base of the controls: whether the user may use them, and how their states look.</summary>
-    public class Selectable : UIBehaviour
+    /// <summary>
+    /// Base of the controls: whether the user may use them, and how their states look. A press
+    /// lands on the control itself (so that its click is sent to it) and selects it.
+    /// </summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
-        /// <summary>How the control shows its state.</summary>
-        public enum Transition
-        {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
-        }
-
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
-        [SerializeField] private ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] private ColorBlock m_Colors;
         [SerializeField] private SpriteState m_SpriteState;
         [SerializeField] private bool m_Interactable = true;
         private Graphic m_TargetGraphic;
@@ -75,12 +49,6 @@ namespace UnityEngine.UI
             set { m_TargetGraphic = value; }
         }
 
-        public Transition transition
-        {
-            get { return m_Transition; }
-            set { m_Transition = value; }
-        }
-
         public ColorBlock colors
         {
             get { return m_Colors; }
@@ -93,11 +61,16 @@ namespace UnityEngine.UI
             set { m_SpriteState = value; }
         }
 
-        /// <summary>The target graphic when it is an Image, else null.</summary>
-        public Image image
+        /// <summary>
+        /// A control on a placeholder (which stands for unwritten prefab data) shows its state with
+        /// its own Image, the graphic Unity's editor assigns to a new control.
+        /// </summary>
+        protected virtual void Awake()
         {
-            get { return m_TargetGraphic as Image; }
-            set { m_TargetGraphic = value; }
+            if (m_TargetGraphic == null && gameObject.m_bPlaceholder)
+            {
+                m_TargetGraphic = gameObject.GetComponent<Image>();
+            }
         }
 
         /// <summary>True while the control is interactable.</summary>
@@ -106,13 +79,17 @@ namespace UnityEngine.UI
             return m_Interactable;
         }
 
-        /// <summary>Makes this control the event system's selected object.</summary>
-        public virtual void Select()
+        /// <summary>A left press on an interactable control makes it the selected object.</summary>
+        public virtual void OnPointerDown(PointerEventData eventData)
         {
-            if (EventSystem.current != null)
+            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null)
             {
                 EventSystem.current.SetSelectedGameObject(gameObject);
             }
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
         }
     }
 }
