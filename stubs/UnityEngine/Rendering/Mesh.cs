@@ -36,7 +36,7 @@ namespace UnityEngine
         public Vector2[] uv2 { get { return (Vector2[])m_aUv2.Clone(); } set { m_aUv2 = value != null ? (Vector2[])value.Clone() : new Vector2[0]; } }
         public Color[] colors { get { return (Color[])m_aColors.Clone(); } set { m_aColors = value != null ? (Color[])value.Clone() : new Color[0]; } }
 
-        /// <summary>All sub-meshes' triangles together; setting makes a single sub-mesh.</summary>
+        /// <summary>All sub-meshes' triangles together; setting makes a single sub-mesh (and recalculates the bounds, as Unity does).</summary>
         public int[] triangles
         {
             get
@@ -48,6 +48,7 @@ namespace UnityEngine
             set
             {
                 m_lstSubMeshes = new List<int[]> { value != null ? (int[])value.Clone() : new int[0] };
+                RecalculateBounds();
             }
         }
 
@@ -69,6 +70,7 @@ namespace UnityEngine
         {
             if (submesh >= m_lstSubMeshes.Count) subMeshCount = submesh + 1;
             m_lstSubMeshes[submesh] = (int[])triangles.Clone();
+            RecalculateBounds();
         }
 
         public void SetTriangles(List<int> triangles, int submesh) { SetTriangles(triangles.ToArray(), submesh); }
