@@ -6,6 +6,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -30,6 +31,9 @@ namespace UnityPlayer
 
         private static int Main(string[] args)
         {
+            // Typed lines and logs are UTF-8 whatever the locale, as the project's texts are Chinese.
+            Console.InputEncoding = new UTF8Encoding(false);
+            Console.OutputEncoding = new UTF8Encoding(false);
             string strData = null;
             string strPersistent = null;
             string strStart = null;
