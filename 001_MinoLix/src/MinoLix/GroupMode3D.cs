@@ -4,7 +4,7 @@ using MinoLix.Game;
 using MinoLix.Game.AreaOpe;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.States;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.PelvaRo;
 using MinoLix.Main;
 using MinoLix.OM;

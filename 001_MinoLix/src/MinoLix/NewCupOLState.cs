@@ -8,7 +8,7 @@ using MinoLix.CameraMgr;
 using MinoLix.Game.States;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Main;
 using Tween;
 

@@ -10,7 +10,7 @@ using Game;
 using MinoLix.CameraMgr;
 using MinoLix.Game.States;
 using MinoLix.Game.HouseManager;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Main;
 using Tween;
 

@@ -313,17 +313,19 @@ static void add_line(Layer *l, FVec2 p, FVec2 q)
         Segment *s = hits.items[i];
         if (s->deleted || s->ctrl) continue;
         FVec2 C = s->start->pos, D = s->end->pos;
-        float rx = B.x - A.x, ry = B.y - A.y, sx = D.x - C.x, sy = D.y - C.y;
-        float den = rx * sy - ry * sx;
-        if (fabsf(den) < 1e-12f) continue;
-        float t = ((C.x - A.x) * sy - (C.y - A.y) * sx) / den;
-        float u = ((C.x - A.x) * ry - (C.y - A.y) * rx) / den;
+        double rx = B.x - A.x, ry = B.y - A.y, sx = D.x - C.x, sy = D.y - C.y;
+        double den = rx * sy - ry * sx;
+        if (fabs(den) < 1e-12) continue;
+        double t = ((C.x - A.x) * sy - (C.y - A.y) * sx) / den;
+        double u = ((C.x - A.x) * ry - (C.y - A.y) * rx) / den;
         if (t <= 0 || t >= 1 || u <= 0 || u >= 1) continue;
-        FVec2 x = { A.x + t * rx, A.y + t * ry };
+        /* each coordinate from the line that varies least in it, so axis-aligned walls meet exactly */
+        FVec2 x = { (float)(fabs(rx) < fabs(sx) ? A.x + t * rx : C.x + u * sx),
+                    (float)(fabs(ry) < fabs(sy) ? A.y + t * ry : C.y + u * sy) };
         if (dist2(x, C) <= tol2 || dist2(x, D) <= tol2) continue; /* touches at a vertex: handled above */
         Vertex *v = vertex_new(l, x, 0);
         split_segment_at(l, s, v);
-        cuts[n].t = t; cuts[n++].v = v;
+        cuts[n].t = (float)t; cuts[n++].v = v;
     }
     free(hits.items);
     qsort(cuts, n, sizeof(Cut), cut_cmp);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using MinoLix.Game.HouseManager;
 using MinoLix.OM;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Engine.Transaction;
 using MinoLix.PelvaRo;
 using MinoLix.DropCeilings;

@@ -1,6 +1,6 @@
 using MinoLix.DropCeilings;
 using MinoLix.Engine.Transaction;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.PelvaRo;
 using MinoLix.Game.HouseManager;
 using MinoLix.UIMgr;

@@ -6,7 +6,7 @@ using MinoLix.Game.PlanEditor;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game.States;
 using MinoLix.Game.WinDoor;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.HUD;
 using MinoLix.ImportImage;
 using MinoLix.Main;

@@ -8,7 +8,7 @@ using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
 using MinoLix.Game.NewBuilt;
 using MinoLix.UIMgr;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.CursorMgr;
 using MinoLix.OM;
 using MinoLix.Main;

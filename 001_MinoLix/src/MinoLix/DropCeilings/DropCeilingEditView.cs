@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using MinoLix.UIMgr;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Game.WinDoor;
 using MinoLix.Game.States;
 using PritaDex.Utility;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using Sellelia.SabreCSG;

@@ -461,7 +461,7 @@ namespace MinoLix.Edit3D
             }
             for (int index = 0; index < Rooms.Count; ++index)
             {
-                GPCWrapper.Tristrip meterTritrip = Rooms[index].GetDrawData();
+                PritaDex.OM.GPCWrapper.Tristrip meterTritrip = Rooms[index].GetDrawData();
                 if (meterTritrip != null)
                 {
                     DrawMeterTristri(meterTritrip, m_colRoomSelected);
@@ -469,7 +469,7 @@ namespace MinoLix.Edit3D
             }
         }
 
-        void DrawMeterTristri(GPCWrapper.Tristrip tristrip, Color clor)
+        void DrawMeterTristri(PritaDex.OM.GPCWrapper.Tristrip tristrip, Color clor)
         {
             for (int i = 0; i < tristrip.NofStrips; ++i)
             {

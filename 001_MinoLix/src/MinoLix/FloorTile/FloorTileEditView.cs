@@ -31,7 +31,7 @@ using MinoLix.Game.Main;
 using MinoLix.Tool;
 using MinoLix.DrawTool;
 using MinoLix.Draw2D;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.CursorMgr;
 using MinoLix.OM;
 using MinoLix.Game.RightMenu;

@@ -5,7 +5,7 @@ using MinoLix.Draw2D;
 using MinoLix.Game;
 using MinoLix.Game.AreaOpe;
 using MinoLix.Game.HouseManager;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.HUD;
 using MinoLix.OM;
 using MinoLix.Tool;

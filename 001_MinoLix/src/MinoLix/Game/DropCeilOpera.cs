@@ -10,7 +10,7 @@ using System.Linq;
 using UnityEngine;
 using System;
 using MinoLix.PelvaRo;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using Newtonsoft.Json.Linq;
 
 namespace MinoLix.Game

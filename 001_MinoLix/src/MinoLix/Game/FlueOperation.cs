@@ -143,7 +143,7 @@ namespace MinoLix.Game {
             Room room = GetCurrentRoom(vPos);
             if (room != null) {
                 List<Vector2> points = new List<Vector2>();
-                GPCWrapper.Polygon innerPolygon = room.GetInnerPolygon();
+                PritaDex.OM.GPCWrapper.Polygon innerPolygon = room.GetInnerPolygon();
                 for (int idx = 0; idx < innerPolygon.NofContours; idx++) {
                     points.AddRange(innerPolygon.GetContour(idx).ToList());
                 }

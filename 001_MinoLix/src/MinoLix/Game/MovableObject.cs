@@ -672,7 +672,7 @@ namespace MinoLix.Game
             if (room == null)
                 return false;
 
-            GPCWrapper.Polygon innerPoly = room.GetInnerPolygon();
+            PritaDex.OM.GPCWrapper.Polygon innerPoly = room.GetInnerPolygon();
             if (innerPoly == null)
                 return false;
 

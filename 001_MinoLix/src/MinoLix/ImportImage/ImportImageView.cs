@@ -72,8 +72,8 @@ namespace MinoLix.ImportImage
         // 放大镜左上角与底图四边形左下角偏移值
         private Vector2 vBigImgOriOff = new Vector2(-80, 23);
         //mask
-        private GPCWrapper.Polygon m_MaskPoly;
-        private GPCWrapper.Tristrip m_MaskTristrip;
+        private PritaDex.OM.GPCWrapper.Polygon m_MaskPoly;
+        private PritaDex.OM.GPCWrapper.Tristrip m_MaskTristrip;
         private Color32 m_clrMaskColor = new Color32(20, 20, 20, 206);
 
         //image
@@ -579,8 +579,8 @@ namespace MinoLix.ImportImage
             {
                 contour[i] = points[i];
             }
-            m_MaskPoly = new GPCWrapper.Polygon();
-            m_MaskPoly.AddContour(new GPCWrapper.VertexList(contour), false);
+            m_MaskPoly = new PritaDex.OM.GPCWrapper.Polygon();
+            m_MaskPoly.AddContour(new PritaDex.OM.GPCWrapper.VertexList(contour), false);
             //镂空
             Vector2 vCenter = (Vector2)(points[0] + points[1] + points[2] + points[3]);
             vCenter /= 4.0f;
@@ -627,7 +627,7 @@ namespace MinoLix.ImportImage
             // The image quad is added to the mask as a hole, so the dark mask covers the render
             // area everywhere except over the image. The quad's points stay in order: left-bottom,
             // left-top, right-top, right-bottom.
-            m_MaskPoly.AddContour(new GPCWrapper.VertexList(contour), true);
+            m_MaskPoly.AddContour(new PritaDex.OM.GPCWrapper.VertexList(contour), true);
             m_MaskTristrip = m_MaskPoly.ToTristrip();
             
             // The default ruler lies horizontally 40 units below the image's top edge. Its start

@@ -236,7 +236,7 @@ namespace MinoLix.OM
             }
 
             List<Vector2>[] hitList2 = new List<Vector2>[] { new List<Vector2>(), new List<Vector2>(), new List<Vector2>(), new List<Vector2>() };
-            GPCWrapper.Polygon roomInnerPoly = hitRoom.GetInnerPolygon();
+            PritaDex.OM.GPCWrapper.Polygon roomInnerPoly = hitRoom.GetInnerPolygon();
             for (int i = 0; i < roomInnerPoly.NofContours; ++i)
             {
                 // Collinear and duplicate points are merged so that each room side is one edge.

@@ -8,7 +8,7 @@ using LogUtils_X;
 using UnityEngine;
 using UnityEngine.Assertions;
 
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Draw2D;
 
 namespace MinoLix.OM

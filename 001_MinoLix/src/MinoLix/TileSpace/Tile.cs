@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Game;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using UnityEngine;
 using UnityEngine.Rendering;
 

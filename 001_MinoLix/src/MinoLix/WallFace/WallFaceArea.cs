@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml;
 using UnityEngine;
 using MinoLix.Game.HouseManager;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Game;
 using MinoLix.Game.States;
 using MinoLix.TileSpace;

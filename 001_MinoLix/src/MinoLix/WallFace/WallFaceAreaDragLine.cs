@@ -1,4 +1,4 @@
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.OM;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using MinoLix.FloorTile;
 using MinoLix.Game;
 using MinoLix.Tool;
 using MinoLix.TileSpace;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using System;
 using System.Collections.Generic;
 using System.Linq;

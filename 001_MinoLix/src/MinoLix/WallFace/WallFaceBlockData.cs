@@ -1,5 +1,5 @@
 using MinoLix.Game;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.OM;
 using MinoLix.UIMgr;
 using MinoLix.DescribeMgr;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Game;
 
 namespace MinoLix.WallFace
@@ -116,7 +116,7 @@ namespace MinoLix.WallFace
             OuterPolygon = new Polygon();
             for (int i = 0; i < BlockDatas.Count; i++)
             {
-                OuterPolygon = GPCWrapper.GpcWrapper.Clip(GpcOperation.Union,
+                OuterPolygon = PritaDex.OM.GPCWrapper.GpcWrapper.Clip(GpcOperation.Union,
                     BlockDatas[i].Polygon, OuterPolygon);
             }
         }

@@ -4,7 +4,7 @@ using CGUtil;
 using EmTile;
 using MinoLix.Draw2D;
 using MinoLix.Game.RightMenu;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.Main;
 using MinoLix.OM;
 using MinoLix.TileSpace;

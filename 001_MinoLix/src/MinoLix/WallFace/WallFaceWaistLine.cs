@@ -5,7 +5,7 @@ using System.Xml;
 using MinoLix.DataMgr;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.OM;
 using MinoLix.TileSpace;
 using UnityEngine;

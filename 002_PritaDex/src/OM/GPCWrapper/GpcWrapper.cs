@@ -1,14 +1,70 @@
 using System;
 using System.Runtime.InteropServices;
+using Clipper2Lib;
 
 namespace PritaDex.OM.GPCWrapper
 {
     /// <summary>
-    /// The native polygon layout (as the native topology library hands rings out) and its
-    /// conversion to Polygon.
+    /// Boolean operations between polygons, the native polygon layout (as the native topology
+    /// library hands rings out) and its conversion to Polygon.
     /// </summary>
     public static class GpcWrapper
     {
+        /// <summary>
+        /// Decimal digits the clipper keeps of each coordinate.
+        /// </summary>
+        private const int CLIP_PRECISION = 5;
+
+        /// <summary>
+        /// subject combined with clip by op (subject minus clip for Difference). Inside is decided
+        /// even-odd over all contours, so holes need not be marked; the result marks its holes.
+        /// A null polygon counts as empty.
+        /// </summary>
+        public static Polygon Clip(GpcOperation op, Polygon subject, Polygon clip)
+        {
+            ClipType eType = ClipType.Union;
+            switch (op)
+            {
+                case GpcOperation.Difference: eType = ClipType.Difference; break;
+                case GpcOperation.Intersection: eType = ClipType.Intersection; break;
+                case GpcOperation.XOr: eType = ClipType.Xor; break;
+                case GpcOperation.Union: eType = ClipType.Union; break;
+            }
+            PathsD solution = Clipper.BooleanOp(eType, ToPaths(subject), ToPaths(clip), FillRule.EvenOdd, CLIP_PRECISION);
+            Polygon result = new Polygon();
+            foreach (PathD path in solution)
+            {
+                Vertex[] vertices = new Vertex[path.Count];
+                for (int i = 0; i < path.Count; ++i)
+                {
+                    vertices[i] = new Vertex(path[i].x, path[i].y);
+                }
+                // Outlines come back counter-clockwise, holes clockwise.
+                result.AddContour(new VertexList(vertices), !Clipper.IsPositive(path));
+            }
+            return result;
+        }
+
+        private static PathsD ToPaths(Polygon polygon)
+        {
+            PathsD paths = new PathsD();
+            if (polygon == null)
+            {
+                return paths;
+            }
+            for (int i = 0; i < polygon.NofContours; ++i)
+            {
+                VertexList list = polygon.Contour[i];
+                PathD path = new PathD(list.NofVertices);
+                for (int j = 0; j < list.NofVertices; ++j)
+                {
+                    path.Add(new PointD(list.Vertex[j].X, list.Vertex[j].Y));
+                }
+                paths.Add(path);
+            }
+            return paths;
+        }
+
         /// <summary>
         /// num_contours contours; hole points to num_contours ints (nonzero: a hole), contour to
         /// num_contours gpc_vertex_list.

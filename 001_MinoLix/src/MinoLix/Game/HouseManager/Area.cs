@@ -5,7 +5,7 @@ using PritaDex.Utility;
 using UnityEngine;
 using System.Linq;
 using MinoLix.OM;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.TileSpace;
 using MinoLix.DatabaseTableObj;
 using Sellelia.SabreCSG;

@@ -6,7 +6,7 @@ using MinoLix.Game.SceneItem;
 using MinoLix.OM;
 using MinoLix.Appraisal;
 using MinoLix.Game.AreaOpe;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 namespace MinoLix.Game.HouseManager
 
 {

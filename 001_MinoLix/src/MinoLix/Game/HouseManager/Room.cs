@@ -1,7 +1,7 @@
 namespace MinoLix.Game.HouseManager
 {
     using DropCeilings;
-    using MinoLix.GPCWrapper;
+    using PritaDex.OM.GPCWrapper;
     using MinoLix.Math;
     using MinoLix.OM;
     using MinoLix.Tool;
@@ -13,7 +13,7 @@ namespace MinoLix.Game.HouseManager
 
     public class Room : BaseArea
     {
-        protected GPCWrapper.Polygon m_CeilingPoly;
+        protected PritaDex.OM.GPCWrapper.Polygon m_CeilingPoly;
         protected Rect m_InnerBox;
         protected EmMaterial m_CeilingMaterial;
         protected EmMaterial m_FloorMaterial;
@@ -277,7 +277,7 @@ namespace MinoLix.Game.HouseManager
             m_ReleatedRing = ring;
 
             var arrPoints = opLayer.GetPolyon(ring).ToArray();
-            m_InnerPoly = new GPCWrapper.Polygon();
+            m_InnerPoly = new PritaDex.OM.GPCWrapper.Polygon();
             m_InnerPoly.AddContour(new VertexList(arrPoints), false);
             m_InnerBox = CGMath.GetBoxRect(arrPoints);
             if (m_CeilingMaterial == null)
@@ -425,7 +425,7 @@ namespace MinoLix.Game.HouseManager
         /// Clips the current ceiling polygon, so the order of calls matters: ResetCeilingPoly
         /// first, then each clip applied on top of the previous result.
         /// </summary>
-        public void ClipCeilingPoly(GpcOperation GpeOpe, GPCWrapper.Polygon srcPoly)
+        public void ClipCeilingPoly(GpcOperation GpeOpe, PritaDex.OM.GPCWrapper.Polygon srcPoly)
         {
             m_CeilingPoly = GpcWrapper.Clip(GpeOpe, m_CeilingPoly, srcPoly);
         }
@@ -953,7 +953,7 @@ namespace MinoLix.Game.HouseManager
             }
             return arrPts;
         }
-        public Vector2[] GetPolygonVec2(GPCWrapper.Polygon pol)
+        public Vector2[] GetPolygonVec2(PritaDex.OM.GPCWrapper.Polygon pol)
         {
             Vector2[] arrPts = null;
             if (pol.Contour != null)
@@ -974,7 +974,7 @@ namespace MinoLix.Game.HouseManager
         public void AutoRoomAreaLight()
         {
             Vector2[] arrPts = GetRoomPoints();
-            GPCWrapper.Polygon poly = new GPCWrapper.Polygon();
+            PritaDex.OM.GPCWrapper.Polygon poly = new PritaDex.OM.GPCWrapper.Polygon();
             if (arrPts != null)
             {
                 poly.AddContour(new VertexList(arrPts), false);
@@ -1091,7 +1091,7 @@ namespace MinoLix.Game.HouseManager
         /// points, when nothing can be peeled, or when clipping leaves no outer contour. A polygon
         /// with at most one right angle is added whole.
         /// </summary>
-        public void AnalysisRect(GPCWrapper.Polygon polygon)
+        public void AnalysisRect(PritaDex.OM.GPCWrapper.Polygon polygon)
         {
             Vector2[] ptarrs = CGMath.MergeCollinearPoints(GetPolygonVec2(polygon).ToList(), 0.0001f).ToArray();
             Dictionary<int, Vector2> dic = null;
@@ -1133,12 +1133,12 @@ namespace MinoLix.Game.HouseManager
                         }
                     }
                 }
-                GPCWrapper.Polygon polygon1 = new GPCWrapper.Polygon();
+                PritaDex.OM.GPCWrapper.Polygon polygon1 = new PritaDex.OM.GPCWrapper.Polygon();
                 if (pts != null)
                 {
                     AddLightArea(pts);
                     polygon1.AddContour(new VertexList(pts), false);
-                    GPCWrapper.Polygon remainPolygon = GpcWrapper.Clip(GpcOperation.Difference, polygon, polygon1);
+                    PritaDex.OM.GPCWrapper.Polygon remainPolygon = GpcWrapper.Clip(GpcOperation.Difference, polygon, polygon1);
                     Vector2[] Result = GetPolygonVec2(remainPolygon);
                     if (Result != null)
                     {
@@ -1161,7 +1161,7 @@ namespace MinoLix.Game.HouseManager
                         }
                         else if (Result.Length > 4)
                         {
-                            GPCWrapper.Polygon newPolygon = new GPCWrapper.Polygon();
+                            PritaDex.OM.GPCWrapper.Polygon newPolygon = new PritaDex.OM.GPCWrapper.Polygon();
                             newPolygon.AddContour(new VertexList(Result), false);
                             AnalysisRect(newPolygon);
                         }
@@ -1197,12 +1197,12 @@ namespace MinoLix.Game.HouseManager
                             }
                         }
                     }
-                    GPCWrapper.Polygon polygon1 = new GPCWrapper.Polygon();
+                    PritaDex.OM.GPCWrapper.Polygon polygon1 = new PritaDex.OM.GPCWrapper.Polygon();
                     if (pts != null)
                     {
                         AddLightArea(pts);
                         polygon1.AddContour(new VertexList(pts), false);
-                        GPCWrapper.Polygon remainPolygon = GpcWrapper.Clip(GpcOperation.Difference, polygon, polygon1);
+                        PritaDex.OM.GPCWrapper.Polygon remainPolygon = GpcWrapper.Clip(GpcOperation.Difference, polygon, polygon1);
                         Vector2[] Result = GetPolygonVec2(remainPolygon);
                         if (Result != null)
                         {
@@ -1223,7 +1223,7 @@ namespace MinoLix.Game.HouseManager
                             }
                             else if (Result.Length > 4)
                             {
-                                GPCWrapper.Polygon newPolygon = new GPCWrapper.Polygon();
+                                PritaDex.OM.GPCWrapper.Polygon newPolygon = new PritaDex.OM.GPCWrapper.Polygon();
                                 newPolygon.AddContour(new VertexList(Result), false);
                                 AnalysisRect(newPolygon);
                             }
@@ -1845,7 +1845,7 @@ namespace MinoLix.Game.HouseManager
             return null;
         }
 
-        protected List<BrushData> CreateRoomBrush(Game.Floor floor, GPCWrapper.Polygon poly, BrushFlag eFlag, float fStartHeight, float fThickness)
+        protected List<BrushData> CreateRoomBrush(Game.Floor floor, PritaDex.OM.GPCWrapper.Polygon poly, BrushFlag eFlag, float fStartHeight, float fThickness)
         {
             List<BrushData> arrDatasAll = new List<BrushData>();
             List<BrushData> arrDatas = new List<BrushData>();

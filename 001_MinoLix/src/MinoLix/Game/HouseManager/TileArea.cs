@@ -1,7 +1,7 @@
 namespace MinoLix.Game.HouseManager
 {
     using MinoLix.FloorTile;
-    using MinoLix.GPCWrapper;
+    using PritaDex.OM.GPCWrapper;
     using MinoLix.OM;
     using System;
     using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using MinoLix.DataMgr;
 using MinoLix.Draw2D;
 using MinoLix.Game.WinDoor;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using MinoLix.OM;
 using MinoLix.UIMgr;
 using PritaDex.Utility;

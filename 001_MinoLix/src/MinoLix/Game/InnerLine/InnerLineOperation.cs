@@ -481,9 +481,9 @@ namespace MinoLix.Game.InnerLine
             }
         }
 
-        public List<MinoLix.GPCWrapper.Polygon> GetPolygons()
+        public List<PritaDex.OM.GPCWrapper.Polygon> GetPolygons()
         {
-            List<MinoLix.GPCWrapper.Polygon> polygons = new List<MinoLix.GPCWrapper.Polygon>();
+            List<PritaDex.OM.GPCWrapper.Polygon> polygons = new List<PritaDex.OM.GPCWrapper.Polygon>();
             List<Vector2> tmpPoints = TempExtensionPoint(m_fExtension, m_bIsInner);
             if (m_lstSeg.Count != 0)
             {
@@ -499,8 +499,8 @@ namespace MinoLix.Game.InnerLine
                         lstPoints.Add(tmpPoints[i]);
                         lstPoints.Add(tmpPoints[preIndex]);
                         lstPoints.Add(m_lstSeg[preIndex].GetStart().GetVector());
-                        MinoLix.GPCWrapper.Polygon polygon = new MinoLix.GPCWrapper.Polygon();
-                        polygon.AddContour(new MinoLix.GPCWrapper.VertexList(lstPoints.ToArray()), false);
+                        PritaDex.OM.GPCWrapper.Polygon polygon = new PritaDex.OM.GPCWrapper.Polygon();
+                        polygon.AddContour(new PritaDex.OM.GPCWrapper.VertexList(lstPoints.ToArray()), false);
                         polygons.Add(polygon);
                     }
                 }
@@ -511,7 +511,7 @@ namespace MinoLix.Game.InnerLine
                         for (int i = 0; i < m_lstSeg.Count; i++)
                         {
                             List<Vector2> lstPoints = new List<Vector2>();
-                            MinoLix.GPCWrapper.Polygon polygon = new MinoLix.GPCWrapper.Polygon();
+                            PritaDex.OM.GPCWrapper.Polygon polygon = new PritaDex.OM.GPCWrapper.Polygon();
                             // The first segment's strip is built from its own two ends, since an
                             // open chain has no predecessor.
                             if (i == 0)
@@ -533,17 +533,17 @@ namespace MinoLix.Game.InnerLine
                                 if (i == m_lstSeg.Count - 1)
                                 {
                                     List<Vector2> lstPoints2 = new List<Vector2>();
-                                    MinoLix.GPCWrapper.Polygon polygon2 = new MinoLix.GPCWrapper.Polygon();
+                                    PritaDex.OM.GPCWrapper.Polygon polygon2 = new PritaDex.OM.GPCWrapper.Polygon();
                                     lstPoints2.Add(m_lstSeg[i].GetEnd().GetVector());
                                     lstPoints2.Add(tmpPoints[tmpPoints.Count - 1]);
                                     lstPoints2.Add(tmpPoints[tmpPoints.Count - 2]);
                                     lstPoints2.Add(m_lstSeg[i].GetStart().GetVector());
-                                    polygon2.AddContour(new MinoLix.GPCWrapper.VertexList(lstPoints2.ToArray()), false);
+                                    polygon2.AddContour(new PritaDex.OM.GPCWrapper.VertexList(lstPoints2.ToArray()), false);
                                     polygons.Add(polygon2);
                                 }
                             }
 
-                            polygon.AddContour(new MinoLix.GPCWrapper.VertexList(lstPoints.ToArray()), false);
+                            polygon.AddContour(new PritaDex.OM.GPCWrapper.VertexList(lstPoints.ToArray()), false);
                             polygons.Add(polygon);
                         }
                     }
@@ -552,7 +552,7 @@ namespace MinoLix.Game.InnerLine
                         for (int i = 0; i < m_lstSeg.Count; i++)
                         {
                             List<Vector2> lstPoints = new List<Vector2>();
-                            MinoLix.GPCWrapper.Polygon polygon = new MinoLix.GPCWrapper.Polygon();
+                            PritaDex.OM.GPCWrapper.Polygon polygon = new PritaDex.OM.GPCWrapper.Polygon();
                             if (i == 0)
                             {
                                 lstPoints.Add(m_lstSeg[i].GetStart().GetVector());
@@ -570,17 +570,17 @@ namespace MinoLix.Game.InnerLine
                                 if (i == m_lstSeg.Count - 1)
                                 {
                                     List<Vector2> lstPoints2 = new List<Vector2>();
-                                    MinoLix.GPCWrapper.Polygon polygon2 = new MinoLix.GPCWrapper.Polygon();
+                                    PritaDex.OM.GPCWrapper.Polygon polygon2 = new PritaDex.OM.GPCWrapper.Polygon();
                                     lstPoints2.Add(m_lstSeg[i].GetEnd().GetVector());
                                     lstPoints2.Add(tmpPoints[tmpPoints.Count - 1]);
                                     lstPoints2.Add(tmpPoints[tmpPoints.Count - 2]);
                                     lstPoints2.Add(m_lstSeg[i].GetStart().GetVector());
-                                    polygon2.AddContour(new MinoLix.GPCWrapper.VertexList(lstPoints2.ToArray()), false);
+                                    polygon2.AddContour(new PritaDex.OM.GPCWrapper.VertexList(lstPoints2.ToArray()), false);
                                     polygons.Add(polygon2);
                                 }
                             }
 
-                            polygon.AddContour(new MinoLix.GPCWrapper.VertexList(lstPoints.ToArray()), false);
+                            polygon.AddContour(new PritaDex.OM.GPCWrapper.VertexList(lstPoints.ToArray()), false);
                             polygons.Add(polygon);
                         }
                     }

@@ -4,7 +4,7 @@ using MinoLix.DropCeilings;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 using UnityEngine;
 
 namespace MinoLix.Game.Main
@@ -1098,7 +1098,7 @@ namespace MinoLix.Game.Main
             Vector3 pos = CGMath.Vector2ToVector3(Vector2.zero, floor.GetStartHeight() + floor.GetHeight() - 0.05f);
             // The spotlights follow the largest room on the floor, not the room passed in. Every
             // spotlight is also owned by that largest room.
-            GPCWrapper.Polygon roomPolygon = GetLarggestRoom().GetInnerPolygon();
+            PritaDex.OM.GPCWrapper.Polygon roomPolygon = GetLarggestRoom().GetInnerPolygon();
             for (int i = 0; i < roomPolygon.NofContours; i++)
             {
                 List<Vector2> contourPoints = roomPolygon.GetContour(i).ToList();

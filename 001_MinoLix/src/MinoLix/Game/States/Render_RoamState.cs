@@ -8,7 +8,7 @@ using MinoLix.RenderView;
 using MinoLix.UIMgr;
 using MinoLix.Main;
 using MinoLix.Game.HouseManager;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 
 namespace MinoLix.Game.States
 {

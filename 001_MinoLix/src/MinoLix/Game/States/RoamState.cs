@@ -9,7 +9,7 @@ using MinoLix.UIMgr;
 using MinoLix.Main;
 using MinoLix.CameraMgr;
 using MinoLix.VRCamera;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
 
 
 namespace MinoLix.Game.States
