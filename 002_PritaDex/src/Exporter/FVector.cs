@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using UnityEngine;
 
 namespace PritaDex.Exporter
 {
@@ -18,6 +19,13 @@ namespace PritaDex.Exporter
             X = fX;
             Y = fY;
             Z = fZ;
+        }
+
+        public FVector(Vector3 v)
+        {
+            X = v.x;
+            Y = v.y;
+            Z = v.z;
         }
     }
 }
