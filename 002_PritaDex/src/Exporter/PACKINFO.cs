@@ -44,7 +44,6 @@ namespace PritaDex.Exporter
                     info.DiffuseColor = new FVector(color.r, color.g, color.b);
                     info.DiffuseBoost = 1;
                     info.DiffuseTextureUVScale = new FVector2D(material.mainTextureScale.x, material.mainTextureScale.y);
-                    info.DiffuseTextureUVOffset = new FVector2D(material.mainTextureOffset.x, material.mainTextureOffset.y);
                     Texture2D texture = material.mainTexture as Texture2D;
                     if (texture != null)
                     {
@@ -65,18 +64,22 @@ namespace PritaDex.Exporter
 
         private static TGADATA ToTga(Texture2D texture)
         {
-            // The engine lists pixels from the bottom row up, which is also a TGA file's order.
-            Color32[] pixels = texture.GetPixels32();
+            // Rows go from the bottom up, a TGA file's default order.
             TGADATA data = new TGADATA();
             data.Width = texture.width;
             data.Height = texture.height;
-            data.Pixels = new byte[pixels.Length * 4];
-            for (int i = 0; i < pixels.Length; ++i)
+            data.Pixels = new byte[data.Width * data.Height * 4];
+            int i = 0;
+            for (int y = 0; y < data.Height; ++y)
             {
-                data.Pixels[i * 4] = pixels[i].b;
-                data.Pixels[i * 4 + 1] = pixels[i].g;
-                data.Pixels[i * 4 + 2] = pixels[i].r;
-                data.Pixels[i * 4 + 3] = pixels[i].a;
+                for (int x = 0; x < data.Width; ++x)
+                {
+                    Color32 pixel = texture.GetPixel(x, y);
+                    data.Pixels[i++] = pixel.b;
+                    data.Pixels[i++] = pixel.g;
+                    data.Pixels[i++] = pixel.r;
+                    data.Pixels[i++] = pixel.a;
+                }
             }
             return data;
         }
