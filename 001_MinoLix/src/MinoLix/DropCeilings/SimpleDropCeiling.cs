@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PritaDex.OM.GPCWrapper;
+using Polygon = PritaDex.OM.GPCWrapper.Polygon;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using Sellelia.SabreCSG;

@@ -6,6 +6,7 @@ using UnityEngine;
 using System.Linq;
 using MinoLix.OM;
 using PritaDex.OM.GPCWrapper;
+using Polygon = PritaDex.OM.GPCWrapper.Polygon;
 using MinoLix.TileSpace;
 using MinoLix.DatabaseTableObj;
 using Sellelia.SabreCSG;
