@@ -29,6 +29,13 @@ public class Sington<T> where T : class
         }
         return s_Instance;
     }
+
+    /// <summary>
+    /// Releases what the instance holds when the program ends; the base holds nothing.
+    /// </summary>
+    public virtual void Finish()
+    {
+    }
 }
 
 namespace MinoLix.Game

@@ -8,15 +8,9 @@ using MinoLix.Utility;
 using MinoLix.UIMgr;
 using MinoLix.Net;
 using MinoLix.DatabaseTableObj;
-using MinoLix.CupboardTool;
 using MinoLix.DatabaseOption;
-using MinoLix.UI;
-using MinoLix.View;
 using MinoLix.DownloadMgr;
-using MinoLix.Scene;
 using MinoLix.Manager.ConfigMgr;
-using MinoLix.Client.Gimo;
-using MinoLix.Content.Entity;
 
 using Debug = UnityEngine.Debug;
 

@@ -1,7 +1,6 @@
 using MinoLix.CupboardTool;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DownloadMgr;
-using MinoLix.Game.Scene.HouseModel;
 using MinoLix.UploadMgr;
 using LitJson;
 using System;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MinoLix.Message;
 using MinoLix.Utility;
 using LitJson;
 using System;

@@ -1,5 +1,4 @@
 using MinoLix.Game.Event;
-using MinoLix.Message;
 using System;
 using UnityEngine;
 using MinoLix.UploadMgr;

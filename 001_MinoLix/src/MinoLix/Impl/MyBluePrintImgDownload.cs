@@ -1,4 +1,3 @@
-using MinoLix.Message;
 using System;
 using UnityEngine;
 using MinoLix.UploadMgr;

@@ -1,4 +1,3 @@
-using MinoLix.Http;
 using MinoLix.UploadMgr;
 using MinoLix.Utility;
 using LitJson;

@@ -1,7 +1,6 @@
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DownloadMgr;
-using MinoLix.Http;
 using MinoLix.Tool;
 using MinoLix.UploadMgr;
 using MinoLix.Utility;

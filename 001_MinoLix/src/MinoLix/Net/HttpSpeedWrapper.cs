@@ -16,7 +16,7 @@ namespace MinoLix.Net
         private double m_uploadSpeed=0;
         private Int64 m_DownLoadSize = 0;
         private Int64 m_UpLoadSize = 0;
-        private Object syncObj = new object();
+        private object syncObj = new object();
 
         
 

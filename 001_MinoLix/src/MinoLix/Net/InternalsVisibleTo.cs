@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests drive the internal request classes (CheckVersion, GuidGetter, LoginOutRequest…).
+[assembly: InternalsVisibleTo("MinoLix.Tests")]
