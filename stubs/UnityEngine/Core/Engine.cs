@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the engine's inner workings — scene registry, component
 // lifecycle dispatch (Awake/OnEnable/Start/Update/LateUpdate/OnDisable/OnDestroy by reflection,
-// as Unity does), coroutines, Invoke, Destroy queue, cloning and placeholders.
+// as Unity does), coroutines, Destroy queue, cloning and placeholders.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -20,14 +20,6 @@ namespace UnityEngine
             Async
         }
 
-        private sealed class InvokeEntry
-        {
-            public MonoBehaviour m_owner;
-            public string m_strMethod;
-            public float m_fTime;
-            public float m_fRepeat;
-        }
-
         private sealed class DestroyEntry
         {
             public Object m_obj;
@@ -39,7 +31,6 @@ namespace UnityEngine
         private static readonly List<GameObject> s_lstObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_lstBehaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_lstCoroutines = new List<Coroutine>();
-        private static readonly List<InvokeEntry> s_lstInvokes = new List<InvokeEntry>();
         private static readonly List<DestroyEntry> s_lstDestroy = new List<DestroyEntry>();
         private static readonly Dictionary<string, MethodInfo> s_dicMethods = new Dictionary<string, MethodInfo>();
         internal static readonly object s_lock = new object();
@@ -121,25 +112,6 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException ?? e);
             }
-        }
-
-        internal static object InvokeByName(MonoBehaviour mb, string name, object value)
-        {
-            MethodInfo m = FindMethod(mb.GetType(), name, value == null ? 0 : 1) ?? FindMethod(mb.GetType(), name, 1 - (value == null ? 0 : 1));
-            if (m == null)
-            {
-                Debug.LogError("Method " + name + " not found on " + mb.GetType().Name);
-                return null;
-            }
-            try
-            {
-                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { value });
-            }
-            catch (TargetInvocationException e)
-            {
-                Debug.LogException(e.InnerException ?? e);
-            }
-            return null;
         }
 
         internal static void SendMessage(GameObject go, string name, object value, SendMessageOptions options, bool bBroadcast)
@@ -294,27 +266,52 @@ namespace UnityEngine
         internal static Component CreateForPlaceholder(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+            if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             return AddComponent(go, type, true);
         }
 
-        /// <summary>Fills each null [SerializeField] GameObject/Component field of a placeholder's script with a blank child named after the field.</summary>
+        /// <summary>Fills each null serialized GameObject/Component field ([SerializeField] or public) of a placeholder's script with a
+        /// blank child named after the field; null arrays get empty ones, and [SerializeField] strings, lists and serializable
+        /// classes empty ones, as Unity's deserialization gives.</summary>
         private static void FillSerializedFields(MonoBehaviour mb)
+        {
+            // A script whose fields name its own type (directly or further down) would fill forever.
+            if (!s_setFilling.Add(mb.GetType())) return;
+            try
+            {
+                FillFields(mb);
+            }
+            finally
+            {
+                s_setFilling.Remove(mb.GetType());
+            }
+        }
+
+        private static readonly HashSet<Type> s_setFilling = new HashSet<Type>();
+
+        private static void FillFields(MonoBehaviour mb)
         {
             GameObject go = mb.m_gameObject;
             for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(kInstanceAll | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsDefined(typeof(SerializeField), true) || f.IsInitOnly) continue;
+                    // Unity serializes [SerializeField] fields and public ones (not [NonSerialized]);
+                    // public fields shown nowhere ([HideInInspector]) are left to the code.
+                    bool bDeclared = f.IsDefined(typeof(SerializeField), true);
+                    bool bPublic = f.IsPublic && !f.IsNotSerialized && !f.IsDefined(typeof(HideInInspector), true);
+                    if ((!bDeclared && !bPublic) || f.IsInitOnly || f.IsLiteral) continue;
                     Type ft = f.FieldType;
                     object value = f.GetValue(mb);
                     if (value != null) continue;
+                    if (!bDeclared && !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) || ft.IsArray)) continue;
                     if (ft == typeof(GameObject))
                     {
                         f.SetValue(mb, CreatePlaceholderChild(go, f.Name));
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                     {
+                        if (s_setFilling.Contains(ft)) continue;
                         GameObject child = CreatePlaceholderChild(go, f.Name);
                         f.SetValue(mb, child.GetComponent(ft));
                     }
@@ -328,6 +325,11 @@ namespace UnityEngine
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                    }
+                    else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        // Serialized plain classes (events, settings) are never null in Unity.
                         f.SetValue(mb, Activator.CreateInstance(ft));
                     }
                 }
@@ -437,7 +439,6 @@ namespace UnityEngine
                 }
                 if (mb.m_bAwoken) CallMessage(mb, "OnDestroy");
                 StopAllCoroutines(mb);
-                CancelInvoke(mb, null);
                 s_lstBehaviours.Remove(mb);
             }
             c.m_bDestroyed = true;
@@ -513,7 +514,6 @@ namespace UnityEngine
             go.m_bActiveSelf = src.m_bActiveSelf;
             go.tag = src.tag;
             go.layer = src.layer;
-            go.isStatic = src.isStatic;
             map[src] = go;
             if (src.m_transform is RectTransform && !(go.m_transform is RectTransform)) ReplaceTransform(go);
             Transform st = src.m_transform, dt = go.m_transform;
@@ -620,7 +620,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (!IsLive(owner.m_gameObject))
@@ -631,19 +631,18 @@ namespace UnityEngine
             Coroutine co = new Coroutine();
             co.m_owner = owner;
             co.m_root = routine;
-            co.m_strMethod = methodName;
             co.m_stack.Push(routine);
             s_lstCoroutines.Add(co);
             Advance(co);
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine, string methodName)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine)
         {
             foreach (Coroutine c in s_lstCoroutines)
             {
                 if (c.m_owner != owner) continue;
-                if ((co != null && c == co) || (routine != null && c.m_root == routine) || (methodName != null && c.m_strMethod == methodName))
+                if ((co != null && c == co) || (routine != null && c.m_root == routine))
                 {
                     c.m_bDone = true;
                 }
@@ -758,40 +757,6 @@ namespace UnityEngine
             s_lstCoroutines.RemoveAll(c => c.m_bDone);
         }
 
-        // ---------------------------------------------------------------- invoke
-
-        internal static void AddInvoke(MonoBehaviour mb, string methodName, float time, float repeat)
-        {
-            s_lstInvokes.Add(new InvokeEntry { m_owner = mb, m_strMethod = methodName, m_fTime = Time.time + time, m_fRepeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour mb, string methodName)
-        {
-            s_lstInvokes.RemoveAll(e => ReferenceEquals(e.m_owner, mb) && (methodName == null || e.m_strMethod == methodName));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour mb, string methodName)
-        {
-            return s_lstInvokes.Exists(e => ReferenceEquals(e.m_owner, mb) && (methodName == null || e.m_strMethod == methodName));
-        }
-
-        private static void RunInvokes()
-        {
-            float now = Time.time;
-            foreach (InvokeEntry e in s_lstInvokes.ToArray())
-            {
-                if (e.m_fTime > now || !s_lstInvokes.Contains(e)) continue;
-                if (e.m_owner.m_bDestroyed)
-                {
-                    s_lstInvokes.Remove(e);
-                    continue;
-                }
-                if (e.m_fRepeat > 0f) e.m_fTime = now + e.m_fRepeat;
-                else s_lstInvokes.Remove(e);
-                if (e.m_owner.isActiveAndEnabled || e.m_fRepeat <= 0f) InvokeByName(e.m_owner, e.m_strMethod, null);
-            }
-        }
-
         // ---------------------------------------------------------------- frame
 
         private static bool IsRunnable(MonoBehaviour mb)
@@ -799,11 +764,71 @@ namespace UnityEngine
             return !mb.m_bDestroyed && mb.m_bAwoken && mb.m_bEnabled && IsLive(mb.m_gameObject);
         }
 
-        /// <summary>One frame: Start of new scripts, Update, Invoke, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
+        private static GameObject s_objMouseOver;
+        private static GameObject s_objMouseDown;
+
+        /// <summary>The main camera if the scene has one (none is made here).</summary>
+        private static Camera FindMainCamera()
+        {
+            foreach (Object o in FindObjectsOfType(typeof(Camera)))
+            {
+                Camera c = (Camera)o;
+                if (c.enabled && c.gameObject.CompareTag("MainCamera")) return c;
+            }
+            return null;
+        }
+
+        /// <summary>Calls a mouse message on every script of go (enabled or not, like SendMessage).</summary>
+        private static void SendMouse(GameObject go, string name)
+        {
+            if (go == null || go.m_bDestroyed) return;
+            foreach (Component c in go.m_lstComponents.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && !mb.m_bDestroyed && mb.m_bAwoken) CallMessage(mb, name);
+            }
+        }
+
+        /// <summary>OnMouseEnter/Exit/Down/Drag/Up for the collider under the mouse, seen from the main camera, as Unity sends them.</summary>
+        private static void SendMouseEvents()
+        {
+            GameObject hitGo = null;
+            Camera cam = FindMainCamera();
+            if (cam != null)
+            {
+                RaycastHit hit;
+                Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+                if (Physics.Raycast(ray, out hit, cam.farClipPlane, cam.cullingMask & Physics.DefaultRaycastLayers)) hitGo = hit.collider.gameObject;
+            }
+            if (hitGo != s_objMouseOver)
+            {
+                if (s_objMouseOver != null) SendMouse(s_objMouseOver, "OnMouseExit");
+                if (hitGo != null) SendMouse(hitGo, "OnMouseEnter");
+                s_objMouseOver = hitGo;
+            }
+            if (Input.GetMouseButtonDown(0) && hitGo != null)
+            {
+                s_objMouseDown = hitGo;
+                SendMouse(hitGo, "OnMouseDown");
+            }
+            else if (Input.GetMouseButton(0) && s_objMouseDown != null)
+            {
+                SendMouse(s_objMouseDown, "OnMouseDrag");
+            }
+            if (Input.GetMouseButtonUp(0) && s_objMouseDown != null)
+            {
+                GameObject down = s_objMouseDown;
+                s_objMouseDown = null;
+                SendMouse(down, "OnMouseUp");
+            }
+        }
+
+        /// <summary>One frame: mouse messages, Start of new scripts, Update, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
         internal static void RunFrame()
         {
             Time.BeginFrame();
             Input.BeginFrame();
+            SendMouseEvents();
             MonoBehaviour[] all = s_lstBehaviours.ToArray();
             foreach (MonoBehaviour mb in all)
             {
@@ -811,14 +836,13 @@ namespace UnityEngine
                 {
                     mb.m_bStarted = true;
                     IEnumerator routine = CallMessage(mb, "Start") as IEnumerator;
-                    if (routine != null) StartCoroutine(mb, routine, "Start");
+                    if (routine != null) StartCoroutine(mb, routine);
                 }
             }
             foreach (MonoBehaviour mb in all)
             {
                 if (mb.m_bStarted && IsRunnable(mb)) CallMessage(mb, "Update");
             }
-            RunInvokes();
             StepCoroutines(false);
             foreach (MonoBehaviour mb in all)
             {

@@ -76,9 +76,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 
-        /// <summary>Accepted; scenes are never unloaded here.</summary>
-        public static void DontDestroyOnLoad(Object target) { }
-
         /// <summary>A copy of original: for a GameObject or component, its whole hierarchy with components' fields.</summary>
         public static Object Instantiate(Object original)
         {
@@ -128,6 +125,7 @@ namespace UnityEngine
             return result;
         }
 
+        /// <summary>The first live, active object of type in the scene, or null.</summary>
         public static Object FindObjectOfType(Type type)
         {
             List<Object> found = Engine.FindObjectsOfType(type);
