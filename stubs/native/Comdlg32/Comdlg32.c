@@ -2,7 +2,8 @@
  * Stand-in for the Windows common file dialogs (comdlg32.dll GetOpenFileName/GetSaveFileName).
  * No dialog is shown: the open dialog answers the path in the environment variable
  * MINOLIX_OPEN_FILE, the save dialog the one in MINOLIX_SAVE_FILE. Unset or empty means the user
- * cancelled. Strings are UTF-8 (Mono marshals CharSet.Auto as UTF-8 here).
+ * cancelled. Strings are UTF-8 (Mono marshals CharSet.Auto as UTF-8 here). The colour dialog
+ * (ChooseColorW) answers the colour in MINOLIX_COLOR as RRGGBB hex; unset or empty means cancel.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -76,4 +77,35 @@ int GetOpenFileName(OPENFILENAME *ofn)
 int GetSaveFileName(OPENFILENAME *ofn)
 {
     return answer(ofn, "MINOLIX_SAVE_FILE");
+}
+
+/* CHOOSECOLOR as the caller lays it out. */
+typedef struct
+{
+    uint32_t lStructSize;
+    void *hwndOwner;
+    void *hInstance;
+    uint32_t rgbResult; /* COLORREF: 0x00BBGGRR */
+    uint32_t *lpCustColors;
+    uint32_t Flags;
+    intptr_t lCustData;
+    void *lpfnHook;
+    const void *lpTemplateName;
+} CHOOSECOLOR;
+
+int ChooseColorW(CHOOSECOLOR *cc)
+{
+    const char *setting = getenv("MINOLIX_COLOR");
+    char *end;
+    unsigned long rgb;
+
+    if (cc == NULL || setting == NULL || *setting == '\0')
+        return 0;
+    rgb = strtoul(setting[0] == '#' ? setting + 1 : setting, &end, 16);
+    if (*end != '\0' || rgb > 0xFFFFFF)
+        return 0;
+    cc->rgbResult = (uint32_t)(((rgb >> 16) & 0xFF) | (rgb & 0xFF00) | ((rgb & 0xFF) << 16));
+    printf("[ColorDialog] -> %06lX\n", rgb);
+    fflush(stdout);
+    return 1;
 }
