@@ -18,6 +18,11 @@ namespace MinoLix.Tests.Network
 
         public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
 
+        /// <summary>
+        /// The requests the server logged so far ("METHOD /path"), oldest first.
+        /// </summary>
+        public System.Collections.Generic.List<string> Requests { get; } = new System.Collections.Generic.List<string>();
+
         public ServerStandIn()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -37,7 +42,16 @@ namespace MinoLix.Tests.Network
             {
                 throw new InvalidOperationException("server stand-in did not start: " + strLine);
             }
-            m_Process.OutputDataReceived += (s, e) => { };
+            m_Process.OutputDataReceived += (s, e) =>
+            {
+                if (e.Data != null)
+                {
+                    lock (Requests)
+                    {
+                        Requests.Add(e.Data);
+                    }
+                }
+            };
             m_Process.BeginOutputReadLine();
         }
 

@@ -75,7 +75,7 @@ namespace MinoLix.DatabaseTableObj
             {
                 if (m_lstAll != null)
                 {
-                    return m_lstAll.Skip(Math.Max(CurrentPageIndex - 1, 0) * PageSize).Take(PageSize).ToList();
+                    return m_lstAll.Skip(System.Math.Max(CurrentPageIndex - 1, 0) * PageSize).Take(PageSize).ToList();
                 }
                 return m_lstPage;
             }

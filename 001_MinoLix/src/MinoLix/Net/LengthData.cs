@@ -35,7 +35,7 @@ namespace MinoLix.Net
         /// </summary>
         public byte[] GetData()
         {
-            byte[] arrData = new byte[pData == IntPtr.Zero ? 0 : Math.Max(nLength, 0)];
+            byte[] arrData = new byte[pData == IntPtr.Zero ? 0 : System.Math.Max(nLength, 0)];
             if (arrData.Length > 0)
             {
                 Marshal.Copy(pData, arrData, 0, arrData.Length);
