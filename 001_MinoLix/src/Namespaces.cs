@@ -1,8 +1,12 @@
 // Namespaces that the first commit's files name only in `using` lines and that hold nothing any
-// file uses: each gets an empty declaration so those lines compile. Left out because a namespace
-// of that name would hide a type the code names (Action, Camera, Resource, Wall, Downloader,
-// Model, DropCeiling): MinoLix.Action, MinoLix.Game.Action, MinoLix.Camera, MinoLix.DropCeiling,
-// MinoLix.Game.Resource, MinoLix.Game.Wall, MinoLix.Downloader, MinoLix.Model.
+// file uses: each gets an empty declaration so those lines compile. Left out, because a namespace
+// of that name would hide a type or namespace the code names with the same word (Action, Math,
+// Camera, Scene, View…): Events, MinoLix.Action, MinoLix.Camera, MinoLix.Content.Entity,
+// MinoLix.Data, MinoLix.Downloader, MinoLix.DropCeiling, MinoLix.Engine.Transaction,
+// MinoLix.Game.Action, MinoLix.Game.LightGroup, MinoLix.Game.Resource, MinoLix.Game.Wall,
+// MinoLix.LightGroup, MinoLix.Math, MinoLix.Model, MinoLix.Operation.HistoryMgr,
+// MinoLix.Operation.HistoryMgr.HistoryModel, MinoLix.Query, MinoLix.Render, MinoLix.Scene,
+// MinoLix.View.
 namespace AutodeskAPI { }
 namespace CGUtil { }
 namespace Common { }
@@ -11,7 +15,6 @@ namespace DG.Tweening { }
 namespace DropCeilings { }
 namespace Ed { }
 namespace EmTile { }
-namespace Events { }
 namespace Gamelogic.Extensions { }
 namespace General { }
 namespace HSData { }
@@ -36,12 +39,10 @@ namespace MinoLix.CaptureImage { }
 namespace MinoLix.Client.Gimo { }
 namespace MinoLix.Common { }
 namespace MinoLix.Config { }
-namespace MinoLix.Content.Entity { }
 namespace MinoLix.CooperationSystem { }
 namespace MinoLix.Coordinator { }
 namespace MinoLix.Core { }
 namespace MinoLix.DB { }
-namespace MinoLix.Data { }
 namespace MinoLix.Database { }
 namespace MinoLix.DatabaseDBHelper { }
 namespace MinoLix.DesignUI { }
@@ -50,7 +51,6 @@ namespace MinoLix.ECManager { }
 namespace MinoLix.Edit2D { }
 namespace MinoLix.Edit3D.CmdImplement { }
 namespace MinoLix.Editor { }
-namespace MinoLix.Engine.Transaction { }
 namespace MinoLix.EventsFramework { }
 namespace MinoLix.Framwork { }
 namespace MinoLix.Game.Config { }
@@ -62,7 +62,6 @@ namespace MinoLix.Game.HSLib { }
 namespace MinoLix.Game.HammerItem { }
 namespace MinoLix.Game.HouseDetails { }
 namespace MinoLix.Game.Interaction { }
-namespace MinoLix.Game.LightGroup { }
 namespace MinoLix.Game.MouseFollow { }
 namespace MinoLix.Game.MoveObject { }
 namespace MinoLix.Game.NewBuilt { }
@@ -87,14 +86,12 @@ namespace MinoLix.HUD.Automation.View.Generic { }
 namespace MinoLix.Homemaking { }
 namespace MinoLix.Http { }
 namespace MinoLix.I2D { }
-namespace MinoLix.LightGroup { }
 namespace MinoLix.Log { }
 namespace MinoLix.LogUtils { }
 namespace MinoLix.Logic { }
 namespace MinoLix.LoginSys { }
 namespace MinoLix.MainBar.OM { }
 namespace MinoLix.MaterialMgr { }
-namespace MinoLix.Math { }
 namespace MinoLix.MathEx { }
 namespace MinoLix.Mesher { }
 namespace MinoLix.Message { }
@@ -105,19 +102,14 @@ namespace MinoLix.NatureLanguage { }
 namespace MinoLix.NetOperator { }
 namespace MinoLix.Network { }
 namespace MinoLix.Network.Sock { }
-namespace MinoLix.Operation.HistoryMgr { }
-namespace MinoLix.Operation.HistoryMgr.HistoryModel { }
 namespace MinoLix.PartEdit { }
 namespace MinoLix.Platforms { }
 namespace MinoLix.PlayerControl { }
 namespace MinoLix.Point { }
 namespace MinoLix.QM { }
-namespace MinoLix.Query { }
-namespace MinoLix.Render { }
 namespace MinoLix.RenderSetting { }
 namespace MinoLix.Res { }
 namespace MinoLix.ResLoader { }
-namespace MinoLix.Scene { }
 namespace MinoLix.SceneGame { }
 namespace MinoLix.SceneModeSwitch { }
 namespace MinoLix.SceneObject { }
@@ -145,7 +137,6 @@ namespace MinoLix.UndoRedo.Command { }
 namespace MinoLix.UndoRedo.Target { }
 namespace MinoLix.VRCamera { }
 namespace MinoLix.VersionUpdateTips { }
-namespace MinoLix.View { }
 namespace MinoLix.WallW { }
 namespace OBBIntersectionCheck { }
 namespace PritaDex.Framework { }
