@@ -187,7 +187,16 @@ namespace ZenFulcrum.EmbeddedBrowser
             }
             else
             {
-                writer.Write(System.Convert.ToDouble(m_objValue, CultureInfo.InvariantCulture));
+                // Whole numbers are written without a fraction, as JavaScript prints them.
+                double fValue = System.Convert.ToDouble(m_objValue, CultureInfo.InvariantCulture);
+                if (fValue == System.Math.Floor(fValue) && System.Math.Abs(fValue) < 1e15)
+                {
+                    writer.Write((long)fValue);
+                }
+                else
+                {
+                    writer.Write(fValue);
+                }
             }
         }
 
