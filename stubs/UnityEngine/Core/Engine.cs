@@ -20,20 +20,13 @@ namespace UnityEngine
             Async
         }
 
-        private sealed class DestroyEntry
-        {
-            public Object m_obj;
-            public float m_fTime;
-        }
-
         private const BindingFlags kInstanceAll = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         private static readonly List<GameObject> s_lstObjects = new List<GameObject>();
         private static readonly List<MonoBehaviour> s_lstBehaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> s_lstCoroutines = new List<Coroutine>();
-        private static readonly List<DestroyEntry> s_lstDestroy = new List<DestroyEntry>();
+        private static readonly List<Object> s_lstDestroy = new List<Object>();
         private static readonly Dictionary<string, MethodInfo> s_dicMethods = new Dictionary<string, MethodInfo>();
-        internal static readonly object s_lock = new object();
 
         internal static void RegisterObject(GameObject go)
         {
@@ -58,7 +51,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- messages
 
-        /// <summary>The parameterless instance method name of type or its bases, or null.</summary>
+        /// <summary>The instance method name with nParams parameters of type or its bases (any access), or null.</summary>
         internal static MethodInfo FindMethod(Type type, string name, int nParams)
         {
             string key = type.AssemblyQualifiedName + ":" + name + ":" + nParams;
@@ -266,27 +259,52 @@ namespace UnityEngine
         internal static Component CreateForPlaceholder(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
+            if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
             return AddComponent(go, type, true);
         }
 
-        /// <summary>Fills each null [SerializeField] GameObject/Component field of a placeholder's script with a blank child named after the field.</summary>
+        /// <summary>Fills each null serialized GameObject/Component field ([SerializeField] or public) of a placeholder's script with a
+        /// blank child named after the field; null arrays get empty ones, and [SerializeField] strings, lists and serializable
+        /// classes empty ones, as Unity's deserialization gives.</summary>
         private static void FillSerializedFields(MonoBehaviour mb)
+        {
+            // A script whose fields name its own type (directly or further down) would fill forever.
+            if (!s_setFilling.Add(mb.GetType())) return;
+            try
+            {
+                FillFields(mb);
+            }
+            finally
+            {
+                s_setFilling.Remove(mb.GetType());
+            }
+        }
+
+        private static readonly HashSet<Type> s_setFilling = new HashSet<Type>();
+
+        private static void FillFields(MonoBehaviour mb)
         {
             GameObject go = mb.m_gameObject;
             for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (FieldInfo f in t.GetFields(kInstanceAll | BindingFlags.DeclaredOnly))
                 {
-                    if (!f.IsDefined(typeof(SerializeField), true) || f.IsInitOnly) continue;
+                    // Unity serializes [SerializeField] fields and public ones (not [NonSerialized]);
+                    // public fields shown nowhere ([HideInInspector]) are left to the code.
+                    bool bDeclared = f.IsDefined(typeof(SerializeField), true);
+                    bool bPublic = f.IsPublic && !f.IsNotSerialized && !f.IsDefined(typeof(HideInInspector), true);
+                    if ((!bDeclared && !bPublic) || f.IsInitOnly || f.IsLiteral) continue;
                     Type ft = f.FieldType;
                     object value = f.GetValue(mb);
                     if (value != null) continue;
+                    if (!bDeclared && !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) || ft.IsArray)) continue;
                     if (ft == typeof(GameObject))
                     {
                         f.SetValue(mb, CreatePlaceholderChild(go, f.Name));
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
                     {
+                        if (s_setFilling.Contains(ft)) continue;
                         GameObject child = CreatePlaceholderChild(go, f.Name);
                         f.SetValue(mb, child.GetComponent(ft));
                     }
@@ -300,6 +318,11 @@ namespace UnityEngine
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
+                        f.SetValue(mb, Activator.CreateInstance(ft));
+                    }
+                    else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        // Serialized plain classes (events, settings) are never null in Unity.
                         f.SetValue(mb, Activator.CreateInstance(ft));
                     }
                 }
@@ -353,9 +376,10 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- destroy
 
-        internal static void QueueDestroy(Object obj, float t)
+        /// <summary>Queues obj to be destroyed at the end of the current frame.</summary>
+        internal static void QueueDestroy(Object obj)
         {
-            s_lstDestroy.Add(new DestroyEntry { m_obj = obj, m_fTime = Time.time + t });
+            if (!s_lstDestroy.Contains(obj)) s_lstDestroy.Add(obj);
         }
 
         /// <summary>Destroys at once: OnDisable/OnDestroy of the scripts, children first, detached from its parent.</summary>
@@ -416,12 +440,11 @@ namespace UnityEngine
 
         private static void ProcessDestroyQueue()
         {
-            float now = Time.time;
-            List<DestroyEntry> due = s_lstDestroy.FindAll(e => e.m_fTime <= now);
-            s_lstDestroy.RemoveAll(e => e.m_fTime <= now);
-            foreach (DestroyEntry e in due)
+            Object[] due = s_lstDestroy.ToArray();
+            s_lstDestroy.Clear();
+            foreach (Object o in due)
             {
-                DestroyNow(e.m_obj);
+                DestroyNow(o);
             }
         }
 

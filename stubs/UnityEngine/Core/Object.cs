@@ -58,14 +58,12 @@ namespace UnityEngine
         public static bool operator ==(Object x, Object y) { return CompareBaseObjects(x, y); }
         public static bool operator !=(Object x, Object y) { return !CompareBaseObjects(x, y); }
 
-        /// <summary>Destroys obj at the end of the current frame (or after t seconds).</summary>
-        public static void Destroy(Object obj, float t)
+        /// <summary>Destroys obj at the end of the current frame.</summary>
+        public static void Destroy(Object obj)
         {
             if (obj == null) return;
-            Engine.QueueDestroy(obj, t);
+            Engine.QueueDestroy(obj);
         }
-
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
         /// <summary>Destroys obj at once.</summary>
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
@@ -124,6 +122,15 @@ namespace UnityEngine
             for (int i = 0; i < found.Count; i++) result[i] = (T)found[i];
             return result;
         }
+
+        /// <summary>The first live, active object of type in the scene, or null.</summary>
+        public static Object FindObjectOfType(Type type)
+        {
+            List<Object> found = Engine.FindObjectsOfType(type);
+            return found.Count > 0 ? found[0] : null;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
         /// <summary>A shallow copy with a fresh identity, for assets (materials, meshes…).</summary>
         internal virtual Object CloneAsset()

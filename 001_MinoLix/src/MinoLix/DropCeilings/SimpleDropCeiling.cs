@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MinoLix.GPCWrapper;
+using PritaDex.OM.GPCWrapper;
+using Polygon = PritaDex.OM.GPCWrapper.Polygon;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using Sellelia.SabreCSG;
