@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: UnityEngine.Resources, reading files under
-// Application.dataPath/Resources. Prefabs (Unity's own format) are not read: a prefab or a
-// material asked for is a placeholder that stands for the unwritten asset.
+// Application.dataPath/Resources. Prefabs, materials and render textures (Unity's own formats) are
+// not read: one asked for is a placeholder that stands for the unwritten asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +40,7 @@ namespace UnityEngine
             return Array.IndexOf(s_astrImageExt, Path.GetExtension(file).ToLowerInvariant()) >= 0;
         }
 
-        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject or Material is a placeholder when not shipped; null otherwise.</summary>
+        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject, Material, RenderTexture or component is a placeholder when not shipped; null otherwise.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) return null;
@@ -87,6 +87,13 @@ namespace UnityEngine
                 Material m = new Material((Shader)null);
                 m.name = assetName;
                 return m;
+            }
+            if (type == typeof(RenderTexture))
+            {
+                // A render target asset: its size is part of the unwritten asset; nothing is drawn into it.
+                RenderTexture rt = new RenderTexture(1024, 1024);
+                rt.name = assetName;
+                return rt;
             }
             if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
             {
