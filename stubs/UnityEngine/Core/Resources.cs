@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.Resources, reading files under
 // Application.dataPath/Resources. Prefabs, materials and render textures (Unity's own formats) are
-// not read: one asked for is a placeholder that stands for the unwritten asset.
+// not read: one asked for is a placeholder that stands for the unwritten asset; a missing image is
+// a blank texture.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,7 +41,7 @@ namespace UnityEngine
             return Array.IndexOf(s_astrImageExt, Path.GetExtension(file).ToLowerInvariant()) >= 0;
         }
 
-        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject, Material, RenderTexture or component is a placeholder when not shipped; null otherwise.</summary>
+        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject, Material, RenderTexture or component is a placeholder and a texture/sprite a blank one when not shipped; null otherwise.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) return null;
@@ -87,6 +88,17 @@ namespace UnityEngine
                 Material m = new Material((Shader)null);
                 m.name = assetName;
                 return m;
+            }
+            if (type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Sprite))
+            {
+                // Art that is not shipped: a blank (white) texture stands for it.
+                Texture2D blank = new Texture2D(2, 2);
+                blank.name = assetName;
+                for (int i = 0; i < 4; i++) blank.SetPixel(i % 2, i / 2, Color.white);
+                if (type != typeof(Sprite)) return blank;
+                Sprite sp = Sprite.Create(blank, new Rect(0f, 0f, 2f, 2f), new Vector2(0.5f, 0.5f));
+                sp.name = assetName;
+                return sp;
             }
             if (type == typeof(RenderTexture))
             {
