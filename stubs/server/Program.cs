@@ -1,6 +1,6 @@
-// Stand-in for the MinoLix backend server (a game's server, not rebuilt): HTTP on 127.0.0.1 at a
-// port from the command line, answering the endpoints the client calls in the envelope it parses
-// ({errorcode, msg, data}). It answers from the data folder (accounts, version, goods, categories,
+// Stand-in for the MinoLix backend server (a game's server, not rebuilt): HTTP for this machine
+// only (loopback clients) at a port from the command line, answering the endpoints the client
+// calls in the envelope it parses ({errorcode, msg, data}). It answers from the data folder (accounts, version, goods, categories,
 // house models, blueprints, addresses, files) and from what the client uploaded since it started
 // (kept in the state folder). Sign-in accepts only the accounts listed in data/accounts.json.
 //
@@ -37,7 +37,9 @@ namespace MinoLixServer
             m_strState = Path.GetFullPath(strState);
             Directory.CreateDirectory(Path.Combine(m_strState, "files"));
             m_Rsa.FromXmlString(File.ReadAllText(Path.Combine(m_strData, "rsa_private.xml")));
-            m_Listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
+            // Any host name: the client's fixed hosts are pointed here with their names kept.
+            // Only requests from this machine are answered (see Handle).
+            m_Listener.Prefixes.Add("http://*:" + nPort + "/");
         }
 
         public void Start()
@@ -73,6 +75,11 @@ namespace MinoLixServer
         {
             try
             {
+                if (!IPAddress.IsLoopback(ctx.Request.RemoteEndPoint.Address))
+                {
+                    Write(ctx, 403, "text/plain", Encoding.UTF8.GetBytes("loopback only"));
+                    return;
+                }
                 string strPath = ctx.Request.Url.AbsolutePath.TrimEnd('/');
                 Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery);
                 if (strPath.StartsWith("/files/"))

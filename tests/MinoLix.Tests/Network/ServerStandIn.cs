@@ -35,24 +35,32 @@ namespace MinoLix.Tests.Network
                 string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(strServer, "bin", "Debug", "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
-            m_Process = Process.Start(info);
-            // The first line tells the listener is up.
-            string strLine = m_Process.StandardOutput.ReadLine();
-            if (strLine == null || !strLine.StartsWith("MinoLix server stand-in"))
-            {
-                throw new InvalidOperationException("server stand-in did not start: " + strLine);
-            }
+            m_Process = new Process();
+            m_Process.StartInfo = info;
+            System.Threading.ManualResetEvent started = new System.Threading.ManualResetEvent(false);
             m_Process.OutputDataReceived += (s, e) =>
             {
-                if (e.Data != null)
+                if (e.Data == null)
                 {
-                    lock (Requests)
-                    {
-                        Requests.Add(e.Data);
-                    }
+                    return;
+                }
+                // The first line tells the listener is up; each later one logs a request.
+                if (e.Data.StartsWith("MinoLix server stand-in"))
+                {
+                    started.Set();
+                }
+                lock (Requests)
+                {
+                    Requests.Add(e.Data);
                 }
             };
+            m_Process.Start();
             m_Process.BeginOutputReadLine();
+            if (!started.WaitOne(20000))
+            {
+                Dispose();
+                throw new InvalidOperationException("server stand-in did not start");
+            }
         }
 
         public void Dispose()

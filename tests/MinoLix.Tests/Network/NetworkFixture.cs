@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Threading;
+using MinoLix.Manager.ConfigMgr;
+using MinoLix.Net;
+using Xunit;
+
+namespace MinoLix.Tests.Network
+{
+    [CollectionDefinition("Network")]
+    public class NetworkCollection : ICollectionFixture<NetworkFixture>
+    {
+    }
+
+    /// <summary>
+    /// One server stand-in for the network tests, a data folder whose URLConfig.ini points at its
+    /// port, a fresh persistent folder, and the network layer started as MainGameLoop.Init does.
+    /// </summary>
+    public sealed class NetworkFixture : IDisposable
+    {
+        public ServerStandIn Server { get; private set; }
+
+        public string PersistentPath { get; private set; }
+
+        public NetworkFixture()
+        {
+            Server = new ServerStandIn();
+            string strRoot = Path.Combine(Path.GetTempPath(), "minolix-net-" + Guid.NewGuid().ToString("N"));
+            string strConfig = Path.Combine(strRoot, "data", "StreamingAssets", "Config");
+            Directory.CreateDirectory(strConfig);
+            string strShipped = Path.Combine(ProjectLayout.DataPath, "StreamingAssets");
+            File.WriteAllText(Path.Combine(strConfig, "URLConfig.ini"),
+                File.ReadAllText(Path.Combine(strShipped, "Config", "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
+            CopyFolder(Path.Combine(strShipped, "Database"), Path.Combine(strRoot, "data", "StreamingAssets", "Database"));
+            PersistentPath = Path.Combine(strRoot, "persistent");
+            Directory.CreateDirectory(PersistentPath);
+            UnityEngine.StandIn.Player.SetPaths(Path.Combine(strRoot, "data"), PersistentPath);
+            Environment.SetEnvironmentVariable("MINOLIX_CONNECT_TO", "rc.remotehost.example:80:127.0.0.1:" + Server.Port);
+
+            Sington<URLconfig>.Instance().InitInfo();
+            EmWebRequest.InitWebRequest();
+        }
+
+        private static void CopyFolder(string strFrom, string strTo)
+        {
+            Directory.CreateDirectory(strTo);
+            foreach (string strFile in Directory.GetFiles(strFrom))
+            {
+                File.Copy(strFile, Path.Combine(strTo, Path.GetFileName(strFile)), true);
+            }
+        }
+
+        /// <summary>Waits (up to 20 s) until the network job has finished and returns it.</summary>
+        public static T Wait<T>(T operation) where T : NetOperationBase
+        {
+            Assert.NotNull(operation);
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!operation.IsFinished() && DateTime.Now < end)
+            {
+                Thread.Sleep(10);
+            }
+            Assert.True(operation.IsFinished(), operation.GetName() + " did not finish");
+            return operation;
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}
