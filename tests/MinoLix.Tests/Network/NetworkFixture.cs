@@ -32,13 +32,18 @@ namespace MinoLix.Tests.Network
             File.WriteAllText(Path.Combine(strConfig, "URLConfig.ini"),
                 File.ReadAllText(Path.Combine(strShipped, "Config", "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
             CopyFolder(Path.Combine(strShipped, "Database"), Path.Combine(strRoot, "data", "StreamingAssets", "Database"));
-            PersistentPath = Path.Combine(strRoot, "persistent");
-            Directory.CreateDirectory(PersistentPath);
+            // The temp folder, as the other tests that set paths use, so a test running beside
+            // these cannot move the user file away between two requests.
+            PersistentPath = Path.GetTempPath();
             UnityEngine.StandIn.Player.SetPaths(Path.Combine(strRoot, "data"), PersistentPath);
             Environment.SetEnvironmentVariable("MINOLIX_CONNECT_TO", "rc.remotehost.example:80:127.0.0.1:" + Server.Port);
 
             Sington<URLconfig>.Instance().InitInfo();
+            Assert.Contains(":" + Server.Port + "/", Sington<URLconfig>.Instance().LoginUrl);
             EmWebRequest.InitWebRequest();
+#if NETWORK_JOBS
+            MinoLix.Tool.ThreadHelper.Init();
+#endif
         }
 
         private static void CopyFolder(string strFrom, string strTo)

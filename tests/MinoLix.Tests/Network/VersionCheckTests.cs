@@ -1,0 +1,36 @@
+// Compiled once the request chain joins the build (define NETWORK_JOBS, or drop this #if): the
+// uploaders reach HttpHeader, which needs ServerTimeGetter, a Downloader, which needs EmFile,
+// which needs UIHelper (the editors); and ThreadHelper is not written yet. These tests pass on a
+// local copy where those two are present.
+#if NETWORK_JOBS
+using System;
+using MinoLix.Game.Event;
+using MinoLix.Impl;
+using MinoLix.Manager.ConfigMgr;
+using MinoLix.Tool;
+using Xunit;
+
+namespace MinoLix.Tests.Network
+{
+    /// <summary>Version check and server time against the server stand-in.</summary>
+    [Collection("Network")]
+    public class VersionCheckTests
+    {
+        [Fact]
+        public void OlderVersionIsToldToUpdateAndServerTimeIsRead()
+        {
+            CheckVersionEvent evt = new CheckVersionEvent();
+            NetworkFixture.Wait(ThreadHelper.CreateUploader<CheckVersion>(Sington<URLconfig>.Instance().CheckVersionUrl, "MinoLix", "0.9.0.0", evt));
+
+            Assert.True(evt.IsCheckSuccess);
+            Assert.True(evt.IsDownload);
+            Assert.Equal(1, evt.VersionState);
+            Assert.EndsWith("/files/MinoLixSetup.exe", evt.DownloadUrl);
+
+            ServerTimeGetter time = NetworkFixture.Wait(ServerTimeGetter.CreateAsync());
+            long lNow = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+            Assert.InRange(long.Parse(time.GetTime()), lNow - 60, lNow + 60);
+        }
+    }
+}
+#endif
