@@ -5,8 +5,9 @@
  * callbacks stored in the managed state block (progress, then finish once).
  *
  * Setting: MINOLIX_CONNECT_TO (comma-separated curl "HOST:PORT:CONNECT-HOST:CONNECT-PORT"
- * entries) redirects fixed hosts to this machine; by default the hosts named in the client code
- * go to the server stand-in at 127.0.0.1:18480.
+ * entries, taking precedence) redirects hosts to this machine; in any case the hosts named in
+ * the code (PingCommand, UploaderTemplate, DownloadTemplate) go to the server stand-in at
+ * 127.0.0.1:18480.
  */
 #include <curl/curl.h>
 #include <pthread.h>
@@ -58,20 +59,26 @@ static Job *s_jobs = NULL;
 static int s_nNextId = 1;
 static int s_nRunning = 0;
 
-static const char *DEFAULT_CONNECT_TO = "rc.remotehost.example::127.0.0.1:18480,rc.render-service.example::127.0.0.1:18480";
+static const char *DEFAULT_CONNECT_TO =
+    "rc.remotehost.example::127.0.0.1:18480,rc.render-service.example::127.0.0.1:18480,img01.taopic.com::127.0.0.1:18480";
 
-/* Builds the connect-to list from the setting (or its default). */
-static struct curl_slist *connect_to_list(void)
+static struct curl_slist *append_entries(struct curl_slist *list, const char *entries)
 {
-    const char *setting = getenv("MINOLIX_CONNECT_TO");
-    char *copy = strdup(setting ? setting : DEFAULT_CONNECT_TO);
-    struct curl_slist *list = NULL;
+    char *copy = strdup(entries);
     char *save = NULL;
     for (char *item = strtok_r(copy, ",", &save); item; item = strtok_r(NULL, ",", &save))
         if (*item)
             list = curl_slist_append(list, item);
     free(copy);
     return list;
+}
+
+/* The connect-to list: the setting's entries first (curl takes the first match), then the defaults. */
+static struct curl_slist *connect_to_list(void)
+{
+    const char *setting = getenv("MINOLIX_CONNECT_TO");
+    struct curl_slist *list = setting ? append_entries(NULL, setting) : NULL;
+    return append_entries(list, DEFAULT_CONNECT_TO);
 }
 
 static size_t on_write(char *data, size_t size, size_t count, void *user)
