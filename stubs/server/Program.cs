@@ -93,8 +93,15 @@ namespace MinoLixServer
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + e);
-                Write(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+                Console.WriteLine("error: " + e.Message);
+                try
+                {
+                    Write(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+                }
+                catch (Exception)
+                {
+                    // The client is gone; nothing to answer.
+                }
             }
         }
 
@@ -181,6 +188,35 @@ namespace MinoLixServer
                     return Ok("");
                 case "/goods/categories":
                     return Ok(Load("categories.json"));
+                case "/goods/categories/flat":
+                    {
+                        // Leaf categories as {id: title}.
+                        JObject flat = new JObject();
+                        foreach (JProperty top in ((JObject)Load("categories.json")).Properties())
+                        {
+                            foreach (JProperty leaf in ((JObject)top.Value["child"] ?? new JObject()).Properties())
+                            {
+                                flat[leaf.Name] = leaf.Value["title"];
+                            }
+                        }
+                        return Ok(flat);
+                    }
+                case "/goods/brands":
+                    return Ok(new JObject(((JArray)Load("goods.json")).Select(g => (string)g["brand"]).Distinct()
+                        .Select((b, i) => new JProperty((i + 1).ToString(), b))));
+                case "/user/info":
+                    {
+                        JObject session = Session(req);
+                        if (session == null)
+                        {
+                            return Fail("30004", "login expired, sign in again");
+                        }
+                        return Ok(new JObject
+                        {
+                            ["uid"] = session["uid"], ["nickname"] = session["nickname"],
+                            ["avatar"] = FileUrl(req, "img/avatar.png"), ["logo"] = FileUrl(req, "img/logo.png"),
+                        });
+                    }
                 case "/goods/list":
                     return GoodsList(req);
                 case "/goods/info":
@@ -291,12 +327,13 @@ namespace MinoLixServer
             return Ok(session);
         }
 
+        /// <summary>The sign-in of the request's token (Authorization header, else a "token" field).</summary>
         private JObject Session(Request req)
         {
             lock (m_objSync)
             {
                 JObject session;
-                return m_dicSessions.TryGetValue(req.Token ?? "", out session) ? session : null;
+                return m_dicSessions.TryGetValue(req.Token ?? req["token"] ?? "", out session) ? session : null;
             }
         }
 
