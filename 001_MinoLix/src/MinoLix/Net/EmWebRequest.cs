@@ -186,7 +186,7 @@ namespace MinoLix.Net
         }
         /// <summary>
         /// Maps the unmanaged state block address passed back by native callbacks to its managed
-        /// state. Entries are added just before dispatch and kept after a successful one.
+        /// state. Entries are added on successful dispatch and not removed by the code shown.
         /// </summary>
         private static Dictionary<IntPtr, HttpWebRequestState> s_Requests = new Dictionary<IntPtr, HttpWebRequestState>();
         /// <summary>
@@ -258,10 +258,7 @@ namespace MinoLix.Net
             HttpWebRequestState state = null;
             if (ptr != IntPtr.Zero)
             {
-                lock (s_Requests)
-                {
-                    s_Requests.TryGetValue(ptr, out state);
-                }
+                s_Requests.TryGetValue(ptr, out state);
             }
             if (state != null)
             {
@@ -299,10 +296,7 @@ namespace MinoLix.Net
             HttpWebRequestState state = null;
             if (ptr != IntPtr.Zero)
             {
-                lock (s_Requests)
-                {
-                    s_Requests.TryGetValue(ptr, out state);
-                }
+                s_Requests.TryGetValue(ptr, out state);
             }
             if (state != null)
             {
@@ -417,26 +411,16 @@ namespace MinoLix.Net
                 {
                     IntPtr pRequestState = IntPtr.Zero;
                     PritaDex.Utility.StaticFuncs.InitIntPtrFromStruct(ref pRequestState, cState);
-                    // Registered before dispatch: the native worker may call back before
-                    // DispatchWebRequest returns. A rejected request is taken out again.
-                    lock (s_Requests)
-                    {
-                        s_Requests[pRequestState] = state;
-                    }
                     int nRequestId = DispatchWebRequest(pRequestState, AllocateMemory, ReleaseMemory, LogMsg);
                     // The id is stored even when dispatch fails, so callers can see the returned
                     // value.
                     state.Request.ID = nRequestId;
                     if (nRequestId > 0)
                     {
+                        // Registered only after a successful dispatch, so a callback arriving for
+                        // a rejected request finds no state.
+                        s_Requests[pRequestState] = state;
                         bRet = true;
-                    }
-                    else
-                    {
-                        lock (s_Requests)
-                        {
-                            s_Requests.Remove(pRequestState);
-                        }
                     }
                 }
             }
