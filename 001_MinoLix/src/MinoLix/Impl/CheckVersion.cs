@@ -9,8 +9,10 @@ using MinoLix.UIMgr;
 using MinoLix.Net;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DatabaseOption;
+using MinoLix.UI;
 using MinoLix.DownloadMgr;
 using MinoLix.Manager.ConfigMgr;
+using MinoLix.Client.Gimo;
 
 using Debug = UnityEngine.Debug;
 

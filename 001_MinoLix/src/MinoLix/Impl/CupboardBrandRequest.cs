@@ -1,6 +1,7 @@
 using MinoLix.CupboardTool;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DownloadMgr;
+using MinoLix.Game.Scene.HouseModel;
 using MinoLix.UploadMgr;
 using LitJson;
 using System;

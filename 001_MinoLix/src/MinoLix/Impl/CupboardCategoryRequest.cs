@@ -5,6 +5,7 @@ using System;
 using MinoLix.DatabaseTableObj;
 using System.Collections.Generic;
 using UnityEngine;
+using MinoLix.Game.Scene.HouseModel;
 
 namespace MinoLix.Impl
 {

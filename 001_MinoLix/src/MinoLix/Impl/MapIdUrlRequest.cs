@@ -1,4 +1,5 @@
 using UnityEngine;
+using MinoLix.Message;
 using MinoLix.Utility;
 using LitJson;
 using System;

@@ -1,4 +1,5 @@
 using MinoLix.Game.Event;
+using MinoLix.Message;
 using System;
 using UnityEngine;
 using MinoLix.UploadMgr;

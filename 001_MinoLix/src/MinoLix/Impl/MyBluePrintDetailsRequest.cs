@@ -2,6 +2,7 @@ using System;
 using LitJson;
 using Object = UnityEngine.Object;
 using MinoLix.Net;
+using MinoLix.Message;
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
 using MinoLix.UploadMgr;

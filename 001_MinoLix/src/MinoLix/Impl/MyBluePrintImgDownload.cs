@@ -1,3 +1,4 @@
+using MinoLix.Message;
 using System;
 using UnityEngine;
 using MinoLix.UploadMgr;

@@ -1,3 +1,4 @@
+using MinoLix.Http;
 using MinoLix.UploadMgr;
 using MinoLix.Utility;
 using LitJson;

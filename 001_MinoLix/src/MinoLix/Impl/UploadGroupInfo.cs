@@ -1,6 +1,7 @@
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DownloadMgr;
+using MinoLix.Http;
 using MinoLix.Tool;
 using MinoLix.UploadMgr;
 using MinoLix.Utility;
