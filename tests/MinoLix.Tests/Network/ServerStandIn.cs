@@ -31,8 +31,9 @@ namespace MinoLix.Tests.Network
             probe.Stop();
             string strServer = Path.Combine(ProjectLayout.Root, "stubs", "server");
             string strState = Path.Combine(Path.GetTempPath(), "minolix-server-" + Guid.NewGuid().ToString("N"));
+            // The tests reference the server project, so its exe sits beside the test assembly.
             ProcessStartInfo info = new ProcessStartInfo("mono",
-                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(strServer, "bin", "Debug", "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
+                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             m_Process = new Process();
