@@ -1,6 +1,6 @@
-// Stand-in for the MinoLix backend server (a game's server, not rebuilt): HTTP on 127.0.0.1 at a
-// port from the command line, answering the endpoints the client calls in the envelope it parses
-// ({errorcode, msg, data}). It answers from the data folder (accounts, version, goods, categories,
+// Stand-in for the MinoLix backend server (a game's server, not rebuilt): HTTP for this machine
+// only (loopback clients) at a port from the command line, answering the endpoints the client
+// calls in the envelope it parses ({errorcode, msg, data}). It answers from the data folder (accounts, version, goods, categories,
 // house models, blueprints, addresses, files) and from what the client uploaded since it started
 // (kept in the state folder). Sign-in accepts only the accounts listed in data/accounts.json.
 //
@@ -37,7 +37,9 @@ namespace MinoLixServer
             m_strState = Path.GetFullPath(strState);
             Directory.CreateDirectory(Path.Combine(m_strState, "files"));
             m_Rsa.FromXmlString(File.ReadAllText(Path.Combine(m_strData, "rsa_private.xml")));
-            m_Listener.Prefixes.Add("http://127.0.0.1:" + nPort + "/");
+            // Any host name: the client's fixed hosts are pointed here with their names kept.
+            // Only requests from this machine are answered (see Handle).
+            m_Listener.Prefixes.Add("http://*:" + nPort + "/");
         }
 
         public void Start()
@@ -73,6 +75,11 @@ namespace MinoLixServer
         {
             try
             {
+                if (!IPAddress.IsLoopback(ctx.Request.RemoteEndPoint.Address))
+                {
+                    Write(ctx, 403, "text/plain", Encoding.UTF8.GetBytes("loopback only"));
+                    return;
+                }
                 string strPath = ctx.Request.Url.AbsolutePath.TrimEnd('/');
                 Console.WriteLine(ctx.Request.HttpMethod + " " + ctx.Request.Url.PathAndQuery);
                 if (strPath.StartsWith("/files/"))
@@ -86,8 +93,15 @@ namespace MinoLixServer
             }
             catch (Exception e)
             {
-                Console.WriteLine("error: " + e);
-                Write(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+                Console.WriteLine("error: " + e.Message);
+                try
+                {
+                    Write(ctx, 500, "text/plain", Encoding.UTF8.GetBytes(e.Message));
+                }
+                catch (Exception)
+                {
+                    // The client is gone; nothing to answer.
+                }
             }
         }
 
@@ -174,6 +188,35 @@ namespace MinoLixServer
                     return Ok("");
                 case "/goods/categories":
                     return Ok(Load("categories.json"));
+                case "/goods/categories/flat":
+                    {
+                        // Leaf categories as {id: title}.
+                        JObject flat = new JObject();
+                        foreach (JProperty top in ((JObject)Load("categories.json")).Properties())
+                        {
+                            foreach (JProperty leaf in ((JObject)top.Value["child"] ?? new JObject()).Properties())
+                            {
+                                flat[leaf.Name] = leaf.Value["title"];
+                            }
+                        }
+                        return Ok(flat);
+                    }
+                case "/goods/brands":
+                    return Ok(new JObject(((JArray)Load("goods.json")).Select(g => (string)g["brand"]).Distinct()
+                        .Select((b, i) => new JProperty((i + 1).ToString(), b))));
+                case "/user/info":
+                    {
+                        JObject session = Session(req);
+                        if (session == null)
+                        {
+                            return Fail("30004", "login expired, sign in again");
+                        }
+                        return Ok(new JObject
+                        {
+                            ["uid"] = session["uid"], ["nickname"] = session["nickname"],
+                            ["avatar"] = FileUrl(req, "img/avatar.png"), ["logo"] = FileUrl(req, "img/logo.png"),
+                        });
+                    }
                 case "/goods/list":
                     return GoodsList(req);
                 case "/goods/info":
@@ -284,12 +327,13 @@ namespace MinoLixServer
             return Ok(session);
         }
 
+        /// <summary>The sign-in of the request's token (Authorization header, else a "token" field).</summary>
         private JObject Session(Request req)
         {
             lock (m_objSync)
             {
                 JObject session;
-                return m_dicSessions.TryGetValue(req.Token ?? "", out session) ? session : null;
+                return m_dicSessions.TryGetValue(req.Token ?? req["token"] ?? "", out session) ? session : null;
             }
         }
 

@@ -31,28 +31,37 @@ namespace MinoLix.Tests.Network
             probe.Stop();
             string strServer = Path.Combine(ProjectLayout.Root, "stubs", "server");
             string strState = Path.Combine(Path.GetTempPath(), "minolix-server-" + Guid.NewGuid().ToString("N"));
+            // The tests reference the server project, so its exe sits beside the test assembly.
             ProcessStartInfo info = new ProcessStartInfo("mono",
-                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(strServer, "bin", "Debug", "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
+                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
-            m_Process = Process.Start(info);
-            // The first line tells the listener is up.
-            string strLine = m_Process.StandardOutput.ReadLine();
-            if (strLine == null || !strLine.StartsWith("MinoLix server stand-in"))
-            {
-                throw new InvalidOperationException("server stand-in did not start: " + strLine);
-            }
+            m_Process = new Process();
+            m_Process.StartInfo = info;
+            System.Threading.ManualResetEvent started = new System.Threading.ManualResetEvent(false);
             m_Process.OutputDataReceived += (s, e) =>
             {
-                if (e.Data != null)
+                if (e.Data == null)
                 {
-                    lock (Requests)
-                    {
-                        Requests.Add(e.Data);
-                    }
+                    return;
+                }
+                // The first line tells the listener is up; each later one logs a request.
+                if (e.Data.StartsWith("MinoLix server stand-in"))
+                {
+                    started.Set();
+                }
+                lock (Requests)
+                {
+                    Requests.Add(e.Data);
                 }
             };
+            m_Process.Start();
             m_Process.BeginOutputReadLine();
+            if (!started.WaitOne(20000))
+            {
+                Dispose();
+                throw new InvalidOperationException("server stand-in did not start");
+            }
         }
 
         public void Dispose()
