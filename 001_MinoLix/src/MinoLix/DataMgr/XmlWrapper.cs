@@ -11,7 +11,7 @@ namespace MinoLix.DataMgr
     /// quaternion "x,y,z,w", colour "r,g,b,a" in 0-255). A Get* call returns false (with the out
     /// value at its default) when the element is missing or does not parse.
     /// </summary>
-    public static class XmlWrapper
+    public static partial class XmlWrapper
     {
         /// <summary>
         /// Adds element name holding strValue under parent and returns it.
