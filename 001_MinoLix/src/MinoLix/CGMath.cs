@@ -356,57 +356,57 @@ namespace MinoLix
         }
 
         /// <summary>
-        /// Intersection of two plan lines (point and direction each); false when parallel.
+        /// Intersection of two plan lines (point and direction each): 0 with the crossing in
+        /// vPoint, -1 when they are parallel (|cross of the unit directions| at most fTolerance).
         /// </summary>
-        public static bool LineLineIntersection(Vector2 p1, Vector2 d1, Vector2 p2, Vector2 d2, out Vector2 vPoint)
+        public static int LineLineIntersection(Vector2 p1, Vector2 d1, Vector2 p2, Vector2 d2, out Vector2 vPoint, float fTolerance = EPSILON)
         {
             vPoint = Vector2.zero;
-            float fDenom = VectorCross(d1, d2);
-            if (Mathf.Abs(fDenom) < EPSILON * EPSILON)
+            if (IsZeroVector2(d1) || IsZeroVector2(d2) || Mathf.Abs(VectorCross(d1.normalized, d2.normalized)) <= fTolerance)
             {
-                return false;
+                return -1;
             }
-            float s = VectorCross(p2 - p1, d2) / fDenom;
+            float s = VectorCross(p2 - p1, d2) / VectorCross(d1, d2);
             vPoint = p1 + d1 * s;
-            return true;
+            return 0;
         }
 
         /// <summary>
-        /// Where the ray from vOrigin along vDir meets plane; false when it runs parallel (within
-        /// fTolerance of the direction's length) or the plane is behind the origin.
+        /// Where the line through vOrigin along vDir meets plane: 1 with the point in vPoint; 0 when
+        /// the line runs parallel within fTolerance of the plane (it lies in it); -1 when it runs
+        /// parallel off the plane.
         /// </summary>
-        public static bool LinePlaneIntersect(Vector3 vOrigin, Vector3 vDir, Plane plane, out Vector3 vPoint, float fTolerance = EPSILON)
+        public static int LinePlaneIntersect(Vector3 vOrigin, Vector3 vDir, Plane plane, out Vector3 vPoint, float fTolerance = EPSILON)
         {
             vPoint = Vector3.zero;
-            float fDot = Vector3.Dot(plane.normal, vDir);
-            if (Mathf.Abs(fDot) <= fTolerance * vDir.magnitude)
+            float fDist = Vector3.Dot(plane.normal, vOrigin) + plane.distance;
+            float fDot = Vector3.Dot(plane.normal, vDir.normalized);
+            if (Mathf.Abs(fDot) <= EPSILON)
             {
-                return false;
+                return Mathf.Abs(fDist) <= fTolerance ? 0 : -1;
             }
-            float t = -(Vector3.Dot(plane.normal, vOrigin) + plane.distance) / fDot;
-            if (t < 0)
-            {
-                return false;
-            }
-            vPoint = vOrigin + vDir * t;
-            return true;
+            vPoint = vOrigin - vDir.normalized * (fDist / fDot);
+            return 1;
         }
 
         /// <summary>
-        /// Intersection of segments s1-e1 and s2-e2, each lengthened by fExtension at both ends;
-        /// an end touching the other segment within fTolerance counts. False for parallel
-        /// segments.
+        /// Intersection of segments s1-e1 and s2-e2, each lengthened by fExtension at both ends (an
+        /// end touching the other segment within fTolerance counts): 0 with the crossing in
+        /// vPoint; -1 when they are parallel on one line (within fTolerance); 1 otherwise
+        /// (parallel apart, or the lines cross outside the segments).
         /// </summary>
-        public static bool SegmentsIntersection(Vector2 s1, Vector2 e1, Vector2 s2, Vector2 e2, out Vector2 vPoint, float fExtension = 0f, float fTolerance = EPSILON)
+        public static int SegmentsIntersection(Vector2 s1, Vector2 e1, Vector2 s2, Vector2 e2, out Vector2 vPoint, float fExtension = 0f, float fTolerance = EPSILON)
         {
-            Vector2 d1 = e1 - s1;
-            Vector2 d2 = e2 - s2;
-            if (!LineLineIntersection(s1, d1, s2, d2, out vPoint))
+            if (0 != LineLineIntersection(s1, e1 - s1, s2, e2 - s2, out vPoint, 1e-6f))
             {
-                return false;
+                return PointDistToLine(s1, e1 - s1, s2) <= fTolerance ? -1 : 1;
             }
-            return DistanceToSegment(s1, e1, vPoint) <= fExtension + fTolerance
-                && DistanceToSegment(s2, e2, vPoint) <= fExtension + fTolerance;
+            if (DistanceToSegment(s1, e1, vPoint) <= fExtension + fTolerance
+                && DistanceToSegment(s2, e2, vPoint) <= fExtension + fTolerance)
+            {
+                return 0;
+            }
+            return 1;
         }
 
         /// <summary>
@@ -825,7 +825,7 @@ namespace MinoLix
                 Vector2 n1 = VectorNormal(cur - prev) * fSide;
                 Vector2 n2 = VectorNormal(next - cur) * fSide;
                 Vector2 vPoint;
-                if (!LineLineIntersection(prev + n1 * fDistance, cur - prev, cur + n2 * fDistance, next - cur, out vPoint))
+                if (0 != LineLineIntersection(prev + n1 * fDistance, cur - prev, cur + n2 * fDistance, next - cur, out vPoint))
                 {
                     vPoint = cur + n2 * fDistance;
                 }
