@@ -171,7 +171,9 @@ namespace MinoLixServer
                 case "/version/check":
                     {
                         JToken versions = Load("version.json");
-                        return Ok(versions[req["version_type"] ?? ""] ?? versions["default"]);
+                        JToken version = versions[req["version_type"] ?? ""] ?? versions["default"];
+                        version["download_url"] = FileUrl(req, (string)version["download_url"]);
+                        return Ok(version);
                     }
                 case "/login":
                     return Login(req);
@@ -229,7 +231,7 @@ namespace MinoLixServer
                         return Ok(new JObject
                         {
                             ["id"] = goods["goods_id"], ["name"] = goods["title"], ["price"] = goods["price"],
-                            ["linkurl"] = goods["linkurl"], ["imgurl"] = FileUrl(req, (string)goods["img"]), ["brand"] = goods["brand"],
+                            ["linkurl"] = FileUrl(req, (string)goods["linkurl"]), ["imgurl"] = FileUrl(req, (string)goods["img"]), ["brand"] = goods["brand"],
                         });
                     }
                 case "/resource/details":
@@ -276,6 +278,13 @@ namespace MinoLixServer
                 case "/housemodel/guid2d":
                 case "/blueprint/guid3d":
                     return Ok(Guid.NewGuid().ToString("N"));
+                case "/housemodel/roomtype":
+                    return Ok(Load("roomtypes.json"));
+                case "/mapid":
+                    {
+                        JObject goods = FindGoods("index", req["index"]);
+                        return goods == null ? Fail("40004", "no goods for this map id") : Ok(FileUrl(req, (string)goods["linkurl"]));
+                    }
                 case "/address":
                     {
                         JToken list = Load("address.json")[req["pid"] ?? "0"];
