@@ -25,25 +25,34 @@ namespace MinoLix.Tests.Network
         public NetworkFixture()
         {
             Server = new ServerStandIn();
-            string strRoot = Path.Combine(Path.GetTempPath(), "minolix-net-" + Guid.NewGuid().ToString("N"));
-            string strConfig = Path.Combine(strRoot, "data", "StreamingAssets", "Config");
-            Directory.CreateDirectory(strConfig);
-            string strShipped = Path.Combine(ProjectLayout.DataPath, "StreamingAssets");
-            File.WriteAllText(Path.Combine(strConfig, "URLConfig.ini"),
-                File.ReadAllText(Path.Combine(strShipped, "Config", "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
-            CopyFolder(Path.Combine(strShipped, "Database"), Path.Combine(strRoot, "data", "StreamingAssets", "Database"));
-            // The temp folder, as the other tests that set paths use, so a test running beside
-            // these cannot move the user file away between two requests.
-            PersistentPath = Path.GetTempPath();
-            UnityEngine.StandIn.Player.SetPaths(Path.Combine(strRoot, "data"), PersistentPath);
-            Environment.SetEnvironmentVariable("MINOLIX_CONNECT_TO", "rc.remotehost.example:80:127.0.0.1:" + Server.Port);
+            try
+            {
+                string strRoot = Path.Combine(Path.GetTempPath(), "minolix-net-" + Guid.NewGuid().ToString("N"));
+                string strConfig = Path.Combine(strRoot, "data", "StreamingAssets", "Config");
+                Directory.CreateDirectory(strConfig);
+                string strShipped = Path.Combine(ProjectLayout.DataPath, "StreamingAssets");
+                File.WriteAllText(Path.Combine(strConfig, "URLConfig.ini"),
+                    File.ReadAllText(Path.Combine(strShipped, "Config", "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
+                CopyFolder(Path.Combine(strShipped, "Database"), Path.Combine(strRoot, "data", "StreamingAssets", "Database"));
+                // The temp folder, as the other tests that set paths use, so a test running beside
+                // these cannot move the user file away between two requests.
+                PersistentPath = Path.GetTempPath();
+                UnityEngine.StandIn.Player.SetPaths(Path.Combine(strRoot, "data"), PersistentPath);
+                Environment.SetEnvironmentVariable("MINOLIX_CONNECT_TO", "rc.remotehost.example:80:127.0.0.1:" + Server.Port);
 
-            Sington<URLconfig>.Instance().InitInfo();
-            Assert.Contains(":" + Server.Port + "/", Sington<URLconfig>.Instance().LoginUrl);
-            EmWebRequest.InitWebRequest();
+                Sington<URLconfig>.Instance().InitInfo();
+                Assert.Contains(":" + Server.Port + "/", Sington<URLconfig>.Instance().LoginUrl);
+                EmWebRequest.InitWebRequest();
 #if NETWORK_JOBS
-            MinoLix.Tool.ThreadHelper.Init();
+                MinoLix.Tool.ThreadHelper.Init();
 #endif
+            }
+            catch
+            {
+                // xunit does not dispose a fixture whose constructor failed.
+                Server.Dispose();
+                throw;
+            }
         }
 
         private static void CopyFolder(string strFrom, string strTo)
