@@ -31,7 +31,7 @@ namespace MinoLix.DataMgr
             // Any exception here is swallowed and the empty default returned.
             try
             {
-                if (data.Inst_Object.ContainsKey(name))
+                if (data.ContainsKey(name))
                 {
                     result = data[name].ToString();
                 }
@@ -49,7 +49,7 @@ namespace MinoLix.DataMgr
 
             try
             {
-                if (data.Inst_Object.ContainsKey(name))
+                if (data.ContainsKey(name))
                 {
                     // Only integer JSON values count; a double such as 3.0 or the string "3" gives
                     // 0.
@@ -70,7 +70,7 @@ namespace MinoLix.DataMgr
 
             try
             {
-                if (data.Inst_Object.ContainsKey(name))
+                if (data.ContainsKey(name))
                 {
                     // Only double JSON values count; an integer such as 3 gives 0, not 3.
                     if (data[name].IsDouble)

@@ -114,7 +114,7 @@ namespace MinoLix.Game
             for (int i = 0; i < jData.Count; i++)
             {
                 var PanoramaImgs = jData[i]["imgs"];
-                var dictionary = (jData.Inst_Object as IDictionary<string, JsonData>);
+                var dictionary = jData.Keys.ToDictionary(k => k, k => jData[k]);
                 var guid = dictionary.Keys.ElementAt(i);
                 var basePath = Path.GetFullPath(GetLocalPanoramaImgPath());
                 var guidPath = Path.GetFullPath(Path.Combine(basePath, guid));

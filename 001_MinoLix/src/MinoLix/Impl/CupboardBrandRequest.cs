@@ -54,8 +54,8 @@ namespace MinoLix.Impl
                 {
                     JsonData jsonObj = tmpData["data"];
                     // data must be a JSON object keyed by brand id. An array or a scalar there
-                    // makes Inst_Object unusable, and the catch turns that into ExceptionBase.
-                    GetBrandDataObjList(jsonObj.Inst_Object, 0,"","");
+                    // has no keys to read, and the catch turns that into ExceptionBase.
+                    GetBrandDataObjList(System.Linq.Enumerable.ToDictionary(jsonObj.Keys, k => k, k => jsonObj[k]), 0,"","");
                     m_model.SetCupboardBrand(CupboardBrandList);
                     // The model is updated before the database. If BrandDataFill throws, the model
                     // already holds the list, but the request reports ExceptionBase.

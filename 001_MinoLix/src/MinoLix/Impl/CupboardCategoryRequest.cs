@@ -52,7 +52,7 @@ namespace MinoLix.Impl
                     JsonData jsonObj = tmpData["data"];
                     // data must be a JSON object keyed by category id. Every category becomes a
                     // leaf, because IsEnd is set to 1.
-                    GetCategoryDataObjList(jsonObj.Inst_Object, 0, "","");
+                    GetCategoryDataObjList(System.Linq.Enumerable.ToDictionary(jsonObj.Keys, k => k, k => jsonObj[k]), 0, "","");
                     m_model.SetGoodsCategory(CategoryList);
                     // The model is filled before the database, so a database failure leaves the
                     // model updated even though the request reports ExceptionBase.

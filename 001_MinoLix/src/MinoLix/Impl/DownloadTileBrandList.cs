@@ -32,8 +32,8 @@ namespace MinoLix.Impl
 
                 // Keys and values are read from the same object and paired by index. An empty
                 // "data" object adds nothing and still counts as success.
-                List<string> lKey = data.Inst_Object.Keys.ToList();
-                List<LitJson.JsonData> lValue = data.Inst_Object.Values.ToList();
+                List<string> lKey = data.Keys.ToList();
+                List<LitJson.JsonData> lValue = data.Keys.Select(k => data[k]).ToList();
 
                 for (int i = 0; i < lKey.Count; i++)
                 {

@@ -33,8 +33,8 @@ namespace MinoLix.Impl
 
                 // Keys and values come from the same object and are paired by index. An empty
                 // "data" object still returns success.
-                List<string> lKey = data.Inst_Object.Keys.ToList();
-                List<JsonData> lValue = data.Inst_Object.Values.ToList();
+                List<string> lKey = data.Keys.ToList();
+                List<JsonData> lValue = data.Keys.Select(k => data[k]).ToList();
 
                 for (int i = 0; i < lKey.Count; i++)
                 {

@@ -31,7 +31,7 @@ namespace MinoLix.Impl
             // With a null group no fields are collected, and only the image is sent.
             if (m_ObjectGroup != null)
             {
-                foreach (KeyValuePair<string, JsonData> pair in m_jsonData.Inst_Object)
+                foreach (KeyValuePair<string, JsonData> pair in System.Linq.Enumerable.ToDictionary(m_jsonData.Keys, k => k, k => m_jsonData[k]))
                 {
                     // Dictionary.Add throws if jsonData already holds an "ext" key when the next
                     // line adds one.

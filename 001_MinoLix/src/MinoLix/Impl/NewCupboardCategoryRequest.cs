@@ -70,7 +70,7 @@ namespace MinoLix.Impl
                     JsonData data = json["data"];
                     // The top level of "data" is read as an object whose values are category
                     // nodes, starting at depth 0.
-                    GetCategoryDataObjList(data.Inst_Object, 0, "", "");
+                    GetCategoryDataObjList(System.Linq.Enumerable.ToDictionary(data.Keys, k => k, k => data[k]), 0, "", "");
                     // The model and the database receive the flattened list only after the whole
                     // tree has been walked.
                     m_model.SetGoodsCategory(CategoryList);
@@ -120,7 +120,7 @@ namespace MinoLix.Impl
                     bool isson = false;
                     // Only the presence of a "child" key matters. The id, pid and title branches
                     // are no-ops, and the loop stops at the first "child".
-                    foreach (string ckey in values.Inst_Object.Keys)
+                    foreach (string ckey in values.Keys)
                     {
                         if (ckey == "id")
                         {
@@ -153,7 +153,7 @@ namespace MinoLix.Impl
                         info.IsEnd = 0;
                         // Children are walked before their parent is added to CategoryList, so
                         // every parent follows its descendants in the list.
-                        GetCategoryDataObjList(values["child"].Inst_Object, index, info.GoodsCategoryId, info.ParentId);
+                        GetCategoryDataObjList(System.Linq.Enumerable.ToDictionary(values["child"].Keys, k => k, k => values["child"][k]), index, info.GoodsCategoryId, info.ParentId);
                     }
                     else
                     {

@@ -702,7 +702,7 @@ namespace MinoLix.Game.Main
 
                     List<MatPartInfo> lstMat = new List<MatPartInfo>();
                     JsonData childJ = json["list"][i];
-                    if (childJ.Inst_Object.ContainsKey("m_lstMatCount"))
+                    if (childJ.ContainsKey("m_lstMatCount"))
                     {
                         int matCount = System.Convert.ToInt32(childJ["m_lstMatCount"].ToString());
                         if (matCount != 0)
