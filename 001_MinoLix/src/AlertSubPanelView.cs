@@ -8,6 +8,8 @@ using MinoLix.Game.HouseManager;
 using MinoLix.WallFace;
 using MinoLix.DatabaseTableObj;
 using MinoLix.MainBar;
+using MinoLix.SelectionInput;
+using MinoLix.TileSpace.Ceiling;
 using MinoLix.Edit3D;
 using MinoLix.RenderView;
 using MinoLix.FloorTile;

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using MinoLix;
 using MinoLix.Game.HouseManager;
+using MinoLix.Game.ObjectManager.Cupboard;
 using MinoLix.HUD;
+using MinoLix.RenderSetting;
 using MinoLix.Tool;
 using UnityEngine;
 

@@ -6,6 +6,7 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.Main;
 using MinoLix.Net;
+using MinoLix.RenderSetting;
 using MinoLix.Game;
 using MinoLix.TileSpace;
 using LitJson;

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using MinoLix.Game;
+using MinoLix.Network.Sock;
 using MinoLix.UIMgr;
+using MinoLix.UI;
 using UnityEngine;
 namespace MinoLix.HUD
 {

@@ -1,3 +1,4 @@
+using MinoLix.TimerMgr;
 using UnityEngine;
 
 namespace MinoLix.UIMgr

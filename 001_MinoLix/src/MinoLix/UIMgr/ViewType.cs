@@ -2,6 +2,7 @@ using MinoLix.Impl;
 using MinoLix.UIMgr;
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.Res;
 using MinoLix.Tool;
 
 namespace MinoLix.UIMgr

@@ -1,3 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Web;
+using LitJson;
+using BooleanRT;
+using MinoLix.Game;
+using MinoLix.Game.HouseManager;
+using MinoLix.Sqlite;
+using MinoLix.PelvaRo;
+using MinoLix.Impl;
+using MinoLix.OM;
+using MinoLix.Tool;
+using MinoLix.MessageBox;
+using MinoLix.Utility;
+using MinoLix.DatabaseTableObj;
 namespace MinoLix.UploadMgr
 {
     public enum UploadState

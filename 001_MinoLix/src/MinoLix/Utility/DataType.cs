@@ -4,6 +4,7 @@ using MinoLix.Tool;
 using Object = UnityEngine.Object;
 using Image = UnityEngine.UI.Image;
 using MinoLix.Impl;
+using MinoLix.Res;
 using BooleanRT;
 using MinoLix.UIMgr;
 namespace MinoLix.Utility

@@ -4,6 +4,7 @@ using Object = UnityEngine.Object;
 using Image = UnityEngine.UI.Image;
 using MinoLix.Tool;
 using MinoLix.Impl;
+using MinoLix.Res;
 using BooleanRT;
 using MinoLix.UIMgr;
 using MinoLix.Utility;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.Game.HouseDetails;
 using MinoLix.Game.Event;
 using MinoLix.Game;
 using MinoLix.DatabaseTableObj;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.Game.HouseDetails;
 using System.Collections.Generic;
 using MinoLix.Game.Event;
 using MinoLix.Game;
