@@ -197,3 +197,20 @@ intptr_t CallWindowProcW(WNDPROC proc, void *hwnd, uint32_t msg, intptr_t wParam
 {
     return proc != NULL ? proc(hwnd, msg, wParam, lParam) : 0;
 }
+
+/* shell32's ShellExecuteW, served here too (App.config maps shell32.dll to this library): there is
+ * no desktop shell to hand the file to, so the request is printed and reported as done. Returns
+ * 33 (above 32 is success), or 2 (file not found) for an empty file name. */
+intptr_t ShellExecuteW(void *hwnd, const uint16_t *operation, const uint16_t *file,
+                       const uint16_t *parameters, const uint16_t *directory, int showCmd)
+{
+    char utf8Operation[64], utf8File[2048];
+    (void)hwnd; (void)parameters; (void)directory; (void)showCmd;
+    if (file == NULL || *file == 0)
+        return 2;
+    utf16_to_utf8(operation, utf8Operation, sizeof(utf8Operation));
+    utf16_to_utf8(file, utf8File, sizeof(utf8File));
+    printf("[shell32] %s %s\n", operation != NULL ? utf8Operation : "open", utf8File);
+    fflush(stdout);
+    return 33;
+}
