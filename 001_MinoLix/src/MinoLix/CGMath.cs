@@ -36,7 +36,7 @@ namespace MinoLix
             return v.sqrMagnitude <= fTolerance * fTolerance;
         }
 
-        public static bool IsZeroVector2(Vector2 v, float fTolerance = EPSILON)
+        public static bool IsZeroVector2(this Vector2 v, float fTolerance = EPSILON)
         {
             return v.sqrMagnitude <= fTolerance * fTolerance;
         }
@@ -57,7 +57,7 @@ namespace MinoLix
         /// <summary>
         /// Plan point to world point at height y: (x, y) gives (x, y, planY).
         /// </summary>
-        public static Vector3 Vector2ToVector3(Vector2 v, float y = 0f)
+        public static Vector3 Vector2ToVector3(this Vector2 v, float y = 0f)
         {
             return new Vector3(v.x, y, v.y);
         }
