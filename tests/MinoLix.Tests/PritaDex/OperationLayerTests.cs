@@ -33,8 +33,8 @@ namespace MinoLix.Tests
                 Assert.Equal(2, rings.Length);
                 foreach (CppRing ring in rings)
                 {
-                    var contour = ring.GetPolygon().Contour[0].Vertex;
-                    Assert.Equal(4, contour.Length);
+                    var contour = ring.GetPolygon().Contour[0].arrVertex;
+                    Assert.Equal(4, contour.Count);
                     Assert.Equal(6.0, Enumerable.Range(0, 4).Sum(i =>
                         contour[i].X * contour[(i + 1) % 4].Y - contour[(i + 1) % 4].X * contour[i].Y) / 2, 3);
                 }

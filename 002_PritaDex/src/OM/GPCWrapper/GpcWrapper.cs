@@ -58,7 +58,7 @@ namespace PritaDex.OM.GPCWrapper
                 PathD path = new PathD(list.NofVertices);
                 for (int j = 0; j < list.NofVertices; ++j)
                 {
-                    path.Add(new PointD(list.Vertex[j].X, list.Vertex[j].Y));
+                    path.Add(new PointD(list.arrVertex[j].X, list.arrVertex[j].Y));
                 }
                 paths.Add(path);
             }

@@ -64,7 +64,7 @@ namespace PritaDex.OM.GPCWrapper
         /// The points of the nIndex-th outline, skipping holes; an index past the last gives an
         /// empty array.
         /// </summary>
-        public Vector2[] GetContourNotHole(int nIndex)
+        public Vector2[] GetContourNotHole(int nIndex = 0)
         {
             return GetContourOfKind(nIndex, false);
         }
@@ -85,7 +85,7 @@ namespace PritaDex.OM.GPCWrapper
             Polygon copy = new Polygon();
             for (int i = 0; i < NofContours; ++i)
             {
-                copy.AddContour(new VertexList((Vertex[])Contour[i].Vertex.Clone()) { NofVertices = Contour[i].NofVertices },
+                copy.AddContour(new VertexList(Contour[i].arrVertex.ToArray()),
                     ContourIsHole[i]);
             }
             return copy;
@@ -112,7 +112,7 @@ namespace PritaDex.OM.GPCWrapper
             {
                 for (int j = 0; j < Contour[i].NofVertices; ++j)
                 {
-                    levels.Add(Contour[i].Vertex[j].Y);
+                    levels.Add(Contour[i].arrVertex[j].Y);
                 }
             }
             levels.Sort();
@@ -129,7 +129,7 @@ namespace PritaDex.OM.GPCWrapper
                 List<double[]> crossings = new List<double[]>();
                 for (int i = 0; i < NofContours; ++i)
                 {
-                    Vertex[] v = Contour[i].Vertex;
+                    List<Vertex> v = Contour[i].arrVertex;
                     int n = Contour[i].NofVertices;
                     for (int j = 0; j < n; ++j)
                     {

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace PritaDex.OM.GPCWrapper
 {
@@ -14,6 +15,14 @@ namespace PritaDex.OM.GPCWrapper
         {
             X = x;
             Y = y;
+        }
+
+        /// <summary>
+        /// The point in single precision.
+        /// </summary>
+        public Vector2 ToVector2()
+        {
+            return new Vector2((float)X, (float)Y);
         }
 
         public override string ToString()

@@ -1,28 +1,35 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace PritaDex.OM.GPCWrapper
 {
     /// <summary>
-    /// One contour of a polygon, or one strip of a Tristrip: NofVertices points in order.
+    /// One contour of a polygon, or one strip of a Tristrip: the points of arrVertex in order.
     /// </summary>
     public class VertexList
     {
-        public int NofVertices;
-        public Vertex[] Vertex;
+        public List<Vertex> arrVertex;
+
+        /// <summary>
+        /// The number of points, arrVertex.Count.
+        /// </summary>
+        public int NofVertices
+        {
+            get { return arrVertex.Count; }
+        }
 
         public VertexList()
         {
-            Vertex = new Vertex[0];
+            arrVertex = new List<Vertex>();
         }
 
         /// <summary>
-        /// Takes the points as given (the array is used, not copied).
+        /// Copies the points; null gives an empty list.
         /// </summary>
         public VertexList(Vertex[] vertices)
         {
-            Vertex = vertices ?? new Vertex[0];
-            NofVertices = Vertex.Length;
+            arrVertex = vertices != null ? new List<Vertex>(vertices) : new List<Vertex>();
         }
 
         /// <summary>
@@ -30,26 +37,63 @@ namespace PritaDex.OM.GPCWrapper
         /// </summary>
         public VertexList(Vector2[] points)
         {
-            int nCount = points != null ? points.Length : 0;
-            Vertex = new Vertex[nCount];
-            for (int i = 0; i < nCount; ++i)
+            arrVertex = new List<Vertex>();
+            if (points != null)
             {
-                Vertex[i] = new Vertex(points[i].x, points[i].y);
+                foreach (Vector2 point in points)
+                {
+                    arrVertex.Add(new Vertex(point.x, point.y));
+                }
             }
-            NofVertices = nCount;
         }
 
         /// <summary>
-        /// The first NofVertices points as a new array.
+        /// The points as a new array.
         /// </summary>
         public Vector2[] ToPoints()
         {
-            Vector2[] points = new Vector2[NofVertices];
-            for (int i = 0; i < NofVertices; ++i)
+            Vector2[] points = new Vector2[arrVertex.Count];
+            for (int i = 0; i < points.Length; ++i)
             {
-                points[i] = new Vector2((float)Vertex[i].X, (float)Vertex[i].Y);
+                points[i] = arrVertex[i].ToVector2();
             }
             return points;
+        }
+
+        /// <summary>
+        /// Turns the contour round: the last point comes first.
+        /// </summary>
+        public void Reverse()
+        {
+            arrVertex.Reverse();
+        }
+
+        /// <summary>
+        /// Drops each point that lies within fTolerance of the point kept before it, and the last
+        /// point when it lies within fTolerance of the first (the contour is closed).
+        /// </summary>
+        public void Merge(float fTolerance)
+        {
+            List<Vertex> merged = new List<Vertex>();
+            foreach (Vertex v in arrVertex)
+            {
+                if (merged.Count == 0 || !IsNear(merged[merged.Count - 1], v, fTolerance))
+                {
+                    merged.Add(v);
+                }
+            }
+            if (merged.Count > 1 && IsNear(merged[merged.Count - 1], merged[0], fTolerance))
+            {
+                merged.RemoveAt(merged.Count - 1);
+            }
+            arrVertex = merged;
+        }
+
+        private static bool IsNear(Vertex a, Vertex b, float fTolerance)
+        {
+            double dx = a.X - b.X;
+            double dy = a.Y - b.Y;
+            return dx * dx + dy * dy <= (double)fTolerance * fTolerance;
         }
     }
 }
