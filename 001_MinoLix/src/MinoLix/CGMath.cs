@@ -595,7 +595,7 @@ namespace MinoLix
         /// <summary>
         /// Every point of inner lies strictly inside outer (scanline test).
         /// </summary>
-        public static bool IsPolygonInPolygonByScanline(IList<Vector2> inner, IList<Vector2> outer)
+        public static bool IsPolygonInPolygonByScanline(this IList<Vector2> inner, IList<Vector2> outer)
         {
             for (int i = 0; i < inner.Count; i++)
             {

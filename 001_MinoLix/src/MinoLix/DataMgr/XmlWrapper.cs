@@ -108,6 +108,22 @@ namespace MinoLix.DataMgr
             return true;
         }
 
+        /// <summary>
+        /// Reads the text of node itself (as CreateVector2Node writes it); false, with zero, when
+        /// the node is null or its text is not two numbers.
+        /// </summary>
+        public static bool GetVector2(XmlNode node, out Vector2 v)
+        {
+            v = Vector2.zero;
+            float[] arr;
+            if (null == node || !Split(node.InnerText, 2, out arr))
+            {
+                return false;
+            }
+            v = new Vector2(arr[0], arr[1]);
+            return true;
+        }
+
         public static bool GetVector3(XmlNode parent, string name, out Vector3 v)
         {
             v = Vector3.zero;
@@ -156,8 +172,12 @@ namespace MinoLix.DataMgr
 
         private static bool Split(XmlNode parent, string name, int nCount, out float[] arr)
         {
+            return Split(GetNodeValue(parent, name), nCount, out arr);
+        }
+
+        private static bool Split(string str, int nCount, out float[] arr)
+        {
             arr = new float[nCount];
-            string str = GetNodeValue(parent, name);
             if (null == str)
             {
                 return false;

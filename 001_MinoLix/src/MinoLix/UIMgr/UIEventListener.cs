@@ -77,9 +77,10 @@ namespace MinoLix.UIMgr
         }
 
         /// <summary>
-        /// Calls cb with the text when the InputField on go ends editing.
+        /// Calls cb with the text when the InputField on go ends editing; without cb, clears the
+        /// handler set before.
         /// </summary>
-        public static void AddInputOnEndEdit(GameObject go, InputOnEndEdit cb)
+        public static void AddInputOnEndEdit(GameObject go, InputOnEndEdit cb = null)
         {
             UIEventListener listener = Get(go);
             listener.m_cbEndEdit = cb;

@@ -498,9 +498,9 @@ namespace MinoLix.Game.Main
                 obj.transform.localEulerAngles = targetMeshTransform.localEulerAngles;
                 MeshRenderer re = obj.AddComponent<MeshRenderer>();
                 // 生成布尔对象 
-                BooleanRT boolean = obj.AddComponent<BooleanRT>();
+                BooleanRT.BooleanRT boolean = obj.AddComponent<BooleanRT.BooleanRT>();
                 boolean.overwrite = true;
-                boolean.type = BooleanType.Difference;
+                boolean.type = BooleanRT.BooleanType.Difference;
                 boolean.obj1 = targetMeshTransform;
                 boolean.obj2 = holeCupboardTransform;
                 boolean.ExecuteOnClick();
