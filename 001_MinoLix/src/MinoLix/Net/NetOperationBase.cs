@@ -107,13 +107,13 @@ namespace MinoLix.Net
         }
 
         /// <summary>
-        /// True when the job is still running longer than its connect plus read timeouts.
+        /// True when the job is still running nMilliseconds after it started.
         /// </summary>
-        public bool IsTimeout()
+        public bool IsTimeout(int nMilliseconds)
         {
             lock (this)
             {
-                return !m_bFinished && (DateTime.Now - m_StartTime).TotalMilliseconds > m_nTimeout + m_nReadTimeout;
+                return !m_bFinished && (DateTime.Now - m_StartTime).TotalMilliseconds > nMilliseconds;
             }
         }
 
