@@ -648,7 +648,7 @@ namespace MinoLix.WallFace
         }
 
 
-        public bool CreateCustomModel(WallFaceWaistLine waistLine,TileStyleInfo info, bool bAutoAdjustYScale)
+        public bool CreateCustomModel(WallFaceWaistLine waistLine,TileStyleInfo info, bool bAutoAdjustYScale = false)
         {
             bool bRs = true;
             List<WallFaceArea> areas = waistLine.GetWaistLineAreas();
