@@ -7,13 +7,13 @@ using MinoLix.WallFace;
 /// </summary>
 public class CustomMesh : MonoBehaviour
 {
-    public LogicObject Owner { get; set; }
+    public MinoLix.LogicObject Owner { get; set; }
     //--------------------------------------------------
     public Vector3 GetNormal()
     {
         // Only areas and wall faces have a defined normal, the object's up axis; any other owner
         // gives the zero vector.
-        if (this.Owner is HouseManager.Area ||
+        if (this.Owner is MinoLix.Game.HouseManager.Area ||
             this.Owner is WallFaceArea)
         {
             return this.transform.up.normalized;

@@ -14,7 +14,7 @@ namespace MinoLix
         using ShadowCommand = MinoLix.Main.ShadowCommand;
         using ShadowType = MinoLix.Main.ShadowType;
         using House = MinoLix.Game.HouseManager.House;
-        using Object3D = MinoLix.Game.HouseManager.Object3D;
+        using Object3D = MinoLix.Game.Object3D;
         using LightsEditView = MinoLix.LightsEdit.LightsEditView;
         using Draw2DModel = MinoLix.Draw2D.Draw2DModel;
         using Draw2DView = MinoLix.Draw2D.Draw2DView;

@@ -18,7 +18,7 @@ namespace MinoLix
         using HouseInfo = MinoLix.Game.HouseManager.HouseInfo;
         using UIHelper = MinoLix.Tool.UIHelper;
         using WaitingViewMgr = MinoLix.Tool.WaitingViewMgr;
-        using Object3D = MinoLix.Game.HouseManager.Object3D;
+        using Object3D = MinoLix.Game.Object3D;
         using UIController = MinoLix.UIMgr.UIController;
 		using Edit3DView = MinoLix.Edit3D.Edit3DView;
         using CupboardEditView = MinoLix.CupboardTool.CupboardEditView;

@@ -690,7 +690,7 @@ namespace MinoLix.LightsEdit
                 //群组处理
                 if (Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.IsAssociated(m_SelectedLight, out groupName))
                 {
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<HSAction.LightAttributeSetAction>(Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.AssociatedLights[groupName]);
+                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<MinoLix.PelvaRo.LightAttributeSetAction>(Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.AssociatedLights[groupName]);
                     return;
                 }
                 else  //单一属性调整

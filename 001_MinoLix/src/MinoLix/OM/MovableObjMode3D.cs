@@ -21,7 +21,7 @@ namespace MinoLix.OM
         /// Stays null when the object has no root; every input and render path then skips moving
         /// and drawing.
         /// </summary>
-        private Game.MonoActor m_MoveInst;
+        private MonoActor m_MoveInst;
         private Vector3 m_InitHit = Vector3.zero;
         private Ray m_InitRay;
         private static GameObject s_fText3D;
@@ -78,7 +78,7 @@ namespace MinoLix.OM
         {
             if (null != m_MoveInst)
             {
-                HSAction.ActionManager.Get(HSAction.ActionType.AMT_3D).Begin<HSAction.Obj3DDragAction>(m_obj3D);
+                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).Begin<MinoLix.PelvaRo.Obj3DDragAction>(m_obj3D);
                 m_MoveInst.StartMove(m_InitRay, m_InitHit);
             }
         }
@@ -114,7 +114,7 @@ namespace MinoLix.OM
         IEnumerator DoneMove()
         {
             yield return 0;
-            HSAction.ActionManager.Get(HSAction.ActionType.AMT_3D).End(m_ActionEndCallBack);
+            MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End(m_ActionEndCallBack);
         }
         public override bool OnLButtonUp(Vector3 pos)
         {

@@ -10,8 +10,8 @@ namespace MinoLix.PelvaRo
     /// </summary>
     public class Obj3DWinDoorReplaceAction : ActionBase
     {
-        protected Dictionary<int, MinoLix.Game.Object3DMaterialInfo> m_OldDictChangeMaterialInfo =
-            new Dictionary<int, MinoLix.Game.Object3DMaterialInfo>();
+        protected Dictionary<int, Object3DMaterialInfo> m_OldDictChangeMaterialInfo =
+            new Dictionary<int, Object3DMaterialInfo>();
 
         protected MinoLix.Game.WinDoor.WinDoorBase m_Instance;
         protected MinoLix.Game.WinDoor.Drag2DInfo m_OldDragInfo;
@@ -107,7 +107,7 @@ namespace MinoLix.PelvaRo
                 // A new dictionary is handed over so changes made after Undo do not alter the
                 // saved overrides.
                 m_Instance.SetDictChangeMaterialInfos(
-                    new Dictionary<int, MinoLix.Game.Object3DMaterialInfo>(m_OldDictChangeMaterialInfo));
+                    new Dictionary<int, Object3DMaterialInfo>(m_OldDictChangeMaterialInfo));
 
                 if (Sington<MinoLix.Game.SpawnManager>.Instance().ReplaceModel(m_Instance, assetPath, size, oldDragInfo))
                 {

@@ -2,7 +2,7 @@ using MinoLix.Edit3D;
 using MinoLix.PelvaRo;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using Furniture = MinoLix.Edit3D.Furniture;
+using Furniture = MinoLix.Game.Furniture;
 namespace MinoLix.Game.RightMenu
 {
     /// <summary>
@@ -21,7 +21,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnMove(RightMenuParamter data)
         {
-            MinoLix.Edit3D.Furniture objectData = data.userData as MinoLix.Edit3D.Furniture;
+            MinoLix.Game.Furniture objectData = data.userData as MinoLix.Game.Furniture;
             if (objectData != null)
             {
                 // The assist axis is hidden first so it does not show alongside the move gizmo.
@@ -32,7 +32,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnScale(RightMenuParamter data)
         {
-            MinoLix.Edit3D.Furniture objectData = data.userData as MinoLix.Edit3D.Furniture;
+            MinoLix.Game.Furniture objectData = data.userData as MinoLix.Game.Furniture;
             if (objectData != null)
             {
                 Sington<MoveObjAxisManager>.Instance().HideAssisAxis();
@@ -61,7 +61,7 @@ namespace MinoLix.Game.RightMenu
         /// </summary>
         private void OnDelete(RightMenuParamter data)
         {
-            MinoLix.Edit3D.Furniture objectData = data.userData as MinoLix.Edit3D.Furniture;
+            MinoLix.Game.Furniture objectData = data.userData as MinoLix.Game.Furniture;
 
             if (objectData != null)
             {

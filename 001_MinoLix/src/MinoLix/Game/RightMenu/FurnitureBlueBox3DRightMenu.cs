@@ -1,6 +1,6 @@
 using MinoLix.Edit3D;
 using MinoLix.PelvaRo;
-using Object3D = MinoLix.Edit3D.Object3D;
+using Object3D = MinoLix.Game.Object3D;
 namespace MinoLix.Game.RightMenu
 {
     /// <summary>

@@ -301,7 +301,7 @@ namespace MinoLix.Game.RightMenu
         /// </summary>
         private void OnDelete(RightMenuParamter data)
         {
-            var delList = new System.Collections.Generic.List<MinoLix.Edit3D.Object3D>();
+            var delList = new System.Collections.Generic.List<MinoLix.Game.Object3D>();
             var light = data.userData as Game.HouseManager.EmLight;
 
             if (Sington<SelectionManager>.Instance().HasMultiSelected)

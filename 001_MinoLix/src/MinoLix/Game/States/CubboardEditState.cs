@@ -2,7 +2,7 @@ using UnityEngine;
 using PritaDex;
 using MinoLix.Tool;
 using MinoLix.CupboardTool;
-using HSAction;
+using MinoLix.PelvaRo;
 using MinoLix.StatMgr;
 using MinoLix.UIMgr;
 using MinoLix.CameraMgr;

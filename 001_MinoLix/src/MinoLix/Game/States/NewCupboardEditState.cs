@@ -2,13 +2,13 @@ using UnityEngine;
 
 namespace MinoLix.Game.States
 {
-    using ActionManager = HSAction.ActionManager;
-    using ActionType = HSAction.ActionType;
+    using ActionManager = MinoLix.PelvaRo.ActionManager;
+    using ActionType = MinoLix.PelvaRo.ActionType;
     using BaseState = StatMgr.BaseState;
     using CameraManager = MinoLix.CameraMgr.CameraManager;
     using CameraState = MinoLix.CameraMgr.CameraState;
     using CupboardItem = Game.HouseManager.CupboardItem;
-    using Object3D = Game.HouseManager.Object3D;
+    using Object3D = Game.Object3D;
     using House = MinoLix.Game.HouseManager.House;
     using UIHelper = Tool.UIHelper;
     using UIController = UIMgr.UIController;

@@ -1,0 +1,185 @@
+using System.Collections.Generic;
+using System.Xml;
+using UnityEngine;
+using MinoLix.DataMgr;
+
+namespace MinoLix.Game
+{
+    /// <summary>
+    /// Several placed objects packed into one: the members are attached to the group (its
+    /// Children) and move, turn and get deleted with it. The group has no model of its own; its
+    /// root sits at the pivot CaculateSpawnInfo derives from the members.
+    /// </summary>
+    [Selection(SelectMask.ObjGroup)]
+    public class ObjectGroup : MovableObject
+    {
+        public int ChildrenCount
+        {
+            get { return Children.Count; }
+        }
+
+        /// <summary>
+        /// Makes the root, takes the members handed in as spawn user data (List of Object3D) and
+        /// reports the group ready, as a loaded model would.
+        /// </summary>
+        public override void OnInstantiated()
+        {
+            base.OnInstantiated();
+            List<Object3D> members = m_SpawnInfo.GetUserData() as List<Object3D>;
+            if (members != null)
+            {
+                UpdateMembers(members);
+            }
+            OnMeshInited(null);
+        }
+
+        /// <summary>
+        /// Makes the listed objects the members: each one leaves the group it was in and is
+        /// attached to this one. Members not in the list stay.
+        /// </summary>
+        public void UpdateMembers(List<Object3D> members)
+        {
+            if (members == null)
+                return;
+            foreach (Object3D obj in members)
+            {
+                if (obj == null || obj == this)
+                    continue;
+                obj.TryAttach(this);
+            }
+        }
+
+        /// <summary>
+        /// Frees every member; they stay in the scene where they are.
+        /// </summary>
+        public void Unpack()
+        {
+            DetachAll();
+        }
+
+        /// <summary>
+        /// Members are deleted with the group only through the group: they stay attached, so
+        /// Recover brings the whole group back.
+        /// </summary>
+        public override void DeleteMe()
+        {
+            base.DeleteMe();
+            foreach (Object3D child in Children.ToArray())
+            {
+                child.SelectMe(false);
+            }
+        }
+
+        /// <summary>
+        /// Point the 2D/top views draw the group's handle at: the centre of the members' box.
+        /// </summary>
+        public Vector3 GetHandle3DPos()
+        {
+            if (Children.Count == 0)
+                return GetPosition();
+            Bounds bounds = Children[0].GetBounds();
+            for (int i = 1; i < Children.Count; i++)
+            {
+                bounds.Encapsulate(Children[i].GetBounds());
+            }
+            return bounds.center;
+        }
+
+        /// <summary>
+        /// Size, pivot, rotation, place type and owner a group of objs gets: the box around all
+        /// of them, its pivot on the bottom centre for floor objects, top centre for ceiling
+        /// ones, the back for wall ones (turned as the first object); the place type and owner of
+        /// the main object (nMainIndex, clamped; the first by default). Fewer than two objects
+        /// give the defaults (zero size, origin, identity, Floor, no owner).
+        /// </summary>
+        public static void CaculateSpawnInfo(List<Object3D> objs,
+            out Vector3 vSize, out Vector3 vPosition, out Quaternion rotation, out PlaceType eType, out LogicObject owner,
+            int nMainIndex = -1)
+        {
+            vSize = Vector3.zero;
+            vPosition = Vector3.zero;
+            rotation = Quaternion.identity;
+            eType = PlaceType.Floor;
+            owner = null;
+            if (objs == null || objs.Count < 2)
+                return;
+
+            nMainIndex = Mathf.Clamp(nMainIndex, 0, objs.Count - 1);
+            Object3D main = objs[nMainIndex];
+            eType = main.GetSpawnInfo().GetPlaceType();
+            owner = main.GetOwner<LogicObject>();
+
+            Bounds bounds = objs[0].GetBounds();
+            for (int n = 1; n < objs.Count; ++n)
+            {
+                bounds.Encapsulate(objs[n].GetBounds());
+            }
+            vSize = bounds.size;
+            vPosition = bounds.center;
+            if (IsFloorPivot(eType))
+            {
+                vPosition = bounds.center + Vector3.down * (bounds.size.y * 0.5f);
+            }
+            else if (IsCeilingPivot(eType))
+            {
+                vPosition = bounds.center + Vector3.up * (bounds.size.y * 0.5f);
+            }
+            else if (IsWallPivot(eType))
+            {
+                rotation = Quaternion.AngleAxis(main.GetRotation().eulerAngles.y, Vector3.up);
+                vPosition = bounds.center + rotation * (Vector3.back * (vSize.z * 0.5f));
+            }
+        }
+
+        /// <summary>
+        /// A new group at the same place holding copies of src's members (each copied through the
+        /// SpawnManager with the same model, transform and user data). Null for a null src.
+        /// </summary>
+        public static ObjectGroup CopyObjectGroup(ObjectGroup src)
+        {
+            if (src == null)
+                return null;
+            List<Object3D> copies = new List<Object3D>();
+            foreach (Object3D child in src.Children)
+            {
+                Object3D copy = CopyObject(child);
+                if (copy != null)
+                    copies.Add(copy);
+            }
+            SpawnInfo info = src.GetSpawnInfo();
+            return Sington<SpawnManager>.Instance().Spawn<ObjectGroup>(src.GetOwner<LogicObject>(), "", info.GetSize(),
+                src.GetPosition(), src.GetRotation(), Vector3.one, copies, info.GetPlaceType());
+        }
+
+        static Object3D CopyObject(Object3D src)
+        {
+            SpawnInfo info = src.GetSpawnInfo();
+            var spawn = typeof(Object3D).GetMethod("Spawn").MakeGenericMethod(src.GetType());
+            Object3D copy = spawn.Invoke(null, new object[] { src.GetOwner<LogicObject>(), info.GetAssetPath(), info.GetSize(),
+                src.GetPosition(), src.GetRotation(), src.GetScale(), info.GetUserData(), info.GetPlaceType() }) as Object3D;
+            if (copy != null)
+            {
+                copy.SetDictChangeMaterialInfos(src.GetDictChangeMaterialInfosCopy());
+            }
+            return copy;
+        }
+
+        /// <summary>
+        /// Writes the group's transform, then each member's own node ("Member", with its type).
+        /// </summary>
+        public override void SerializeOut(XmlDocument doc, XmlNode parent)
+        {
+            XmlWrapper.CreateAttribute(doc, parent, "type", GetType().Name);
+            XmlWrapper.CreateAttribute(doc, parent, "name", m_strName);
+            XmlWrapper.CreateNode(doc, parent, "PlaceType", ((int)m_SpawnInfo.GetPlaceType()).ToString());
+            XmlWrapper.CreateVector3Node(doc, parent, "Location", GetPosition());
+            XmlWrapper.CreateRotationNode(doc, parent, "Rotation", GetRotation());
+            XmlWrapper.CreateVector3Node(doc, parent, "Size", m_SpawnInfo.GetSize());
+            foreach (Object3D child in Children)
+            {
+                XmlNode node = XmlWrapper.CreateSubNode(doc, parent, "Member");
+                child.SerializeOut(doc, node);
+            }
+        }
+    }
+}
