@@ -192,6 +192,14 @@ namespace PritaDex.Utility
         }
 
         /// <summary>
+        /// Appends item to list; duplicates are allowed.
+        /// </summary>
+        public static void ListAdd<T>(this List<T> list, T item)
+        {
+            list.Add(item);
+        }
+
+        /// <summary>
         /// Inserts item at nIndex, or appends it when nIndex is negative or past the end; a null
         /// list is created first. Duplicates are allowed.
         /// </summary>

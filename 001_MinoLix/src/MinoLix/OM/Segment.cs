@@ -33,7 +33,7 @@ namespace MinoLix.OM
         public const float DEFAULT_EXTENT = 0.12f;
         private bool m_bDirty = true;
 
-        private SegmentStructType m_StructType = SegmentStructType.Straight;
+        private SegmentStructType m_StructType = SegmentStructType.Normal;
         private OperationVertex m_CircleCurverCtrlPoint = null;
         private OperationVertex m_CircleCenterPoint = null;
         private Segment m_CurverStartSegment = null;
@@ -446,7 +446,7 @@ namespace MinoLix.OM
             // 64 samples. The cut points sit 32 samples in from each end, the arc midpoint, when
             // the arc bulges against m_Normal, or 10 in otherwise, which sets isInside. This needs
             // at least 33 sampled points.
-            uint uSegmentNum = 64;
+            int uSegmentNum = 64;
             int iCutPointIndex = 32;
             int iCutPointIndex2 = 10;
             List<Vector2> arr = new List<Vector2>();

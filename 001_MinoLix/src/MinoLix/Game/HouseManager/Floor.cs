@@ -1,0 +1,6 @@
+namespace MinoLix.Game.HouseManager
+{
+    public class Floor
+    {
+    }
+}

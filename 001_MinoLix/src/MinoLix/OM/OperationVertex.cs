@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MinoLix.OM
+{
+    /// <summary>
+    /// A point of the plan's wall graph. It holds its position and the vertices it is linked to
+    /// by segments, kept sorted by the angle of the direction towards each of them, so the links
+    /// run counter-clockwise around the point and link i and link i+1 bound one corner.
+    /// Equality is by reference: two vertices at the same spot are still two vertices.
+    /// </summary>
+    public class OperationVertex
+    {
+        private Guid m_Guid = Guid.NewGuid();
+        private Vector2 m_vPos;
+        private List<OperationVertex> m_arrLinked = new List<OperationVertex>();
+        private bool m_bCtrlVertex = false;
+
+        /// <summary>
+        /// A vertex at vPos with no links. bCtrlVertex marks a handle that is not a corner of the
+        /// wall graph (drag handles, curve control points); it is only kept.
+        /// </summary>
+        public OperationVertex(Vector2 vPos, bool bCtrlVertex = false)
+        {
+            m_vPos = vPos;
+            m_bCtrlVertex = bCtrlVertex;
+        }
+
+        /// <summary>
+        /// A vertex at vPos that keeps the given identity, for deep copies of a layer.
+        /// </summary>
+        internal OperationVertex(Vector2 vPos, Guid guid)
+        {
+            m_vPos = vPos;
+            m_Guid = guid;
+        }
+
+        public Guid GetGuid()
+        {
+            return m_Guid;
+        }
+
+        public bool IsCtrlVertex()
+        {
+            return m_bCtrlVertex;
+        }
+
+        public Vector2 GetVector()
+        {
+            return m_vPos;
+        }
+
+        /// <summary>
+        /// Moves the vertex. The order of its links is not resorted here; Sort does that.
+        /// </summary>
+        public void SetVector(Vector2 vPos)
+        {
+            m_vPos = vPos;
+        }
+
+        /// <summary>
+        /// The vector from b to a.
+        /// </summary>
+        public static Vector2 operator -(OperationVertex a, OperationVertex b)
+        {
+            return a.m_vPos - b.m_vPos;
+        }
+
+        public int GetLinkedCount()
+        {
+            return m_arrLinked.Count;
+        }
+
+        /// <summary>
+        /// A copy of the links in their angular order, so callers may change it freely.
+        /// </summary>
+        public List<OperationVertex> GetLinkedVertices()
+        {
+            return new List<OperationVertex>(m_arrLinked);
+        }
+
+        /// <summary>
+        /// Position of vertex among the links, or -1 when it is not linked.
+        /// </summary>
+        public int GetLinkedIndex(OperationVertex vertex)
+        {
+            return m_arrLinked.IndexOf(vertex);
+        }
+
+        public bool IsLinked(OperationVertex vertex)
+        {
+            return m_arrLinked.Contains(vertex);
+        }
+
+        /// <summary>
+        /// The link before nIndex in angular order, wrapping from the first to the last; null
+        /// when there are no links.
+        /// </summary>
+        public OperationVertex GetPreLinked(int nIndex)
+        {
+            int nCount = m_arrLinked.Count;
+            if (nCount < 1)
+            {
+                return null;
+            }
+            return m_arrLinked[((nIndex - 1) % nCount + nCount) % nCount];
+        }
+
+        /// <summary>
+        /// The link after nIndex in angular order, wrapping from the last to the first; null
+        /// when there are no links.
+        /// </summary>
+        public OperationVertex GetNextLinked(int nIndex)
+        {
+            int nCount = m_arrLinked.Count;
+            if (nCount < 1)
+            {
+                return null;
+            }
+            return m_arrLinked[((nIndex + 1) % nCount + nCount) % nCount];
+        }
+
+        /// <summary>
+        /// Links vertex (once; a second push keeps the one link), resorts the links and returns
+        /// the index it got.
+        /// </summary>
+        public int PushLinked(OperationVertex vertex)
+        {
+            if (!m_arrLinked.Contains(vertex))
+            {
+                m_arrLinked.Add(vertex);
+            }
+            Sort();
+            return m_arrLinked.IndexOf(vertex);
+        }
+
+        /// <summary>
+        /// Unlinks vertex and returns the index it had, or -1 when it was not linked.
+        /// </summary>
+        public int PopLinked(OperationVertex vertex)
+        {
+            int nIndex = m_arrLinked.IndexOf(vertex);
+            if (nIndex > -1)
+            {
+                m_arrLinked.RemoveAt(nIndex);
+            }
+            return nIndex;
+        }
+
+        /// <summary>
+        /// Orders the links by the angle of (link - this), from -180 to 180 degrees, i.e.
+        /// counter-clockwise starting from the negative x axis. The sort is stable, so links in the
+        /// same direction keep their order.
+        /// </summary>
+        public void Sort()
+        {
+            List<KeyValuePair<float, OperationVertex>> arrSorted = new List<KeyValuePair<float, OperationVertex>>();
+            for (int i = 0; i < m_arrLinked.Count; i++)
+            {
+                Vector2 vDir = m_arrLinked[i].m_vPos - m_vPos;
+                arrSorted.Add(new KeyValuePair<float, OperationVertex>(Mathf.Atan2(vDir.y, vDir.x), m_arrLinked[i]));
+            }
+            m_arrLinked.Clear();
+            foreach (var item in System.Linq.Enumerable.OrderBy(arrSorted, item => item.Key))
+            {
+                m_arrLinked.Add(item.Value);
+            }
+        }
+
+        public override string ToString()
+        {
+            return string.Format("vertex({0}, {1})", m_vPos.x, m_vPos.y);
+        }
+    }
+}
