@@ -23,7 +23,7 @@ namespace MinoLix
         /// <summary>
         /// True when |f| is at most fTolerance.
         /// </summary>
-        public static bool IsZeroFloat(float f, float fTolerance = EPSILON)
+        public static bool IsZeroFloat(this float f, float fTolerance = EPSILON)
         {
             return Mathf.Abs(f) <= fTolerance;
         }

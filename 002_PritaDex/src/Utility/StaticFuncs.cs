@@ -265,7 +265,7 @@ namespace PritaDex.Utility
         /// <summary>
         /// The type's name without its namespace (nested types without their outer type).
         /// </summary>
-        public static string GetPureTypeName(Type type)
+        public static string GetPureTypeName(this Type type)
         {
             return type.Name;
         }

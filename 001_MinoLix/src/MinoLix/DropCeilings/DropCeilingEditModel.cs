@@ -11,8 +11,6 @@ using MinoLix;
 using MinoLix.CameraMgr;
 using MinoLix.CAMgr;
 using MinoLix.UIMgr;
-using MinoLix.Operation.HistoryMgr;
-using MinoLix.Operation.HistoryMgr.HistoryModel;
 using MinoLix.UndoRedo;
 using MinoLix.UndoRedo.Base;
 using MinoLix.UndoRedo.Command;

@@ -27,6 +27,10 @@ namespace MinoLix.FloorTile
         /// lianxuzhipu, not None.
         /// </summary>
         None,
+        /// <summary>
+        /// The name the area operations use for None.
+        /// </summary>
+        none = None,
         jiaocuopu,
         sanliujiupu,
 

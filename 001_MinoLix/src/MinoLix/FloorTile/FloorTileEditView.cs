@@ -32,6 +32,7 @@ using MinoLix.Tool;
 using MinoLix.DrawTool;
 using MinoLix.Draw2D;
 using PritaDex.OM.GPCWrapper;
+using PritaDex.Utility;
 using MinoLix.CursorMgr;
 using MinoLix.OM;
 using MinoLix.Game.RightMenu;
@@ -2303,7 +2304,7 @@ namespace MinoLix.FloorTile
 				// Materials that are empty and not yet loading are queued for async loading. The
 				// whole zone is then skipped for this frame, so it is drawn only once every
 				// material is ready rather than partly.
-				if (emMat.IsEmpty() && emMat.CurrentState < EmMaterial.MatState.EmMatState_Loading)
+				if (emMat.IsEmpty() && emMat.CurrentState < EmMaterial.LoadState.DwnInfo)
 				{
 					Sington<MaterialManager>.Instance().AsyncLoadMaterial(emMat, SingtonWithComponent<SystemManager>.Instance());
 					mapLoading = true;
@@ -2439,7 +2440,7 @@ namespace MinoLix.FloorTile
 				EmMaterial mat = mats[i];
 				// The same load-then-skip rule as DrawTiles applies, so the preview appears only
 				// after every material has loaded.
-				if (mat.IsEmpty() && mat.CurrentState < EmMaterial.MatState.EmMatState_Loading)
+				if (mat.IsEmpty() && mat.CurrentState < EmMaterial.LoadState.DwnInfo)
 				{
 					Sington<MaterialManager>.Instance().AsyncLoadMaterial(mat, SingtonWithComponent<SystemManager>.Instance());
 					mapLoading = true;

@@ -95,10 +95,10 @@ namespace MinoLix.Game
             return m_bDirty;
         }
         /// <summary>
-        /// 标记为是否修改
+        /// 标记为是否修改; without an argument, marks it modified.
         /// </summary>
         /// <param name="dirty"></param>
-        public void MarkDirty(bool dirty)
+        public void MarkDirty(bool dirty = true)
         {
             m_bDirty = dirty;
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MinoLix.Render;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 namespace MinoLix.Mask

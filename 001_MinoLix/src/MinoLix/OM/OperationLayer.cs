@@ -1365,9 +1365,10 @@ namespace MinoLix.OM
         /// Drags a whole segment by vMoveDir and commits the move only if every check passes. The
         /// segment is reverted temporarily when the move runs against its normal, so the rest of
         /// the code can assume a move along +normal. Every early return after that point must
-        /// revert it back, or the stored start/end order stays flipped.
+        /// revert it back, or the stored start/end order stays flipped. bNeedTest is true unless
+        /// given.
         /// </summary>
-        public bool TestMove(Segment segment, Vector2 vMoveDir, bool bNeedTest)
+        public bool TestMove(Segment segment, Vector2 vMoveDir, bool bNeedTest = true)
         {
             float fExt = GetSegmentTolerance(segment) + m_fPointEqualTolerance;
             // A move shorter than half the thickness plus epsilon is rejected, unless a snap

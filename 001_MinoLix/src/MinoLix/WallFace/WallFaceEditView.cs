@@ -2071,7 +2071,7 @@ namespace MinoLix.WallFace
             for (int j = 0; j < mats.Count; j++)
             {
                 var mat = mats[j];
-                if (mat.IsEmpty() && mat.CurrentState < EmMaterialState.WAIT_LOAD)
+                if (mat.IsEmpty() && mat.CurrentState < EmMaterial.LoadState.DwnInfo)
                 {
                     Sington<MaterialManager>.Instance().AsyncLoadMaterial(mat, SingtonWithComponent<SystemManager>.Instance());
                     bLoadNeedRepaint = true;
@@ -2144,7 +2144,7 @@ namespace MinoLix.WallFace
             for (int j = 0; j < mats.Count; j++)
             {
                 var mat = mats[j];
-                if (mat.IsEmpty() && mat.CurrentState < EmMaterialState.WAIT_LOAD)
+                if (mat.IsEmpty() && mat.CurrentState < EmMaterial.LoadState.DwnInfo)
                 {
                     Sington<MaterialManager>.Instance().AsyncLoadMaterial(mat, SingtonWithComponent<SystemManager>.Instance());
                     bLoadNeedRepaint = true;
@@ -2416,11 +2416,11 @@ namespace MinoLix.WallFace
                 // pass 1 samples the texture.
                 if (null == mat.mainTexture)
                 {
-                    GLDraw.DrawTexture2D(v3s, pts, dragMat, pass: 0);
+                    GLDraw.DrawTexture2D(v3s, pts, dragMat, nPass: 0);
                 }
                 else
                 {
-                    GLDraw.DrawTexture2D(v3s, pts, dragMat, pass: 1);
+                    GLDraw.DrawTexture2D(v3s, pts, dragMat, nPass: 1);
                 }
             }
         }
@@ -2467,11 +2467,11 @@ namespace MinoLix.WallFace
             }
             if (null == mat.mainTexture)
             {
-                GLDraw.DrawTexture2D(v3s, uvs, dragMat, pass: 0);
+                GLDraw.DrawTexture2D(v3s, uvs, dragMat, nPass: 0);
             }
             else
             {
-                GLDraw.DrawTexture2D(v3s, uvs, dragMat, pass: 1);
+                GLDraw.DrawTexture2D(v3s, uvs, dragMat, nPass: 1);
             }
         }
 

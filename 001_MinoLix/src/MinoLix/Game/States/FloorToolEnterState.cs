@@ -1,7 +1,6 @@
 using UnityEngine;
 using MinoLix.Tool;
 using MinoLix.CameraMgr;
-using MinoLix.Camera;
 using MinoLix.Edit3D;
 using MinoLix.Main;
 using MinoLix.Impl;
