@@ -10,9 +10,10 @@ namespace MinoLix
     /// <summary>
     /// Base of every object of the house model (floors, walls, rooms, areas, placed objects): a
     /// name unique per type ("Type_N"), an owner in the model tree, observers told of changes,
-    /// the deleted flag that delete/undo toggle, and the virtual serialize and material hooks.
+    /// the deleted flag that delete/undo toggle, and the virtual serialize hooks (the material
+    /// hooks are in LogicObject.Material.cs).
     /// </summary>
-    public class LogicObject : IObserved, IMaterialChange, ICoroutineTool
+    public partial class LogicObject : IObserved, ICoroutineTool
     {
         /// <summary>
         /// Last name count handed out per type; a type not in the table starts at 0.
@@ -210,23 +211,6 @@ namespace MinoLix
         }
         #endregion
 
-        #region Material
-        /// <summary>
-        /// Loads the material if it is not loaded yet and applies it through ChangeMaterialPure
-        /// once it is ready; false for a null material.
-        /// </summary>
-        public virtual bool ChangeMaterial(EmMaterial mat, object data = null)
-        {
-            return Sington<MaterialManager>.Instance().AsyncLoadMaterial(mat, this, ChangeMaterialPure, data);
-        }
-
-        /// <summary>
-        /// Applies a loaded material; the base has no surface to paint.
-        /// </summary>
-        protected virtual void ChangeMaterialPure(EmMaterial mat, object data)
-        {
-        }
-        #endregion
 
         /// <summary>
         /// Runs the routine on the SystemManager, the host of the program's coroutines.

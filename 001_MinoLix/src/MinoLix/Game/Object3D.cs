@@ -554,7 +554,8 @@ namespace MinoLix.Game
             if (target != null)
             {
                 m_Attached = target;
-                target.Children.Add(this);
+                if (!target.Children.Contains(this))
+                    target.Children.Add(this);
                 if (m_GameObject != null && target.m_GameObject != null)
                     m_GameObject.transform.SetParent(target.m_GameObject.transform, true);
                 if (target is ObjectGroup)
@@ -654,11 +655,21 @@ namespace MinoLix.Game
             {
                 foreach (GameObject part in pair.Value.PartObjs)
                 {
-                    if (part != null && (part == hitObj || hitObj.transform.IsChildOf(part.transform)))
+                    if (part != null && (part == hitObj || IsUnder(hitObj.transform, part.transform)))
                         return pair.Key;
                 }
             }
             return -1;
+        }
+
+        static bool IsUnder(Transform t, Transform parent)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (t == parent)
+                    return true;
+            }
+            return false;
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace MinoLix.Game
         /// Makes the listed objects the members: each one leaves the group it was in and is
         /// attached to this one. Members not in the list stay.
         /// </summary>
-        public void UpdateMembers(List<Object3D> members)
+        public virtual void UpdateMembers(List<Object3D> members)
         {
             if (members == null)
                 return;
