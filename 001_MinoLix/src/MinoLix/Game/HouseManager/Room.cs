@@ -286,8 +286,8 @@ namespace MinoLix.Game.HouseManager
             }
             if (m_FloorMaterial == null)
             {
-                m_FloorMaterial = string.IsNullOrEmpty(Sington<Game.House>.Instance().FloorMaterial) ? DefaultProperty.FLOOR_MATERIAL :
-                    DefaultProperty.GetDefaultMaterialFromResource(Sington<Game.House>.Instance().FloorMaterial);
+                m_FloorMaterial = string.IsNullOrEmpty(Sington<House>.Instance().FloorMaterial) ? DefaultProperty.FLOOR_MATERIAL :
+                    DefaultProperty.GetDefaultMaterialFromResource(Sington<House>.Instance().FloorMaterial);
             }
 
             ResetRoomInfo();
@@ -619,7 +619,7 @@ namespace MinoLix.Game.HouseManager
             // coordinates, and loading looks the ring up by that position. A node is written for
             // every list entry equal to the room's ring. If none match, no RingIndex is written
             // and the room fails to load.
-            var idxRings = LogicObject.Cast<Game.Floor>(m_Owner).OpLayer.GetLayerClosedRingList();
+            var idxRings = LogicObject.Cast<Floor>(m_Owner).OpLayer.GetLayerClosedRingList();
             for (int i = 0; i < idxRings.Count; i++)
             {
                 if (m_ReleatedRing.Equals(idxRings[i]))
@@ -774,7 +774,7 @@ namespace MinoLix.Game.HouseManager
             }
 
             int nRingIndex = int.Parse(DataMgr.XmlWrapper.GetNodeValue(nodeRingIndex, "Index"));
-            var idxRings = LogicObject.Cast<Game.Floor>(m_Owner).OpLayer.GetLayerClosedRingList();
+            var idxRings = LogicObject.Cast<Floor>(m_Owner).OpLayer.GetLayerClosedRingList();
             // An index outside the ring list throws here. No bounds check is made.
             m_ReleatedRing = idxRings[nRingIndex];
             // The ring is marked dirty so geometry that depends on it is rebuilt after loading.
@@ -855,7 +855,7 @@ namespace MinoLix.Game.HouseManager
                     if (eFlag == PolygonFlag.Floor)
                         MainGameLoop.Get().UpdateMapTexture();
 
-                    Sington<Game.House>.Instance().MarkDirty();
+                    Sington<House>.Instance().MarkDirty();
                     break;
                 default:
                     UnityEngine.Debug.LogWarningFormat("[Room.ChangeMaterialPure] mismatch polygon flag: {0}", eFlag);
@@ -882,7 +882,7 @@ namespace MinoLix.Game.HouseManager
                 return;
             }
 
-            Game.Floor floor = this.GetOwner<Game.Floor>();
+            Floor floor = this.GetOwner<Floor>();
 
             //中间聚光灯
             Vector3 vPos = CGMath.Vector2ToVector3(m_InnerBox.center, floor.GetStartHeight() + floor.GetHeight() - 0.05f);
@@ -1249,7 +1249,7 @@ namespace MinoLix.Game.HouseManager
         {
 
 
-            Game.Floor floor = this.GetOwner<Game.Floor>();
+            Floor floor = this.GetOwner<Floor>();
             Rect rect = GetRect(rectPoints);
             Vector3 vPos = CGMath.Vector2ToVector3(rect.center, floor.GetStartHeight() + floor.GetHeight() - 0.1f);
             float squareArea = CGMath.PolyArea(rectPoints);
@@ -1281,7 +1281,7 @@ namespace MinoLix.Game.HouseManager
         /// </summary>
         public void SpawnAreaLight(Vector2[] rectPoints, Rect rect)
         {
-            Game.Floor floor = this.GetOwner<Game.Floor>();
+            Floor floor = this.GetOwner<Floor>();
             Vector3 vPos = CGMath.Vector2ToVector3(rect.center, floor.GetStartHeight() + floor.GetHeight() - 0.1f);
             float squareArea = CGMath.PolyArea(rectPoints);
 
@@ -1744,7 +1744,7 @@ namespace MinoLix.Game.HouseManager
                 m_arrBrushData.Clear();
             }
 
-            Game.Floor floor = this.GetOwner<Game.Floor>();
+            Floor floor = this.GetOwner<Floor>();
             // The floor slab is built from the inner polygon and the ceiling slab from
             // m_CeilingPoly. m_CeilingPoly must have been set by ResetCeilingPoly or
             // ClipCeilingPoly before this runs. Both slabs get a negative thickness in
@@ -1760,7 +1760,7 @@ namespace MinoLix.Game.HouseManager
             m_arrBrushData.AddRange(arrCeilingDatas);
         }
 
-        protected BrushData CreateFaceBrush(Game.Floor floor, List<Vector2> convexPoly, BrushFlag eFlag, bool bAdd, float fStartHeight, float fThickness)
+        protected BrushData CreateFaceBrush(Floor floor, List<Vector2> convexPoly, BrushFlag eFlag, bool bAdd, float fStartHeight, float fThickness)
         {
             Vector3[] arrVPoints = new Vector3[convexPoly.Count];
             for (int i = 0; i < convexPoly.Count; i++)
@@ -1845,7 +1845,7 @@ namespace MinoLix.Game.HouseManager
             return null;
         }
 
-        protected List<BrushData> CreateRoomBrush(Game.Floor floor, PritaDex.OM.GPCWrapper.Polygon poly, BrushFlag eFlag, float fStartHeight, float fThickness)
+        protected List<BrushData> CreateRoomBrush(Floor floor, PritaDex.OM.GPCWrapper.Polygon poly, BrushFlag eFlag, float fStartHeight, float fThickness)
         {
             List<BrushData> arrDatasAll = new List<BrushData>();
             List<BrushData> arrDatas = new List<BrushData>();
@@ -2151,7 +2151,7 @@ namespace MinoLix.Game.HouseManager
         public List<Wall> GetWalls()
         {
             List<Wall> arrWall = new List<Wall>();
-            Game.Floor floor = this.GetOwner<Game.Floor>();
+            Floor floor = this.GetOwner<Floor>();
             List<Wall> walls = floor.GetWalls();
             for (int i = 0; i < walls.Count; i++)
             {
