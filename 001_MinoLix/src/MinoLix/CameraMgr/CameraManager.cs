@@ -14,9 +14,9 @@ namespace MinoLix.CameraMgr
         /// </summary>
         private Dictionary<CameraState, CameraController> m_Ctrl = new Dictionary<CameraState, CameraController>();
         /// <summary>
-        /// Starts as Nil, so Current and GetCamera return null until SwitchCamera is called.
+        /// Starts as None, so Current and GetCamera return null until SwitchCamera is called.
         /// </summary>
-        private CameraState m_eCurrentCamera = CameraState.Nil;
+        private CameraState m_eCurrentCamera = CameraState.None;
         /// <summary>
         /// 当前正在控制的相机
         /// </summary>

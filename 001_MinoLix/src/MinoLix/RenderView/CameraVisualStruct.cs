@@ -7,6 +7,9 @@ public enum ECameraType
 {
     EyeCamera = 0,
     Roaming2DCamera,
+    TopView,
+    OverLook,
+    Roam,
 }
 
 namespace MinoLix.RenderView
