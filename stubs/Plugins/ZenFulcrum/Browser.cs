@@ -113,17 +113,25 @@ namespace ZenFulcrum.EmbeddedBrowser
         }
 
         /// <summary>
-        /// Calls a registered function as the page would, with the arguments as a JSON array.
-        /// Returns false when no function is registered under that name.
+        /// Calls a function as the page would, with the arguments as a JSON array: the one
+        /// registered on this browser, else the global one of JsFuncManager (told this browser's
+        /// id). Returns false when neither exists under that name.
         /// </summary>
         public bool FireFunction(string name, JSONNode args)
         {
+            args = args ?? new JSONNode(new List<JSONNode>());
             JSCallback callback;
-            if (!m_mapFunctions.TryGetValue(name, out callback) || callback == null)
+            if (m_mapFunctions.TryGetValue(name, out callback) && callback != null)
+            {
+                callback(args);
+                return true;
+            }
+            GlobalSubJsCallback global = JsFuncManager.GetGlobalSubFunction(name);
+            if (global == null)
             {
                 return false;
             }
-            callback(args ?? new JSONNode(new List<JSONNode>()));
+            global(browserId, args);
             return true;
         }
     }
