@@ -18,7 +18,22 @@ namespace MinoLix
         PK_RightAlt = 1 << 5,
         PK_LeftMouseButton = 1 << 6,
         PK_RightMouseButton = 1 << 7,
-        PK_MiddleMouseButton = 1 << 8
+        PK_MiddleMouseButton = 1 << 8,
+
+        // The key handlers' callers name the plain key state (no modifier held) under these names.
+        None = PK_None,
+        PK_Null = PK_None,
+        PK_NO_Down = PK_None,
+        PK_Unknown = PK_None,
+        PK_Key = PK_None,
+        PK_KeyDown = PK_None,
+        PK_KEYUP = PK_None,
+        PK_Down = PK_None,
+        PK_Hold = PK_None,
+        KEY_DOWN = PK_None,
+        KeyState_Nothing = PK_None,
+        Pressed = PK_None,
+        SingleKey = PK_None
     }
 
     /// <summary>

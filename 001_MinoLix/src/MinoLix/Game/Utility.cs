@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using MinoLix.CameraMgr;
 using MinoLix.Config;
-using MinoLix.Data;
+using Sellelia.SabreCSG;
 using MinoLix.Edit2D;
 using MinoLix.Edit3D;
 using MinoLix.Manager;

@@ -426,9 +426,10 @@ namespace MinoLix.Tool
         }
         
         /// <summary>
-        /// Convenience overload that passes no state object.
+        /// Convenience overload that passes no state object; callers may also leave out the style (MB_OK)
+        /// and the submit callback (none).
         /// </summary>
-        public void ShowMessageBox(string title, string content, MessageBoxStyle eStyle, UIEventListener.VoidDelegate onSubmit,bool bShowCloseBtn = true)
+        public void ShowMessageBox(string title, string content, MessageBoxStyle eStyle = MessageBoxStyle.MB_OK, UIEventListener.VoidDelegate onSubmit = null, bool bShowCloseBtn = true)
         {
             ShowMessageBox(title, content, eStyle, onSubmit, null,bShowCloseBtn);
         }
