@@ -23,6 +23,8 @@ namespace MinoLix.Game
         SkyBall,
         Pillar,
         Handrail,
+        HVAC,
+        WallStick,
         /// <summary>
         /// FCL_ values run 100 to 104; GeomCenter is 1000 and Invalid 1024, leaving gaps between
         /// groups.

@@ -1,6 +1,7 @@
 using MinoLix.Edit3D;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.UploadMgr;
+using MinoLix.Tool;
 using MinoLix.Utility;
 
 namespace MinoLix.Impl
