@@ -1,0 +1,41 @@
+using MinoLix.UIMgr;
+using MinoLix.WebPage;
+using Xunit;
+
+namespace MinoLix.Tests.Edit3D
+{
+    /// <summary>
+    /// The backend's page list reaching a bound web view under its WebName, the page loading in
+    /// the view's browser when the view shows, and a refused list changing nothing.
+    /// </summary>
+    public class WebPageTests
+    {
+        public class ProbeWebView : WebView
+        {
+            public override string WebName
+            {
+                get { return "edit3d_probe_url"; }
+            }
+        }
+
+        [Fact]
+        public void PageListReachesViewWhichLoadsItOnShow()
+        {
+            const string strUrl = "http://127.0.0.1:18480/files/probe.html?a=1";
+            UIController ui = new UIController();
+            ProbeWebView view = ui.Bind<ProbeWebView>("ProbeWebCanvas", null, false);
+
+            Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"0\",\"msg\":\"ok\",\"data\":{\"edit3d_probe_url\":"
+                + "{\"url\":\"" + strUrl + "\",\"title\":\"Probe\",\"width\":800,\"height\":600}}}");
+            Assert.Equal("Probe", view.PageInfo.TitleName);
+            Assert.Equal(600f, view.PageInfo.PageSize.y);
+            Assert.Equal("", view.BrowserURL);
+
+            ui.ShowView(typeof(ProbeWebView), true, ShowManner.OverLapped);
+            Assert.Equal(strUrl, view.BrowserURL);
+
+            Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"1\",\"msg\":\"no\",\"data\":\"\"}");
+            Assert.Equal(strUrl, Sington<WebPageManager>.Instance().GetAllPageInfo()["edit3d_probe_url"].Url);
+        }
+    }
+}
