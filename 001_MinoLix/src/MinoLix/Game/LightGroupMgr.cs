@@ -6,7 +6,7 @@ using System.Xml;
 using UnityEngine;
 using MinoLix.DataMgr;
 using MinoLix.Tool;
-using MinoLix.Game.Main.LightsAutoLayout;
+using static MinoLix.Game.Main.LightsAutoLayout;
 using MinoLix.Game.HouseManager;
 
 namespace MinoLix.Game

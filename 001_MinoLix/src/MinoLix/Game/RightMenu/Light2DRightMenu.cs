@@ -71,7 +71,7 @@ namespace MinoLix.Game.RightMenu
         {
             base.PreShow(value);
 
-            var light = value.userData as Game.HouseManager.EmLight;
+            var light = value.userData as Game.EmLight;
 
             
            
@@ -241,7 +241,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnMoverAxis(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
 
             if (light != null)
             {
@@ -265,7 +265,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnRotateAxis(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
 
             if (light != null)
             {
@@ -286,7 +286,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnScaleAxis(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
 
             if (light != null)
             {
@@ -302,7 +302,7 @@ namespace MinoLix.Game.RightMenu
         private void OnDelete(RightMenuParamter data)
         {
             var delList = new System.Collections.Generic.List<MinoLix.Edit3D.Object3D>();
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
 
             if (Sington<SelectionManager>.Instance().HasMultiSelected)
             {
@@ -322,7 +322,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnCopy(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnCopyLight(light,false);
@@ -331,7 +331,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnCorrelationCopy(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnCopyLight(light, true);
@@ -340,7 +340,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnMoveUpLayer(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnMoveUpLayer(light);
@@ -349,7 +349,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnMoveDownLayer(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnMoveDownLayer(light);
@@ -358,7 +358,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnMoveTopLayer(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnMoveTopLayer(light);
@@ -367,7 +367,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnMoveBottomLayer(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnMoveBottomLayer(light);
@@ -376,7 +376,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnFixedLayer(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnFixedLayer(light);
@@ -385,7 +385,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnReleaseFixedLayer(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null)
             {
                 Sington<LightsEditOperation>.Instance().OnReleaseFixedLayer(light);
@@ -394,7 +394,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnHorizontalAlign(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             // The clicked light must be part of the selection. Align and spacing then act on the
             // whole selection.
             if (light != null && Sington<SelectionManager>.Instance().Selected.Contains(light))
@@ -405,7 +405,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnVerticalAlign(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null && Sington<SelectionManager>.Instance().Selected.Contains(light))
             {
                 Sington<LightsEditOperation>.Instance().OnVerticalAlign();
@@ -414,7 +414,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnHorizontalSeparationDistance(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null && Sington<SelectionManager>.Instance().Selected.Contains(light))
             {
                 Sington<LightsEditOperation>.Instance().OnHorizontalSeparationDistance();
@@ -423,7 +423,7 @@ namespace MinoLix.Game.RightMenu
 
         private void OnVerticalSeparationDistance(RightMenuParamter data)
         {
-            var light = data.userData as Game.HouseManager.EmLight;
+            var light = data.userData as Game.EmLight;
             if (light != null && Sington<SelectionManager>.Instance().Selected.Contains(light))
             {
                 Sington<LightsEditOperation>.Instance().OnVerticalSeparationDistance();
