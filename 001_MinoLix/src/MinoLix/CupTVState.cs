@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using MinoLix.UIMgr;
 using MinoLix.CupboardTool;
-using Game;
+using MinoLix.Game;
 using MinoLix.CameraMgr;
 using MinoLix.Game.States;
 using MinoLix.Game.HouseManager;

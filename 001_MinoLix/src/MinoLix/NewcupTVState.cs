@@ -8,7 +8,6 @@ using MinoLix.StatMgr;
 using MinoLix.UIMgr;
 using MinoLix.CupboardTool;
 using MinoLix.EventsFramework;
-using MinoLix.Query;
 using MinoLix.Game.Interaction;
 using MinoLix.Homemaking;
 using MinoLix.Game.HouseManager;
