@@ -114,10 +114,10 @@ namespace MinoLix.CupboardTool
             lock (m_objSync)
             {
                 // 组装
-                resTmp = Sington<MinoLix.ResManager.ResourceManager>.Instance().GetGroupResourcesByGuid(res.Guid);
-                if (resTmp != null)
+                MinoLix.DatabaseTableObj.GroupResource grpTmp = Sington<MinoLix.ResManager.ResourceManager>.Instance().GetGroupResourcesByGuid(res.Guid);
+                if (grpTmp != null)
                 {
-                    if (resTmp.UpdateTime != res.UpdateTime)
+                    if (grpTmp.UpdateTime != res.UpdateTime)
                     {
                         return true;
                     }

@@ -36,7 +36,7 @@ namespace MinoLix.CupboardTool
         [SerializeField] InputField m_InputClearance;
 
         private CupboardUploadModel model;
-        private Group m_CurGroup;
+        private Game.Main.Group m_CurGroup;
         private CupboardBrandRequest m_RequestBrand;
         private CupboardCategoryRequest m_RequestCategory;
         private int m_CupboardLayer = 13;

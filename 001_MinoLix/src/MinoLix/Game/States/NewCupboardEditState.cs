@@ -7,7 +7,7 @@ namespace MinoLix.Game.States
     using BaseState = StatMgr.BaseState;
     using CameraManager = MinoLix.CameraMgr.CameraManager;
     using CameraState = MinoLix.CameraMgr.CameraState;
-    using CupboardItem = Game.HouseManager.CupboardItem;
+    using CupboardItem = Game.CupboardItem;
     using Object3D = Game.Object3D;
     using House = MinoLix.Game.HouseManager.House;
     using UIHelper = Tool.UIHelper;
