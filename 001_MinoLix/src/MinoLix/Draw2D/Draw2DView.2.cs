@@ -15,7 +15,6 @@ using MinoLix.Game.WinDoor;
 using MinoLix.Game.RangeScaleDot;
 using MinoLix.Algorithm;
 using MinoLix.OM;
-using MinoLix.OM.OperationLayer;
 using MinoLix.Setting;
 using MinoLix.MainBar;
 using MinoLix.Game.InnerLine;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.XR;
 using MinoLix.UIMgr;
-using MinoLix.Scene;
 using MinoLix.Tool;
 using MinoLix.CursorMgr;
 using MinoLix.Game;

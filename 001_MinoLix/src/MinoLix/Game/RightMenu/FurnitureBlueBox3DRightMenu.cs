@@ -52,7 +52,7 @@ namespace MinoLix.Game.RightMenu
                 var data1 = new System.Collections.Generic.List<Object3D>();
                 data1.Add(objectData);
                 am.Begin<Obj3DDeleteAction>(data1);
-                ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End((UIMgr.Sington<UIMgr.UIController>.Instance().StateMainView as Edit3DView).UpdateUndoRedo);
+                ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End((Sington<UIMgr.UIController>.Instance().StateMainView as Edit3DView).UpdateUndoRedo);
             }
         }
     }

@@ -149,7 +149,7 @@ namespace MinoLix.Game.RightMenu
                 m_Upload.SetActive(false);
 
                 // The layer ordering items apply only in the top view state.
-                if (StatMgr.Sington<StateMgr>.Instance().GetCurState() is LightsEditTopViewState)
+                if (Sington<StateMgr>.Instance().GetCurState() is LightsEditTopViewState)
                 {
                     m_MoveUpLayerItem.SetActive(true);  //  上移一层
                     m_MoveDownLayer.SetActive(true);  //  下移一层
