@@ -140,6 +140,8 @@ namespace MinoLix.RightMenu
             GameObject itemObj = Object.Instantiate(MenuItem);
             itemObj.transform.SetParent(parent, false);
             item.SetItemObj(itemObj);
+            // Items a menu turned off in PreShow are built hidden; the height counts active ones.
+            itemObj.SetActive(item.GetActive());
             itemObj.GetComponentInChildren<Text>().text = item.GetContent();
             GameObject childMark = itemObj.transform.Find("Child").gameObject;
             SubMenuContent childMenu = item.ChildMenuContent;
