@@ -301,13 +301,8 @@ namespace MinoLix.Game.RightMenu
         /// </summary>
         private void OnDelete(RightMenuParamter data)
         {
-<<<<<<< HEAD
             var delList = new System.Collections.Generic.List<MinoLix.Game.Object3D>();
-            var light = data.userData as Game.HouseManager.EmLight;
-=======
-            var delList = new System.Collections.Generic.List<MinoLix.Edit3D.Object3D>();
             var light = data.userData as Game.EmLight;
->>>>>>> lights
 
             if (Sington<SelectionManager>.Instance().HasMultiSelected)
             {
