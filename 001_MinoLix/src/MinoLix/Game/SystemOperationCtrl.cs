@@ -12,6 +12,7 @@ using MinoLix.Game.Event;
 using MinoLix.Edit3D;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.States;
+using MinoLix.Tool;
 
 namespace MinoLix.Game
 {

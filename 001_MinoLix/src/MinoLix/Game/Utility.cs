@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using MinoLix.CameraMgr;
 using MinoLix.Config;
-using Sellelia.SabreCSG;
 using MinoLix.Edit2D;
 using MinoLix.Edit3D;
 using MinoLix.Manager;
@@ -53,7 +52,7 @@ namespace MinoLix.Game
                     BrushModel brush = hitInfo.transform.gameObject.GetComponentInParent<BrushModel>();
                     if (null != brush)
                     {
-                        CSGModel csgModel = CsgModelFactory.Get(brush.gameObject.name);
+                        BrushManager csgModel = CsgModelFactory.Get(brush.gameObject.name);
                         var polygon = csgModel.Raycast(ray);
                         if (null != polygon)
                         {

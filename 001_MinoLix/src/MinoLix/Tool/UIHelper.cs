@@ -662,7 +662,7 @@ namespace MinoLix.Tool
  
         }
 
-        public void ShowGroupEditMenu(bool bShow, Main.Group SelectedGroup = null)
+        public void ShowGroupEditMenu(bool bShow, Game.Main.Group SelectedGroup = null)
         {
             Sington<UIController>.Instance().GetView<CupboardEditView>().ShowGroupPanel(bShow);
 
@@ -676,7 +676,7 @@ namespace MinoLix.Tool
             }
         }
 
-        public void ShowCupboardTypeMenu(bool bShow, Main.Group SelectedGroup=null)
+        public void ShowCupboardTypeMenu(bool bShow, Game.Main.Group SelectedGroup=null)
         {
             Sington<UIController>.Instance().GetView<CupboardEditView>().ShowTypePanel(SelectedGroup, bShow);
 
@@ -691,7 +691,7 @@ namespace MinoLix.Tool
             }
         }
 
-        public void ShowCupboardDetailMenu(bool bShow, Main.Group SelectedGroup = null)
+        public void ShowCupboardDetailMenu(bool bShow, Game.Main.Group SelectedGroup = null)
         {
             Sington<UIController>.Instance().GetView<CupboardEditView>().ShowDetailPanel(SelectedGroup,bShow);
             if (bShow)
@@ -719,7 +719,7 @@ namespace MinoLix.Tool
         /// <summary>
         /// Always opens the replace panel with category id 0.
         /// </summary>
-        public void ShowCupboardExchangeMenu(bool bShow, Main.Group SelectedGroup = null)
+        public void ShowCupboardExchangeMenu(bool bShow, Game.Main.Group SelectedGroup = null)
         {
             ShowCupReplacePanel(bShow, 0);
             if (bShow)
