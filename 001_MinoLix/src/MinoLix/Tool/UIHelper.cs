@@ -426,9 +426,10 @@ namespace MinoLix.Tool
         }
         
         /// <summary>
-        /// Convenience overload that passes no state object.
+        /// Convenience overload that passes no state object; callers may also leave out the style (MB_OK)
+        /// and the submit callback (none).
         /// </summary>
-        public void ShowMessageBox(string title, string content, MessageBoxStyle eStyle, UIEventListener.VoidDelegate onSubmit,bool bShowCloseBtn = true)
+        public void ShowMessageBox(string title, string content, MessageBoxStyle eStyle = MessageBoxStyle.MB_OK, UIEventListener.VoidDelegate onSubmit = null, bool bShowCloseBtn = true)
         {
             ShowMessageBox(title, content, eStyle, onSubmit, null,bShowCloseBtn);
         }
@@ -661,7 +662,7 @@ namespace MinoLix.Tool
  
         }
 
-        public void ShowGroupEditMenu(bool bShow, Main.Group SelectedGroup = null)
+        public void ShowGroupEditMenu(bool bShow, Game.Main.Group SelectedGroup = null)
         {
             Sington<UIController>.Instance().GetView<CupboardEditView>().ShowGroupPanel(bShow);
 
@@ -675,7 +676,7 @@ namespace MinoLix.Tool
             }
         }
 
-        public void ShowCupboardTypeMenu(bool bShow, Main.Group SelectedGroup=null)
+        public void ShowCupboardTypeMenu(bool bShow, Game.Main.Group SelectedGroup=null)
         {
             Sington<UIController>.Instance().GetView<CupboardEditView>().ShowTypePanel(SelectedGroup, bShow);
 
@@ -690,7 +691,7 @@ namespace MinoLix.Tool
             }
         }
 
-        public void ShowCupboardDetailMenu(bool bShow, Main.Group SelectedGroup = null)
+        public void ShowCupboardDetailMenu(bool bShow, Game.Main.Group SelectedGroup = null)
         {
             Sington<UIController>.Instance().GetView<CupboardEditView>().ShowDetailPanel(SelectedGroup,bShow);
             if (bShow)
@@ -718,7 +719,7 @@ namespace MinoLix.Tool
         /// <summary>
         /// Always opens the replace panel with category id 0.
         /// </summary>
-        public void ShowCupboardExchangeMenu(bool bShow, Main.Group SelectedGroup = null)
+        public void ShowCupboardExchangeMenu(bool bShow, Game.Main.Group SelectedGroup = null)
         {
             ShowCupReplacePanel(bShow, 0);
             if (bShow)
