@@ -5,7 +5,7 @@ using MinoLix.Manager.ConfigMgr;
 using MinoLix.MessageBox;
 using MinoLix.Net;
 using MinoLix.Tool;
-using MinoLix.UIMgr.UIEventListener;
+using MinoLix.UIMgr;
 using PritaDex.Exporter;
 using LitJson;
 using Microsoft.Win32;

@@ -5,7 +5,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.UIMgr;
 using MinoLix.Game.States;
 using MinoLix.Game.HSLib;
-using MinoLix.Game.Resource;
 using MinoLix.Exporter;
 using MinoLix.CameraMgr;
 using MinoLix.Tool;
