@@ -69,6 +69,9 @@ namespace UnityEngine
             m_aPixels[y * m_nWidth + x] = color;
         }
 
+        /// <summary>Resizes the texture; its pixels are undefined (cleared) afterwards, as in Unity.</summary>
+        public bool Resize(int width, int height) { Allocate(width, height); return true; }
+
         /// <summary>Uploads to the GPU in Unity; nothing to do here.</summary>
         public void Apply() { }
 
