@@ -1,6 +1,6 @@
 using MinoLix.Edit3D;
 using MinoLix.PelvaRo;
-using Object3D = MinoLix.Edit3D.Object3D;
+using Object3D = MinoLix.Game.Object3D;
 namespace MinoLix.Game.RightMenu
 {
     /// <summary>
@@ -52,7 +52,7 @@ namespace MinoLix.Game.RightMenu
                 var data1 = new System.Collections.Generic.List<Object3D>();
                 data1.Add(objectData);
                 am.Begin<Obj3DDeleteAction>(data1);
-                ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End((UIMgr.Sington<UIMgr.UIController>.Instance().StateMainView as Edit3DView).UpdateUndoRedo);
+                ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End((Sington<UIMgr.UIController>.Instance().StateMainView as Edit3DView).UpdateUndoRedo);
             }
         }
     }
