@@ -87,7 +87,7 @@ public class AlertSubPanelView : ViewPresenter
         UIEventListener.Get(helps[0].gameObject).onClick = mainBarView.OnNoviceGuideBtnClick;
         UIEventListener.Get(helps[1].gameObject).onClick = mainBarView.OnOperationManualtnClick;
         UIEventListener.Get(helps[2].gameObject).onClick = mainBarView.OnBeautifulClick;
-        UIEventListener.Get(helps[3].gameObject).onClick = mainBarView.OnTengLikeNteClick;
+        UIEventListener.Get(helps[3].gameObject).onClick = mainBarView.OnCalveToNteClick;
     
         var userInfo = m_UserInfoPanel.transform.GetChild(0).GetComponentsInChildren<Button>();
         UIEventListener.Get(userInfo[0].gameObject).onClick = mainBarView.ClickUserInfoBtn;

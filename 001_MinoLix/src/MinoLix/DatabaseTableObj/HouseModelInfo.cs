@@ -17,6 +17,11 @@ namespace MinoLix.DatabaseTableObj
 
         public int UpdateTime { get; set; }
 
+        /// <summary>
+        /// True when the model is already in the local table; not stored.
+        /// </summary>
+        public bool IsExists { get; set; }
+
         public override string GetTableName()
         {
             return "HouseModelInfo";

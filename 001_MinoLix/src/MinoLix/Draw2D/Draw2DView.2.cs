@@ -780,7 +780,7 @@ namespace MinoLix.Draw2D
                 OnLClickUpFlueOperation(pos);
             }
 			// Every left release hides the room edit boxes, whichever branch ran.
-			Sington<DescribeManager>.Instance().OnHideRoomEdits();  // 房间编辑框消失
+			Sington<DescribeManager>.Instance().OnHideRoomEdits(false);  // 房间编辑框消失
             return true;
         }
         

@@ -304,7 +304,7 @@ namespace MinoLix.Draw2D
             // the mode box is still shown.
             switch (Draw2DModel.DragDrawLineModel)
             {
-                case DrawLineModelView.DrawLineSchema.DrawLineInLine:
+                case DrawLineModelView.DrawLineSchema.DrawLineInner:
                     // 画墙内线
                     InnerLineOperation.Instance().BeginOperation(floor.OpLayer, new OperationLayer.OnEndOperation(OnFinishFloorDraw));
                     break;
@@ -561,7 +561,7 @@ namespace MinoLix.Draw2D
                     }
                 case "NoBtn":
                     {
-                        StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), OnCreateCallBack);
+                        StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), new Game.States.StateCallBackFunc(OnCreateCallBack));
                         break;
                     }
             }
@@ -578,7 +578,7 @@ namespace MinoLix.Draw2D
             // asking to save.
             if (Sington<Game.HouseManager.House>.Instance().GetCurrentFloor().IsEmpty())
             {
-                StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), OnCreateCallBack);
+                StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), new Game.States.StateCallBackFunc(OnCreateCallBack));
             }
             else
             {
@@ -590,7 +590,7 @@ namespace MinoLix.Draw2D
                 }
                 else
                 {
-                    StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), OnCreateCallBack);
+                    StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), new Game.States.StateCallBackFunc(OnCreateCallBack));
                 }
             }
         }
@@ -709,7 +709,7 @@ namespace MinoLix.Draw2D
             UIHelper.Instance().ShowDrawLineModelBox(true);
             switch (Draw2DModel.DragDrawLineModel)
             {
-                case DrawLineModelView.DrawLineSchema.DrawLineInLine:
+                case DrawLineModelView.DrawLineSchema.DrawLineInner:
                     // 画墙内线
                     InnerLineOperation.Instance().BeginOperation(floor.OpLayer, new OperationLayer.OnEndOperation(OnFinishFloorDraw));
                     break;

@@ -604,8 +604,8 @@ namespace MinoLix.Draw2D
 		{
 			var floor = House.Instance().GetCurrentFloor();
 			List<OperationVertex> points = floor.OpLayer.GetLayerVertexList();
-			List<OperationSegment> segments = floor.OpLayer.GetLayerSegmentList();
-			List<OperationClosedRing> closedLoops;
+			List<Segment> segments = floor.OpLayer.GetLayerSegmentList();
+			List<Ring> closedLoops;
 			closedLoops = floor.OpLayer.GetLayerClosedRingList();
 			OperationVertex hoverPoint = Draw2DModel.GetHoverPoint();
 			OperationVertex selectedPoint = Draw2DModel.GetSelectedPoint();
@@ -707,9 +707,9 @@ namespace MinoLix.Draw2D
 			GLDraw.DrawLine2D(src, dest_, Color.black);
 			// Arrowheads are 20 px long and 20 px wide at the base, pointing outward at each end.
 			Vector2 rotation = dest_ - src;
-			Vector2 dir = CGMath.VectorNormal(rotation).normalized;
-			GLDraw.DrawTriangle2D(src, src + rotation.normalized * 20 + dir * 10, src + rotation.normalized * 20 - dir * 10, Color.black);
-			GLDraw.DrawTriangle2D(dest_, dest_ - rotation.normalized * 20 + dir * 10, dest_ - rotation.normalized * 20 - dir * 10, Color.black);
+			Vector2 vNormal = CGMath.VectorNormal(rotation).normalized;
+			GLDraw.DrawTriangle2D(src, src + rotation.normalized * 20 + vNormal * 10, src + rotation.normalized * 20 - vNormal * 10, Color.black);
+			GLDraw.DrawTriangle2D(dest_, dest_ - rotation.normalized * 20 + vNormal * 10, dest_ - rotation.normalized * 20 - vNormal * 10, Color.black);
 
 			float tolerance = opManager.CurFloorOpLayer.GetPointTolerace() * Draw2DModel.GetPixelPerMeter();
 			OperationVertex verticalPoint = opManager.GetLineAdsorbPoint();

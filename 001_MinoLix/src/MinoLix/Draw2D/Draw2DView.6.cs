@@ -362,6 +362,27 @@ namespace MinoLix.Draw2D
 
         #region coordinate
 
+        /// <summary>
+        /// The camera the plan is laid out for: the off-screen map camera while the view renders
+        /// for it (ExtraRenderCamera), else the main camera.
+        /// </summary>
+        protected Camera CameraInUse
+        {
+            get
+            {
+                return ExtraRenderCamera != null ? ExtraRenderCamera : Camera.main;
+            }
+        }
+
+        /// <summary>
+        /// Viewport point (0..1 on each axis) of CameraInUse in its screen pixels; (0.5, 0.5) is
+        /// its centre.
+        /// </summary>
+        protected Vector2 ViewportToScreen(Vector2 ptInViewport)
+        {
+            return CameraInUse.ViewportToScreenPoint(ptInViewport);
+        }
+
         public Vector2 ScreenToMeter(Vector2 ptInScreen)
         {
             // Subtracts the origin first, then flips y, then divides, so this exactly inverts

@@ -5,6 +5,7 @@ using MinoLix.Game;
 using MinoLix.PelvaRo;
 using MinoLix.Tool;
 using System;
+using HouseManager = MinoLix.Game.HouseManager;
 
 namespace MinoLix.Draw2D
 {

@@ -447,7 +447,7 @@ namespace MinoLix.PelvaRo
         /// bDiscard is passed to the manager; the undo/redo buttons are refreshed through the
         /// callback.
         /// </summary>
-        public static void End(bool bDiscard)
+        public static void End(bool bDiscard = false)
         {
             ActionManager.Get(ActionType.AMT_2D).End(bDiscard, Sington<UIController>.Instance().GetView<Draw2D.Draw2DView>().UpdateUndoRedo);
         }

@@ -72,13 +72,19 @@ namespace MinoLix.StatMgr
 
         /// <summary>
         /// Asks for a switch at the start of the next Tick; safe to call from inside a state's
-        /// Enter, Exit or handlers.
+        /// Enter, Exit or handlers. A type that is not a state is refused: false, nothing asked.
         /// </summary>
-        public void GotoStateAsync(Type stateType, object UserData = null)
+        public bool GotoStateAsync(Type stateType, object UserData = null)
         {
+            if (null == GetState(stateType))
+            {
+                Debug.LogError("[StateMgr.GotoStateAsync] invalid state type: " + stateType);
+                return false;
+            }
             m_bPending = true;
             m_PendingType = stateType;
             m_PendingData = UserData;
+            return true;
         }
 
         /// <summary>

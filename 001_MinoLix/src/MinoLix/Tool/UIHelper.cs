@@ -906,7 +906,7 @@ namespace MinoLix.Tool
             Sington<UIController>.Instance().ShowView(typeof(SidePanel3DCtrlView), bShow, ShowManner.OverLapped);
         }
 
-        public void ShowAlertImgView(bool bShow, Sprite sprite, Vector2 pos)
+        public void ShowAlertImgView(bool bShow, Sprite sprite = null, Vector2 pos = default(Vector2))
         {
             Sington<UIController>.Instance().GetView<AlertImgView>().Sprite = sprite;
             Sington<UIController>.Instance().GetView<AlertImgView>().ImgPos = pos;

@@ -12,7 +12,7 @@ namespace MinoLix.Game.RightMenu
 {
     /// <summary>
     /// Right-click menu for a cupboard. Move, scale and delete show only in the two cupboard edit
-    /// states. Open and close show only for a cupboard that is neither wall-placed nor unplaced,
+    /// states. Open and close show only for a cupboard that is neither wall-placed nor unplaced (PlaceType.Invalid),
     /// and only while the cupboard edit view has an animated cupboard.
     /// </summary>
     class CupboardOpenCloseMenu : RightMenuContent
@@ -41,7 +41,7 @@ namespace MinoLix.Game.RightMenu
             bool isAnimateCupboard = Sington<UIController>.Instance().GetView<CupboardEditView>().GetAnimateCupboard() != null;
             // cpItem is dereferenced with no null check, so userData must be a CupboardItem
             // whenever this menu is shown.
-            if (cpItem.GetSpawnInfo().GetPlaceType() == PlaceType.Wall || cpItem.GetSpawnInfo().GetPlaceType() == PlaceType.None || isAnimateCupboard == false)
+            if (cpItem.GetSpawnInfo().GetPlaceType() == PlaceType.Wall || cpItem.GetSpawnInfo().GetPlaceType() == PlaceType.Invalid || isAnimateCupboard == false)
             {
                 m_OpenMenuItem.GetItemObj().SetActive(false);
                 m_CloseMenuItem.GetItemObj().SetActive(false);

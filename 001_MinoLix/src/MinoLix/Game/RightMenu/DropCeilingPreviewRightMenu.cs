@@ -26,7 +26,7 @@ namespace MinoLix.Game.RightMenu
             {
                 // The assist axis is hidden first so it does not show alongside the move gizmo.
                 Sington<MoveObjAxisManager>.Instance().HideAssisAxis();
-                Sington<MinoLix.Game.Tool.Axis3D>.Instance().ShowAxis(objectData, Tool.Axis3D.EAxisType.AT_Move);
+                Sington<Axis3D>.Instance().ShowAxis(objectData, Axis3D.EAxisType.AT_Move);
             }
         }
 
@@ -36,7 +36,7 @@ namespace MinoLix.Game.RightMenu
             if (objectData != null)
             {
                 Sington<MoveObjAxisManager>.Instance().HideAssisAxis();
-                Sington<MinoLix.Game.Tool.Axis3D>.Instance().ShowAxis(objectData, Tool.Axis3D.EAxisType.AT_Scale);
+                Sington<Axis3D>.Instance().ShowAxis(objectData, Axis3D.EAxisType.AT_Scale);
             }
         }
 

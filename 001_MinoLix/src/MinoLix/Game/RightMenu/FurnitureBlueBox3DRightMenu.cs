@@ -21,7 +21,7 @@ namespace MinoLix.Game.RightMenu
             if (objectData != null)
             {
                 Sington<MoveObjAxisManager>.Instance().HideAssisAxis();
-                Sington<MinoLix.Game.Tool.Axis3D>.Instance().ShowAxis(objectData, Tool.Axis3D.EAxisType.AT_Move);
+                Sington<Axis3D>.Instance().ShowAxis(objectData, Axis3D.EAxisType.AT_Move);
             }
         }
 

@@ -1,3 +1,4 @@
+using MinoLix.Game.Main;
 using MinoLix.Game.States;
 using MinoLix.LightsEdit;
 using MinoLix.StatMgr;
