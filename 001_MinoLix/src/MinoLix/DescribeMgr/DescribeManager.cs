@@ -3,7 +3,6 @@ using UnityEngine;
 using MinoLix.Game.HouseManager;
 using MinoLix.OM;
 using PritaDex.OM.GPCWrapper;
-using MinoLix.Engine.Transaction;
 using MinoLix.PelvaRo;
 using MinoLix.DropCeilings;
 using MinoLix.UIMgr;

@@ -1,5 +1,4 @@
 using MinoLix.DropCeilings;
-using MinoLix.Engine.Transaction;
 using PritaDex.OM.GPCWrapper;
 using MinoLix.PelvaRo;
 using MinoLix.Game.HouseManager;
@@ -90,7 +89,7 @@ namespace MinoLix.DescribeMgr
             if (bDirty)
             {
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).End(Sington<UIController>.Instance().GetView<DropCeilingEditView>().UpdateUndoRedoBtn);
-                Sington<Game.DropCeilOpera>.Instance().MarkDirty();
+                Sington<Game.DropCeilOpera>.Instance().MarkDirty(true);
             }
 
             // The field is rewritten from the stored thickness, so the text shows whatever the

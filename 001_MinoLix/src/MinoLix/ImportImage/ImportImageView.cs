@@ -14,7 +14,6 @@ using MinoLix.CursorMgr;
 using MinoLix.Game;
 using MinoLix.Logic;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Wall;
 
 namespace MinoLix.ImportImage
 {

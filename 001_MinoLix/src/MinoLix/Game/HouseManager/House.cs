@@ -1388,7 +1388,7 @@ namespace MinoLix.Game.HouseManager
 			}
 			LogicObject.UpdateInstanceCount(typeof(Pillar), nMaxCount);
 
-			for(int i = 0; i < (int)(DragType.e_drag_type_count); i++)
+			for(int i = 0; i < (int)(DragType.Max); i++)
 			{
 				nMaxCount = -1;
 				DragType eType = (DragType)i;
@@ -1850,13 +1850,13 @@ namespace MinoLix.Game.HouseManager
 		{
 			Debug.LogWarning(type.ToString());
 			List<GameObject> lst = new List<GameObject>();
-			if (type == HouseBspCollectionEnum.ThreeD || type == HouseBspCollectionEnum.CupBoardSave)
+			if (type == HouseBspCollectionEnum.Roam)
 			{
                 lst.AddRange(CsgModelFactory.Get("HouseBsp").GetBrushMeshes());
                 lst.AddRange(CsgModelFactory.Get("HouseBspToWall").GetBrushMeshes());
                 lst.AddRange(CsgModelFactory.Get("CoverBsp").GetBrushMeshes());
 			}
-			else if (type == HouseBspCollectionEnum.TopView)
+			else if (type == HouseBspCollectionEnum.TopView || type == HouseBspCollectionEnum.OverLook)
 			{
                 lst.AddRange(CsgModelFactory.Get("HouseBsp").GetBrushMeshes());
                 lst.AddRange(CsgModelFactory.Get("HouseBspToWall").GetBrushMeshes());
@@ -2201,10 +2201,10 @@ namespace MinoLix.Game.HouseManager
 					List<WallFaceAreaGroup> groupwalls = rm.GetAllWallFaceAreaGroup();
 					for(int k = 0; k < groupwalls.Count; k++)
 					{
-						List<WallFaceArea> walls = groupwalls[k].GetAllWallFaceArea();
-						for(int l = 0; l < walls.Count; l++)
+						List<WallFaceArea> wallAreas = groupwalls[k].GetAllWallFaceArea();
+						for(int l = 0; l < wallAreas.Count; l++)
 						{
-							WallFaceArea wfa = walls[l];
+							WallFaceArea wfa = wallAreas[l];
 							Vector2 v = new Vector2(wfa.TileData.XScale, wfa.TileData.YScale);
 							float an = wfa.GetRealtimeAcreage();
 							List<string> guids = wfa.GetMatGuids();

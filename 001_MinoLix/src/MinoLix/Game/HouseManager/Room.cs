@@ -2,7 +2,7 @@ namespace MinoLix.Game.HouseManager
 {
     using DropCeilings;
     using PritaDex.OM.GPCWrapper;
-    using MinoLix.Math;
+    using MinoLix.MathEx;
     using MinoLix.OM;
     using MinoLix.Tool;
     using PritaDex.Utility;

@@ -190,7 +190,7 @@ namespace MinoLix.Game.HouseManager
             m_WallHole.m_Material = m_Material;
 
             //填洞模式
-            m_WallHole.m_eCsgMode = m_bConvex ? CSGMode.Add : CSGMode.Delete;
+            m_WallHole.m_eCsgMode = m_bConvex ? CSGMode.Add : CSGMode.Subtract;
 
             // A convex (added) box takes the signed thickness as it is. A cut box negates it and,
             // when it is at least as thick as the wall, adds twice the curve offset so it also

@@ -105,7 +105,7 @@ namespace MinoLix.Game.States
             model.ResetSelectedPoint();
             model.ResetSelectedWall();
             Sington<CursorManager>.Instance().ResetDefault();
-            Sington<UIHelper>.Instance().ShowDraw2DMenuView(false, Vector2.zero);
+            Sington<UIHelper>.Instance().ShowDraw2DMenuView(false, Vector2.zero, null);
             Sington<UIHelper>.Instance().ShowUserCenterWebView(false);
         }
 

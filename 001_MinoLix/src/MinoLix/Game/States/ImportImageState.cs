@@ -5,7 +5,6 @@ using MinoLix.MainBar;
 
 using MinoLix.Tool;
 using MinoLix.CameraMgr;
-using MinoLix.Camera;
 using MinoLix.Edit3D;
 using MinoLix.Main;
 using MinoLix.Impl;
