@@ -14,6 +14,14 @@ namespace MinoLix.Impl
             m_userData = userData;
         }
 
+        /// <summary>
+        /// The user data given at construction (may be null), handed back to the callback on Fire.
+        /// </summary>
+        public object GetUserData()
+        {
+            return m_userData;
+        }
+
         public abstract void Fire();
     }
 }
