@@ -15,7 +15,6 @@ using MinoLix.Game.WinDoor;
 using MinoLix.Game.RangeScaleDot;
 using MinoLix.Algorithm;
 using MinoLix.OM;
-using MinoLix.OM.OperationLayer;
 using MinoLix.Setting;
 using MinoLix.MainBar;
 using MinoLix.Game.InnerLine;
@@ -781,7 +780,7 @@ namespace MinoLix.Draw2D
                 OnLClickUpFlueOperation(pos);
             }
 			// Every left release hides the room edit boxes, whichever branch ran.
-			Sington<DescribeManager>.Instance().OnHideRoomEdits();  // 房间编辑框消失
+			Sington<DescribeManager>.Instance().OnHideRoomEdits(false);  // 房间编辑框消失
             return true;
         }
         
