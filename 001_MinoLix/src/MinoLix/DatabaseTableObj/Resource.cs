@@ -49,6 +49,12 @@ namespace MinoLix.DatabaseTableObj
         public string ImgUrl { get; set; }
 
         /// <summary>
+        /// Description of the asset; a material made from the resource takes it as its business
+        /// when none was given. The Resource table holds no column for it.
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
         /// The file the asset is loaded from: the custom path when one was set, else the download
         /// path.
         /// </summary>
