@@ -11,7 +11,7 @@ namespace MinoLix
         using LevelManager = MinoLix.Main.LevelManager;
         using Floor = MinoLix.Game.HouseManager.Floor;
         using Edit3DModel = Edit3D.Edit3DModel;
-        using DropCellingEditModel = DropCellingEdit.DropCellingEditModel;
+        using DropCellingEditModel = MinoLix.DropCeilings.DropCeilingEditModel;
         using House = MinoLix.Game.HouseManager.House;
         using DecorativeLightingEditModel = DecorativeLightingEdit.DecorativeLightingEditModel;
         using HouseModelWebView = MinoLix.WebPage.HouseModelWebView;
