@@ -1237,6 +1237,7 @@ namespace MinoLix.Game.HouseManager
                 throw new LoadFloorException("Floor without an operation layer");
             }
             m_OpLayer.SerializeIn(doc, nodeOperation);
+            m_OpLayer.RecaculateAllIntersection();
             m_OpLayer.PostChanged(null);
 
             m_lstWalls.Clear();
