@@ -521,7 +521,9 @@ namespace MinoLix
 
         #region polygons
         /// <summary>
-        /// Signed area: positive for counter-clockwise points.
+        /// Signed area: positive for clockwise points, the order the plan keeps its outlines in
+        /// (walls, rooms and areas turn theirs clockwise and take this as their area), negative
+        /// for counter-clockwise ones.
         /// </summary>
         public static float PolyArea(IList<Vector2> points)
         {
@@ -530,15 +532,15 @@ namespace MinoLix
             {
                 fArea += VectorCross(points[i], points[(i + 1) % n]);
             }
-            return fArea * 0.5f;
+            return -fArea * 0.5f;
         }
 
         /// <summary>
-        /// True for clockwise points (negative signed area).
+        /// True for clockwise points (positive signed area).
         /// </summary>
         public static bool IsPolygonInClockOrder(IList<Vector2> points)
         {
-            return PolyArea(points) < 0f;
+            return PolyArea(points) > 0f;
         }
 
         /// <summary>
@@ -731,7 +733,7 @@ namespace MinoLix
                 float fCross = VectorCross(points[i], points[(i + 1) % n]);
                 vSum += (points[i] + points[(i + 1) % n]) * fCross;
             }
-            return vSum / (6f * fArea);
+            return vSum / (-6f * fArea);
         }
 
         /// <summary>
@@ -762,8 +764,8 @@ namespace MinoLix
 
         /// <summary>
         /// Splits a simple polygon into convex parts (ear clipping into triangles, then merging
-        /// neighbours while the union stays convex). The parts are added to convexes,
-        /// counter-clockwise.
+        /// neighbours while the union stays convex). The parts are added to convexes, clockwise
+        /// like the plan's outlines.
         /// </summary>
         public static void Polygon2Convex(List<Vector2> polygon, ref List<List<Vector2>> convexes)
         {
@@ -799,6 +801,10 @@ namespace MinoLix
                         }
                     }
                 }
+            }
+            foreach (List<Vector2> part in parts)
+            {
+                part.Reverse();
             }
             convexes.AddRange(parts);
         }

@@ -22,7 +22,7 @@ namespace MinoLix.Tests.Framework
             clockwise.Reverse();
             Assert.False(CGMath.IsPolygonInClockOrder(s_Square));
             Assert.True(CGMath.IsPolygonInClockOrder(clockwise));
-            Assert.Equal(4f, CGMath.PolyArea(s_Square));
+            Assert.Equal(4f, CGMath.PolyArea(clockwise));
             Assert.True(CGMath.IsPointInPolygonByScanline(new Vector2(1, 1), s_Square));
             Assert.False(CGMath.IsPointInPolygonByScanline(new Vector2(3, 1), s_Square));
             Assert.True(CGMath.IsPointInPolygon(new Vector2(2, 1), s_Square, 1e-4f));
