@@ -1,0 +1,64 @@
+// Compiled once the plan's operation layer joins the build (define PLAN2D_JOBS, or drop this
+// #if): OM/Segment.cs and OperationLayer.cs wait for Room and House, which wait for classes of
+// other parts (ObjectGroupTemplate, BrushManager, AutoSaveWebView).
+#if PLAN2D_JOBS
+using System.Collections.Generic;
+using System.Xml;
+using MinoLix.OM;
+using UnityEngine;
+using Xunit;
+
+namespace MinoLix.Tests.Plan2D
+{
+    /// <summary>
+    /// The plan's wall graph: walls drawn one by one close into a room's ring with the room's
+    /// area, a wall drawn across splits it, and the layer reads back what it wrote.
+    /// </summary>
+    public class PlanLayerTests
+    {
+        private static List<float> Areas(OperationLayer layer)
+        {
+            return layer.GetLayerClosedRingList().ConvertAll(ring => CGMath.PolyArea(ring.GetPolyon(false)));
+        }
+
+        [Fact]
+        public void FourWallsMakeARoomAndAWallAcrossSplitsIt()
+        {
+            OperationLayer layer = new OperationLayer();
+            layer.AddLine(new Vector2(0, 0), new Vector2(5, 0));
+            layer.AddLine(new Vector2(5, 0), new Vector2(5, 4));
+            layer.AddLine(new Vector2(5, 4), new Vector2(0, 4));
+            layer.PostChanged(null);
+            Assert.Empty(layer.GetLayerClosedRingList());
+
+            layer.AddLine(new Vector2(0, 4), new Vector2(0, 0));
+            layer.PostChanged(null);
+            Assert.Equal(new List<float> { 20f }, Areas(layer));
+
+            layer.AddLine(new Vector2(2, 0), new Vector2(2, 4));
+            layer.PostChanged(null);
+            Assert.Equal(7, layer.GetLayerSegmentList().Count);
+            Assert.Equal(new List<float> { 12f, 8f }, Areas(layer));
+        }
+
+        [Fact]
+        public void LayerReadsBackWhatItWrote()
+        {
+            OperationLayer layer = new OperationLayer();
+            layer.AddPolygon(new Vector2(0, 0), new Vector2(4, 3));
+            layer.AddLine(new Vector2(2, 0), new Vector2(2, 3));
+            layer.PostChanged(null);
+            XmlDocument doc = new XmlDocument();
+            XmlNode root = doc.AppendChild(doc.CreateElement("Operation"));
+            layer.SerializeOut(doc, root);
+
+            OperationLayer copy = new OperationLayer();
+            Assert.True(copy.SerializeIn(doc, root));
+            copy.PostChanged(null);
+            Assert.Equal(layer.GetLayerVertexList().Count, copy.GetLayerVertexList().Count);
+            Assert.Equal(layer.GetLayerSegmentList().Count, copy.GetLayerSegmentList().Count);
+            Assert.Equal(new List<float> { 6f, 6f }, Areas(copy));
+        }
+    }
+}
+#endif
