@@ -19,6 +19,15 @@ namespace MinoLix.Game
         }
 
         /// <summary>
+        /// True for a fixture group of lights (every member is a light), which the floor keeps
+        /// with its lights; false for an empty group.
+        /// </summary>
+        public bool IsHSLightObjectGroup()
+        {
+            return Children.Count > 0 && Children.TrueForAll(child => child is EmLight);
+        }
+
+        /// <summary>
         /// Makes the root, takes the members handed in as spawn user data (List of Object3D) and
         /// reports the group ready, as a loaded model would.
         /// </summary>
