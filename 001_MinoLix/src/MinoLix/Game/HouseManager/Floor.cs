@@ -476,6 +476,11 @@ namespace MinoLix.Game.HouseManager
             return m_lstWinDoors.Any(item => item.IsDirty());
         }
 
+        public List<WallHole> GetWallHoles()
+        {
+            return new List<WallHole>(m_lstWallHoles);
+        }
+
         public List<WallHole> GetWallHoles(Wall wall)
         {
             return m_lstWallHoles.Where(item => item.GetOwner<Wall>() == wall).ToList();
@@ -489,6 +494,11 @@ namespace MinoLix.Game.HouseManager
         public void RemoveWallHole(WallHole wallHole)
         {
             m_lstWallHoles.Remove(wallHole);
+        }
+
+        public List<Rail> GetRails()
+        {
+            return new List<Rail>(m_lstRails);
         }
 
         public List<Rail> GetRails(Wall wall)
