@@ -11,7 +11,7 @@ namespace MinoLix.Game.States
     /// the light editor it remembers the state to go back to and shows the light editor's panels;
     /// leaving the light editor it hides them. Moving between its own states, or through a save and
     /// back, leaves the panels as they are. It keeps which mouse buttons are held and where a
-    /// middle drag started, for the subclasses' camera moves.
+    /// right or middle drag started, for the subclasses' camera moves.
     /// </summary>
     class LightsEditState : BaseState
     {
@@ -20,6 +20,8 @@ namespace MinoLix.Game.States
         protected bool m_bLeftButtonDown = false;
         protected bool m_bRightButtonDown = false;
         protected Vector3 m_vPressedInWorld = Vector3.zero;
+        protected Vector2 m_vMidPos = Vector2.zero;
+        protected Vector2 m_vRightPos = Vector2.zero;
 
         public LightsEditState()
         {
@@ -52,9 +54,24 @@ namespace MinoLix.Game.States
             Sington<SpawnManager>.Instance().Tick(deltaTime);
         }
 
+        public override bool OnRButtonDown(Vector3 pos)
+        {
+            m_bRightButtonDown = true;
+            m_vRightPos = pos;
+            return false;
+        }
+
+        public override bool OnRButtonUp(Vector3 pos)
+        {
+            m_bRightButtonDown = false;
+            m_bMovingCamera = false;
+            return false;
+        }
+
         public override bool OnMButtonDown(Vector3 pos)
         {
             m_bMidButtonDown = true;
+            m_vMidPos = pos;
             return false;
         }
 
