@@ -138,7 +138,6 @@ namespace MinoLix.Game
         /// </summary>
         public override void OnInstantiated()
         {
-            base.OnInstantiated();
             LightInfo info = m_SpawnInfo != null ? m_SpawnInfo.GetUserData() as LightInfo : null;
             m_eLightType = info != null ? info.m_eLigthType : LightType.Point;
             m_Color = DefaultProperty.DEFAULT_LIGHT_COLOR;
@@ -159,6 +158,8 @@ namespace MinoLix.Game
                     m_fRange = DefaultProperty.DEFAULT_POINT_LIGHT_RANGE;
                     break;
             }
+            // The kind and values are set before the base tells the observers the light exists.
+            base.OnInstantiated();
             GameObject root = GetRoot();
             if (root != null)
             {
