@@ -476,6 +476,11 @@ namespace MinoLix.Game.HouseManager
             return m_lstWinDoors.Any(item => item.IsDirty());
         }
 
+        public List<WallHole> GetWallHoles()
+        {
+            return new List<WallHole>(m_lstWallHoles);
+        }
+
         public List<WallHole> GetWallHoles(Wall wall)
         {
             return m_lstWallHoles.Where(item => item.GetOwner<Wall>() == wall).ToList();
@@ -489,6 +494,11 @@ namespace MinoLix.Game.HouseManager
         public void RemoveWallHole(WallHole wallHole)
         {
             m_lstWallHoles.Remove(wallHole);
+        }
+
+        public List<Rail> GetRails()
+        {
+            return new List<Rail>(m_lstRails);
         }
 
         public List<Rail> GetRails(Wall wall)
@@ -1227,6 +1237,7 @@ namespace MinoLix.Game.HouseManager
                 throw new LoadFloorException("Floor without an operation layer");
             }
             m_OpLayer.SerializeIn(doc, nodeOperation);
+            m_OpLayer.RecaculateAllIntersection();
             m_OpLayer.PostChanged(null);
 
             m_lstWalls.Clear();
