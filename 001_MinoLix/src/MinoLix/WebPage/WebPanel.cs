@@ -5,13 +5,13 @@ using ZenFulcrum.EmbeddedBrowser;
 namespace MinoLix.WebPage
 {
     /// <summary>
-    /// A panel that shows a page of the backend in an embedded browser. The browser sits on
+    /// A side panel that shows a page of the backend in an embedded browser. The browser sits on
     /// m_BrowserImgPanel; the page's address comes from WebPageManager under WebName. The page is
     /// loaded when the panel shows (always when IsRefreshOnShow, else only once marked dirty) and
     /// OnBrowserLoad runs once it has loaded. The page calls back through the MH_ functions of
     /// GlobalJSFunctions, which find the panel above the calling browser.
     /// </summary>
-    public abstract class WebPanel : ViewPresenter, IWebBrowser
+    public abstract class WebPanel : SidePanelViewPresenter, IWebBrowser
     {
         [SerializeField]
         protected GameObject m_BrowserImgPanel;
