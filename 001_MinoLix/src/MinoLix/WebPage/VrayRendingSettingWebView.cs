@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Globalization;
-using System.Reflection;
 using MinoLix.RenderView;
 using MinoLix.Tool;
 using UnityEngine;
@@ -45,35 +41,11 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// The page's values: node[0] is an object of property name to value. Names the setting
-        /// does not have, and values that do not convert to the property's type, are skipped.
+        /// The page's values: node[0] is an object of setting name to value (see SetProperties).
         /// </summary>
         public void SetRendingSetting(JSONNode node)
         {
-            VrayRenderSetting setting = Sington<VrayRenderSetting>.Instance();
-            Dictionary<string, JSONNode> values = node[0].Value as Dictionary<string, JSONNode>;
-            if (values == null)
-            {
-                return;
-            }
-            foreach (KeyValuePair<string, JSONNode> pair in values)
-            {
-                PropertyInfo prop = typeof(VrayRenderSetting).GetProperty(pair.Key);
-                if (prop == null || !prop.CanWrite || pair.Value.Value == null)
-                {
-                    continue;
-                }
-                try
-                {
-                    Type type = prop.PropertyType.IsEnum ? Enum.GetUnderlyingType(prop.PropertyType) : prop.PropertyType;
-                    object value = Convert.ChangeType(pair.Value.Value, type, CultureInfo.InvariantCulture);
-                    prop.SetValue(setting, prop.PropertyType.IsEnum ? Enum.ToObject(prop.PropertyType, value) : value, null);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogWarning("[VrayRendingSettingWebView] " + pair.Key + ": " + e.Message);
-                }
-            }
+            SetProperties(Sington<VrayRenderSetting>.Instance(), node[0]);
         }
 
         /// <summary>
@@ -95,25 +67,7 @@ namespace MinoLix.WebPage
 
         private void SendRendingSetting()
         {
-            VrayRenderSetting setting = Sington<VrayRenderSetting>.Instance();
-            Dictionary<string, JSONNode> values = new Dictionary<string, JSONNode>();
-            foreach (PropertyInfo prop in typeof(VrayRenderSetting).GetProperties())
-            {
-                object value = prop.GetValue(setting, null);
-                if (value is bool)
-                {
-                    values[prop.Name] = (bool)value;
-                }
-                else if (value is string)
-                {
-                    values[prop.Name] = (string)value;
-                }
-                else if (value is IConvertible && !(value is Enum))
-                {
-                    values[prop.Name] = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                }
-            }
-            CallFunction("EC_SetRendingSetting", new JSONNode(values));
+            CallFunction("EC_SetRendingSetting", PropertiesToJson(Sington<VrayRenderSetting>.Instance()));
         }
     }
 }

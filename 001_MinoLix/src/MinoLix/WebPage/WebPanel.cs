@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
 using MinoLix.UIMgr;
 using UnityEngine;
 using ZenFulcrum.EmbeddedBrowser;
@@ -23,7 +27,7 @@ namespace MinoLix.WebPage
         /// </summary>
         protected WebPageInfo m_pageInfo = new WebPageInfo(string.Empty);
 
-        private bool m_bDirty = true;
+        private bool m_bDirty;
 
         /// <summary>
         /// The name the page is configured under in the backend's page list.
@@ -100,11 +104,11 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// Points the browser at an address; the same address as now is not loaded again.
+        /// Points the browser at an address (loading it again when it is the current one).
         /// </summary>
         public void LoadUrl(string url)
         {
-            m_Browser.LoadURL(url, false);
+            m_Browser.LoadURL(url, true);
         }
 
         /// <summary>
@@ -128,6 +132,69 @@ namespace MinoLix.WebPage
         /// </summary>
         protected virtual void OnBrowserLoad(JSONNode obj)
         {
+        }
+
+        /// <summary>
+        /// The public bool, number and string properties of a settings object as a JSON object
+        /// by property name, as the settings pages read them.
+        /// </summary>
+        protected static JSONNode PropertiesToJson(object obj)
+        {
+            Dictionary<string, JSONNode> values = new Dictionary<string, JSONNode>();
+            foreach (PropertyInfo prop in obj.GetType().GetProperties())
+            {
+                if (prop.GetIndexParameters().Length > 0)
+                {
+                    continue;
+                }
+                object value = prop.GetValue(obj, null);
+                if (value is bool)
+                {
+                    values[prop.Name] = (bool)value;
+                }
+                else if (value is string)
+                {
+                    values[prop.Name] = (string)value;
+                }
+                else if (value is IConvertible && !(value is Enum))
+                {
+                    values[prop.Name] = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+                }
+            }
+            return new JSONNode(values);
+        }
+
+        /// <summary>
+        /// Writes a settings page's values (a JSON object of property name to value) into the
+        /// object's writable properties of those names. Unknown names, null values and values
+        /// that do not convert to the property's type are skipped with a warning.
+        /// </summary>
+        protected static void SetProperties(object obj, JSONNode values)
+        {
+            Dictionary<string, JSONNode> dicValues = values.Value as Dictionary<string, JSONNode>;
+            if (dicValues == null)
+            {
+                return;
+            }
+            foreach (KeyValuePair<string, JSONNode> pair in dicValues)
+            {
+                PropertyInfo prop = obj.GetType().GetProperty(pair.Key);
+                if (prop == null || !prop.CanWrite || pair.Value.Value == null)
+                {
+                    Debug.LogWarning("[WebPanel] setting skipped: " + pair.Key);
+                    continue;
+                }
+                try
+                {
+                    Type type = prop.PropertyType.IsEnum ? Enum.GetUnderlyingType(prop.PropertyType) : prop.PropertyType;
+                    object value = Convert.ChangeType(pair.Value.Value, type, CultureInfo.InvariantCulture);
+                    prop.SetValue(obj, prop.PropertyType.IsEnum ? Enum.ToObject(prop.PropertyType, value) : value, null);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("[WebPanel] setting skipped: " + pair.Key + ": " + e.Message);
+                }
+            }
         }
     }
 }

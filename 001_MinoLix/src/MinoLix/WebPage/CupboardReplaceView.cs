@@ -1,0 +1,36 @@
+using MinoLix.CupboardTool;
+
+namespace MinoLix.WebPage
+{
+    /// <summary>
+    /// The page of cupboards that can replace the selected one, listed by category (CatId, set
+    /// before each show); like CupboardWebView it is sent the download progress on each change.
+    /// </summary>
+    public class CupboardReplaceView : WebView
+    {
+        public override string WebName
+        {
+            get { return "cupboard_replace_url"; }
+        }
+
+        public int CatId { get; set; }
+
+        protected override void PostInit()
+        {
+            base.PostInit();
+            IsRefreshOnShow = false;
+        }
+
+        protected override void OnShow()
+        {
+            base.OnShow();
+            LoadUrl(m_pageInfo.Url + "&cat_id=" + CatId);
+        }
+
+        public override void ApplyModelChanged()
+        {
+            base.ApplyModelChanged();
+            CupboardWebView.SendDownloadSchedule(this, m_Model as CupboardEditModel);
+        }
+    }
+}

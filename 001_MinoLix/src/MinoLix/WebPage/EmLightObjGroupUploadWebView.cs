@@ -1,0 +1,47 @@
+using MinoLix.Game;
+using MinoLix.Tool;
+using ZenFulcrum.EmbeddedBrowser;
+
+namespace MinoLix.WebPage
+{
+    /// <summary>
+    /// The form that uploads a group of lights to the light-group library: shown for one object
+    /// group, with the page's upload parameter (whether it uploads or only edits).
+    /// </summary>
+    public class EmLightObjGroupUploadWebView : WebView
+    {
+        private ObjectGroup m_ObjGroup;
+        private int m_nUpload;
+
+        public override string WebName
+        {
+            get { return "light_objgroup_upload_url"; }
+        }
+
+        public void SetObjGroup(ObjectGroup objGroup)
+        {
+            m_ObjGroup = objGroup;
+        }
+
+        /// <summary>
+        /// The page is loaded on show with this value as its "upload" argument.
+        /// </summary>
+        public void SetURLParameter(int upload)
+        {
+            m_nUpload = upload;
+            IsRefreshOnShow = false;
+        }
+
+        protected override void OnShow()
+        {
+            base.OnShow();
+            LoadUrl(m_pageInfo.Url + "&upload=" + m_nUpload);
+        }
+
+        public void CancelUpload(JSONNode node)
+        {
+            m_ObjGroup = null;
+            Sington<UIHelper>.Instance().ShowHSLightObjGroupUploadWebView(false, m_nUpload);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace MinoLix.WebPage
+{
+    /// <summary>
+    /// The quick material page inside the house settings view.
+    /// </summary>
+    public class FastMatWebView : WebView
+    {
+        public override string WebName
+        {
+            get { return "fast_mat_url"; }
+        }
+    }
+}
