@@ -53,13 +53,13 @@ namespace MinoLix.Game.States
         {
             base.Exit(NextState);
             this.NextState = NextState;
-            // The first branch covers every next state except Draw2DState, so the else-if runs
-            // only for Draw2DState, where the ThreeDState test is always true.
+            // The 2D view is hidden unless the next state is Draw2DState, the 3D view unless it
+            // is a ThreeDState, so a save that goes on to the desktop hides both.
             if (!(NextState is Draw2DState))
             {
                 UIHelper.Instance().ShowDraw2D(false);
             }
-            else if(!(NextState is ThreeDState))
+            if(!(NextState is ThreeDState))
             {
                 UIHelper.Instance().ShowEdit3D(false);
             }
