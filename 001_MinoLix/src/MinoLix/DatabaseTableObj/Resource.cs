@@ -49,6 +49,11 @@ namespace MinoLix.DatabaseTableObj
         public string ImgUrl { get; set; }
 
         /// <summary>
+        /// The goods' description; not a column of the table, so it is not kept locally.
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
         /// The file the asset is loaded from: the custom path when one was set, else the download
         /// path.
         /// </summary>
@@ -94,6 +99,33 @@ namespace MinoLix.DatabaseTableObj
             string strDir = Path.Combine(Application.persistentDataPath, "Resources");
             Directory.CreateDirectory(strDir);
             return Path.Combine(strDir, Guid + strExt);
+        }
+
+        /// <summary>
+        /// The model's size in meters: width X, height Y, depth Z.
+        /// </summary>
+        public Vector3 GetSize()
+        {
+            return new Vector3(X, Y, Z);
+        }
+
+        /// <summary>
+        /// Takes every column value of other (a newer record of the same asset) into this one;
+        /// the row id and a custom path stay. Nothing changes when other is null.
+        /// </summary>
+        public void Copy(Resource other)
+        {
+            if (other == null)
+            {
+                return;
+            }
+            foreach (System.Reflection.PropertyInfo prop in typeof(Resource).GetProperties())
+            {
+                if (prop.CanWrite && prop.Name != "Id")
+                {
+                    prop.SetValue(this, prop.GetValue(other, null), null);
+                }
+            }
         }
 
         /// <summary>

@@ -12,7 +12,8 @@ namespace MinoLix.Impl
     {
         Success,
         Unsuccess,
-        DataAvailable
+        DataAvailable,
+        RES_MESSAGE_SUCCESS = Success
     }
 
     public delegate void SimpleCallback(object userData);

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace MinoLix.Tool
 {
     /// <summary>
@@ -10,8 +12,36 @@ namespace MinoLix.Tool
         private int m_nTotal = 0;
         private int m_nDone = 0;
 
+        private float m_fLastNotifyTime = 0f;
+
         public int Total { get { return m_nTotal; } }
         public int Done { get { return m_nDone; } }
+
+        /// <summary>
+        /// How many resources are to load (the same as Total).
+        /// </summary>
+        public int ResourceCount { get { return m_nTotal; } }
+
+        /// <summary>
+        /// Time.realtimeSinceStartup of the last count added or resource reported; 0 before any.
+        /// </summary>
+        public float LastNotifyTime { get { return m_fLastNotifyTime; } }
+
+        /// <summary>
+        /// The resources counted but not reported yet.
+        /// </summary>
+        public int GetUnfinished()
+        {
+            return m_nTotal - m_nDone;
+        }
+
+        /// <summary>
+        /// The line the load progress shows, e.g. "资源加载 3/5".
+        /// </summary>
+        public string GetResourceStatisticalData()
+        {
+            return string.Format("资源加载 {0}/{1}", m_nDone, m_nTotal);
+        }
 
         /// <summary>
         /// Done / Total, from 0 to 1; 1 when nothing is to load.
@@ -24,6 +54,7 @@ namespace MinoLix.Tool
         public void AddResourceCount(int nCount)
         {
             m_nTotal += nCount;
+            m_fLastNotifyTime = Time.realtimeSinceStartup;
         }
 
         public void OnNotify(object sender, ObservedEvent e)
@@ -32,6 +63,7 @@ namespace MinoLix.Tool
             {
                 m_nDone++;
             }
+            m_fLastNotifyTime = Time.realtimeSinceStartup;
         }
     }
 }
