@@ -35,6 +35,12 @@ namespace MinoLix.Game
         FCL_Sterilizer,
         FCL_MicroWave,
         GeomCenter = 1000, //几何中心,不需烘焙的物件
-        Invalid = 1024
+        Invalid = 1024,
+
+        // Other names callers give the floor and wall places.
+        PT_Floor = Floor,
+        Ground = Floor,
+        Regular = Floor,
+        FCL_Wall = Wall
     }
 }
