@@ -49,7 +49,8 @@ namespace MinoLix.DatabaseTableObj
         public string ImgUrl { get; set; }
 
         /// <summary>
-        /// The goods' description; not a column of the table, so it is not kept locally.
+        /// Description of the asset; a material made from the resource takes it as its business
+        /// when none was given. The Resource table holds no column for it.
         /// </summary>
         public string Description { get; set; }
 
