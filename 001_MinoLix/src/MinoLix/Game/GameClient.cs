@@ -532,7 +532,7 @@ namespace MinoLix.Game
         {
             ImageDownloadEvent imgEvent = eb as ImageDownloadEvent;
             ResMessages ret = imgEvent.ResponseMsg;
-            if (ResMessages.RES_MESSAGE_SUCCESS == ret)
+            if (ResMessages.Success == ret)
 			{
 				Sington<LoadImg>.Instance().ReloadTexture(imgEvent.ImgPath, delegate(string filePath, Texture2D texture, object objt)
 				{
