@@ -103,6 +103,33 @@ namespace MinoLix.DatabaseTableObj
         }
 
         /// <summary>
+        /// The model's size in meters: width X, height Y, depth Z.
+        /// </summary>
+        public Vector3 GetSize()
+        {
+            return new Vector3(X, Y, Z);
+        }
+
+        /// <summary>
+        /// Takes every column value of other (a newer record of the same asset) into this one;
+        /// the row id and a custom path stay. Nothing changes when other is null.
+        /// </summary>
+        public void Copy(Resource other)
+        {
+            if (other == null)
+            {
+                return;
+            }
+            foreach (System.Reflection.PropertyInfo prop in typeof(Resource).GetProperties())
+            {
+                if (prop.CanWrite && prop.Name != "Id")
+                {
+                    prop.SetValue(this, prop.GetValue(other, null), null);
+                }
+            }
+        }
+
+        /// <summary>
         /// A copy of the record; all fields are values or strings, so nothing is shared.
         /// </summary>
         public Resource DeepCopy()
