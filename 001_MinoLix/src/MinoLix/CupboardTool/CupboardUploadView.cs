@@ -9,6 +9,8 @@ using System;
 using MinoLix.Tool;
 using MinoLix.Game.HouseManager;
 using MinoLix.Utility;
+using MinoLix.ResManager;
+using MinoLix.Manager.ConfigMgr;
 using System.Collections;
 using MinoLix.Impl;
 using MinoLix.Net;
@@ -130,7 +132,7 @@ namespace MinoLix.CupboardTool
                 {
                     CupboardItem cupboard = obj as CupboardItem;
                     if (cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Wall
-                        || cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Regular)
+                        || cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Floor)
                     {
                         num++;
                         // From the second counted cabinet on, this runs for every counted one, so

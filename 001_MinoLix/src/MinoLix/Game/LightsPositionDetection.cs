@@ -35,7 +35,7 @@ namespace MinoLix.Game
             if (HitCheck.HSRaycast(new Ray(origin, Vector3.up), out hitResult, HitCheck.DefaultCheckedLayers))
             {
                 Object3D hitObject = hitResult.HitObject3D;
-                PolygonBase hitPoly = hitResult.HitPolyon;
+                FlagPolygon hitPoly = hitResult.HitPolyon;
                 
                 if (hitObject != null)
                 {

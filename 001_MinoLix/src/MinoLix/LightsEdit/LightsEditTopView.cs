@@ -577,7 +577,7 @@ namespace MinoLix.LightsEdit{
                 AdsorbData ads = Sington<Lights2DOperation>.Instance().CurrentAdsorbData;
                 for (int i = 0; i < ads.NearlyPositions.Count; i++)
                 {
-                    GLDraw.DrawDashLine2D(ads.TargetPosition, ads.NearlyPositions[i], m_cLightsLineColor);
+                    GLDraw.DrawDashLine2D(ads.TargetPosition, ads.NearlyPositions[i], m_cLightsLineColor, 4);
                 }
             }
         }
@@ -699,8 +699,8 @@ namespace MinoLix.LightsEdit{
             GLDraw.DrawLine2D(points[1], points[3], color);
             GLDraw.DrawLine2D(points[2], points[3], color);
             GLDraw.DrawLine2D(points[1], points[0], color);
-            GLDraw.DrawDashLine2D(points[1], points[2], color);
-            GLDraw.DrawDashLine2D(points[3], points[0], color);
+            GLDraw.DrawDashLine2D(points[1], points[2], color, 4);
+            GLDraw.DrawDashLine2D(points[3], points[0], color, 4);
 
             //选中状态的面光控制点
             if (light.IsSelected

@@ -105,7 +105,7 @@ namespace MinoLix.LightsEdit
         /// </summary>
         private void InitUI()
         {
-            var current = Sington<HouseManager.House>.Instance().GetCurrentFloor();
+            var current = Sington<House>.Instance().GetCurrentFloor();
             
             m_LightsHeightShowSlider.maxValue = current.GetHeight();
             m_LightsHeightSlider.maxValue = current.GetHeight();
@@ -192,7 +192,7 @@ namespace MinoLix.LightsEdit
        
         private void OnLightsSliderValueChanged(float fValue)
         {
-            var current = Sington<HouseManager.House>.Instance().GetCurrentFloor(); 
+            var current = Sington<House>.Instance().GetCurrentFloor(); 
             var tranlform = m_CurrentGroup.GetPosition();
             tranlform.y = fValue + current.GetStartHeight();
             // This reverses the mapping used in InitUI, so the slider value stays the height of
@@ -205,7 +205,7 @@ namespace MinoLix.LightsEdit
 
         private void OnLightsSliderShowValueChanged(float fValue)
         {
-            var current = Sington<HouseManager.House>.Instance().GetCurrentFloor();
+            var current = Sington<House>.Instance().GetCurrentFloor();
             var tranlform = m_CurrentGroup.GetPosition();
             tranlform.y = fValue + current.GetStartHeight();
             tranlform.y = tranlform.y -m_MaxHeightDif;
@@ -297,7 +297,7 @@ namespace MinoLix.LightsEdit
 
         private void UpdateHeight()
         {
-            var current = Sington<HouseManager.House>.Instance().GetCurrentFloor();
+            var current = Sington<House>.Instance().GetCurrentFloor();
             var height = m_CurrentGroup.GetPosition().y - current.GetStartHeight() + m_MaxHeightDif;
             m_LightsHeightInputField.GetComponent<EmInputField>().SetText(height);
             m_LightsHeightSlider.value = height;
