@@ -10,7 +10,8 @@ namespace MinoLix.Game
     /// A placed light of the house: an area (rectangle), spot or point light, spawned through
     /// Object3D.Spawn with a LightInfo naming its kind. It keeps the values the editors and the
     /// renderers read (intensity, colour, size, range, cone, IES and the V-Ray settings), mirrors
-    /// the ones the engine knows onto a Light component of its object, and tells its observers of
+    /// the ones the engine knows onto a Light component of its object (which also carries the
+    /// light's model, shown while SpawnManager.GlobalShowLight is on), and tells its observers of
     /// every change by the matching ObservedEvent (LightIntensity, LightColor…). A setter that gets
     /// the value the light already has sends nothing, so linked lights that copy each other's
     /// changes stop after one round.
@@ -19,6 +20,7 @@ namespace MinoLix.Game
     {
         protected LightType m_eLightType = LightType.Point;
         protected Light m_Light = null;
+        protected GameObject m_objModel = null;
 
         protected float m_fIntensity = 1f;
         protected Color32 m_Color = new Color32(255, 255, 255, 255);
@@ -168,8 +170,32 @@ namespace MinoLix.Game
                 {
                     m_Light = root.AddComponent<Light>();
                 }
+                // The light's model: a quad the size of an area light, a small ball for the
+                // others, drawn with the light material and shown while SpawnManager's
+                // GlobalShowLight is on.
+                m_objModel = GameObject.CreatePrimitive(m_eLightType == LightType.Area ? PrimitiveType.Quad : PrimitiveType.Sphere);
+                m_objModel.name = "LightModel";
+                m_objModel.transform.SetParent(root.transform, false);
+                Material mat = DefaultProperty.LIGHT_MATERIAL;
+                if (mat != null)
+                {
+                    m_objModel.GetComponent<MeshRenderer>().sharedMaterial = mat;
+                }
+                m_objModel.SetActive(SpawnManager.GlobalShowLight);
             }
             UpdateLight();
+        }
+
+        /// <summary>
+        /// Shows or hides the light's model as SpawnManager.GlobalShowLight says.
+        /// </summary>
+        public override void Tick(float deltaTime)
+        {
+            base.Tick(deltaTime);
+            if (m_objModel != null && m_objModel.activeSelf != SpawnManager.GlobalShowLight)
+            {
+                m_objModel.SetActive(SpawnManager.GlobalShowLight);
+            }
         }
 
         /// <summary>
@@ -185,6 +211,10 @@ namespace MinoLix.Game
             m_Light.intensity = m_fIntensity;
             m_Light.color = m_Color;
             m_Light.range = m_fRange;
+            if (m_objModel != null)
+            {
+                m_objModel.transform.localScale = m_eLightType == LightType.Area ? new Vector3(m_fWidth, m_fHeight, 1f) : Vector3.one * 0.1f;
+            }
         }
 
         public LightType GetLightType()
@@ -237,6 +267,7 @@ namespace MinoLix.Game
         public void SetWidth(float fWidth)
         {
             SetValue(ref m_fWidth, fWidth, new LightWidth());
+            UpdateLight();
         }
 
         /// <summary>
@@ -250,6 +281,7 @@ namespace MinoLix.Game
         public void SetHeight(float fHeight)
         {
             SetValue(ref m_fHeight, fHeight, new LightLength());
+            UpdateLight();
         }
 
         /// <summary>
