@@ -7,7 +7,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.Game.Main;
 using MinoLix.CameraMgr;
 using MinoLix.UIMgr;
-using MinoLix.Scene;
 using MinoLix.Edit3D;
 using MinoLix.PelvaRo;
 

@@ -331,9 +331,10 @@ namespace MinoLix
         /// <summary>
         /// Intersection of the line p1 + s*d1 with the line p2 + t*d2 (directions need not be
         /// unit). In 3D the lines must pass within fTolerance of each other; the point is the
-        /// middle of their closest points. False for parallel lines.
+        /// middle of their closest points. 0 when they meet, -1 for parallel lines or lines that pass
+        /// farther apart (as the 2D form).
         /// </summary>
-        public static bool LineLineIntersection(Vector3 p1, Vector3 d1, Vector3 p2, Vector3 d2, out Vector3 vPoint, float fTolerance = 1e-3f)
+        public static int LineLineIntersection(Vector3 p1, Vector3 d1, Vector3 p2, Vector3 d2, out Vector3 vPoint, float fTolerance = 1e-3f)
         {
             vPoint = Vector3.zero;
             Vector3 w = p1 - p2;
@@ -345,14 +346,14 @@ namespace MinoLix
             float fDenom = a * c - b * b;
             if (Mathf.Abs(fDenom) < EPSILON * EPSILON)
             {
-                return false;
+                return -1;
             }
             float s = (b * e - c * d) / fDenom;
             float t = (a * e - b * d) / fDenom;
             Vector3 q1 = p1 + d1 * s;
             Vector3 q2 = p2 + d2 * t;
             vPoint = (q1 + q2) * 0.5f;
-            return Vector3.Distance(q1, q2) <= fTolerance;
+            return Vector3.Distance(q1, q2) <= fTolerance ? 0 : -1;
         }
 
         /// <summary>

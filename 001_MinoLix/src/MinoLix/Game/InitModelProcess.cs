@@ -3,7 +3,6 @@ using UnityEngine;
 
 using MinoLix;
 using MinoLix.Net;
-using MinoLix.Downloader;
 using StorableParamService;
 
 using System;

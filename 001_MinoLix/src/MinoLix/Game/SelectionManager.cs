@@ -58,7 +58,7 @@ namespace MinoLix.Game
 		public bool Select(Object3D obj3D)
 		{
 			// Rectangle selection always appends, the same as holding Ctrl.
-			bool append = MinoLix.Input.InputController.Instance().OnCtrlKeyState || m_IsRectSelecte;
+			bool append = InputController.Instance().OnCtrlKeyState || m_IsRectSelecte;
 			// Strip ObjectGroupItem and add its attached group
 			if (ObjectGroupTemplate.IsObjectGroupItem(obj3D))
 			{
@@ -140,7 +140,7 @@ namespace MinoLix.Game
 		
 		public bool SelectCupboardItem(CupboardItem cupItem)
 		{
-			bool append = Sington<MinoLix.Input.InputController>.Instance().OnCtrlKeyState;
+			bool append = Sington<InputController>.Instance().OnCtrlKeyState;
 
 			if (!IsSelectable(cupItem))
 				return false;
@@ -301,7 +301,7 @@ namespace MinoLix.Game
 					BaseState curState = MinoLix.StatMgr.StateMgr.Instance().GetCurState();
 					// The assist axis appears only for ground-placed movable objects while the 3D
 					// state is active.
-					if ( obj.GetSpawnInfo().GetPlaceType() == PlaceType.Ground && curState is ThreeDState)
+					if ( obj.GetSpawnInfo().GetPlaceType() == PlaceType.Floor && curState is ThreeDState)
 						MoveObjAxisManager.Instance().ShowAssistAxis(movableObj);
 				}
 			}

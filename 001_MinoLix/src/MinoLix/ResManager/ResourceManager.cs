@@ -346,6 +346,21 @@ namespace MinoLix.ResManager
 			return m_dicRefrenceCounts.Where(v => v.Value == gen).Select(v => v.Key).ToList();
 		}
 		/// <summary>
+		/// Loads the asset in the background: the load waits its turn in the load queue (three
+		/// at a time) and runs as a coroutine of userData when given (an object that hosts
+		/// coroutines), else of the SystemManager; userData is handed to the callback.
+		/// </summary>
+		public void LoadAssetAsync<T>(Resource res, OnAssetLoaded cbAssetLoaded = null, T userData = null) where T : class, ICoroutineTool
+		{
+			ICoroutineTool host = userData;
+			Func<IEnumerator, Coroutine> starter;
+			if (host != null)
+				starter = host.StartCoroutine;
+			else
+				starter = SingtonWithComponent<SystemManager>.Instance().StartCoroutine;
+			m_AyncLoads.Run(LoadAsset(res, cbAssetLoaded, userData), starter);
+		}
+		/// <summary>
 		/// Clears the coroutine queue.
 		/// </summary>
 		public void ClearCoroutineQueue()

@@ -514,7 +514,7 @@ namespace MinoLix.Game.WinDoor
             m_vPos = vPos;
             m_bValid = true;
 
-            if (m_Attached != null && m_Attached.StructType == ElementType.BLENDER_WALL)
+            if (m_Attached != null && m_Attached.StructType == SegmentStructType.Curver)
             {
                 m_DragItemNormal = -m_Attached.GetNormal();
             }

@@ -240,7 +240,7 @@ namespace MinoLix.Game.WinDoor
                 Init(wall);
             }
 
-            if (dragInfo.m_eType == WinDoorType.SingleDoor)
+            if (dragInfo.m_eType == DragType.SingleDoor)
             {
                 Sington<WinDoorOperation>.Instance().UpdateSingleDoorType(this);
             }

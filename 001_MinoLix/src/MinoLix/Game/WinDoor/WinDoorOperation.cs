@@ -184,7 +184,7 @@ namespace MinoLix.Game.WinDoor
                     else
                     {
                         Segment attachSeg = m_DragInfo.GetAttachSeg();
-                        if (attachSeg != null && attachSeg.StructType == SegmentStructType.Line)
+                        if (attachSeg != null && attachSeg.StructType == SegmentStructType.Normal)
                         {
                             // On straight walls the normal is recomputed from the final segment,
                             // because during the drag it may have been left over from a curved
@@ -387,7 +387,7 @@ namespace MinoLix.Game.WinDoor
             OperationVertex vEnd = seg.GetEnd();
 
             Vector2 vRet = Vector2.zero;
-            if (seg.StructType == SegmentStructType.Line)
+            if (seg.StructType == SegmentStructType.Normal)
             {
                 int nResult = CGMath.PointSegmentTest(vStart.GetVector(), vEnd.GetVector(), vMeterPos, out vRet);
                 // A result of 1 is taken as the projection falling inside the segment.
