@@ -78,11 +78,13 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// The last flip TurnOver applied (None before any).
+        /// The last flip TurnOver applied (None before any); undo and redo put back the one they
+        /// recorded.
         /// </summary>
         public TurnOverType TurnOverType
         {
             get { return m_eTurnOverType; }
+            set { m_eTurnOverType = value; }
         }
 
         /// <summary>
@@ -106,9 +108,14 @@ namespace MinoLix.Game.HouseManager
             UpdateRoomRegion(true);
         }
 
+        /// <summary>
+        /// The layer the plan is drawn in; undo and redo put in a copy of a recorded one, after
+        /// which the walls and rooms are rebuilt from it.
+        /// </summary>
         public OperationLayer OpLayer
         {
             get { return m_OpLayer; }
+            set { m_OpLayer = value; }
         }
 
         #region height and bounds
