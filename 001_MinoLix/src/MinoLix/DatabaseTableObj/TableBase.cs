@@ -14,6 +14,14 @@ namespace MinoLix.DatabaseTableObj
         public abstract string GetTableName();
 
         /// <summary>
+        /// The table of the row class T, as its GetTableName gives it.
+        /// </summary>
+        public static string GetTableName<T>() where T : TableBase, new()
+        {
+            return new T().GetTableName();
+        }
+
+        /// <summary>
         /// The row's column values by property name, for an insert; Id is left out because the
         /// database numbers new rows itself. Properties the table has no column for are dropped by
         /// SqliteHelper.Insert.

@@ -40,7 +40,11 @@ namespace MinoLix.Impl
             }
         }
 
-        public static ImageDownload ImgDownload(string url, string path, int timeOut, ImageDownloadEvent imgEvent)
+        /// <summary>
+        /// Starts the download of url into path; without a time limit it waits 30 s, without an
+        /// event it reports through IsDownloadSuccess alone.
+        /// </summary>
+        public static ImageDownload ImgDownload(string url, string path, int timeOut = 30000, ImageDownloadEvent imgEvent = null)
         {
             return MinoLix.Tool.ThreadHelper.CreateImageDownloader<ImageDownload>(new object[] { url, path, timeOut, imgEvent });
         }
