@@ -275,6 +275,20 @@ namespace MinoLixServer
                     }
                 case "/blueprint/upload":
                     return Upload(req);
+                case "/image/upload":
+                    {
+                        // A save's screenshot and floor background: kept as files, their URLs
+                        // answered in the order sent.
+                        string strDir = "uploads/img/" + Guid.NewGuid().ToString("N") + "/";
+                        Directory.CreateDirectory(Path.Combine(m_strState, "files", strDir));
+                        JArray urls = new JArray();
+                        foreach (KeyValuePair<string, byte[]> file in req.Files)
+                        {
+                            File.WriteAllBytes(Path.Combine(m_strState, "files", strDir + Path.GetFileName(file.Key)), file.Value);
+                            urls.Add(FileUrl(req, strDir + Path.GetFileName(file.Key)));
+                        }
+                        return urls.Count == 0 ? Fail("40001", "no image") : Ok(urls);
+                    }
                 case "/housemodel/guid2d":
                 case "/blueprint/guid3d":
                     return Ok(Guid.NewGuid().ToString("N"));
@@ -415,7 +429,7 @@ namespace MinoLixServer
                 long lNow = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
                 prints.Add(new JObject
                 {
-                    ["guid"] = strGuid, ["title"] = req["title"] ?? "", ["desc"] = req["desc"] ?? "",
+                    ["guid"] = strGuid, ["title"] = req["title"] ?? "", ["desc"] = req["desc"] ?? "", ["img"] = req["img"] ?? "",
                     ["add_time"] = lNow.ToString(), ["mdy_time"] = lNow.ToString(), ["file"] = strFile ?? "",
                 });
                 Save("blueprints.json", prints);
