@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using MinoLix.SidePanel;
 
@@ -5,11 +6,19 @@ namespace MinoLix.UIMgr
 {
     public class SidePanelViewPresenter : ViewPresenter
     {
+        /// <summary>
+        /// The side panel views placed inside this one (a web page in the panel…), found when the
+        /// view is bound.
+        /// </summary>
+        protected List<SidePanelViewPresenter> m_lstChildPanels = new List<SidePanelViewPresenter>();
+
         protected override void PostInit()
         {
             base.PostInit();
 
             this.InitCanvas(transform);
+            m_lstChildPanels.AddRange(GetComponentsInChildren<SidePanelViewPresenter>(true));
+            m_lstChildPanels.Remove(this);
         }
 
         /// <summary>
