@@ -13,9 +13,20 @@ namespace MinoLix.Game
     [Selection(SelectMask.ObjGroup)]
     public class ObjectGroup : MovableObject
     {
+        private ObjGroupDataInfo m_DataInfo = new ObjGroupDataInfo();
+
         public int ChildrenCount
         {
             get { return Children.Count; }
+        }
+
+        /// <summary>
+        /// The group's description (server id, name, classification, members) as it is uploaded
+        /// and loaded; never null.
+        /// </summary>
+        public ObjGroupDataInfo DataInfo
+        {
+            get { return m_DataInfo; }
         }
 
         /// <summary>
