@@ -10,7 +10,7 @@ using UnityEngine;
 /// hosts the coroutines of code that is not a MonoBehaviour, and holds the scene's special cameras
 /// and sun.
 /// </summary>
-public class SystemManager : SingtonWithComponent<SystemManager>
+public partial class SystemManager : SingtonWithComponent<SystemManager>
 {
     private const string m_strGameLoopType = "MinoLix.Game.MainGameLoop";
 
@@ -77,6 +77,12 @@ public class SystemManager : SingtonWithComponent<SystemManager>
         return old;
     }
 
+    /// <summary>
+    /// Makes the controllers of the scene's cameras (SystemManager.Cameras.cs), which register
+    /// themselves with the CameraManager; nothing while that part is not built.
+    /// </summary>
+    partial void InitCameraCtrls();
+
     protected override void Awake()
     {
         base.Awake();
@@ -87,6 +93,7 @@ public class SystemManager : SingtonWithComponent<SystemManager>
             loopType = typeof(BaseGameLoop);
         }
         m_GameLoop = (BaseGameLoop)Activator.CreateInstance(loopType);
+        InitCameraCtrls();
         m_GameLoop.Init();
     }
 
