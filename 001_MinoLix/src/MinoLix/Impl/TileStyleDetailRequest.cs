@@ -7,6 +7,7 @@ using MinoLix.UploadMgr;
 using MinoLix.Utility;
 using LitJson;
 using MinoLix.Manager.ConfigMgr;
+using MinoLix.TileSpace;
 using System;
 using UnityEngine;
 
