@@ -14,7 +14,7 @@ namespace MinoLix.DatabaseTableObj
         public abstract string GetTableName();
 
         /// <summary>
-        /// The table of the row class T, as its GetTableName gives it.
+        /// The table the rows of type T are kept in.
         /// </summary>
         public static string GetTableName<T>() where T : TableBase, new()
         {
