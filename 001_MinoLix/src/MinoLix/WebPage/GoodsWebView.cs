@@ -1,15 +1,28 @@
 using System.Collections;
+using System.IO;
+using MinoLix.CameraMgr;
+using MinoLix.DatabaseTableObj;
+using MinoLix.Edit3D;
+using MinoLix.Game;
+using MinoLix.Game.HouseManager;
 using MinoLix.Impl;
 using MinoLix.Net;
+using MinoLix.PelvaRo;
+using MinoLix.ResManager;
 using MinoLix.Tool;
+using MinoLix.UIMgr;
 using MinoLix.UploadMgr;
 using UnityEngine;
+using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
 {
     /// <summary>
     /// The goods library of the 3D editor, a page on the left that Edit3DView slides in and out
     /// while it is folded. Its resource panel (ResourceInfoWebView) shows one resource's details.
+    /// Clicking a goods item (MH_ClickGoodsItem, node[0] the resource guid) fetches the
+    /// resource's info, downloads its model unless the local one is current, and places it on the
+    /// current floor where the view's centre meets the floor, as an undoable creation.
     /// </summary>
     public class GoodsWebView : WebView
     {
@@ -85,6 +98,70 @@ namespace MinoLix.WebPage
                 yield break;
             }
             LoadUrl(req.GetRefreshUrl());
+        }
+
+        public void ClickGoodsItem(JSONNode node)
+        {
+            StartCoroutine(DownloadAndPlace(node[0].Value.ToString()));
+        }
+
+        private IEnumerator DownloadAndPlace(string strGuid)
+        {
+            DownloadResInfo resInfo = DownloadResInfo.PostRequestDownloadResInfo(strGuid);
+            yield return new AsyncNetOp(resInfo);
+            if (!resInfo.IsUploadSuccess())
+            {
+                Sington<UIHelper>.Instance().LogMessage("下载资源失败：" + resInfo.GetErrorMsg());
+                yield break;
+            }
+
+            // A local model is used unless the info reports a newer version.
+            Resource res = ResourceManager.Instance().GetResourcesByGuid(strGuid);
+            if (res == null || !File.Exists(res.GetAssetPathByLevel()) || resInfo.TrySetUpdate(res))
+            {
+                res = resInfo.GetResource();
+                DownloadRes downloader = DownloadRes.PostDowloadRes(res);
+                yield return new AsyncNetOp(downloader);
+                if (!downloader.IsDownloadSuccess() || !File.Exists(res.GetAssetPathByLevel()))
+                {
+                    Sington<UIHelper>.Instance().LogMessage("下载资源失败：" + res.Name);
+                    yield break;
+                }
+            }
+            PlaceGoods(res);
+        }
+
+        /// <summary>
+        /// Spawns the resource on the current floor where the centre of the current camera's view
+        /// meets the floor; a view that does not look down at the floor places it at the floor's
+        /// centre.
+        /// </summary>
+        private void PlaceGoods(Resource res)
+        {
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
+            Plane ground = new Plane(Vector3.up, new Vector3(0, floor.GetStartHeight(), 0));
+            Camera cam = Sington<CameraManager>.Instance().GetCamera();
+            Vector3 vPos = CGMath.Vector2ToVector3(floor.GetBound().center, floor.GetStartHeight());
+            float fEnter;
+            if (cam != null)
+            {
+                Ray ray = cam.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0));
+                if (ground.Raycast(ray, out fEnter))
+                {
+                    vPos = ray.GetPoint(fEnter);
+                }
+            }
+
+            ActionManager mgr = ActionManager.Get(ActionType.AMT_3D);
+            Obj3DCreateAction action = mgr.Begin<Obj3DCreateAction>(floor);
+            if (action.Spawn<Furniture>(res.GetAssetPathByLevel(), res.GetSize(), vPos, Quaternion.identity, Vector3.one, res.DeepCopy(), (PlaceType)res.Position) != null)
+            {
+                mgr.End(action, Sington<UIController>.Instance().GetView<Edit3DView>().UpdateUndoRedo);
+            }
+            else
+            {
+                mgr.End(true, null);
+            }
         }
     }
 }
