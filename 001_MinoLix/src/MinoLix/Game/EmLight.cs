@@ -681,8 +681,8 @@ namespace MinoLix.Game
 
         /// <summary>
         /// Reads what SerializeOut wrote. The kind is not read here (the loader spawned the light
-        /// with it). A light without a "Location" node fails (false); any other missing value keeps
-        /// the light's default.
+        /// with it); an empty or missing link key keeps the one the light has. A light without a
+        /// "Location" node fails (false); any other missing value keeps the light's default.
         /// </summary>
         public override bool SerializeIn(XmlDocument doc, XmlNode parent)
         {
@@ -693,6 +693,11 @@ namespace MinoLix.Game
                 return false;
             }
             SetPosition(vPos);
+            string strIndex = XmlWrapper.GetAttribute(parent, "associatedIndex");
+            if (!string.IsNullOrEmpty(strIndex))
+            {
+                AssociatedLightsIndex = strIndex;
+            }
             Quaternion rot;
             if (XmlWrapper.GetRotation(parent, "Rotation", out rot))
             {
