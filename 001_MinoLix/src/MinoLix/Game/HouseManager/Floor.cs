@@ -384,6 +384,32 @@ namespace MinoLix.Game.HouseManager
                     room.Init(rings[i]);
                 }
             }
+            MapWallFaces();
+        }
+
+        /// <summary>
+        /// Gives each wall a face towards every room it bounds, its normal pointing from the wall
+        /// into the room; a face keeps its material (a new one gets the default wall material).
+        /// Faces that no room takes any more stay unmapped, for RemoveUnusedFaces.
+        /// </summary>
+        protected void MapWallFaces()
+        {
+            for (int i = 0; i < m_lstRooms.Count; i++)
+            {
+                Ring ring = m_lstRooms[i].GetRing();
+                for (int j = 0; ring != null && j < m_lstWalls.Count; j++)
+                {
+                    Segment seg = m_lstWalls[j].GetSegment();
+                    if (seg == null || ring.GetSegmentStartIndex(seg) < 0)
+                    {
+                        continue;
+                    }
+                    Vector3 vNormal = CGMath.Vector2ToVector3(ring.LineNormal(seg), 0f);
+                    FaceInfo face = m_lstWalls[j].GetFaceInfo(vNormal);
+                    EmMaterial material = (face != null && face.m_Material != null) ? face.m_Material : DefaultProperty.WALL_MATERIAL;
+                    m_lstWalls[j].AddFace(vNormal, material, m_lstRooms[i]);
+                }
+            }
         }
 
         /// <summary>
