@@ -603,6 +603,17 @@ namespace MinoLix.Game.HouseManager
             m_lstPillars.ListAddUnique(pillar);
         }
 
+        /// <summary>
+        /// Takes pillar off the floor and deletes it; undo recovers it and adds it back.
+        /// </summary>
+        public void DeletePillar(Pillar pillar)
+        {
+            if (m_lstPillars.Remove(pillar))
+            {
+                pillar.DeleteMe();
+            }
+        }
+
         public void ClearPillars()
         {
             for (int i = 0; i < m_lstPillars.Count; i++)
@@ -620,6 +631,17 @@ namespace MinoLix.Game.HouseManager
         public void AddFlue(Flue flue)
         {
             m_lstFlues.ListAddUnique(flue);
+        }
+
+        /// <summary>
+        /// Takes flue off the floor and deletes it; undo recovers it and adds it back.
+        /// </summary>
+        public void DeleteFlue(Flue flue)
+        {
+            if (m_lstFlues.Remove(flue))
+            {
+                flue.DeleteMe();
+            }
         }
 
         public void ClearFlues()
