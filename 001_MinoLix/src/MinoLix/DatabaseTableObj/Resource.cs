@@ -48,8 +48,6 @@ namespace MinoLix.DatabaseTableObj
 
         public string ImgUrl { get; set; }
 
-        public string Description { get; set; }
-
         /// <summary>
         /// Description of the asset; a material made from the resource takes it as its business
         /// when none was given. The Resource table holds no column for it.
@@ -137,28 +135,6 @@ namespace MinoLix.DatabaseTableObj
         public Resource DeepCopy()
         {
             return (Resource)MemberwiseClone();
-        }
-
-        /// <summary>
-        /// Native size of the model (X, Y, Z).
-        /// </summary>
-        public Vector3 GetSize()
-        {
-            return new Vector3(X, Y, Z);
-        }
-
-        /// <summary>
-        /// Takes every column value of src (newer data of the same asset); a custom path stays.
-        /// </summary>
-        public void Copy(Resource src)
-        {
-            if (src == null)
-                return;
-            foreach (var prop in typeof(Resource).GetProperties())
-            {
-                if (prop.CanRead && prop.CanWrite)
-                    prop.SetValue(this, prop.GetValue(src, null), null);
-            }
         }
     }
 }
