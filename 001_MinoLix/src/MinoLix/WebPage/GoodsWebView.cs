@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.IO;
 using MinoLix.CameraMgr;
@@ -102,10 +103,14 @@ namespace MinoLix.WebPage
 
         public void ClickGoodsItem(JSONNode node)
         {
-            StartCoroutine(DownloadAndPlace(node[0].Value.ToString()));
+            StartCoroutine(FetchResource(node[0].Value.ToString(), PlaceGoods));
         }
 
-        private IEnumerator DownloadAndPlace(string strGuid)
+        /// <summary>
+        /// Fetches a resource's info and, unless the local model is current, downloads its model;
+        /// then hands the resource on. A failure is reported and hands nothing on.
+        /// </summary>
+        internal static IEnumerator FetchResource(string strGuid, Action<Resource> onReady)
         {
             DownloadResInfo resInfo = DownloadResInfo.PostRequestDownloadResInfo(strGuid);
             yield return new AsyncNetOp(resInfo);
@@ -115,7 +120,6 @@ namespace MinoLix.WebPage
                 yield break;
             }
 
-            // A local model is used unless the info reports a newer version.
             Resource res = ResourceManager.Instance().GetResourcesByGuid(strGuid);
             if (res == null || !File.Exists(res.GetAssetPathByLevel()) || resInfo.TrySetUpdate(res))
             {
@@ -128,7 +132,7 @@ namespace MinoLix.WebPage
                     yield break;
                 }
             }
-            PlaceGoods(res);
+            onReady(res);
         }
 
         /// <summary>
