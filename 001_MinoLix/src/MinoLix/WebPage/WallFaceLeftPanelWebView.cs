@@ -1,5 +1,3 @@
-using System.Collections;
-using System.Collections.Generic;
 using MinoLix.UIMgr;
 using MinoLix.WallFace;
 using UnityEngine;
@@ -14,19 +12,13 @@ namespace MinoLix.WebPage
     /// material starts dragging it (its picture follows the mouse); WallFaceEditView ends the
     /// drag on button up, which lays the material on the area under the mouse, or puts a
     /// waistline of it there when no area is under the mouse, and keeps an undo snapshot. A right
-    /// click drops the drag.
+    /// click drops the drag. Big pictures and the downloaded marks are WebPanel's.
     /// </summary>
     public class WallFaceLeftPanelWebView : WebView
     {
         [SerializeField]
         private RawImage m_DragItemImg;
-        [SerializeField]
-        private RawImage m_BigImg;
 
-        /// <summary>
-        /// Picture address of each material the page listed, by guid.
-        /// </summary>
-        private Dictionary<string, string> m_dicResImgUrl = new Dictionary<string, string>();
         private string m_strDragGuid;
 
         public override string WebName
@@ -43,7 +35,6 @@ namespace MinoLix.WebPage
         {
             base.PostInit();
             m_DragItemImg.gameObject.SetActive(false);
-            m_BigImg.gameObject.SetActive(false);
         }
 
         public override void Tick(float deltaTime)
@@ -77,20 +68,8 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// The page's material list: node[0] is an array of {"guid", "img"}; later lists add to
-        /// and replace the earlier entries.
-        /// </summary>
-        public void UpdateResInfo(JSONNode node)
-        {
-            for (int i = 0; i < node[0].Count; ++i)
-            {
-                JSONNode res = node[0][i];
-                m_dicResImgUrl[(string)res["guid"]] = (string)res["img"];
-            }
-        }
-
-        /// <summary>
-        /// The page's click on a material: node[0] is its guid. Starts dragging it.
+        /// The page's click on a material: node[0] is its guid, node[1] (if given) the address of
+        /// its picture, which follows the mouse. Starts dragging it.
         /// </summary>
         public void OnClickResItem(JSONNode node)
         {
@@ -98,10 +77,9 @@ namespace MinoLix.WebPage
             IsDragMoveItemImg = true;
             m_DragItemImg.texture = null;
             m_DragItemImg.gameObject.SetActive(true);
-            string strUrl;
-            if (m_dicResImgUrl.TryGetValue(m_strDragGuid, out strUrl))
+            if (node.Count > 1)
             {
-                StartCoroutine(LoadImage(strUrl, m_DragItemImg));
+                StartCoroutine(LoadImage((string)node[1], m_DragItemImg));
             }
         }
 
@@ -138,32 +116,6 @@ namespace MinoLix.WebPage
             IsDragMoveItemImg = false;
             m_strDragGuid = null;
             m_DragItemImg.gameObject.SetActive(false);
-        }
-
-        /// <summary>
-        /// The page's hover on a material: node[0] is the address of its big picture.
-        /// </summary>
-        public void ShowBigImg(JSONNode node)
-        {
-            m_BigImg.texture = null;
-            m_BigImg.gameObject.SetActive(true);
-            StartCoroutine(LoadImage((string)node[0], m_BigImg));
-        }
-
-        public void HideBigImg(JSONNode node)
-        {
-            m_BigImg.gameObject.SetActive(false);
-        }
-
-        private IEnumerator LoadImage(string strUrl, RawImage img)
-        {
-            WWW www = new WWW(strUrl);
-            yield return www;
-            // A failed load leaves the picture blank.
-            if (www.error == null)
-            {
-                img.texture = www.texture;
-            }
         }
     }
 }

@@ -1,9 +1,14 @@
 using System;
+using System.Collections;
+using System.IO;
+using MinoLix.DatabaseTableObj;
+using MinoLix.ResManager;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
 using MinoLix.UIMgr;
 using UnityEngine;
+using UnityEngine.UI;
 using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
@@ -19,6 +24,12 @@ namespace MinoLix.WebPage
     {
         [SerializeField]
         protected GameObject m_BrowserImgPanel;
+        /// <summary>
+        /// The big picture a library page shows beside an item on hover; views without one leave
+        /// it unset.
+        /// </summary>
+        [SerializeField]
+        protected RawImage m_BigImg;
 
         protected Browser m_Browser;
 
@@ -59,6 +70,10 @@ namespace MinoLix.WebPage
             m_Browser = m_BrowserImgPanel.GetComponent<Browser>();
             m_Browser.onLoad += OnBrowserLoad;
             Sington<WebPageManager>.Instance().AddWebBrowser(this);
+            if (m_BigImg != null)
+            {
+                m_BigImg.gameObject.SetActive(false);
+            }
         }
 
         protected override void OnShow()
@@ -125,6 +140,50 @@ namespace MinoLix.WebPage
         public void CallFunction(string name, params JSONNode[] args)
         {
             m_Browser.CallFunction(name, args);
+        }
+
+        /// <summary>
+        /// The page's hover on an item (MH_ShowBigImg): node[0] is the address of its big picture,
+        /// shown once loaded (blank if the load fails).
+        /// </summary>
+        public void ShowBigImg(JSONNode node)
+        {
+            m_BigImg.texture = null;
+            m_BigImg.gameObject.SetActive(true);
+            StartCoroutine(LoadImage((string)node[0], m_BigImg));
+        }
+
+        public void HideBigImg(JSONNode node)
+        {
+            m_BigImg.gameObject.SetActive(false);
+        }
+
+        protected IEnumerator LoadImage(string strUrl, RawImage img)
+        {
+            WWW www = new WWW(strUrl);
+            yield return www;
+            if (www.error == null)
+            {
+                img.texture = www.texture;
+            }
+        }
+
+        /// <summary>
+        /// The page's list of the resources it shows (node[0], an array of guids): the page is
+        /// told each one whose model is already on this machine (editorClient_downloadSchedule
+        /// with progress 100), so it marks them as downloaded.
+        /// </summary>
+        public void UpdateResInfo(JSONNode node)
+        {
+            for (int i = 0; i < node[0].Count; ++i)
+            {
+                string strGuid = (string)node[0][i];
+                Resource res = ResourceManager.Instance().GetResourcesByGuid(strGuid);
+                if (res != null && File.Exists(res.GetAssetPathByLevel()))
+                {
+                    CallFunction("editorClient_downloadSchedule", strGuid, 100);
+                }
+            }
         }
 
         /// <summary>
