@@ -21,9 +21,9 @@ namespace MinoLix.WallFace
         public float Height;
         public float Length;
         public Polygon OuterPolygon;
-        public HouseManager.Room OwnerRoom;
+        public Game.HouseManager.Room OwnerRoom;
 
-        public WallFaceData(HouseManager.Room room, List<WallFaceBlockData> datas, Segment2D seg)
+        public WallFaceData(Game.HouseManager.Room room, List<WallFaceBlockData> datas, Segment2D seg)
         {
             OwnerRoom = room;
             BlockDatas = datas;
