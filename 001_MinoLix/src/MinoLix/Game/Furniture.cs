@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using UnityEngine;
 using MinoLix.DataMgr;
-using MinoLix.FilePathMgr;
+using MinoLix.Game.Main;
 
 namespace MinoLix.Game
 {
@@ -36,6 +36,60 @@ namespace MinoLix.Game
         public Vector3 GetRealSize()
         {
             return m_SpawnInfo.GetRealSize();
+        }
+
+        /// <summary>
+        /// The furniture as a member of goods data: its model's GUID and native size, its place
+        /// relative to the group it belongs to (to the world when free), with ten decimals, and
+        /// its part materials.
+        /// </summary>
+        public SingleDetailInfo GetDataInfo()
+        {
+            SingleDetailInfo info = new SingleDetailInfo();
+            MinoLix.DatabaseTableObj.Resource res = m_SpawnInfo.GetUserData() as MinoLix.DatabaseTableObj.Resource;
+            info.m_GUID = res != null ? res.Guid : "";
+            info.m_strSize = m_SpawnInfo.GetSize().ToString("f10");
+            Transform t = GetTransform();
+            if (t != null)
+            {
+                info.m_strRelativePosition = t.localPosition.ToString("f10");
+                info.m_strRelativeRotation = t.localRotation.ToString("f10");
+                info.m_strRelativeScale = t.localScale.ToString("f10");
+            }
+            else
+            {
+                info.m_strRelativePosition = m_SpawnInfo.GetPosition().ToString("f10");
+                info.m_strRelativeRotation = m_SpawnInfo.GetRotation().ToString("f10");
+                info.m_strRelativeScale = m_SpawnInfo.GetScale().ToString("f10");
+            }
+            info.m_lstMats = GetMatPartsInfoList();
+            info.m_lstMatCount = info.m_lstMats.Count.ToString();
+            return info;
+        }
+
+        /// <summary>
+        /// Takes the part materials of goods data (a part with a negative or repeated id is
+        /// skipped with a warning); they show once the model is loaded.
+        /// </summary>
+        public void LoadMatRes(SingleDetailInfo singleInfo)
+        {
+            if (singleInfo == null || singleInfo.m_lstMats == null)
+                return;
+            foreach (MatPartInfo part in singleInfo.m_lstMats)
+            {
+                int nKey;
+                int nSubId;
+                if (!int.TryParse(part.ID, out nKey) || !int.TryParse(part.SubID, out nSubId) || nKey < 0 || nSubId < 0
+                    || m_dictChangeMaterialInfo.ContainsKey(nKey))
+                {
+                    Debug.LogWarning("[Furniture.LoadMatRes] Invalid change material info: " + m_strName);
+                    continue;
+                }
+                EmMaterial mat = new EmMaterial(part.AssetId, part.Name, part.Bussiness);
+                m_dictChangeMaterialInfo.Add(nKey, new Object3DMaterialInfo(null, mat, part.PartName, nSubId, this));
+            }
+            if (m_bMeshInited)
+                BindMaterialParts();
         }
 
         /// <summary>

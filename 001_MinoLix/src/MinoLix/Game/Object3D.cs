@@ -644,6 +644,33 @@ namespace MinoLix.Game
         }
 
         /// <summary>
+        /// The chosen part materials as the goods data keeps them (part id, slot, part name and
+        /// the material's id, name and business), in part id order.
+        /// </summary>
+        public List<MatPartInfo> GetMatPartsInfoList()
+        {
+            List<MatPartInfo> lst = new List<MatPartInfo>();
+            List<int> keys = new List<int>(m_dictChangeMaterialInfo.Keys);
+            keys.Sort();
+            foreach (int key in keys)
+            {
+                Object3DMaterialInfo info = m_dictChangeMaterialInfo[key];
+                MatPartInfo part = new MatPartInfo();
+                part.ID = key.ToString();
+                part.SubID = info.Index.ToString();
+                part.PartName = info.PartName;
+                if (info.Material != null)
+                {
+                    part.AssetId = info.Material.AssetID;
+                    part.Name = info.Material.Name;
+                    part.Bussiness = info.Material.Bussiness;
+                }
+                lst.Add(part);
+            }
+            return lst;
+        }
+
+        /// <summary>
         /// Id of the part material the ray hit, or -1 when the hit is on no known part.
         /// </summary>
         public int GetHitMaterialIndex(RaycastHit hitInfo)

@@ -13,6 +13,18 @@ namespace MinoLix.Game
     [Selection(SelectMask.ObjGroup)]
     public class ObjectGroup : MovableObject
     {
+        ObjGroupDataInfo m_DataInfo = new ObjGroupDataInfo();
+
+        /// <summary>
+        /// What describes the group in the goods library (id, name, light classification,
+        /// members); never null.
+        /// </summary>
+        public ObjGroupDataInfo DataInfo
+        {
+            get { return m_DataInfo; }
+            set { m_DataInfo = value != null ? value : new ObjGroupDataInfo(); }
+        }
+
         public int ChildrenCount
         {
             get { return Children.Count; }
@@ -174,7 +186,8 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Writes the group's transform, then each member's own node ("Member", with its type).
+        /// Writes the group's transform and data info (as JSON), then each member's own node
+        /// ("Member").
         /// </summary>
         public override void SerializeOut(XmlDocument doc, XmlNode parent)
         {
@@ -184,6 +197,7 @@ namespace MinoLix.Game
             XmlWrapper.CreateVector3Node(doc, parent, "Location", GetPosition());
             XmlWrapper.CreateRotationNode(doc, parent, "Rotation", GetRotation());
             XmlWrapper.CreateVector3Node(doc, parent, "Size", m_SpawnInfo.GetSize());
+            XmlWrapper.CreateNode(doc, parent, "DataInfo", m_DataInfo.ToJson());
             foreach (Object3D child in Children)
             {
                 XmlNode node = XmlWrapper.CreateSubNode(doc, parent, "Member");

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
+using MinoLix.DataMgr;
 
 namespace MinoLix.Game
 {
@@ -53,8 +54,8 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Moves the template's members into a new ObjectGroup spawned at their pivot, and empties
-        /// the template. Null when the template has no members.
+        /// Moves the template's members and data info into a new ObjectGroup spawned at their
+        /// pivot, and empties the template. Null when the template has no members.
         /// </summary>
         public static ObjectGroup Instantiate()
         {
@@ -76,7 +77,13 @@ namespace MinoLix.Game
                 eType = members[0].GetSpawnInfo().GetPlaceType();
                 owner = members[0].GetOwner<LogicObject>();
             }
-            return Spawn<ObjectGroup>(owner, "", vSize, vPos, qRot, Vector3.one, members, eType);
+            ObjectGroup group = Spawn<ObjectGroup>(owner, "", vSize, vPos, qRot, Vector3.one, members, eType);
+            if (group != null)
+            {
+                group.DataInfo = template.DataInfo;
+                template.DataInfo = null;
+            }
+            return group;
         }
 
         /// <summary>
@@ -122,9 +129,9 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Reads a saved group (what ObjectGroup.SerializeOut wrote): each "Member" node becomes
-        /// a furniture of its type, loaded as it was saved, and a member of the template; false
-        /// when no member could be read.
+        /// Reads a saved group (what ObjectGroup.SerializeOut wrote): its data info, and each
+        /// "Member" node as a furniture of its type, loaded as it was saved, made a member of the
+        /// template; false when no member could be read.
         /// </summary>
         public override bool SerializeIn(XmlDocument doc, XmlNode parent)
         {
@@ -143,9 +150,41 @@ namespace MinoLix.Game
                 else
                     fur.DeleteMe();
             }
+            return TakeSerialized(members, ObjGroupDataInfo.FromJsonString(XmlWrapper.GetNodeValue(parent, "DataInfo"), null));
+        }
+
+        /// <summary>
+        /// Reads a saved light group: each "Member" node is a light of the type it names; false
+        /// when no light could be read.
+        /// </summary>
+        public bool LigthObjGroupSerializeIn(XmlDocument doc, XmlNode parent)
+        {
+            List<Object3D> members = new List<Object3D>();
+            foreach (XmlNode node in parent.SelectNodes("Member"))
+            {
+                int nType;
+                if (!int.TryParse(XmlWrapper.GetNodeValue(node, "Type"), out nType) || nType < 0 || nType > (int)LightType.Area)
+                {
+                    Debug.LogWarning("[ObjectGroupTemplate.LigthObjGroupSerializeIn] Invalid light type found.");
+                    continue;
+                }
+                EmLight light = Spawn<EmLight>(null, "", Vector3.zero, Vector3.zero, Quaternion.identity, Vector3.one, new LightInfo((LightType)nType));
+                if (light == null)
+                    continue;
+                if (light.SerializeIn(doc, node))
+                    members.Add(light);
+                else
+                    light.DeleteMe();
+            }
+            return TakeSerialized(members, ObjGroupDataInfo.HSLightFromJsonString(XmlWrapper.GetNodeValue(parent, "DataInfo")));
+        }
+
+        bool TakeSerialized(List<Object3D> members, ObjGroupDataInfo info)
+        {
             if (members.Count == 0)
                 return false;
             QuickInstance(members);
+            DataInfo = info;
             return true;
         }
     }

@@ -102,7 +102,7 @@ namespace MinoLix.Main
             return this.m_objSky;
         }
 
-        public void ShowLevel(bool bVisible, bool bShowSun)
+        public void ShowLevel(bool bVisible, bool bShowSun = true)
         {
             // The force-hide flag overrides the requested visibility.
             m_bVisible = bVisible && !m_bForceHideOutDoorSky;
