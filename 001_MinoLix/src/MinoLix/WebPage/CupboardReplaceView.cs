@@ -1,4 +1,5 @@
 using MinoLix.CupboardTool;
+using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
 {
@@ -30,6 +31,14 @@ namespace MinoLix.WebPage
         public override void ApplyModelChanged()
         {
             base.ApplyModelChanged();
+            CupboardWebView.SendDownloadSchedule(this, m_Model as CupboardEditModel);
+        }
+
+        /// <summary>
+        /// The page's request for the download progress of its cupboard resources.
+        /// </summary>
+        public void UpdateCupItems(JSONNode node)
+        {
             CupboardWebView.SendDownloadSchedule(this, m_Model as CupboardEditModel);
         }
     }

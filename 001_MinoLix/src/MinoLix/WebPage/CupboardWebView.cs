@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MinoLix.CupboardTool;
+using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
 {
@@ -34,6 +35,14 @@ namespace MinoLix.WebPage
             {
                 panel.CallFunction("editorClient_downloadSchedule", pair.Key, pair.Value);
             }
+        }
+
+        /// <summary>
+        /// The page's request for the download progress of its cupboard resources.
+        /// </summary>
+        public void UpdateGroupInfo(JSONNode node)
+        {
+            SendDownloadSchedule(this, m_Model as CupboardEditModel);
         }
     }
 }

@@ -1,3 +1,5 @@
+using ZenFulcrum.EmbeddedBrowser;
+
 namespace MinoLix.WebPage
 {
     /// <summary>
@@ -8,6 +10,14 @@ namespace MinoLix.WebPage
         public override string WebName
         {
             get { return "fast_mat_url"; }
+        }
+
+        /// <summary>
+        /// The material list's resources: marks those already downloaded (as UpdateResInfo).
+        /// </summary>
+        public void UpdateFastMat(JSONNode node)
+        {
+            UpdateResInfo(node);
         }
     }
 }

@@ -19,5 +19,13 @@ namespace MinoLix.WebPage
         {
             Sington<UIController>.Instance().GetView<FloorTileEditView>().OnClickDrawRectTgl(null);
         }
+
+        /// <summary>
+        /// The tile list's resources: marks those already downloaded (as UpdateResInfo).
+        /// </summary>
+        public void UpdateFloorResInfo(JSONNode node)
+        {
+            UpdateResInfo(node);
+        }
     }
 }

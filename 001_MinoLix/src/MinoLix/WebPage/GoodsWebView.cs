@@ -101,6 +101,22 @@ namespace MinoLix.WebPage
             LoadUrl(req.GetRefreshUrl());
         }
 
+        /// <summary>
+        /// The resource panel's list of resources: marks those already downloaded there.
+        /// </summary>
+        public void UpdateSubViewResInfo(JSONNode node)
+        {
+            m_ResourceInfoPanel.UpdateResInfo(node);
+        }
+
+        /// <summary>
+        /// The goods list's resources: marks those already downloaded (as UpdateResInfo).
+        /// </summary>
+        public void UpdateGoodsInfo(JSONNode node)
+        {
+            UpdateResInfo(node);
+        }
+
         public void ClickGoodsItem(JSONNode node)
         {
             StartCoroutine(FetchResource(node[0].Value.ToString(), PlaceGoods));
