@@ -1,11 +1,13 @@
 using MinoLix.CupboardTool;
+using MinoLix.UIMgr;
 using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
 {
     /// <summary>
     /// The page of cupboards that can replace the selected one, listed by category (CatId, set
-    /// before each show); like CupboardWebView it is sent the download progress on each change.
+    /// before each show); like CupboardWebView it is sent the download progress on each change. A
+    /// chosen item replaces the parts of its kind in the cupboard editor.
     /// </summary>
     public class CupboardReplaceView : WebView
     {
@@ -40,6 +42,16 @@ namespace MinoLix.WebPage
         public void UpdateCupItems(JSONNode node)
         {
             CupboardWebView.SendDownloadSchedule(this, m_Model as CupboardEditModel);
+        }
+
+        /// <summary>
+        /// The page's choice (node[0] the resource guid): once fetched, the cupboard editor
+        /// replaces every door, handle or drawer of the chosen kind with it.
+        /// </summary>
+        public void ClickCupItems(JSONNode node)
+        {
+            StartCoroutine(GoodsWebView.FetchResource(node[0].Value.ToString(), res =>
+                Sington<UIController>.Instance().GetView<CupboardEditView>().DoClickExGoodsItem(res.Guid)));
         }
     }
 }
