@@ -1,11 +1,11 @@
 using System;
 using System.Collections;
-using System.IO;
-using MinoLix.DatabaseTableObj;
-using MinoLix.ResManager;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
+using MinoLix.DatabaseTableObj;
+using MinoLix.ResManager;
 using MinoLix.UIMgr;
 using UnityEngine;
 using UnityEngine.UI;
