@@ -1,4 +1,5 @@
 using System;
+using MinoLix.Tool;
 using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
@@ -51,7 +52,7 @@ namespace MinoLix.WebPage
         /// </summary>
         public void OnClickRecharge(JSONNode node)
         {
-            GlobalJSFunctions.OpenDefaultBrowser(node);
+            Sington<WebBrowser>.Instance().Open((string)node[0]);
         }
 
         private void Answer(bool bSuccess, object data)

@@ -1,6 +1,7 @@
 using MinoLix.DatabaseTableObj;
 using MinoLix.Draw2D;
 using MinoLix.Edit3D;
+using MinoLix.Game;
 using MinoLix.Game.States;
 using MinoLix.Game.WinDoor;
 using MinoLix.PelvaRo;

@@ -22,7 +22,7 @@ namespace MinoLix.WebPage
 
         public void SetToken(JSONNode node)
         {
-            Sington<UserHelper>.Instance().SetUserInfo(node[0].Value.ToString(), node[1].Value.ToString(), node[2].Value.ToString());
+            Sington<UserHelper>.Instance().SetUserInfo((int)node[0], (string)node[1], (string)node[2]);
             Sington<UIHelper>.Instance().ShowWxLoginWebView(false);
             SingtonWithComponent<SystemManager>.Instance().StartCoroutine(TokenLogin());
         }
