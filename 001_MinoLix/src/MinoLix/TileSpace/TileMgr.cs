@@ -115,8 +115,10 @@ namespace MinoLix.TileSpace
 
         /// <summary>
         /// Builds the meshes of the current zone's tiles under a new zone object (replacing the
-        /// old one), raised by the tile thickness. owner is the area the zone belongs to. Each
-        /// material slot gets its material object first; the pieces take what is loaded.
+        /// old one), raised by the tile thickness. owner, the area the zone belongs to, is not
+        /// needed here: the object is built in the zone's own plane and a wall area turns it onto
+        /// its wall afterwards. Each material slot gets its material object first; the pieces take
+        /// what is loaded.
         /// </summary>
         public void RebuildTileZoneU3DObj(object owner)
         {
