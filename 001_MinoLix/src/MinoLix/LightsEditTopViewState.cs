@@ -45,7 +45,7 @@ namespace MinoLix
                 if (state == null || state.PreState != this)
                 {
                     CameraManager.Instance().SwitchCamera(CameraState.TopView);
-                    LevelManager.Instance().ShowLevel(false, true);
+                    LevelManager.Instance().ShowLevel(false);
                     LightsEditView view = UIController.Instance().GetView<LightsEditView>();
                     view.ShowDropCelling(false);
                     view.ShowDecorativeLighting(false);

@@ -254,34 +254,6 @@ namespace MinoLix.Game
             }
         }
 
-        /// <summary>
-        /// The part materials chosen on this item in the form a group saves them, the reverse of
-        /// MaterialSerializeIn: one entry per changed slot (ID the slot key, SubID its index in the
-        /// renderer). Slots without a material are left out.
-        /// </summary>
-        public List<global::MatPartInfo> GetMatPartsInfoList()
-        {
-            List<global::MatPartInfo> lstInfo = new List<global::MatPartInfo>();
-            foreach (KeyValuePair<int, Object3DMaterialInfo> pair in m_dictChangeMaterialInfo)
-            {
-                EmMaterial material = pair.Value.Material;
-                if (material == null)
-                {
-                    continue;
-                }
-                global::MatPartInfo info = new global::MatPartInfo();
-                info.IsMulti = pair.Value.PartObjs.Count > 1;
-                info.ID = pair.Key.ToString();
-                info.SubID = pair.Value.Index.ToString();
-                info.PartName = pair.Value.PartName;
-                info.AssetId = material.AssetID;
-                info.Name = material.Name;
-                info.Bussiness = material.Bussiness;
-                lstInfo.Add(info);
-            }
-            return lstInfo;
-        }
-
         public void LoadMatRes(MinoLix.Game.Main.SingleDetailInfo singleInfo)
         {
             if (singleInfo.m_lstMats.Count > 0)
