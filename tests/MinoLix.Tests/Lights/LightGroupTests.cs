@@ -4,14 +4,15 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using UnityEngine;
 using Xunit;
+using MinoLix.Game.Main;
 using static MinoLix.Game.Main.LightsAutoLayout;
 
 namespace MinoLix.Tests.Lights
 {
     /// <summary>
     /// The light editor's jobs on lights of the current floor: linked lights taking a change made
-    /// to one of them, a saved light group switched on in place of the floor's lights, and saved
-    /// groups written out and read back.
+    /// to one of them, a saved light group switched on in place of the floor's lights, saved
+    /// groups written out and read back, and the sun a layout preset places.
     /// </summary>
     public class LightGroupTests
     {
@@ -117,6 +118,30 @@ namespace MinoLix.Tests.Lights
             Assert.Equal(4f, backLight.GetRange());
             Assert.Equal(new Vector3(1.5f, 2.6f, -1f), backLight.GetPosition());
             Assert.True(backLight.IsDeleted());
+        }
+
+        [Fact]
+        public void MorningPresetAimsTheSunAtTheFloor()
+        {
+            Floor floor = CurrentFloor();
+            floor.OpLayer.AddLine(new Vector2(0f, 0f), new Vector2(4f, 0f));
+            UnrealSun sun = Sington<House>.Instance().UnrealSun;
+
+            Sington<LightsAutoLayout>.Instance().SetSunParameter(LightsLayoutType.EarlyMorning);
+
+            // The sun stands 0.6 of the floor's width to the east and 25 degrees up, shining west.
+            Assert.True(sun.IsLightOn);
+            Assert.Equal(2f, sun.Intensity);
+            Assert.Equal(25f, sun.AngleX);
+            Transform trans = sun.GetTransform();
+            Assert.Equal(25f, trans.rotation.eulerAngles.x, 2);
+            Assert.True(trans.forward.x < 0f);
+            Assert.Equal(2.4f * Mathf.Tan(25f * Mathf.Deg2Rad), trans.position.y, 3);
+
+            Sington<LightsAutoLayout>.Instance().SetSunParameter(LightsLayoutType.NightCold);
+
+            Assert.False(sun.IsLightOn);
+            Assert.Equal(0f, sun.Intensity);
         }
     }
 }
