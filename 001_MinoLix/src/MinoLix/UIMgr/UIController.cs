@@ -65,9 +65,10 @@ namespace MinoLix.UIMgr
 
         /// <summary>
         /// Binds view TView to the canvas named canvasName under the UI root and to model (null for
-        /// none), runs its PostInit, and shows it (as a Normal view) or leaves it hidden. Binding a
-        /// type again replaces the earlier binding. Returns the view; null when the canvas is
-        /// missing (logged).
+        /// none) and runs its PostInit. The view starts hidden (ShowView shows it); bShow false also
+        /// switches its canvas off, true leaves the canvas on as the scene holds it (a web view keeps
+        /// loading its page). Binding a type again replaces the earlier binding. Returns the view;
+        /// null when the canvas is missing (logged). A PostInit that throws is logged.
         /// </summary>
         public TView Bind<TView>(string canvasName, UIModel model = null, bool bShow = true) where TView : ViewPresenter
         {
@@ -92,12 +93,17 @@ namespace MinoLix.UIMgr
             }
             m_dicViews[typeof(TView)] = view;
             m_lstViews.Add(view);
-            view.Init(model, canvas.GetComponent<Canvas>());
-            if (bShow)
+            try
             {
-                ShowView(typeof(TView), true, ShowManner.OverLapped);
+                view.Init(model, canvas.GetComponent<Canvas>());
             }
-            else
+            catch (System.Exception e)
+            {
+                // As Unity logs an exception thrown by one script's start-up and goes on with the
+                // others: the view stays bound (a placeholder canvas may lack scene data it reads).
+                Debug.LogError("[UIController.Bind] " + typeof(TView).Name + " failed to initialise: " + e);
+            }
+            if (!bShow)
             {
                 canvas.SetActive(false);
             }
