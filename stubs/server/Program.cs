@@ -304,6 +304,17 @@ namespace MinoLixServer
                         JToken list = Load("address.json")[req["pid"] ?? "0"];
                         return Ok(list ?? new JArray());
                     }
+                case "/webpage/config":
+                    {
+                        // The backend's pages by the names the web views ask for; one blank page
+                        // stands for each.
+                        JObject pages = new JObject();
+                        foreach (JToken name in Load("webpages.json"))
+                        {
+                            pages[(string)name] = new JObject { ["url"] = FileUrl(req, "webpage.html") + "?page=" + (string)name };
+                        }
+                        return Ok(pages);
+                    }
                 case "/user/sso":
                     return Ok(FileUrl(req, "backstage.html") + "?backurl=" + Uri.EscapeDataString(req["backurl"] ?? ""));
                 default:
