@@ -186,7 +186,8 @@ namespace MinoLix.Net
         }
         /// <summary>
         /// Maps the unmanaged state block address passed back by native callbacks to its managed
-        /// state. Entries are added on successful dispatch and not removed by the code shown.
+        /// state (native worker threads read it, so it is locked). Entries are added just before
+        /// dispatch and kept after a successful one.
         /// </summary>
         private static Dictionary<IntPtr, HttpWebRequestState> s_Requests = new Dictionary<IntPtr, HttpWebRequestState>();
         /// <summary>
@@ -258,7 +259,10 @@ namespace MinoLix.Net
             HttpWebRequestState state = null;
             if (ptr != IntPtr.Zero)
             {
-                s_Requests.TryGetValue(ptr, out state);
+                lock (s_Requests)
+                {
+                    s_Requests.TryGetValue(ptr, out state);
+                }
             }
             if (state != null)
             {
@@ -296,7 +300,10 @@ namespace MinoLix.Net
             HttpWebRequestState state = null;
             if (ptr != IntPtr.Zero)
             {
-                s_Requests.TryGetValue(ptr, out state);
+                lock (s_Requests)
+                {
+                    s_Requests.TryGetValue(ptr, out state);
+                }
             }
             if (state != null)
             {
@@ -411,16 +418,26 @@ namespace MinoLix.Net
                 {
                     IntPtr pRequestState = IntPtr.Zero;
                     PritaDex.Utility.StaticFuncs.InitIntPtrFromStruct(ref pRequestState, cState);
+                    // Registered before the native call: its worker may report progress before
+                    // the call returns. A rejected request is taken out again.
+                    lock (s_Requests)
+                    {
+                        s_Requests[pRequestState] = state;
+                    }
                     int nRequestId = DispatchWebRequest(pRequestState, AllocateMemory, ReleaseMemory, LogMsg);
                     // The id is stored even when dispatch fails, so callers can see the returned
                     // value.
                     state.Request.ID = nRequestId;
                     if (nRequestId > 0)
                     {
-                        // Registered only after a successful dispatch, so a callback arriving for
-                        // a rejected request finds no state.
-                        s_Requests[pRequestState] = state;
                         bRet = true;
+                    }
+                    else
+                    {
+                        lock (s_Requests)
+                        {
+                            s_Requests.Remove(pRequestState);
+                        }
                     }
                 }
             }
