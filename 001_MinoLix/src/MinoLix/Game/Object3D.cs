@@ -333,11 +333,15 @@ namespace MinoLix.Game
         #endregion
 
         #region Transform
+        /// <summary>
+        /// Observers hear of a new owner (Obj3DUpdateOwner) only once the object is loaded, so
+        /// an object being spawned is not filed in the house before its model exists.
+        /// </summary>
         public override void SetOwner(LogicObject owner)
         {
             bool bChanged = owner != m_Owner;
             base.SetOwner(owner);
-            if (bChanged && IsNotifyAction)
+            if (bChanged && m_bMeshInited && IsNotifyAction)
                 Notify(new Obj3DUpdateOwner());
         }
 
