@@ -570,6 +570,15 @@ namespace MinoLix.Game.HouseManager
             m_lstPillars.ListAddUnique(pillar);
         }
 
+        /// <summary>
+        /// Deletes the pillar and takes it off the floor; undo recovers it and adds it again.
+        /// </summary>
+        public void DeletePillar(Pillar pillar)
+        {
+            pillar.DeleteMe();
+            m_lstPillars.Remove(pillar);
+        }
+
         public void ClearPillars()
         {
             for (int i = 0; i < m_lstPillars.Count; i++)
@@ -587,6 +596,15 @@ namespace MinoLix.Game.HouseManager
         public void AddFlue(Flue flue)
         {
             m_lstFlues.ListAddUnique(flue);
+        }
+
+        /// <summary>
+        /// Deletes the flue and takes it off the floor; undo recovers it and adds it again.
+        /// </summary>
+        public void DeleteFlue(Flue flue)
+        {
+            flue.DeleteMe();
+            m_lstFlues.Remove(flue);
         }
 
         public void ClearFlues()
