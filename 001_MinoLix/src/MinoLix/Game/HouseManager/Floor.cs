@@ -78,11 +78,13 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// The last flip TurnOver applied (None before any).
+        /// The last flip TurnOver applied (None before any); undo and redo put back the one they
+        /// recorded.
         /// </summary>
         public TurnOverType TurnOverType
         {
             get { return m_eTurnOverType; }
+            set { m_eTurnOverType = value; }
         }
 
         /// <summary>
@@ -106,9 +108,14 @@ namespace MinoLix.Game.HouseManager
             UpdateRoomRegion(true);
         }
 
+        /// <summary>
+        /// The layer the plan is drawn in; undo and redo put in a copy of a recorded one, after
+        /// which the walls and rooms are rebuilt from it.
+        /// </summary>
         public OperationLayer OpLayer
         {
             get { return m_OpLayer; }
+            set { m_OpLayer = value; }
         }
 
         #region height and bounds
@@ -377,6 +384,32 @@ namespace MinoLix.Game.HouseManager
                     room.Init(rings[i]);
                 }
             }
+            MapWallFaces();
+        }
+
+        /// <summary>
+        /// Gives each wall a face towards every room it bounds, its normal pointing from the wall
+        /// into the room; a face keeps its material (a new one gets the default wall material).
+        /// Faces that no room takes any more stay unmapped, for RemoveUnusedFaces.
+        /// </summary>
+        protected void MapWallFaces()
+        {
+            for (int i = 0; i < m_lstRooms.Count; i++)
+            {
+                Ring ring = m_lstRooms[i].GetRing();
+                for (int j = 0; ring != null && j < m_lstWalls.Count; j++)
+                {
+                    Segment seg = m_lstWalls[j].GetSegment();
+                    if (seg == null || ring.GetSegmentStartIndex(seg) < 0)
+                    {
+                        continue;
+                    }
+                    Vector3 vNormal = CGMath.Vector2ToVector3(ring.LineNormal(seg), 0f);
+                    FaceInfo face = m_lstWalls[j].GetFaceInfo(vNormal);
+                    EmMaterial material = (face != null && face.m_Material != null) ? face.m_Material : DefaultProperty.WALL_MATERIAL;
+                    m_lstWalls[j].AddFace(vNormal, material, m_lstRooms[i]);
+                }
+            }
         }
 
         /// <summary>
@@ -571,12 +604,14 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// Deletes the pillar and takes it off the floor; undo recovers it and adds it again.
+        /// Takes pillar off the floor and deletes it; undo recovers it and adds it back.
         /// </summary>
         public void DeletePillar(Pillar pillar)
         {
-            pillar.DeleteMe();
-            m_lstPillars.Remove(pillar);
+            if (m_lstPillars.Remove(pillar))
+            {
+                pillar.DeleteMe();
+            }
         }
 
         public void ClearPillars()
@@ -599,12 +634,14 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// Deletes the flue and takes it off the floor; undo recovers it and adds it again.
+        /// Takes flue off the floor and deletes it; undo recovers it and adds it back.
         /// </summary>
         public void DeleteFlue(Flue flue)
         {
-            flue.DeleteMe();
-            m_lstFlues.Remove(flue);
+            if (m_lstFlues.Remove(flue))
+            {
+                flue.DeleteMe();
+            }
         }
 
         public void ClearFlues()
