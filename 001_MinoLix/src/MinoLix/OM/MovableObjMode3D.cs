@@ -42,7 +42,7 @@ namespace MinoLix.OM
             GameObject obj3D = obj.GetRoot();
             if (obj3D != null)
             {
-                m_MoveInst = obj3D.GetComponent<Game.MonoActor>();
+                m_MoveInst = obj3D.GetComponent<MonoActor>();
                 m_InitRay = initRay;
                 m_InitHit = initHit;
             }
