@@ -71,6 +71,7 @@ namespace MinoLix.Tests.Decoration
             TileMgr.Instance().RebuildTileZoneStructure();
             Assert.Equal(5f, CoveredArea(zone), 3);
 
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
             TileMgr.Instance().RebuildTileZoneU3DObj(null);
             Assert.Equal(zone.Tiles.Count, zone.U3DObject.transform.childCount);
             zone.ClearTiles();
