@@ -115,9 +115,9 @@ namespace MinoLix.TileSpace
 
         /// <summary>
         /// Builds the meshes of the current zone's tiles under a new zone object (replacing the
-        /// old one), raised by the tile thickness. owner, the area the zone belongs to, is not
-        /// needed here: the object is built in the zone's own plane and a wall area turns it onto
-        /// its wall afterwards. Each material slot gets its material object first; the pieces take
+        /// old one), raised by the tile thickness. For a floor area (owner an Area) the object
+        /// also stands at its floor's start height; a wall area turns the object onto its wall
+        /// itself afterwards. Each material slot gets its material object first; the pieces take
         /// what is loaded.
         /// </summary>
         public void RebuildTileZoneU3DObj(object owner)
@@ -141,7 +141,10 @@ namespace MinoLix.TileSpace
                 GameObject obj = zone.Tiles[i].Build3D(null);
                 obj.transform.SetParent(root.transform);
             }
-            root.transform.position = new Vector3(0, data.SideData != null ? data.SideData.Height : 0, 0);
+            Area area = owner as Area;
+            Floor floor = area != null ? area.GetOwner<Floor>() : null;
+            float fBase = floor != null ? floor.GetStartHeight() : 0;
+            root.transform.position = new Vector3(0, fBase + (data.SideData != null ? data.SideData.Height : 0), 0);
             zone.U3DObject = root;
         }
 
