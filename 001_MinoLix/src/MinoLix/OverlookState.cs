@@ -48,7 +48,7 @@ namespace MinoLix
                 {
                     CameraManager.Instance().SwitchCamera(CameraState.Overlook);
                     InitCameraInfo();
-                    LevelManager.Instance().ShowLevel(false);
+                    LevelManager.Instance().ShowLevel(false, true);
                     Edit3DModel model3d = UIController.Instance().GetModel<Edit3DView, Edit3DModel>();
                     // Tells the 3D edit UI the camera was switched, so it refreshes through
                     // PostChanged.

@@ -96,6 +96,15 @@ namespace MinoLix.GoodsContextMenu
         }
 
         /// <summary>
+        /// The rectangle the panel takes on screen: its side panel item's while it sits in one,
+        /// else its own.
+        /// </summary>
+        private RectTransform GetPositionPanel()
+        {
+            return SidePanelItem != null ? SidePanelItem.GetComponent<RectTransform>() : m_objTransform;
+        }
+
+        /// <summary>
         /// Clicks inside the panel are consumed so they do not reach the scene behind it.
         /// </summary>
         public override bool OnLButtonDown(Vector3 pos)

@@ -38,7 +38,7 @@ namespace MinoLix.PelvaRo
             if (m_objMoving != null)
             {
                 m_objMoving.Postion = m_vInitPos;
-                var floor = Sington<HouseManager.House>.Instance().GetCurrentFloor();
+                var floor = Sington<Game.HouseManager.House>.Instance().GetCurrentFloor();
                 // After the position is changed, the sun is re-aimed at the centre of the current
                 // floor's bounds with its current X angle.
                 m_objMoving.SetSun(m_objMoving.AngleX, CGMath.Vector2ToVector3(floor.GetBound().center));
@@ -49,7 +49,7 @@ namespace MinoLix.PelvaRo
             if (m_objMoving != null)
             {
                 m_objMoving.Postion = m_vEndPos;
-                var floor = Sington<HouseManager.House>.Instance().GetCurrentFloor();
+                var floor = Sington<Game.HouseManager.House>.Instance().GetCurrentFloor();
                 m_objMoving.SetSun(m_objMoving.AngleX, CGMath.Vector2ToVector3(floor.GetBound().center));
             }
         }

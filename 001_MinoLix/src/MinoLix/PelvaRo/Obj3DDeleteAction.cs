@@ -1,4 +1,5 @@
 using MinoLix.Game;
+using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
 using MinoLix.HUD;
 using MinoLix.Tool;

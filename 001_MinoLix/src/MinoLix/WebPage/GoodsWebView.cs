@@ -21,9 +21,10 @@ namespace MinoLix.WebPage
     /// <summary>
     /// The goods library of the 3D editor, a page on the left that Edit3DView slides in and out
     /// while it is folded. Its resource panel (ResourceInfoWebView) shows one resource's details.
-    /// Clicking a goods item (MH_ClickGoodsItem, node[0] the resource guid) fetches the
-    /// resource's info, downloads its model unless the local one is current, and places it on the
-    /// current floor where the view's centre meets the floor, as an undoable creation.
+    /// Clicking a goods or resource item (MH_ClickGoodsItem, MH_ClickResItem; node[0] the resource
+    /// guid) fetches the resource's info, downloads its model unless the local one is current, and
+    /// places it on the current floor where the view's centre meets the floor, as an undoable
+    /// creation.
     /// </summary>
     public class GoodsWebView : WebView
     {
@@ -120,6 +121,22 @@ namespace MinoLix.WebPage
         public void ClickGoodsItem(JSONNode node)
         {
             StartCoroutine(FetchResource(node[0].Value.ToString(), PlaceGoods));
+        }
+
+        /// <summary>
+        /// A resource item of the list (node[0] its guid) is placed as a goods item is.
+        /// </summary>
+        public void ClickResItem(JSONNode node)
+        {
+            ClickGoodsItem(node);
+        }
+
+        /// <summary>
+        /// A resource item of the resource panel (node[0] its guid) is placed as a goods item is.
+        /// </summary>
+        public void ClickSubViewResItem(JSONNode node)
+        {
+            ClickGoodsItem(node);
         }
 
         /// <summary>

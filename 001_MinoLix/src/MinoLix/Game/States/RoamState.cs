@@ -64,7 +64,7 @@ namespace MinoLix.Game.States
                     InitCameraInfo();
                 }
             }
-            Main.LevelManager.Instance().ShowLevel(true);
+            MinoLix.Main.LevelManager.Instance().ShowLevel(true, true);
             Edit3DModel model = UIController.Instance().GetModel<Edit3DView, Edit3DModel>();
             model.IsCameraSwitch = true;
             model.PostChanged();

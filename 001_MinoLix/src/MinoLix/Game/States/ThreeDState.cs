@@ -735,7 +735,7 @@ namespace MinoLix.Game.States
             Sington<SelectionManager>.Instance().Select(obj3D);
             Sington<Axis3D>.Instance().ShowAxis(obj3D, Axis3D.EAxisType.AT_Move);
             // The right menu is shown again for the copy only if a menu was already open.
-            if (m_CanvasViewFlag != View3DFlag.Invalid)
+            if (m_CanvasViewFlag != View3DFlag.None)
             {
                 ShowRightMenu(obj3D);
             }
