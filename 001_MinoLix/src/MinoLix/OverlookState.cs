@@ -48,7 +48,7 @@ namespace MinoLix
                 {
                     CameraManager.Instance().SwitchCamera(CameraState.Overlook);
                     InitCameraInfo();
-                    LevelManager.Instance().ShowLevel(false, true);
+                    LevelManager.Instance().ShowLevel(false);
                     Edit3DModel model3d = UIController.Instance().GetModel<Edit3DView, Edit3DModel>();
                     // Tells the 3D edit UI the camera was switched, so it refreshes through
                     // PostChanged.
