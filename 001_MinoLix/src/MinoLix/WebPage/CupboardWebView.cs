@@ -1,5 +1,11 @@
 using System.Collections.Generic;
 using MinoLix.CupboardTool;
+using MinoLix.Game.HouseManager;
+using MinoLix.Game;
+using MinoLix.PelvaRo;
+using MinoLix.StatMgr;
+using MinoLix.UIMgr;
+using UnityEngine;
 using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage
@@ -43,6 +49,36 @@ namespace MinoLix.WebPage
         public void UpdateGroupInfo(JSONNode node)
         {
             SendDownloadSchedule(this, m_Model as CupboardEditModel);
+        }
+
+        /// <summary>
+        /// The page's "define your own" button: opens the cupboard designer.
+        /// </summary>
+        public void ClickSelfDefineBtn(JSONNode node)
+        {
+            Sington<StateMgr>.Instance().GotoStateAsync(typeof(Game.States.NewCupboardEditState));
+        }
+
+        /// <summary>
+        /// The page's choice (node[0] the resource guid): once fetched it is placed at the view's
+        /// drop point on the current floor as an undoable cupboard creation.
+        /// </summary>
+        public void ClickCupboardItem(JSONNode node)
+        {
+            StartCoroutine(GoodsWebView.FetchResource((string)node[0], res =>
+            {
+                Floor floor = Sington<House>.Instance().GetCurrentFloor();
+                ActionManager mgr = ActionManager.Get(ActionType.AMT_Cupboard);
+                Obj3DCreateAction action = mgr.Begin<Obj3DCreateAction>(floor);
+                if (action.Spawn<CupboardItem>(res.GetAssetPathByLevel(), res.GetSize(), GoodsWebView.GetDropPoint(floor), Quaternion.identity, Vector3.one, res.DeepCopy(), (PlaceType)res.Position) != null)
+                {
+                    mgr.End(action, Sington<UIController>.Instance().GetView<CupboardEditView>().UpdateUndoRedo);
+                }
+                else
+                {
+                    mgr.End(true, null);
+                }
+            }));
         }
     }
 }

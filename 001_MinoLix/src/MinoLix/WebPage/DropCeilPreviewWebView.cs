@@ -1,3 +1,4 @@
+using ZenFulcrum.EmbeddedBrowser;
 namespace MinoLix.WebPage
 {
     /// <summary>
@@ -8,6 +9,14 @@ namespace MinoLix.WebPage
         public override string WebName
         {
             get { return "drop_ceil_preview_url"; }
+        }
+
+        /// <summary>
+        /// The page's choice (node[0] the resource guid): fetched and placed as a goods item is.
+        /// </summary>
+        public void ClickResItem(JSONNode node)
+        {
+            StartCoroutine(GoodsWebView.FetchResource((string)node[0], GoodsWebView.PlaceGoods));
         }
     }
 }

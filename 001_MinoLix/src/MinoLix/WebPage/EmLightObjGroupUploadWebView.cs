@@ -1,4 +1,7 @@
+using LitJson;
+using MinoLix.CameraMgr;
 using MinoLix.Game;
+using MinoLix.Impl;
 using MinoLix.Tool;
 using ZenFulcrum.EmbeddedBrowser;
 
@@ -42,6 +45,19 @@ namespace MinoLix.WebPage
         {
             m_ObjGroup = null;
             Sington<UIHelper>.Instance().ShowHSLightObjGroupUploadWebView(false, m_nUpload);
+        }
+
+        /// <summary>
+        /// The page's form (node[0], a JSON object of its fields) is uploaded with the group and
+        /// a picture of the current view; the backend's answer is reported by the upload and the
+        /// form closes.
+        /// </summary>
+        public void Commit(JSONNode node)
+        {
+            string strImage = Sington<UserHelper>.Instance().GetScreenShotPath(System.Guid.NewGuid() + ".jpg");
+            ScreenShot.TakeWithSize(Sington<CameraManager>.Instance().GetCamera(), 400, 300, strImage);
+            LightsGroupUpload.Create(m_ObjGroup, strImage, JsonMapper.ToObject(node[0].AsJSON));
+            CancelUpload(node);
         }
     }
 }

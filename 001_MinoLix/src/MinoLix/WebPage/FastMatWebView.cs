@@ -19,5 +19,15 @@ namespace MinoLix.WebPage
         {
             UpdateResInfo(node);
         }
+
+        /// <summary>
+        /// The page's choice of a material (node[0] its guid): it is fetched to this machine and
+        /// the page is told it is downloaded.
+        /// </summary>
+        public void ClickMatItem(JSONNode node)
+        {
+            string strGuid = (string)node[0];
+            StartCoroutine(GoodsWebView.FetchResource(strGuid, res => CallFunction("editorClient_downloadSchedule", strGuid, 100)));
+        }
     }
 }

@@ -1,11 +1,13 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using MinoLix.CameraMgr;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Edit3D;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
+using MinoLix.Game.Main;
 using MinoLix.Impl;
 using MinoLix.Net;
 using MinoLix.PelvaRo;
@@ -32,6 +34,10 @@ namespace MinoLix.WebPage
         private ResourceInfoWebView m_ResourceInfoPanel;
 
         private bool m_bUnFold;
+        /// <summary>
+        /// The object groups the page listed, by guid.
+        /// </summary>
+        private Dictionary<string, ObjGroupResource> m_dicObjGroups = new Dictionary<string, ObjGroupResource>();
 
         public override string WebName
         {
@@ -169,29 +175,35 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// Spawns the resource on the current floor where the centre of the current camera's view
-        /// meets the floor; a view that does not look down at the floor places it at the floor's
+        /// Where a placed item goes: the point where the centre of the current camera's view
+        /// meets the current floor; a view that does not look down at the floor gives the floor's
         /// centre.
         /// </summary>
-        private void PlaceGoods(Resource res)
+        internal static Vector3 GetDropPoint(Floor floor)
         {
-            Floor floor = Sington<House>.Instance().GetCurrentFloor();
             Plane ground = new Plane(Vector3.up, new Vector3(0, floor.GetStartHeight(), 0));
             Camera cam = Sington<CameraManager>.Instance().GetCamera();
-            Vector3 vPos = CGMath.Vector2ToVector3(floor.GetBound().center, floor.GetStartHeight());
             float fEnter;
             if (cam != null)
             {
                 Ray ray = cam.ScreenPointToRay(new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0));
                 if (ground.Raycast(ray, out fEnter))
                 {
-                    vPos = ray.GetPoint(fEnter);
+                    return ray.GetPoint(fEnter);
                 }
             }
+            return CGMath.Vector2ToVector3(floor.GetBound().center, floor.GetStartHeight());
+        }
 
+        /// <summary>
+        /// Spawns the resource at the drop point of the current floor as an undoable creation.
+        /// </summary>
+        internal static void PlaceGoods(Resource res)
+        {
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
             ActionManager mgr = ActionManager.Get(ActionType.AMT_3D);
             Obj3DCreateAction action = mgr.Begin<Obj3DCreateAction>(floor);
-            if (action.Spawn<Furniture>(res.GetAssetPathByLevel(), res.GetSize(), vPos, Quaternion.identity, Vector3.one, res.DeepCopy(), (PlaceType)res.Position) != null)
+            if (action.Spawn<Furniture>(res.GetAssetPathByLevel(), res.GetSize(), GetDropPoint(floor), Quaternion.identity, Vector3.one, res.DeepCopy(), (PlaceType)res.Position) != null)
             {
                 mgr.End(action, Sington<UIController>.Instance().GetView<Edit3DView>().UpdateUndoRedo);
             }
@@ -199,6 +211,99 @@ namespace MinoLix.WebPage
             {
                 mgr.End(true, null);
             }
+        }
+
+        /// <summary>
+        /// The page's object groups: node[0] is an array of {"guid", "name", "ext"} (ext the
+        /// group's description); they are kept for downloading and placing.
+        /// </summary>
+        public void UpdateObjGroupInfo(JSONNode node)
+        {
+            for (int i = 0; i < node[0].Count; ++i)
+            {
+                JSONNode group = node[0][i];
+                ObjGroupResource res = new ObjGroupResource();
+                res.Guid = (string)group["guid"];
+                res.Name = (string)group["name"];
+                res.ObjGroupDescription = (string)group["ext"];
+                m_dicObjGroups[res.Guid] = res;
+            }
+        }
+
+        /// <summary>
+        /// node[0] is a listed group's guid: every member's model is fetched, then the page is
+        /// told the group is downloaded (editorClient_downloadSchedule at 100).
+        /// </summary>
+        public void DownloadObjGroupItem(JSONNode node)
+        {
+            ObjGroupResource res;
+            if (m_dicObjGroups.TryGetValue((string)node[0], out res))
+            {
+                StartCoroutine(DownloadObjGroup(res));
+            }
+        }
+
+        private IEnumerator DownloadObjGroup(ObjGroupResource res)
+        {
+            ObjGroupDataInfo dataInfo = ObjGroupDataInfo.FromJsonString(res.ObjGroupDescription, res.Guid);
+            if (dataInfo == null)
+            {
+                yield break;
+            }
+            int nReady = 0;
+            foreach (SingleDetailInfo info in dataInfo.SingleInfos)
+            {
+                yield return FetchResource(info.m_GUID, r => ++nReady);
+            }
+            if (nReady == dataInfo.SingleInfos.Count)
+            {
+                CallFunction("editorClient_downloadSchedule", res.Guid, 100);
+            }
+        }
+
+        /// <summary>
+        /// node[0] is a listed group's guid: the group is placed at the drop point as an undoable
+        /// creation (its members must be downloaded).
+        /// </summary>
+        public void PlaceObjGroupItem(JSONNode node)
+        {
+            ObjGroupResource res;
+            if (m_dicObjGroups.TryGetValue((string)node[0], out res))
+            {
+                PlaceObjGroup(res);
+            }
+        }
+
+        internal static void PlaceObjGroup(ObjGroupResource res)
+        {
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
+            ActionManager mgr = ActionManager.Get(ActionType.AMT_3D);
+            mgr.Begin<ObjGroupCreateAction>(floor, res, GetDropPoint(floor), Quaternion.identity);
+            mgr.End(Sington<UIController>.Instance().GetView<Edit3DView>().UpdateUndoRedo);
+        }
+
+        /// <summary>
+        /// The page's hover on a goods item: node[0] is its guid and node[1], while hovered, its
+        /// {"name", "brand", "price", "img"}; the detail panel shows them beside the library, and
+        /// hides when node[1] is missing.
+        /// </summary>
+        public void ShowGoodsDetail(JSONNode node)
+        {
+            string strGuid = (string)node[0];
+            GoodItemDetailView detailView = Sington<UIController>.Instance().GetView<GoodItemDetailView>();
+            if (node.Count < 2)
+            {
+                detailView.ShowGoodItemInfo(strGuid, false);
+                return;
+            }
+            GoodsInfo info = new GoodsInfo();
+            info.Name = (string)node[1]["name"];
+            info.Brand = (string)node[1]["brand"];
+            info.Price = (string)node[1]["price"];
+            info.ImgUrl = (string)node[1]["img"];
+            info.ImgPath = Sington<UserHelper>.Instance().GetScreenShotPath(strGuid + ".jpg");
+            detailView.AddGoodItem(strGuid, m_BrowserImgPanel, info);
+            detailView.ShowGoodItemInfo(strGuid, true);
         }
     }
 }
