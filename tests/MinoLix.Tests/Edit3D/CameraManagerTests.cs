@@ -1,6 +1,3 @@
-// Compiled once CameraMgr joins the build (it reads DefaultProperty): define CAMERA_JOBS, or drop
-// this #if.
-#if CAMERA_JOBS
 using MinoLix.CameraMgr;
 using UnityEngine;
 using Xunit;
@@ -50,4 +47,3 @@ namespace MinoLix.Tests.Edit3D
         }
     }
 }
-#endif

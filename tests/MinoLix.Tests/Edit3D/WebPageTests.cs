@@ -1,6 +1,3 @@
-// Compiled once WebPanel joins the build with the side panel cycle (define SIDE_PANEL_JOBS, or
-// drop this #if): WebPanel is a SidePanelViewPresenter.
-#if SIDE_PANEL_JOBS
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
 using Xunit;
@@ -42,4 +39,3 @@ namespace MinoLix.Tests.Edit3D
         }
     }
 }
-#endif
