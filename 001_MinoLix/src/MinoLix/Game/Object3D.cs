@@ -333,11 +333,15 @@ namespace MinoLix.Game
         #endregion
 
         #region Transform
+        /// <summary>
+        /// Observers hear of a new owner (Obj3DUpdateOwner) only once the object is loaded, so
+        /// an object being spawned is not filed in the house before its model exists.
+        /// </summary>
         public override void SetOwner(LogicObject owner)
         {
             bool bChanged = owner != m_Owner;
             base.SetOwner(owner);
-            if (bChanged && IsNotifyAction)
+            if (bChanged && m_bMeshInited && IsNotifyAction)
                 Notify(new Obj3DUpdateOwner());
         }
 
@@ -641,6 +645,33 @@ namespace MinoLix.Game
                 dict[pair.Key] = pair.Value.Material;
             }
             return dict;
+        }
+
+        /// <summary>
+        /// The chosen part materials as the goods data keeps them (part id, slot, part name and
+        /// the material's id, name and business), in part id order.
+        /// </summary>
+        public List<MatPartInfo> GetMatPartsInfoList()
+        {
+            List<MatPartInfo> lst = new List<MatPartInfo>();
+            List<int> keys = new List<int>(m_dictChangeMaterialInfo.Keys);
+            keys.Sort();
+            foreach (int key in keys)
+            {
+                Object3DMaterialInfo info = m_dictChangeMaterialInfo[key];
+                MatPartInfo part = new MatPartInfo();
+                part.ID = key.ToString();
+                part.SubID = info.Index.ToString();
+                part.PartName = info.PartName;
+                if (info.Material != null)
+                {
+                    part.AssetId = info.Material.AssetID;
+                    part.Name = info.Material.Name;
+                    part.Bussiness = info.Material.Bussiness;
+                }
+                lst.Add(part);
+            }
+            return lst;
         }
 
         /// <summary>
