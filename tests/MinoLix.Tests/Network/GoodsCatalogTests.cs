@@ -1,8 +1,3 @@
-// Compiled once the request chain joins the build (define NETWORK_JOBS, or drop this #if): the
-// uploaders reach HttpHeader, which needs ServerTimeGetter, a Downloader, which needs EmFile,
-// which needs UIHelper (the editors); ThreadHelper is kept out until then. These tests pass on a
-// local copy where EmFile and ThreadHelper are built.
-#if NETWORK_JOBS
 using System.Collections.Generic;
 using System.IO;
 using MinoLix.DatabaseOption;
@@ -43,4 +38,3 @@ namespace MinoLix.Tests.Network
         }
     }
 }
-#endif

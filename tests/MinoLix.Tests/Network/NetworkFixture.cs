@@ -43,9 +43,7 @@ namespace MinoLix.Tests.Network
                 Sington<URLconfig>.Instance().InitInfo();
                 Assert.Contains(":" + Server.Port + "/", Sington<URLconfig>.Instance().LoginUrl);
                 EmWebRequest.InitWebRequest();
-#if NETWORK_JOBS
                 MinoLix.Tool.ThreadHelper.Init();
-#endif
             }
             catch
             {

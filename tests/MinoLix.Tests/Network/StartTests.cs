@@ -1,7 +1,3 @@
-// Compiled once MainGameLoop, InitState, LoginState and DeskTopState join the build with the
-// request chain (define NETWORK_JOBS, or drop this #if): until then the player runs the base game
-// loop. Passes on a local copy where the whole application is built.
-#if NETWORK_JOBS
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -85,4 +81,3 @@ namespace MinoLix.Tests.Network
         }
     }
 }
-#endif

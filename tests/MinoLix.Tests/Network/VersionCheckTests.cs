@@ -1,8 +1,3 @@
-// Compiled once the request chain joins the build (define NETWORK_JOBS, or drop this #if): the
-// uploaders reach HttpHeader, which needs ServerTimeGetter, a Downloader, which needs EmFile,
-// which needs UIHelper (the editors); ThreadHelper is kept out until then. These tests pass on a
-// local copy where EmFile and ThreadHelper are built.
-#if NETWORK_JOBS
 using System;
 using MinoLix.Game.Event;
 using MinoLix.Impl;
@@ -33,4 +28,3 @@ namespace MinoLix.Tests.Network
         }
     }
 }
-#endif
