@@ -1,7 +1,3 @@
-// Compiled once the plan's operation layer joins the build (define PLAN2D_JOBS, or drop this
-// #if): OM/Segment.cs and OperationLayer.cs wait for Room and House, which wait for classes of
-// other parts (ObjectGroupTemplate, BrushManager, AutoSaveWebView).
-#if PLAN2D_JOBS
 using System.Collections.Generic;
 using System.Xml;
 using MinoLix.OM;
@@ -61,4 +57,3 @@ namespace MinoLix.Tests.Plan2D
         }
     }
 }
-#endif
