@@ -1,12 +1,14 @@
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
 using Xunit;
+using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.Tests.Edit3D
 {
     /// <summary>
     /// The backend's page list reaching a bound web view under its WebName, the page loading in
-    /// the view's browser when the view shows, and a refused list changing nothing.
+    /// the view's browser when the view shows, a refused list changing nothing, and a page's MH_
+    /// call (through GlobalJSFunctions) reaching the view above its browser.
     /// </summary>
     public class WebPageTests
     {
@@ -36,6 +38,22 @@ namespace MinoLix.Tests.Edit3D
 
             Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"1\",\"msg\":\"no\",\"data\":\"\"}");
             Assert.Equal(strUrl, Sington<WebPageManager>.Instance().GetAllPageInfo()["edit3d_probe_url"].Url);
+        }
+
+        [Fact]
+        public void PageCallReachesTheViewAboveItsBrowser()
+        {
+            UIController ui = new UIController();
+            ProbeWebView view = ui.Bind<ProbeWebView>("ProbeCallCanvas", null, false);
+            ui.ShowView(typeof(ProbeWebView), true, ShowManner.OverLapped);
+            Browser browser = view.GetComponentInChildren<Browser>();
+            int nLoads = 0;
+            browser.onLoad += delegate (JSONNode result) { nLoads++; };
+
+            GlobalJSFunctions.Init();
+            Assert.True(browser.FireFunction("MH_Reload", null));
+            Assert.Equal(1, nLoads);
+            Assert.False(browser.FireFunction("MH_NoSuchFunction", null));
         }
     }
 }
