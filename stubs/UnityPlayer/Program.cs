@@ -11,6 +11,7 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
+using ZenFulcrum.EmbeddedBrowser;
 
 namespace UnityPlayer
 {
@@ -22,7 +23,8 @@ namespace UnityPlayer
             "  --persistent DIR  writable folder (Application.persistentDataPath); default: run/persistent in the checkout\n" +
             "  --start TYPE      start component's type in Assembly-CSharp; default SystemManager, else SplashLoad\n" +
             "  --frames N        frames run at start and after each input line; default 5\n" +
-            "input lines: click PATH | mouse X Y | down B | up B | key K | type PATH TEXT | frames N | dump [PATH] | quit";
+            "input lines: click PATH | mouse X Y | down B | up B | key K | type PATH TEXT | frames N | dump [PATH] |\n" +
+            "  js PATH NAME [JSON-ARRAY] (the page in the browser under PATH calls NAME) | quit";
 
         /// <summary>Milliseconds each frame lasts at least, so that timed waits and loads move on.</summary>
         private const int FrameMilliseconds = 16;
@@ -152,6 +154,9 @@ namespace UnityPlayer
                 case "frames":
                     RunFrames(int.Parse(strArg));
                     break;
+                case "js":
+                    PageCall(FindObject(parts[1]), parts.Length > 2 ? parts[2] : string.Empty);
+                    break;
                 case "dump":
                     ScreenDump.Dump(strArg.Length == 0 ? null : FindObject(strArg));
                     break;
@@ -161,6 +166,25 @@ namespace UnityPlayer
                 default:
                     Console.WriteLine(Usage);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Stands in for a user's click inside an embedded page: the page of the browser on or under
+        /// go calls the function named first in strCall, with the JSON array after it (none: []).
+        /// </summary>
+        private static void PageCall(GameObject go, string strCall)
+        {
+            string[] parts = strCall.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            Browser browser = go.GetComponentInChildren<Browser>();
+            if (browser == null || parts.Length == 0)
+            {
+                throw new ArgumentException("no browser or no function name: " + strCall);
+            }
+            JSONNode args = parts.Length > 1 ? JSONNode.Parse(parts[1]) : null;
+            if (!browser.FireFunction(parts[0], args))
+            {
+                Console.WriteLine("the page has no function " + parts[0]);
             }
         }
 
