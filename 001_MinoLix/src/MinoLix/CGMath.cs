@@ -522,9 +522,8 @@ namespace MinoLix
 
         #region polygons
         /// <summary>
-        /// Signed area: positive for clockwise points, the order the plan keeps its outlines in
-        /// (walls, rooms and areas turn theirs clockwise and take this as their area), negative
-        /// for counter-clockwise ones.
+        /// Signed area: positive for points turning counter-clockwise with y up (the plan's
+        /// "clockwise" order, see IsPolygonInClockOrder).
         /// </summary>
         public static float PolyArea(IList<Vector2> points)
         {
@@ -533,11 +532,14 @@ namespace MinoLix
             {
                 fArea += VectorCross(points[i], points[(i + 1) % n]);
             }
-            return -fArea * 0.5f;
+            return fArea * 0.5f;
         }
 
         /// <summary>
-        /// True for clockwise points (positive signed area).
+        /// True for the order the plan calls clockwise, the order it keeps its outlines in:
+        /// clockwise as seen on the plan screen, whose y axis points down, i.e. a positive signed
+        /// area. Walls, rooms and areas turn their outlines so and take PolyArea as their area;
+        /// the edge normal VectorNormal(p1 - p2) of such an outline points out of it.
         /// </summary>
         public static bool IsPolygonInClockOrder(IList<Vector2> points)
         {
@@ -734,7 +736,7 @@ namespace MinoLix
                 float fCross = VectorCross(points[i], points[(i + 1) % n]);
                 vSum += (points[i] + points[(i + 1) % n]) * fCross;
             }
-            return vSum / (-6f * fArea);
+            return vSum / (6f * fArea);
         }
 
         /// <summary>
@@ -765,8 +767,8 @@ namespace MinoLix
 
         /// <summary>
         /// Splits a simple polygon into convex parts (ear clipping into triangles, then merging
-        /// neighbours while the union stays convex). The parts are added to convexes, clockwise
-        /// like the plan's outlines.
+        /// neighbours while the union stays convex). The parts are added to convexes, in the
+        /// plan's clockwise order (positive area).
         /// </summary>
         public static void Polygon2Convex(List<Vector2> polygon, ref List<List<Vector2>> convexes)
         {
@@ -779,7 +781,7 @@ namespace MinoLix
             {
                 return;
             }
-            if (IsPolygonInClockOrder(poly))
+            if (PolyArea(poly) < 0f)
             {
                 poly.Reverse();
             }
@@ -803,10 +805,6 @@ namespace MinoLix
                     }
                 }
             }
-            foreach (List<Vector2> part in parts)
-            {
-                part.Reverse();
-            }
             convexes.AddRange(parts);
         }
 
@@ -825,7 +823,7 @@ namespace MinoLix
             {
                 return result;
             }
-            float fSide = IsPolygonInClockOrder(poly) ? 1f : -1f;
+            float fSide = PolyArea(poly) < 0f ? 1f : -1f;
             for (int i = 0; i < n; i++)
             {
                 Vector2 prev = poly[(i + n - 1) % n], cur = poly[i], next = poly[(i + 1) % n];

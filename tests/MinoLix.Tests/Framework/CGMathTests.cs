@@ -18,11 +18,11 @@ namespace MinoLix.Tests.Framework
         [Fact]
         public void PolygonOrientationContainmentAndConvexSplit()
         {
-            List<Vector2> clockwise = new List<Vector2>(s_Square);
-            clockwise.Reverse();
-            Assert.False(CGMath.IsPolygonInClockOrder(s_Square));
-            Assert.True(CGMath.IsPolygonInClockOrder(clockwise));
-            Assert.Equal(4f, CGMath.PolyArea(clockwise));
+            List<Vector2> reversed = new List<Vector2>(s_Square);
+            reversed.Reverse();
+            Assert.True(CGMath.IsPolygonInClockOrder(s_Square));
+            Assert.False(CGMath.IsPolygonInClockOrder(reversed));
+            Assert.Equal(4f, CGMath.PolyArea(s_Square));
             Assert.True(CGMath.IsPointInPolygonByScanline(new Vector2(1, 1), s_Square));
             Assert.False(CGMath.IsPointInPolygonByScanline(new Vector2(3, 1), s_Square));
             Assert.True(CGMath.IsPointInPolygon(new Vector2(2, 1), s_Square, 1e-4f));

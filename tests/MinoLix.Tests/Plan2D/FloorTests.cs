@@ -10,6 +10,7 @@ namespace MinoLix.Tests.Plan2D
     /// The floor follows its drawn plan: walls on the layer's segments, a room on each closed
     /// ring with the ring's area, and a floor read back from what it wrote has the same plan.
     /// </summary>
+    [Collection("House")]
     public class FloorTests
     {
         [Fact]

@@ -14,7 +14,9 @@ namespace MinoLix.Tests.Plan2D
     {
         private static List<float> Areas(OperationLayer layer)
         {
-            return layer.GetLayerClosedRingList().ConvertAll(ring => CGMath.PolyArea(ring.GetPolyon(false)));
+            List<float> areas = layer.GetLayerClosedRingList().ConvertAll(ring => CGMath.PolyArea(ring.GetPolyon(false)));
+            areas.Sort();
+            return areas;
         }
 
         [Fact]
@@ -34,7 +36,7 @@ namespace MinoLix.Tests.Plan2D
             layer.AddLine(new Vector2(2, 0), new Vector2(2, 4));
             layer.PostChanged(null);
             Assert.Equal(7, layer.GetLayerSegmentList().Count);
-            Assert.Equal(new List<float> { 12f, 8f }, Areas(layer));
+            Assert.Equal(new List<float> { 8f, 12f }, Areas(layer));
         }
 
         [Fact]

@@ -6,8 +6,8 @@ namespace MinoLix.OM
 {
     /// <summary>
     /// A point of the plan's wall graph. It holds its position and the vertices it is linked to
-    /// by segments, kept sorted by the angle of the direction towards each of them, so the links
-    /// run counter-clockwise around the point and link i and link i+1 bound one corner.
+    /// by segments, kept in counter-clockwise order round the point starting from the first link,
+    /// so link i and link i+1 bound one corner and the first link keeps index 0.
     /// Equality is by reference: two vertices at the same spot are still two vertices.
     /// </summary>
     public class OperationVertex
@@ -123,7 +123,7 @@ namespace MinoLix.OM
 
         /// <summary>
         /// Links vertex (once; a second push keeps the one link), resorts the links and returns
-        /// the index it got.
+        /// the index it got: 0 only for the first link.
         /// </summary>
         public int PushLinked(OperationVertex vertex)
         {
@@ -149,17 +149,28 @@ namespace MinoLix.OM
         }
 
         /// <summary>
-        /// Orders the links by the angle of (link - this), from -180 to 180 degrees, i.e.
-        /// counter-clockwise starting from the negative x axis. The sort is stable, so links in the
-        /// same direction keep their order.
+        /// Orders the links counter-clockwise by the angle of (link - this), starting from the
+        /// first link, which stays first. The sort is stable, so links in the same direction keep
+        /// their order.
         /// </summary>
         public void Sort()
         {
+            if (m_arrLinked.Count < 2)
+            {
+                return;
+            }
+            Vector2 vFirst = m_arrLinked[0].m_vPos - m_vPos;
+            float fBase = Mathf.Atan2(vFirst.y, vFirst.x);
             List<KeyValuePair<float, OperationVertex>> arrSorted = new List<KeyValuePair<float, OperationVertex>>();
             for (int i = 0; i < m_arrLinked.Count; i++)
             {
                 Vector2 vDir = m_arrLinked[i].m_vPos - m_vPos;
-                arrSorted.Add(new KeyValuePair<float, OperationVertex>(Mathf.Atan2(vDir.y, vDir.x), m_arrLinked[i]));
+                float fAngle = Mathf.Atan2(vDir.y, vDir.x) - fBase;
+                if (fAngle < 0f)
+                {
+                    fAngle += 2f * Mathf.PI;
+                }
+                arrSorted.Add(new KeyValuePair<float, OperationVertex>(i == 0 ? 0f : fAngle, m_arrLinked[i]));
             }
             m_arrLinked.Clear();
             foreach (var item in System.Linq.Enumerable.OrderBy(arrSorted, item => item.Key))

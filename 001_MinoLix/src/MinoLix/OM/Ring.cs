@@ -185,8 +185,9 @@ namespace MinoLix.OM
             }
             Vector2 vDir = m_arrVertex[(nIndex + 1) % m_arrVertex.Count] - m_arrVertex[nIndex];
             Vector2 vNormal = CGMath.VectorNormal(vDir);
-            // VectorNormal turns counter-clockwise, which is inwards for a counter-clockwise ring.
-            return CGMath.IsPolygonInClockOrder(GetPolyon(false)) ? -vNormal : vNormal;
+            // VectorNormal turns to the left of the side, which is inwards for a ring of positive
+            // area (the plan's clockwise order).
+            return CGMath.PolyArea(GetPolyon(false)) > 0f ? vNormal : -vNormal;
         }
 
         /// <summary>
