@@ -12,6 +12,7 @@ namespace MinoLix.Tests.Decoration
     /// A tile style laid over an area gives tiles that cover exactly the area (less its holes), in
     /// any pattern and rotation; the laid tile and layout data survive the house's save and load.
     /// </summary>
+    [Collection("Decoration")]
     public class TileLayoutTests
     {
         private static TileData SquareTile(float fSize)

@@ -12,6 +12,7 @@ namespace MinoLix.Tests.Decoration
     /// The default wall tile laid on a wall face with a window: the tiles cover the face less
     /// the window, and the built tiles stand on the wall.
     /// </summary>
+    [Collection("Decoration")]
     public class WallFaceTileTests
     {
         [Fact]
