@@ -1,0 +1,60 @@
+using System.Collections;
+using System.IO;
+using MinoLix.Game;
+using MinoLix.Game.HouseManager;
+using MinoLix.HUD;
+using MinoLix.Impl;
+using MinoLix.UIMgr;
+using UnityEngine;
+using Xunit;
+
+namespace MinoLix.Tests.SaveLoad
+{
+    /// <summary>
+    /// A house made in code, saved to a house file and loaded back (GameClient.SaveGamePure and
+    /// LoadGame, as SaveState and LoadHpackState run them).
+    /// </summary>
+    public class SaveLoadRoundTripTests
+    {
+        private static void Run(IEnumerator routine)
+        {
+            while (routine.MoveNext())
+            {
+                if (routine.Current is IEnumerator)
+                {
+                    Run((IEnumerator)routine.Current);
+                }
+            }
+        }
+
+        [Fact]
+        public void SavedHouseLoadsBack()
+        {
+            // The saves and loads report on the HUD, as in the program.
+            if (null == Sington<UIController>.Instance().GetModel<HUDView>())
+            {
+                Sington<UIController>.Instance().Bind<HUDView>("HUDCanvas", new HUDModel(), false);
+            }
+            House house = Sington<House>.Instance();
+            house.ForceCreateNew();
+            HouseInfo info = house.GetHouseInfoCopy();
+            info.m_strName = "三室两厅";
+            info.m_eHouseType = HouseType.e_3DType;
+            house.SetHouseInfo(info, false);
+
+            string strPack = Path.Combine(Path.GetTempPath(), "MinoLixRoundTrip_" + System.Guid.NewGuid().ToString("N") + ".hpack");
+            bool bSaved = false, bLoaded = false;
+            Run(Sington<GameClient>.Instance().SaveGamePure(strPack, "", null, new CommonListener((data, ok) => bSaved = ok, null)));
+            Assert.True(bSaved);
+
+            house.ForceCreateNew();
+            Run(Sington<GameClient>.Instance().LoadGame(strPack, HpackOperation.None, null, new CommonListener((data, ok) => bLoaded = ok, null)));
+            File.Delete(strPack);
+
+            Assert.True(bLoaded);
+            Assert.Equal("三室两厅", house.GetHouseInfoCopy().m_strName);
+            Assert.Equal(HouseType.e_3DType, house.GetHouseInfoCopy().m_eHouseType);
+            Assert.Single(house.GetFloors());
+        }
+    }
+}
