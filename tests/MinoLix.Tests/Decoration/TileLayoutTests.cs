@@ -12,6 +12,7 @@ namespace MinoLix.Tests.Decoration
     /// A tile style laid over an area gives tiles that cover exactly the area (less its holes), in
     /// any pattern and rotation; the laid tile and layout data survive the house's save and load.
     /// </summary>
+    [Collection("Decoration")]
     public class TileLayoutTests
     {
         private static TileData SquareTile(float fSize)
@@ -71,6 +72,7 @@ namespace MinoLix.Tests.Decoration
             TileMgr.Instance().RebuildTileZoneStructure();
             Assert.Equal(5f, CoveredArea(zone), 3);
 
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
             TileMgr.Instance().RebuildTileZoneU3DObj(null);
             Assert.Equal(zone.Tiles.Count, zone.U3DObject.transform.childCount);
             zone.ClearTiles();

@@ -1,7 +1,3 @@
-// Compiled once the plan's operation layer joins the build (define PLAN2D_JOBS, or drop this
-// #if): OM/Segment.cs and OperationLayer.cs wait for Room and House, which wait for classes of
-// other parts (ObjectGroupTemplate, BrushManager, AutoSaveWebView).
-#if PLAN2D_JOBS
 using System.Collections.Generic;
 using System.Xml;
 using MinoLix.OM;
@@ -18,7 +14,9 @@ namespace MinoLix.Tests.Plan2D
     {
         private static List<float> Areas(OperationLayer layer)
         {
-            return layer.GetLayerClosedRingList().ConvertAll(ring => CGMath.PolyArea(ring.GetPolyon(false)));
+            List<float> areas = layer.GetLayerClosedRingList().ConvertAll(ring => CGMath.PolyArea(ring.GetPolyon(false)));
+            areas.Sort();
+            return areas;
         }
 
         [Fact]
@@ -38,7 +36,7 @@ namespace MinoLix.Tests.Plan2D
             layer.AddLine(new Vector2(2, 0), new Vector2(2, 4));
             layer.PostChanged(null);
             Assert.Equal(7, layer.GetLayerSegmentList().Count);
-            Assert.Equal(new List<float> { 12f, 8f }, Areas(layer));
+            Assert.Equal(new List<float> { 8f, 12f }, Areas(layer));
         }
 
         [Fact]
@@ -61,4 +59,3 @@ namespace MinoLix.Tests.Plan2D
         }
     }
 }
-#endif

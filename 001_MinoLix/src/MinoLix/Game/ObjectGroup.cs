@@ -16,8 +16,8 @@ namespace MinoLix.Game
         ObjGroupDataInfo m_DataInfo = new ObjGroupDataInfo();
 
         /// <summary>
-        /// What describes the group in the goods library (id, name, light classification,
-        /// members); never null.
+        /// The group's description (server id, name, classification, members) as it is uploaded
+        /// and loaded; never null (setting null gives an empty one).
         /// </summary>
         public ObjGroupDataInfo DataInfo
         {
