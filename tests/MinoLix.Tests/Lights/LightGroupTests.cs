@@ -12,8 +12,11 @@ namespace MinoLix.Tests.Lights
     /// <summary>
     /// The light editor's jobs on lights of the current floor: linked lights taking a change made
     /// to one of them, a saved light group switched on in place of the floor's lights, saved
-    /// groups written out and read back, and the sun a layout preset places.
+    /// groups written out and read back, and the sun a layout preset places. They work on the
+    /// house and point the data path at the shipped data, so they run apart from the parallel
+    /// collections.
     /// </summary>
+    [Collection("Lights")]
     public class LightGroupTests
     {
         private static Floor CurrentFloor()
@@ -123,7 +126,8 @@ namespace MinoLix.Tests.Lights
         [Fact]
         public void MorningPresetAimsTheSunAtTheFloor()
         {
-            Floor floor = CurrentFloor();
+            CurrentFloor();
+            Floor floor = Sington<House>.Instance().CreateFloor();
             floor.OpLayer.AddLine(new Vector2(0f, 0f), new Vector2(4f, 0f));
             UnrealSun sun = Sington<House>.Instance().UnrealSun;
 
@@ -143,5 +147,10 @@ namespace MinoLix.Tests.Lights
             Assert.False(sun.IsLightOn);
             Assert.Equal(0f, sun.Intensity);
         }
+    }
+
+    [CollectionDefinition("Lights", DisableParallelization = true)]
+    public class LightsCollection
+    {
     }
 }
