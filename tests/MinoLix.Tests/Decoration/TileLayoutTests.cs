@@ -29,7 +29,7 @@ namespace MinoLix.Tests.Decoration
             return data;
         }
 
-        private static float CoveredArea(TileZone zone)
+        internal static float CoveredArea(TileZone zone)
         {
             float fArea = 0;
             foreach (Tile tile in zone.Tiles)
