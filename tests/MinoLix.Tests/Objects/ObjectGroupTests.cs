@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using System.Xml;
+using MinoLix.Game;
+using MinoLix.Game.HouseManager;
+using UnityEngine;
+using Xunit;
+
+namespace MinoLix.Tests.Objects
+{
+    /// <summary>
+    /// Packing placed goods into a group: the multi-selection template hands its members to a
+    /// new group that moves them, unpacking frees them where they are, and a saved group loads
+    /// back with its members in place.
+    /// </summary>
+    public class ObjectGroupTests
+    {
+        private static Furniture Goods(float x)
+        {
+            return Object3D.Spawn<Furniture>(null, "", Vector3.one, new Vector3(x, 0, 0), Quaternion.identity, Vector3.one, null, PlaceType.Floor);
+        }
+
+        [Fact]
+        public void PackedGoodsMoveWithTheGroupUnpackAndLoadBack()
+        {
+            if (House.Instance().GetCurrentFloor() == null)
+            {
+                House.Instance().CreateFloor();
+            }
+            Furniture a = Goods(0);
+            Furniture b = Goods(2);
+            ObjectGroupTemplate.QuickInstance(new List<Object3D> { a, b });
+            Assert.False(ObjectGroupTemplate.IsObjectGroupItem(a));
+            ObjectGroup group = ObjectGroupTemplate.Instantiate();
+            Assert.Equal(2, group.ChildrenCount);
+            Assert.Equal(0, ObjectGroupTemplate.Instance.ChildrenCount);
+            Assert.True(ObjectGroupTemplate.IsObjectGroupItem(b));
+            // The group's pivot is the bottom centre of its members' box.
+            Assert.Equal(new Vector3(1, 0, 0), group.GetPosition());
+            Assert.False(group.TryAttach(a));
+
+            group.SetPosition(group.GetPosition() + new Vector3(0, 0, 5));
+            Assert.Equal(new Vector3(2, 0, 5), b.GetPosition());
+
+            XmlDocument doc = new XmlDocument();
+            XmlNode node = doc.AppendChild(doc.CreateElement("ObjGroup"));
+            group.SerializeOut(doc, node);
+
+            group.Unpack();
+            Assert.Null(a.GetAttached());
+            Assert.Equal(new Vector3(0, 0, 5), a.GetPosition());
+
+            Assert.True(ObjectGroupTemplate.Instance.SerializeIn(doc, node));
+            ObjectGroup loaded = ObjectGroupTemplate.Instantiate();
+            Assert.Equal(2, loaded.ChildrenCount);
+            Assert.Equal(new Vector3(2, 0, 5), loaded.Children[1].GetPosition());
+        }
+    }
+}
