@@ -25,6 +25,10 @@ namespace MinoLix.Game
         protected Object3D m_Attached;
         protected Coroutine m_SpawnCoroutine;
         /// <summary>
+        /// The loading box shown while the model downloads; null otherwise.
+        /// </summary>
+        protected GameObject m_LoadingObject;
+        /// <summary>
         /// Material chosen per part, keyed by the part's id.
         /// </summary>
         protected Dictionary<int, Object3DMaterialInfo> m_dictChangeMaterialInfo = new Dictionary<int, Object3DMaterialInfo>();
@@ -130,6 +134,11 @@ namespace MinoLix.Game
             {
                 Object.Destroy(m_MeshRoot);
             }
+            if (m_LoadingObject != null)
+            {
+                Object.Destroy(m_LoadingObject);
+                m_LoadingObject = null;
+            }
             RendererMaterials.Clear();
 
             m_MeshRoot = obj;
@@ -154,13 +163,25 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Marks the object as waiting for its model, of the given native size and place type.
+        /// Marks the object as waiting for its model, of the given native size and place type,
+        /// and shows the loading box of that place type, scaled to the size, until the model is
+        /// in (OnMeshInited). Place types without a loading box show nothing.
         /// </summary>
         protected void StartLoading(Vector3 vSize, PlaceType eType)
         {
             m_SpawnInfo.SetSize(vSize);
             m_SpawnInfo.SetPlaceType(eType);
             m_bMeshInited = false;
+            if (m_LoadingObject != null || m_GameObject == null)
+                return;
+            m_LoadingObject = Sington<ResManager.ResourceManager>.Instance().GetLoadingObject(eType);
+            if (m_LoadingObject != null)
+            {
+                m_LoadingObject.transform.SetParent(m_GameObject.transform, false);
+                m_LoadingObject.transform.localPosition = Vector3.zero;
+                m_LoadingObject.transform.localRotation = Quaternion.identity;
+                m_LoadingObject.transform.localScale = vSize;
+            }
         }
 
         public void SetSpawnCoroutine(Coroutine coroutine)
