@@ -11,9 +11,19 @@ using Xunit;
 namespace MinoLix.Tests.SaveLoad
 {
     /// <summary>
+    /// The house, the tile data and the HUD are the program's singletons, shared with the other
+    /// tests that save a house: this one runs alone.
+    /// </summary>
+    [CollectionDefinition("SaveLoadRoundTrip", DisableParallelization = true)]
+    public class SaveLoadRoundTripCollection
+    {
+    }
+
+    /// <summary>
     /// A house made in code, saved to a house file and loaded back (GameClient.SaveGamePure and
     /// LoadGame, as SaveState and LoadHpackState run them).
     /// </summary>
+    [Collection("SaveLoadRoundTrip")]
     public class SaveLoadRoundTripTests
     {
         private static void Run(IEnumerator routine)
