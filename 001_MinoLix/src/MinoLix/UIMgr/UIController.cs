@@ -224,7 +224,9 @@ namespace MinoLix.UIMgr
 
         /// <summary>
         /// Offers an input event to the visible, capturing views in input order; true as soon as
-        /// one uses it. A visible popup keeps the event from the views under it.
+        /// one uses it. A visible popup keeps the event from the views under it. The StateMain view
+        /// gets it whether capturing or not: an editor view turns its capture off while one of its
+        /// drawing or dragging tools runs and goes on handling the tool's clicks.
         /// </summary>
         public bool ProcessEvent(Func<IEventProcessor, bool> handler)
         {
@@ -259,7 +261,7 @@ namespace MinoLix.UIMgr
                     return true;
                 }
             }
-            if (null != m_StateMainView && m_StateMainView.IsVisible() && m_StateMainView.IsCapture() && handler(m_StateMainView))
+            if (null != m_StateMainView && m_StateMainView.IsVisible() && handler(m_StateMainView))
             {
                 return true;
             }
