@@ -13,6 +13,15 @@ namespace MinoLix.Tests
         /// <summary>The shipped data folder (Application.dataPath).</summary>
         public static string DataPath { get { return Path.Combine(Root, "001_MinoLix", "Assets"); } }
 
+        /// <summary>
+        /// Drops the program's Sington&lt;T&gt; instance, so the next Instance() starts afresh: the
+        /// tests share one process, where the program has one run.
+        /// </summary>
+        public static void ResetSington<T>() where T : class
+        {
+            typeof(Sington<T>).GetField("s_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
         private static string FindRoot()
         {
             var dir = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);

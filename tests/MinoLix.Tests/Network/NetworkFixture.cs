@@ -31,6 +31,8 @@ namespace MinoLix.Tests.Network
                 string strConfig = Path.Combine(strRoot, "data", "StreamingAssets", "Config");
                 Directory.CreateDirectory(strConfig);
                 string strShipped = Path.Combine(ProjectLayout.DataPath, "StreamingAssets");
+                // Every shipped config file, so the tests that run after these read the same values.
+                CopyFolder(Path.Combine(strShipped, "Config"), strConfig);
                 File.WriteAllText(Path.Combine(strConfig, "URLConfig.ini"),
                     File.ReadAllText(Path.Combine(strShipped, "Config", "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
                 CopyFolder(Path.Combine(strShipped, "Database"), Path.Combine(strRoot, "data", "StreamingAssets", "Database"));
@@ -40,6 +42,7 @@ namespace MinoLix.Tests.Network
                 UnityEngine.StandIn.Player.SetPaths(Path.Combine(strRoot, "data"), PersistentPath);
                 Environment.SetEnvironmentVariable("MINOLIX_CONNECT_TO", "rc.remotehost.example:80:127.0.0.1:" + Server.Port);
 
+                ProjectLayout.ResetSington<MinoLix.Manager.ConfigMgr.ConfigFileMgr>();
                 Sington<URLconfig>.Instance().InitInfo();
                 Assert.Contains(":" + Server.Port + "/", Sington<URLconfig>.Instance().LoginUrl);
                 EmWebRequest.InitWebRequest();
@@ -78,6 +81,9 @@ namespace MinoLix.Tests.Network
         public void Dispose()
         {
             Server.Dispose();
+            // The tests that run after these read the shipped data again.
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, PersistentPath);
+            ProjectLayout.ResetSington<MinoLix.Manager.ConfigMgr.ConfigFileMgr>();
         }
     }
 }

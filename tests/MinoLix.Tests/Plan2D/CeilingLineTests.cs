@@ -18,7 +18,8 @@ namespace MinoLix.Tests.Plan2D
         public void CeilingLineRunsAlongTheRoomsInnerWallFaces()
         {
             UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
-            Floor floor = Sington<House>.Instance().CreateFloor();
+            Sington<House>.Instance().ForceCreateNew();
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
             floor.OpLayer.AddPolygon(new Vector2(0, 0), new Vector2(5, 4));
             floor.OpLayer.PostChanged(floor.OnFinishDraw);
             Room room = floor.GetRooms()[0];

@@ -17,7 +17,8 @@ namespace MinoLix.Tests.Plan2D
         public void FloorBuildsWallsAndRoomsFromItsPlanAndReadsThemBack()
         {
             UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
-            Floor floor = Sington<House>.Instance().CreateFloor();
+            Sington<House>.Instance().ForceCreateNew();
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
             floor.OpLayer.AddPolygon(new Vector2(0, 0), new Vector2(5, 4));
             floor.OpLayer.PostChanged(floor.OnFinishDraw);
             Assert.Equal(4, floor.GetWalls().Count);
@@ -33,7 +34,8 @@ namespace MinoLix.Tests.Plan2D
             XmlDocument doc = new XmlDocument();
             XmlNode node = doc.AppendChild(doc.CreateElement("Floor"));
             floor.SerializeOut(doc, node);
-            Floor copy = Sington<House>.Instance().CreateFloor();
+            Sington<House>.Instance().ForceCreateNew();
+            Floor copy = Sington<House>.Instance().GetCurrentFloor();
             System.Collections.IEnumerator reading = copy.SerializeInCoroutine(doc, node);
             while (reading.MoveNext())
             {

@@ -36,8 +36,10 @@ namespace MinoLix.Tests.UI2D
             UIController ui = Sington<UIController>.Instance();
             Draw2DView draw2D = ui.Bind<Draw2DView>("Draw2DCanvas", new Draw2DModel(), false);
             RightMenuView view = ui.Bind<RightMenuView>("RightMenuCanvas", null, false);
+            ProjectLayout.ResetSington<RightMenuImplement>();
             Sington<RightMenuImplement>.Instance().InitMenus();
-            Floor floor = Sington<House>.Instance().CreateFloor();
+            Sington<House>.Instance().ForceCreateNew();
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
             floor.OpLayer.AddPolygon(new Vector2(0, 3), new Vector2(4, 0));
             floor.OpLayer.PostChanged(draw2D.OnFinishFloorDraw);
             Assert.Equal(4, floor.GetWalls().Count);
