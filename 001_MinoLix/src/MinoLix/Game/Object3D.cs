@@ -219,6 +219,16 @@ namespace MinoLix.Game
             return m_SpawnInfo;
         }
 
+        /// <summary>
+        /// The root GameObject takes the new name too (objects are found by their root's name).
+        /// </summary>
+        public override void SetName(string strName)
+        {
+            base.SetName(strName);
+            if (m_GameObject != null)
+                m_GameObject.name = strName;
+        }
+
         public GameObject GetRoot()
         {
             return m_GameObject;
