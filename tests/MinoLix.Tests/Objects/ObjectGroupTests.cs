@@ -8,7 +8,8 @@ using Xunit;
 namespace MinoLix.Tests.Objects
 {
     /// <summary>
-    /// Packing placed goods into a group: the multi-selection template hands its members to a
+    /// Placed goods join the floor once their model is in, and delete/undo take them off and
+    /// back. Packing placed goods into a group: the multi-selection template hands its members to a
     /// new group that moves them, unpacking frees them where they are, and a saved group loads
     /// back with its members in place.
     /// </summary>
@@ -17,6 +18,28 @@ namespace MinoLix.Tests.Objects
         private static Furniture Goods(float x)
         {
             return Object3D.Spawn<Furniture>(null, "", Vector3.one, new Vector3(x, 0, 0), Quaternion.identity, Vector3.one, null, PlaceType.Floor);
+        }
+
+        [Fact]
+        public void LoadedGoodsJoinTheFloorAndDeleteUndoTakeThemOffAndBack()
+        {
+            if (House.Instance().GetCurrentFloor() == null)
+            {
+                House.Instance().CreateFloor();
+            }
+            Floor floor = House.Instance().GetCurrentFloor();
+            Furniture fur = Goods(7);
+            Assert.DoesNotContain(fur, floor.GetFurnitures());
+            fur.OnMeshInited(new GameObject("chair"));
+            Assert.Contains(fur, floor.GetFurnitures());
+            Assert.Same(fur.GetRoot().transform, fur.GetMeshObject().transform.parent);
+
+            fur.DeleteMe();
+            Assert.DoesNotContain(fur, floor.GetFurnitures());
+            Assert.False(fur.GetRoot().activeSelf);
+            fur.Recover();
+            Assert.Contains(fur, floor.GetFurnitures());
+            Assert.True(fur.GetRoot().activeSelf);
         }
 
         [Fact]
