@@ -8,11 +8,20 @@ using Xunit;
 namespace MinoLix.Tests.Objects
 {
     /// <summary>
+    /// The object tests use the house singleton, so they run apart from the parallel tests.
+    /// </summary>
+    [CollectionDefinition("Objects", DisableParallelization = true)]
+    public class ObjectsCollection
+    {
+    }
+
+    /// <summary>
     /// Placed goods join the floor once their model is in, and delete/undo take them off and
     /// back. Packing placed goods into a group: the multi-selection template hands its members to a
     /// new group that moves them, unpacking frees them where they are, and a saved group loads
     /// back with its members in place.
     /// </summary>
+    [Collection("Objects")]
     public class ObjectGroupTests
     {
         private static Furniture Goods(float x)
@@ -23,32 +32,25 @@ namespace MinoLix.Tests.Objects
         [Fact]
         public void LoadedGoodsJoinTheFloorAndDeleteUndoTakeThemOffAndBack()
         {
-            if (House.Instance().GetCurrentFloor() == null)
-            {
-                House.Instance().CreateFloor();
-            }
-            Floor floor = House.Instance().GetCurrentFloor();
+            House.Instance().CreateFloor();
             Furniture fur = Goods(7);
-            Assert.DoesNotContain(fur, floor.GetFurnitures());
+            Assert.DoesNotContain(fur, House.Instance().GetAllFurnitures(true));
             fur.OnMeshInited(new GameObject("chair"));
-            Assert.Contains(fur, floor.GetFurnitures());
+            Assert.Contains(fur, House.Instance().GetAllFurnitures(true));
             Assert.Same(fur.GetRoot().transform, fur.GetMeshObject().transform.parent);
 
             fur.DeleteMe();
-            Assert.DoesNotContain(fur, floor.GetFurnitures());
+            Assert.DoesNotContain(fur, House.Instance().GetAllFurnitures(true));
             Assert.False(fur.GetRoot().activeSelf);
             fur.Recover();
-            Assert.Contains(fur, floor.GetFurnitures());
+            Assert.Contains(fur, House.Instance().GetAllFurnitures(true));
             Assert.True(fur.GetRoot().activeSelf);
         }
 
         [Fact]
         public void PackedGoodsMoveWithTheGroupUnpackAndLoadBack()
         {
-            if (House.Instance().GetCurrentFloor() == null)
-            {
-                House.Instance().CreateFloor();
-            }
+            House.Instance().CreateFloor();
             Furniture a = Goods(0);
             Furniture b = Goods(2);
             ObjectGroupTemplate.QuickInstance(new List<Object3D> { a, b });
