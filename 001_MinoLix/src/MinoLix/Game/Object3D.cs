@@ -578,12 +578,14 @@ namespace MinoLix.Game
             Object3D old = m_Attached;
             if (old != null)
             {
+                // Told while still attached, so observers can tell the multi-selection template
+                // from a real group (as they do on attach).
+                if (old is ObjectGroup)
+                    Notify(new Obj3DDetachFromGroup());
                 old.Children.Remove(this);
                 m_Attached = null;
                 if (m_GameObject != null)
                     m_GameObject.transform.SetParent(null, true);
-                if (old is ObjectGroup)
-                    Notify(new Obj3DDetachFromGroup());
             }
 
             if (target != null)
