@@ -255,16 +255,80 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>What GetComponent on a placeholder gives for a missing type: a new component, or null if none can be made.</summary>
+        /// <summary>
+        /// What GetComponent on a placeholder gives for a missing type: a new component, or null if none can be made. The
+        /// script stands for scene or prefab data that was there since the object was loaded, and Unity starts the scripts
+        /// of a loaded scene in its first frame before any Update: so once that frame has begun, a script made here for a
+        /// live object gets its Start at once, after Awake and OnEnable (before the first frame, the frame loop starts it).
+        /// An engine component is put ahead of the object's scripts.
+        /// </summary>
         internal static Component CreateForPlaceholder(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
             if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
-            return AddComponent(go, type, true);
+            Component c = AddComponent(go, type, true);
+            if (c == null) return null;
+            // An engine component made here (a control, a graphic) is built into the prefab, ahead of the scripts the
+            // code put on the object (UIEventListener…), so that events reach it first, as in Unity.
+            if (c.GetType().Assembly == typeof(Object).Assembly)
+            {
+                go.m_lstComponents.Remove(c);
+                int nAt = 1;
+                while (nAt < go.m_lstComponents.Count && go.m_lstComponents[nAt].GetType().Assembly == typeof(Object).Assembly) nAt++;
+                go.m_lstComponents.Insert(nAt, c);
+            }
+            MonoBehaviour mb = c as MonoBehaviour;
+            if (mb != null && Time.frameCount > 0 && !mb.m_bStarted && IsRunnable(mb)) CallStart(mb);
+            return c;
+        }
+
+        /// <summary>Marks the script started and calls its Start (a Start that is a coroutine runs as one).</summary>
+        private static void CallStart(MonoBehaviour mb)
+        {
+            mb.m_bStarted = true;
+            IEnumerator routine = CallMessage(mb, "Start") as IEnumerator;
+            if (routine != null) StartCoroutine(mb, routine);
+        }
+
+        /// <summary>
+        /// How many blank elements stand for a collection of objects the scene or prefab data would fill (a serialized
+        /// array or list of GameObjects/Components, a panel's row of controls): its real length is unknown, and the
+        /// project's views wire such collections by fixed positions up to the fourth (AlertSubPanelView's help buttons,
+        /// WallFaceEditView.SetShow's toggles), so four.
+        /// </summary>
+        internal const int PlaceholderCollectionCount = 4;
+
+        /// <summary>True for element types a placeholder collection is filled with: GameObject and concrete components.</summary>
+        private static bool IsPlaceholderElement(Type type)
+        {
+            return type == typeof(GameObject) || (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component)
+                && type != typeof(Behaviour) && type != typeof(MonoBehaviour));
+        }
+
+        /// <summary>A blank child of parent named name standing for one element of a collection: the GameObject, or its component of type.</summary>
+        private static object CreatePlaceholderElement(GameObject parent, string name, Type type)
+        {
+            GameObject child = CreatePlaceholderChild(parent, name);
+            return type == typeof(GameObject) ? (object)child : child.GetComponent(type);
+        }
+
+        /// <summary>
+        /// What GetComponentsInChildren on a placeholder gives when its hierarchy holds no UI control of the type asked
+        /// for: PlaceholderCollectionCount blank children carrying one each (the designed row of controls the code wires
+        /// by position). Other types, and placeholders that hold some already, give what is there.
+        /// </summary>
+        internal static void CreateControlsForPlaceholder<T>(GameObject go, Type type, List<T> list)
+        {
+            if (list.Count > 0 || !go.m_bPlaceholder || !typeof(UI.Selectable).IsAssignableFrom(type) || !IsPlaceholderElement(type)) return;
+            for (int i = 0; i < PlaceholderCollectionCount; i++)
+            {
+                list.Add((T)CreatePlaceholderElement(go, type.Name + "[" + i + "]", type));
+            }
         }
 
         /// <summary>Fills each null serialized GameObject/Component field ([SerializeField] or public) of a placeholder's script with a
-        /// blank child named after the field; null arrays get empty ones, and [SerializeField] strings, lists and serializable
+        /// blank child named after the field; null arrays (and [SerializeField] lists) of them get PlaceholderCollectionCount
+        /// blank children named field[i], other null arrays empty ones, and [SerializeField] strings, lists and serializable
         /// classes empty ones, as Unity's deserialization gives.</summary>
         private static void FillSerializedFields(MonoBehaviour mb)
         {
@@ -314,11 +378,16 @@ namespace UnityEngine
                     }
                     else if (ft.IsArray)
                     {
-                        f.SetValue(mb, Array.CreateInstance(ft.GetElementType(), 0));
+                        Array arr = Array.CreateInstance(ft.GetElementType(), IsPlaceholderElement(ft.GetElementType()) ? PlaceholderCollectionCount : 0);
+                        for (int i = 0; i < arr.Length; i++) arr.SetValue(CreatePlaceholderElement(go, f.Name + "[" + i + "]", ft.GetElementType()), i);
+                        f.SetValue(mb, arr);
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        f.SetValue(mb, Activator.CreateInstance(ft));
+                        IList list = (IList)Activator.CreateInstance(ft);
+                        Type et = ft.GetGenericArguments()[0];
+                        for (int i = 0; IsPlaceholderElement(et) && i < PlaceholderCollectionCount; i++) list.Add(CreatePlaceholderElement(go, f.Name + "[" + i + "]", et));
+                        f.SetValue(mb, list);
                     }
                     else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
                     {
@@ -825,12 +894,7 @@ namespace UnityEngine
             MonoBehaviour[] all = s_lstBehaviours.ToArray();
             foreach (MonoBehaviour mb in all)
             {
-                if (!mb.m_bStarted && IsRunnable(mb))
-                {
-                    mb.m_bStarted = true;
-                    IEnumerator routine = CallMessage(mb, "Start") as IEnumerator;
-                    if (routine != null) StartCoroutine(mb, routine);
-                }
+                if (!mb.m_bStarted && IsRunnable(mb)) CallStart(mb);
             }
             foreach (MonoBehaviour mb in all)
             {

@@ -177,6 +177,7 @@ namespace UnityEngine
         {
             List<T> list = new List<T>();
             CollectInChildren(this, typeof(T), includeInactive, list);
+            Engine.CreateControlsForPlaceholder(this, typeof(T), list);
             return list.ToArray();
         }
 
@@ -184,12 +185,14 @@ namespace UnityEngine
         {
             results.Clear();
             CollectInChildren(this, typeof(T), includeInactive, results);
+            Engine.CreateControlsForPlaceholder(this, typeof(T), results);
         }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
             CollectInChildren(this, type, includeInactive, list);
+            Engine.CreateControlsForPlaceholder(this, type, list);
             return list.ToArray();
         }
 
