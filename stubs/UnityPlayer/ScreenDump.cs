@@ -2,6 +2,7 @@
 // element's text, value and state, in place of what would be drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,10 +47,10 @@ namespace UnityPlayer
             }
         }
 
-        /// <summary>What each UI component of the object would show.</summary>
+        /// <summary>What each UI component of the object would show: its controls first, then its graphics.</summary>
         private static IEnumerable<string> Describe(GameObject go)
         {
-            foreach (Component c in go.GetComponents<Component>())
+            foreach (Component c in go.GetComponents<Component>().OrderBy(c => c is Graphic ? 1 : 0))
             {
                 string strState = null;
                 if (c is Text)
