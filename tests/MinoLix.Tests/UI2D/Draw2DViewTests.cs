@@ -16,7 +16,7 @@ namespace MinoLix.Tests.UI2D
     /// The 2D plan editor: in Draw2DState, the draw-room tool of Draw2DView turns two clicks on the
     /// canvas into a rectangular room of four walls, the clicks reaching the view as input does.
     /// </summary>
-    [Collection("UI2D")]
+    [Collection("House")]
     public class Draw2DViewTests
     {
         [Fact]

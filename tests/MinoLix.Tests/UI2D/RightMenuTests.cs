@@ -14,19 +14,10 @@ using Xunit;
 namespace MinoLix.Tests.UI2D
 {
     /// <summary>
-    /// The UI2D tests drive the shared singletons (UIController, House, the current floor), so
-    /// they run alone, after the parallel ones.
-    /// </summary>
-    [CollectionDefinition("UI2D", DisableParallelization = true)]
-    public class UI2DCollection
-    {
-    }
-
-    /// <summary>
     /// The 2D plan's right menu: RightMenuImplement opens the menu registered for the content type,
     /// RightMenuView builds its items, and a click on one runs its action on the house model.
     /// </summary>
-    [Collection("UI2D")]
+    [Collection("House")]
     public class RightMenuTests
     {
         [Fact]
@@ -36,7 +27,15 @@ namespace MinoLix.Tests.UI2D
             UIController ui = Sington<UIController>.Instance();
             Draw2DView draw2D = ui.Bind<Draw2DView>("Draw2DCanvas", new Draw2DModel(), false);
             RightMenuView view = ui.Bind<RightMenuView>("RightMenuCanvas", null, false);
-            Sington<RightMenuImplement>.Instance().InitMenus();
+            try
+            {
+                Sington<RightMenuImplement>.Instance().InitMenus();
+            }
+            catch (System.Exception)
+            {
+                // Registered already: InitState does it once per process, and a test that ran
+                // the game loop's start may have entered it.
+            }
             Floor floor = Sington<House>.Instance().CreateFloor();
             floor.OpLayer.AddPolygon(new Vector2(0, 3), new Vector2(4, 0));
             floor.OpLayer.PostChanged(draw2D.OnFinishFloorDraw);

@@ -12,7 +12,7 @@ namespace MinoLix.Tests.UI2D
     /// The 2D side panel: each shown view gets an item (SidePanelCtrlView.CreateSidePanel) stacked
     /// below the one before; collapsing an item (its drop-up button) moves the items below it up.
     /// </summary>
-    [Collection("UI2D")]
+    [Collection("House")]
     public class SidePanelTests
     {
         public class PanelA : SidePanelViewPresenter { }
