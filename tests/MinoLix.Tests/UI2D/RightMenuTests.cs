@@ -14,19 +14,10 @@ using Xunit;
 namespace MinoLix.Tests.UI2D
 {
     /// <summary>
-    /// The UI2D tests drive the shared singletons (UIController, House, the current floor), so
-    /// they run alone, after the parallel ones.
-    /// </summary>
-    [CollectionDefinition("UI2D", DisableParallelization = true)]
-    public class UI2DCollection
-    {
-    }
-
-    /// <summary>
     /// The 2D plan's right menu: RightMenuImplement opens the menu registered for the content type,
     /// RightMenuView builds its items, and a click on one runs its action on the house model.
     /// </summary>
-    [Collection("UI2D")]
+    [Collection("House")]
     public class RightMenuTests
     {
         [Fact]
