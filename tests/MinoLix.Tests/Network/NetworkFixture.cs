@@ -29,13 +29,11 @@ namespace MinoLix.Tests.Network
             {
                 string strRoot = Path.Combine(Path.GetTempPath(), "minolix-net-" + Guid.NewGuid().ToString("N"));
                 string strConfig = Path.Combine(strRoot, "data", "StreamingAssets", "Config");
-                Directory.CreateDirectory(strConfig);
-                string strShipped = Path.Combine(ProjectLayout.DataPath, "StreamingAssets");
-                // Every shipped config file, so the tests that run after these read the same values.
-                CopyFolder(Path.Combine(strShipped, "Config"), strConfig);
+                // The whole shipped data, so what the program loads once per process (DefaultProperty)
+                // is the same whichever test loads it first; only the URLs point at this server.
+                CopyFolder(ProjectLayout.DataPath, Path.Combine(strRoot, "data"));
                 File.WriteAllText(Path.Combine(strConfig, "URLConfig.ini"),
-                    File.ReadAllText(Path.Combine(strShipped, "Config", "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
-                CopyFolder(Path.Combine(strShipped, "Database"), Path.Combine(strRoot, "data", "StreamingAssets", "Database"));
+                    File.ReadAllText(Path.Combine(strConfig, "URLConfig.ini")).Replace("127.0.0.1:18480", "127.0.0.1:" + Server.Port));
                 // The temp folder, as the other tests that set paths use, so a test running beside
                 // these cannot move the user file away between two requests.
                 PersistentPath = Path.GetTempPath();
@@ -62,6 +60,10 @@ namespace MinoLix.Tests.Network
             foreach (string strFile in Directory.GetFiles(strFrom))
             {
                 File.Copy(strFile, Path.Combine(strTo, Path.GetFileName(strFile)), true);
+            }
+            foreach (string strDir in Directory.GetDirectories(strFrom))
+            {
+                CopyFolder(strDir, Path.Combine(strTo, Path.GetFileName(strDir)));
             }
         }
 
