@@ -40,6 +40,10 @@ namespace MinoLix.Tests.Network
                 UnityEngine.StandIn.Player.SetPaths(Path.Combine(strRoot, "data"), PersistentPath);
                 Environment.SetEnvironmentVariable("MINOLIX_CONNECT_TO", "rc.remotehost.example:80:127.0.0.1:" + Server.Port);
 
+                // The config files are read once per ConfigFileMgr: a fresh one reads this data
+                // folder's URLConfig even when an earlier test read the shipped one.
+                typeof(Sington<ConfigFileMgr>).GetField("s_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                    .SetValue(null, new ConfigFileMgr());
                 Sington<URLconfig>.Instance().InitInfo();
                 Assert.Contains(":" + Server.Port + "/", Sington<URLconfig>.Instance().LoginUrl);
                 EmWebRequest.InitWebRequest();
