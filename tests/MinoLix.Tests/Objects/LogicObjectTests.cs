@@ -9,6 +9,12 @@ namespace MinoLix.Tests.Objects
     /// </summary>
     public class LogicObjectTests
     {
+        public LogicObjectTests()
+        {
+            // The shipped data, as the player gives it: the program reads its defaults from there once.
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, System.IO.Path.GetTempPath());
+        }
+
         private class Floorish : LogicObject { }
         private class Roomish : LogicObject { }
         private class Thing : LogicObject { }

@@ -24,6 +24,12 @@ namespace MinoLix.Tests.Objects
     [Collection("Objects")]
     public class ObjectGroupTests
     {
+        public ObjectGroupTests()
+        {
+            // The shipped data, as the player gives it: the program reads its defaults from there once.
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, System.IO.Path.GetTempPath());
+        }
+
         private static Furniture Goods(float x)
         {
             return Object3D.Spawn<Furniture>(null, "", Vector3.one, new Vector3(x, 0, 0), Quaternion.identity, Vector3.one, null, PlaceType.Floor);

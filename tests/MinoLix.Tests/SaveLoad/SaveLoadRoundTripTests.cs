@@ -26,6 +26,12 @@ namespace MinoLix.Tests.SaveLoad
     [Collection("SaveLoadRoundTrip")]
     public class SaveLoadRoundTripTests
     {
+        public SaveLoadRoundTripTests()
+        {
+            // The shipped data, as the player gives it: the program reads its defaults from there once.
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, System.IO.Path.GetTempPath());
+        }
+
         private static void Run(IEnumerator routine)
         {
             while (routine.MoveNext())

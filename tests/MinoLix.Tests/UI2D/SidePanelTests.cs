@@ -15,6 +15,12 @@ namespace MinoLix.Tests.UI2D
     [Collection("House")]
     public class SidePanelTests
     {
+        public SidePanelTests()
+        {
+            // The shipped data, as the player gives it: the program reads its defaults from there once.
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, System.IO.Path.GetTempPath());
+        }
+
         public class PanelA : SidePanelViewPresenter { }
         public class PanelB : SidePanelViewPresenter { }
 
