@@ -48,15 +48,16 @@ namespace MinoLix.Tests.UI2D
 
             GameObject dropUp = itemA.transform.Find("m_DropupBtn").gameObject;
             ExecuteEvents.Execute(dropUp, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            // The tweens take one second of frame time; a loaded machine may need longer.
+            float fTitle = itemA.transform.Find("m_TitleRectTransform").GetComponent<RectTransform>().sizeDelta.y;
             Stopwatch watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 1500)
+            while (watch.ElapsedMilliseconds < 1500 || (watch.ElapsedMilliseconds < 6000 && Mathf.Abs(itemB.anchoredPosition.y + 60f + fTitle) > 0.01f))
             {
                 UnityEngine.StandIn.Player.RunFrame();
                 Thread.Sleep(10);
             }
 
             Assert.Equal(SidePanelScaleState.Shrink, ctrl.GetSidePanelState(typeof(PanelA)));
-            float fTitle = itemA.transform.Find("m_TitleRectTransform").GetComponent<RectTransform>().sizeDelta.y;
             Assert.Equal(fTitle, itemA.sizeDelta.y, 2);
             Assert.Equal(-60f - fTitle, itemB.anchoredPosition.y, 2);
         }
