@@ -1,3 +1,5 @@
+// Stand-in for the outside TextureScale script (a texture resize that Unity projects copy in):
+// only the member the application calls, Point, written from its callers.
 using UnityEngine;
 
 /// <summary>
