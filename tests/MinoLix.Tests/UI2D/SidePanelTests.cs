@@ -27,8 +27,10 @@ namespace MinoLix.Tests.UI2D
         [Fact]
         public void ShownPanelsStackAndCollapsingMovesTheNextUp()
         {
+            // A canvas of its own: a test that ran the start has bound and hidden the program's one.
+            ProjectLayout.ResetSington<UIController>();
             UIController ui = Sington<UIController>.Instance();
-            SidePanel2DCtrlView ctrlView = ui.Bind<SidePanel2DCtrlView>("SidePanel2DCanvas", null, false);
+            SidePanel2DCtrlView ctrlView = ui.Bind<SidePanel2DCtrlView>("SidePanelTestCanvas", null, false);
             PanelA a = ui.Bind<PanelA>("PanelACanvas", null, false);
             PanelB b = ui.Bind<PanelB>("PanelBCanvas", null, false);
             ((RectTransform)a.transform.GetChild(0)).sizeDelta = new Vector2(230, 99);
