@@ -67,8 +67,9 @@ namespace MinoLix.Tool
         public string GetGoodImagePath() { return GetDirectory("Cache/GoodImages"); }
         public string GetGoodInfoImagePath() { return GetDirectory("Cache/GoodInfoImages"); }
         public string GetHouseImagePath() { return GetDirectory("Cache/HouseImages"); }
-        public string GetHousePackPath() { return GetDirectory("Cache/HousePacks"); }
-        public string GetDesignPackPath() { return GetDirectory("Cache/DesignPacks"); }
+        // Downloaded packs stay outside Cache: LoadHpackState.PreLoad empties Cache before it loads one.
+        public string GetHousePackPath() { return GetDirectory("HousePacks"); }
+        public string GetDesignPackPath() { return GetDirectory("DesignPacks"); }
         public string GetRenderingTaskCache() { return GetDirectory("Cache/RenderTasks"); }
         public string GetAutoSaveDirectory() { return GetDirectory("AutoSave"); }
 
