@@ -52,11 +52,12 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// The page's "define your own" button: opens the cupboard designer.
+        /// The page's "define your own" button: opens the cupboard designer in its overview camera
+        /// (NewcupOLState, the one its exit leads back to the cupboard tool's overview from).
         /// </summary>
         public void ClickSelfDefineBtn(JSONNode node)
         {
-            Sington<StateMgr>.Instance().GotoStateAsync(typeof(Game.States.NewCupboardEditState));
+            Sington<StateMgr>.Instance().GotoStateAsync(typeof(NewcupOLState));
         }
 
         /// <summary>

@@ -25,8 +25,8 @@ namespace MinoLix.WebPage
     /// while it is folded. Its resource panel (ResourceInfoWebView) shows one resource's details.
     /// Clicking a goods or resource item (MH_ClickGoodsItem, MH_ClickResItem; node[0] the resource
     /// guid) fetches the resource's info, downloads its model unless the local one is current, and
-    /// places it on the current floor where the view's centre meets the floor, as an undoable
-    /// creation.
+    /// starts dragging it: the next left release in the room places it where the pointer hits, as
+    /// MainGameLoop.ProcessDrag finds the spot for its place type, as an undoable creation.
     /// </summary>
     public class GoodsWebView : WebView
     {
@@ -34,6 +34,10 @@ namespace MinoLix.WebPage
         private ResourceInfoWebView m_ResourceInfoPanel;
 
         private bool m_bUnFold;
+        /// <summary>
+        /// The fetched resource being dragged into the room; null when no drag is on.
+        /// </summary>
+        private Resource m_DragRes;
         /// <summary>
         /// The object groups the page listed, by guid.
         /// </summary>
@@ -50,6 +54,7 @@ namespace MinoLix.WebPage
             // The resource panel is a part of this view, not a view of its own: it is set up here.
             m_ResourceInfoPanel.Init(null, m_Canvas);
             m_ResourceInfoPanel.gameObject.SetActive(false);
+            m_ResourceInfoPanel.RegistBeginDragGoodsItemCallFunction(BeginDragGoods);
         }
 
         /// <summary>
@@ -126,7 +131,45 @@ namespace MinoLix.WebPage
 
         public void ClickGoodsItem(JSONNode node)
         {
-            StartCoroutine(FetchResource(node[0].Value.ToString(), PlaceGoods));
+            BeginDragGoods(node[0].Value.ToString(), null);
+        }
+
+        /// <summary>
+        /// Fetches the resource of that guid and, once it is on this machine, drags it (a failed
+        /// fetch starts no drag). The second argument, the page's goods guid, is not needed here.
+        /// </summary>
+        private void BeginDragGoods(string strGuid, string strGoodsGuid)
+        {
+            StartCoroutine(FetchResource(strGuid, res => m_DragRes = res));
+        }
+
+        /// <summary>
+        /// During a drag the press belongs to the drop, not to the scene.
+        /// </summary>
+        public override bool OnLButtonDown(Vector3 pos)
+        {
+            return m_DragRes != null;
+        }
+
+        /// <summary>
+        /// Ends a drag: the resource goes where the pointer's ray hits, if ProcessDrag finds a
+        /// spot there for its place type (else it tells the user where it belongs); a release
+        /// over nothing places nothing.
+        /// </summary>
+        public override bool OnLButtonUp(Vector3 pos)
+        {
+            if (m_DragRes == null)
+            {
+                return false;
+            }
+            Resource res = m_DragRes;
+            m_DragRes = null;
+            HitResult hit;
+            if (HitCheck.HSRaycast(Sington<CameraManager>.Instance().GetCamera().ScreenPointToRay(pos), out hit, HitCheck.DefaultCheckedLayers))
+            {
+                MainGameLoop.Get().ProcessDrag(hit, res, PlaceDraggedGoods);
+            }
+            return true;
         }
 
         /// <summary>
@@ -138,11 +181,12 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// A resource item of the resource panel (node[0] its guid) is placed as a goods item is.
+        /// A resource item of the resource panel (node[0] its guid) starts a drag through the
+        /// panel's begin-drag callback.
         /// </summary>
         public void ClickSubViewResItem(JSONNode node)
         {
-            ClickGoodsItem(node);
+            m_ResourceInfoPanel.BeginDragGoodsItem(node);
         }
 
         /// <summary>
@@ -204,6 +248,29 @@ namespace MinoLix.WebPage
             ActionManager mgr = ActionManager.Get(ActionType.AMT_3D);
             Obj3DCreateAction action = mgr.Begin<Obj3DCreateAction>(floor);
             if (action.Spawn<Furniture>(res.GetAssetPathByLevel(), res.GetSize(), GetDropPoint(floor), Quaternion.identity, Vector3.one, res.DeepCopy(), (PlaceType)res.Position) != null)
+            {
+                mgr.End(action, Sington<UIController>.Instance().GetView<Edit3DView>().UpdateUndoRedo);
+            }
+            else
+            {
+                mgr.End(true, null);
+            }
+        }
+
+        /// <summary>
+        /// ProcessDrag's answer to a dragged good: spawns it on its owner at that spot as an
+        /// undoable creation; a material drop (a door or window resource on a polygon) places
+        /// nothing.
+        /// </summary>
+        private static void PlaceDraggedGoods(Resource res, bool bIsMaterial, object objOwner, Vector3 vPos, Quaternion qRot, Object3D obj)
+        {
+            if (bIsMaterial)
+            {
+                return;
+            }
+            ActionManager mgr = ActionManager.Get(ActionType.AMT_3D);
+            Obj3DCreateAction action = mgr.Begin<Obj3DCreateAction>(objOwner);
+            if (action.Spawn<Furniture>(res.GetAssetPathByLevel(), res.GetSize(), vPos, qRot, Vector3.one, res.DeepCopy(), (PlaceType)res.Position) != null)
             {
                 mgr.End(action, Sington<UIController>.Instance().GetView<Edit3DView>().UpdateUndoRedo);
             }

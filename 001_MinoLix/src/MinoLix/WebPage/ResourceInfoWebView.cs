@@ -56,6 +56,19 @@ namespace MinoLix.WebPage
             m_beginDragGoodsItemCallback = cb;
         }
 
+        /// <summary>
+        /// The page's pick of one of its goods (node[0] the resource guid, node[1] the goods guid
+        /// when the page sends one) starts a drag through the registered callback; none
+        /// registered, nothing happens.
+        /// </summary>
+        public void BeginDragGoodsItem(JSONNode node)
+        {
+            if (m_beginDragGoodsItemCallback != null)
+            {
+                m_beginDragGoodsItemCallback((string)node[0], node.Count > 1 ? (string)node[1] : null);
+            }
+        }
+
         public void OnClickClose(JSONNode node)
         {
             Hide();
