@@ -45,15 +45,16 @@ namespace MinoLix.Game
 
         #region Brushes
         /// <summary>
-        /// Makes the brush the data describes under the model (replacing a brush of the same
-        /// name) and binds its faces to their logic objects. The model is not rebuilt until
-        /// UpdateBrushes. Data that gives no faces adds nothing.
+        /// Makes the brush the data describes under the model and binds its faces to their logic
+        /// objects. A brush of the same name stays (every room's pieces share names such as
+        /// "floor_add"; callers that replace a brush remove it first); RemoveBrush by that name
+        /// finds the first one. The model is not rebuilt until UpdateBrushes. Data that gives no
+        /// faces adds nothing.
         /// </summary>
         public void AddBrush(BrushData data)
         {
             if (data == null)
                 return;
-            RemoveBrush(data.name);
 
             BrushModel model = GetModel(true);
             List<Sellelia.SabreCSG.Polygon> polys;
@@ -63,7 +64,7 @@ namespace MinoLix.Game
             EmBrush brush = obj.GetComponent<EmBrush>();
             brush.BrushData = data;
             brush.SetPolygons(model, polys);
-            string strKey = string.IsNullOrEmpty(data.name) ? obj.GetInstanceID().ToString() : data.name;
+            string strKey = string.IsNullOrEmpty(data.name) || m_dictBrushes.ContainsKey(data.name) ? obj.GetInstanceID().ToString() : data.name;
             m_dictBrushes[strKey] = brush;
             model.MarkHitablePolysDirty();
         }

@@ -1015,13 +1015,15 @@ namespace MinoLix.Game.HouseManager
 
         #region brushes
         /// <summary>
-        /// Floor and ceiling brushes of every room (the HouseBsp model).
+        /// Floor and ceiling brushes of every room (the HouseBsp model); each room's ceiling
+        /// outline is first reset to its floor outline, which the room's brushes are made from.
         /// </summary>
         public List<BrushData> GetBrushDatas()
         {
             List<BrushData> datas = new List<BrushData>();
             for (int i = 0; i < m_lstRooms.Count; i++)
             {
+                m_lstRooms[i].ResetCeilingPoly();
                 datas.AddRange(m_lstRooms[i].GetBrushDatas());
             }
             return datas;
