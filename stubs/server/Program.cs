@@ -1,8 +1,10 @@
 // Stand-in for the MinoLix backend server (a game's server, not rebuilt): HTTP for this machine
 // only (loopback clients) at a port from the command line, answering the endpoints the client
 // calls in the envelope it parses ({errorcode, msg, data}). It answers from the data folder (accounts, version, goods, categories,
-// house models, blueprints, addresses, files) and from what the client uploaded since it started
-// (kept in the state folder). Sign-in accepts only the accounts listed in data/accounts.json.
+// house models, blueprints, addresses, tile styles, files) and from what the client uploaded
+// (kept in the state folder, with the sign-ins, so both outlive a restart). Sign-in accepts only
+// the accounts listed in data/accounts.json; blueprints, render tasks and groups belong to the
+// account that uploaded them.
 //
 // Usage: MinoLixServer [port] [dataFolder] [stateFolder]   (defaults 18480, ./data, ./state)
 using System;
@@ -37,6 +39,13 @@ namespace MinoLixServer
             m_strState = Path.GetFullPath(strState);
             Directory.CreateDirectory(Path.Combine(m_strState, "files"));
             m_Rsa.FromXmlString(File.ReadAllText(Path.Combine(m_strData, "rsa_private.xml")));
+            if (File.Exists(Path.Combine(m_strState, "sessions.json")))
+            {
+                foreach (JProperty session in JObject.Parse(File.ReadAllText(Path.Combine(m_strState, "sessions.json"))).Properties())
+                {
+                    m_dicSessions[session.Name] = (JObject)session.Value;
+                }
+            }
             // Any host name: the client's fixed hosts are pointed here with their names kept.
             // Only requests from this machine are answered (see Handle).
             m_Listener.Prefixes.Add("http://*:" + nPort + "/");
@@ -143,10 +152,12 @@ namespace MinoLixServer
             return new JObject { ["errorcode"] = strCode, ["msg"] = strMsg, ["data"] = data ?? "" };
         }
 
+        /// <summary>A JSON file of the state folder, else of the data folder, else an empty list.</summary>
         private JToken Load(string strName)
         {
             string strState = Path.Combine(m_strState, strName);
-            return JToken.Parse(File.ReadAllText(File.Exists(strState) ? strState : Path.Combine(m_strData, strName)));
+            string strFile = File.Exists(strState) ? strState : Path.Combine(m_strData, strName);
+            return File.Exists(strFile) ? JToken.Parse(File.ReadAllText(strFile)) : new JArray();
         }
 
         private void Save(string strName, JToken data)
@@ -167,7 +178,7 @@ namespace MinoLixServer
                 case "":
                     return Ok("MinoLix server stand-in");
                 case "/time":
-                    return Ok(new JObject { ["time"] = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString() });
+                    return Ok(new JObject { ["time"] = Now() });
                 case "/version/check":
                     {
                         JToken versions = Load("version.json");
@@ -186,6 +197,7 @@ namespace MinoLixServer
                     lock (m_objSync)
                     {
                         m_dicSessions.Remove(req.Token ?? "");
+                        SaveSessions();
                     }
                     return Ok("");
                 case "/goods/categories":
@@ -253,7 +265,7 @@ namespace MinoLixServer
                     }
                 case "/blueprint/details":
                     {
-                        JObject print = Blueprints(req).OfType<JObject>().FirstOrDefault(m => (string)m["guid"] == req["guid"]);
+                        JObject print = Blueprints(Load("blueprints.json"), Uid(req)).FirstOrDefault(m => (string)m["guid"] == req["guid"]);
                         if (print == null)
                         {
                             return Fail("40004", "no such blueprint");
@@ -264,9 +276,9 @@ namespace MinoLixServer
                 case "/blueprint/remove":
                     lock (m_objSync)
                     {
-                        JArray prints = Blueprints(req);
+                        JArray prints = (JArray)Load("blueprints.json");
                         string[] arrGuids = (req["guids"] ?? "").Split(',');
-                        foreach (JToken print in prints.Where(p => arrGuids.Contains((string)p["guid"])).ToList())
+                        foreach (JToken print in Blueprints(prints, Uid(req)).Where(p => arrGuids.Contains((string)p["guid"])).ToList())
                         {
                             print.Remove();
                         }
@@ -315,6 +327,71 @@ namespace MinoLixServer
                         }
                         return Ok(pages);
                     }
+                case "/render/post":
+                case "/render/post360":
+                case "/render/maxpost":
+                    {
+                        // A render task (normal or 360) or a 3ds Max export, kept with its scene
+                        // file for the account; the export answers its task guid.
+                        JObject task = Keep(req, "renders.json", "render", new JObject { ["kind"] = strPath.Substring("/render/".Length), ["state"] = "waiting" });
+                        return task == null ? Fail("30004", "login expired, sign in again") : Ok(new JObject { ["guid"] = task["guid"] });
+                    }
+                case "/render/tasks":
+                case "/render/list":
+                case "/render/panolist":
+                case "/render/maxinfo":
+                    {
+                        // The account's tasks, newest first: all of them, or those of one kind.
+                        string strUid = Uid(req);
+                        string strKind = strPath == "/render/list" ? "post" : strPath == "/render/panolist" ? "post360" : strPath == "/render/maxinfo" ? "maxpost" : null;
+                        return strUid == null ? Fail("30004", "login expired, sign in again") : Ok(new JArray(((JArray)Load("renders.json")).OfType<JObject>()
+                            .Where(t => (string)t["uid"] == strUid && (strKind == null || (string)t["kind"] == strKind) && (req["guid"] == null || (string)t["guid"] == req["guid"]))
+                            .Reverse()));
+                    }
+                case "/tile/styles":
+                case "/tile/brands":
+                    // Colour styles or brands as {id: name}.
+                    return Ok(Load("tiles.json")[strPath.Substring("/tile/".Length)]);
+                case "/tile/list":
+                    return Ok(new JArray(((JArray)Load("tiles.json")["list"]).OfType<JObject>()
+                        .Where(t => (req["brand"] == null || (string)t["brand"] == req["brand"]) && (req["style"] == null || (string)t["style"] == req["style"]))
+                        .Select(t => new JObject(t.Properties().Where(p => p.Name != "ext")) { ["img"] = FileUrl(req, (string)t["img"]) })));
+                case "/tile/details":
+                    {
+                        JObject tile = ((JArray)Load("tiles.json")["list"]).OfType<JObject>().FirstOrDefault(t => (string)t["guid"] == req["guid"]);
+                        return tile == null ? Fail("40004", "no such tile style") : Ok(tile);
+                    }
+                case "/tile/upload":
+                    {
+                        JObject tile = Keep(req, null, "tiles");
+                        if (tile == null)
+                        {
+                            return Fail("30004", "login expired, sign in again");
+                        }
+                        lock (m_objSync)
+                        {
+                            JObject tiles = (JObject)Load("tiles.json");
+                            ((JArray)tiles["list"]).Add(tile);
+                            Save("tiles.json", tiles);
+                        }
+                        return Ok(new JObject { ["guid"] = tile["guid"] });
+                    }
+                case "/lightgroup/add":
+                    {
+                        JObject group = Keep(req, "lightgroups.json", "lightgroups");
+                        return group == null ? Fail("30004", "login expired, sign in again") : Ok(group["guid"]);
+                    }
+                case "/group/upload":
+                    {
+                        // A cabinet group: title, type, brand, ext and its image.
+                        JObject group = Keep(req, "groups.json", "groups", new JObject { ["brand"] = req["brand"] ?? "" });
+                        return group == null ? Fail("30004", "login expired, sign in again") : Ok(new JObject { ["guid"] = group["guid"] });
+                    }
+                case "/group/download":
+                    {
+                        JObject group = ((JArray)Load("groups.json")).OfType<JObject>().FirstOrDefault(g => (string)g["guid"] == req["guid"]);
+                        return group == null ? Fail("40004", "no such group") : Ok(group);
+                    }
                 case "/user/sso":
                     return Ok(FileUrl(req, "backstage.html") + "?backurl=" + Uri.EscapeDataString(req["backurl"] ?? ""));
                 default:
@@ -357,8 +434,22 @@ namespace MinoLixServer
             lock (m_objSync)
             {
                 m_dicSessions[(string)session["token"]] = session;
+                SaveSessions();
             }
             return Ok(session);
+        }
+
+        /// <summary>Writes the sign-ins to the state folder (call under m_objSync).</summary>
+        private void SaveSessions()
+        {
+            Save("sessions.json", new JObject(m_dicSessions.Select(s => new JProperty(s.Key, s.Value))));
+        }
+
+        /// <summary>The signed-in account's uid of the request, null when its token is unknown.</summary>
+        private string Uid(Request req)
+        {
+            JObject session = Session(req);
+            return session == null ? null : (string)session["uid"];
         }
 
         /// <summary>The sign-in of the request's token (Authorization header, else a "token" field).</summary>
@@ -371,9 +462,10 @@ namespace MinoLixServer
             }
         }
 
+        /// <summary>A good of goods.json, else a material of materials.json, whose strKey is strValue.</summary>
         private JObject FindGoods(string strKey, string strValue)
         {
-            return ((JArray)Load("goods.json")).OfType<JObject>().FirstOrDefault(g => (string)g[strKey] == strValue);
+            return Load("goods.json").Concat(Load("materials.json")).OfType<JObject>().FirstOrDefault(g => (string)g[strKey] == strValue);
         }
 
         private JObject Resource(Request req, JObject goods)
@@ -413,15 +505,26 @@ namespace MinoLixServer
             return Ok(new JObject { ["count"] = lstAll.Count.ToString(), ["list"] = list });
         }
 
-        /// <summary>The blueprints: shipped ones plus those uploaded since, minus deleted ones.</summary>
-        private JArray Blueprints(Request req)
+        /// <summary>
+        /// The blueprints of one account (uid) among all of them (shipped ones plus those uploaded
+        /// since, minus deleted ones); none for a null uid.
+        /// </summary>
+        private static List<JObject> Blueprints(JToken all, string strUid)
         {
-            return (JArray)Load("blueprints.json");
+            return all.OfType<JObject>().Where(p => strUid != null && (string)p["uid"] == strUid).ToList();
         }
 
-        /// <summary>Keeps an uploaded design (fields guid, title, desc and its file parts).</summary>
+        /// <summary>
+        /// Keeps an uploaded design (fields guid, title, desc and its file parts) for the signed-in
+        /// account; a re-upload of the same guid replaces it and keeps its add_time.
+        /// </summary>
         private JToken Upload(Request req)
         {
+            string strUid = Uid(req);
+            if (strUid == null)
+            {
+                return Fail("30004", "login expired, sign in again");
+            }
             string strGuid = req["guid"] ?? Guid.NewGuid().ToString("N");
             string strFile = null;
             foreach (KeyValuePair<string, byte[]> file in req.Files)
@@ -432,20 +535,69 @@ namespace MinoLixServer
             }
             lock (m_objSync)
             {
-                JArray prints = Blueprints(req);
-                foreach (JToken old in prints.Where(p => (string)p["guid"] == strGuid).ToList())
+                JArray prints = (JArray)Load("blueprints.json");
+                string strNow = Now();
+                string strAdded = strNow;
+                foreach (JObject old in Blueprints(prints, strUid).Where(p => (string)p["guid"] == strGuid))
                 {
+                    strAdded = (string)old["add_time"];
                     old.Remove();
                 }
-                long lNow = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
                 prints.Add(new JObject
                 {
-                    ["guid"] = strGuid, ["title"] = req["title"] ?? "", ["desc"] = req["desc"] ?? "", ["img"] = req["img"] ?? "",
-                    ["add_time"] = lNow.ToString(), ["mdy_time"] = lNow.ToString(), ["file"] = strFile ?? "",
+                    ["guid"] = strGuid, ["uid"] = strUid, ["title"] = req["title"] ?? "", ["desc"] = req["desc"] ?? "", ["img"] = req["img"] ?? "",
+                    ["add_time"] = strAdded, ["mdy_time"] = strNow, ["file"] = strFile ?? "",
                 });
                 Save("blueprints.json", prints);
             }
             return Ok(strGuid);
+        }
+
+        /// <summary>
+        /// Keeps an upload of the signed-in account: its form fields, its files under
+        /// files/strDir/guid/ (each field then holds the file's URL), a new guid and the times.
+        /// Added to the list file strList when given, with the extra fields; null (nothing kept)
+        /// without a sign-in.
+        /// </summary>
+        private JObject Keep(Request req, string strList, string strDir, JObject extra = null)
+        {
+            string strUid = Uid(req);
+            if (strUid == null)
+            {
+                return null;
+            }
+            string strGuid = Guid.NewGuid().ToString("N");
+            JObject item = new JObject(req.Fields.Where(f => f.Key != "post_time").Select(f => new JProperty(f.Key, f.Value)));
+            item["guid"] = strGuid;
+            item["uid"] = strUid;
+            item["add_time"] = item["mdy_time"] = Now();
+            if (extra != null)
+            {
+                item.Merge(extra);
+            }
+            Directory.CreateDirectory(Path.Combine(m_strState, "files", strDir, strGuid));
+            foreach (KeyValuePair<string, string> file in req.FileFields)
+            {
+                string strFile = strDir + "/" + strGuid + "/" + Path.GetFileName(file.Value);
+                File.WriteAllBytes(Path.Combine(m_strState, "files", strFile), req.Files[file.Value]);
+                item[file.Key] = FileUrl(req, strFile);
+            }
+            if (strList != null)
+            {
+                lock (m_objSync)
+                {
+                    JArray list = (JArray)Load(strList);
+                    list.Add(item);
+                    Save(strList, list);
+                }
+            }
+            return item;
+        }
+
+        /// <summary>Seconds since 1970 (UTC), as text.</summary>
+        private static string Now()
+        {
+            return ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
         }
 
         public static void Main(string[] args)
@@ -468,7 +620,13 @@ namespace MinoLixServer
     {
         private readonly Dictionary<string, string> m_dicFields = new Dictionary<string, string>();
 
+        /// <summary>The form fields (not the files).</summary>
+        public IEnumerable<KeyValuePair<string, string>> Fields { get { return m_dicFields; } }
+
         public Dictionary<string, byte[]> Files { get; } = new Dictionary<string, byte[]>();
+
+        /// <summary>The file name sent in each file field, by field name.</summary>
+        public Dictionary<string, string> FileFields { get; } = new Dictionary<string, string>();
 
         public string Host { get; private set; }
 
@@ -540,6 +698,7 @@ namespace MinoLixServer
                 if (strFile != null)
                 {
                     Files[strFile] = latin.GetBytes(strValue);
+                    FileFields[strName ?? strFile] = strFile;
                 }
                 else if (strName != null)
                 {

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: UnityEngine.AssetBundle. Bundles are the engine's own binary
 // format and are not read: a bundle made from bytes holds one placeholder GameObject, which
-// stands for the model the bundle carries.
+// stands for the model the bundle carries. A blank placeholder bundle (shipped for missing art)
+// is the "UnityFS" signature and two NUL-ended texts: the class of the asset it holds (Material
+// or GameObject) and the asset's name; it holds that asset, blank.
 namespace UnityEngine
 {
     /// <summary>A set of assets loaded together.</summary>
@@ -16,7 +18,14 @@ namespace UnityEngine
             {
                 AssetBundle bundle = new AssetBundle();
                 bundle.name = "bundle";
-                bundle.m_aAssets = new Object[] { new GameObject("bundle", true, false) };
+                string[] arrHead = System.Text.Encoding.ASCII.GetString(binary, 0, System.Math.Min(binary.Length, 256)).Split('\0');
+                bool bPlaceholder = arrHead.Length > 2 && arrHead[0] == "UnityFS";
+                Object asset = bPlaceholder && arrHead[1] == "Material" ? (Object)new Material(Shader.Find("Standard")) : new GameObject("bundle", true, false);
+                if (bPlaceholder)
+                {
+                    asset.name = arrHead[2];
+                }
+                bundle.m_aAssets = new Object[] { asset };
                 req.assetBundle = bundle;
             }
             req.m_bDone = true;

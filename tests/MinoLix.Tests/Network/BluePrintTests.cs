@@ -3,6 +3,7 @@ using System.IO;
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Game.Event;
+using MinoLix.Game.HouseManager;
 using MinoLix.Impl;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Tool;
@@ -10,7 +11,7 @@ using Xunit;
 
 namespace MinoLix.Tests.Network
 {
-    /// <summary>My blueprints (details, pack download, delete), new guids, addresses, back office.</summary>
+    /// <summary>My blueprints (each account's own: details, pack download, upload, delete), new guids, addresses, back office.</summary>
     [Collection("Network")]
     public class BluePrintTests
     {
@@ -19,6 +20,7 @@ namespace MinoLix.Tests.Network
         {
             Sington<DatabaseHelper>.Instance().InitDatabase();
             URLconfig urls = Sington<URLconfig>.Instance();
+            LoginTests.SignIn("demo", "demo123", false);
 
             MyBluePrintDetails details = NetworkFixture.Wait(MyBluePrintDetailsRequest.PostRequest(new object[] { urls.BluePrintDetailsUrl, "bp0002" })).GetBluePrintDetails();
             Assert.Equal("Bedroom idea", details.Title);
@@ -35,6 +37,32 @@ namespace MinoLix.Tests.Network
             NetworkFixture.Wait(MyBluePrintDeleteRequest.PostRequest(new object[] { urls.BluePrintRemoveUrl, "bp0002" }));
             Assert.Null(Sington<DatabaseHelper>.Instance().SelectDataOne<BluePrintInfo>("BluePrintInfo", where));
             Assert.Null(NetworkFixture.Wait(MyBluePrintDetailsRequest.PostRequest(new object[] { urls.BluePrintDetailsUrl, "bp0002" })).GetBluePrintDetails());
+        }
+
+        private static MyBluePrintDetails Details(string strGuid)
+        {
+            return NetworkFixture.Wait(MyBluePrintDetailsRequest.PostRequest(new object[] { Sington<URLconfig>.Instance().BluePrintDetailsUrl, strGuid })).GetBluePrintDetails();
+        }
+
+        [Fact]
+        public void BlueprintsAreTheAccountsOwnAndAReuploadKeepsItsAddTime()
+        {
+            Sington<DatabaseHelper>.Instance().InitDatabase();
+            LoginTests.SignIn("alice", "alice-pass", false);
+            Assert.Null(Details("bp0001"));
+
+            LoginTests.SignIn("demo", "demo123", false);
+            HouseInfo info = new HouseInfo();
+            info.m_strName = "Living room, again";
+            info.m_eHouseType = HouseType.e_3DType;
+            info.m_strSavePath = Path.GetTempFileName();
+            NetworkFixture.Wait(ThreadHelper.CreateUploader<UploadHouseProgramFile>(Sington<URLconfig>.Instance().Modify3DHouseUrl, info, "bp0001", "", null));
+            File.Delete(info.m_strSavePath);
+
+            MyBluePrintDetails details = Details("bp0001");
+            Assert.Equal("Living room, again", details.Title);
+            Assert.Equal(1695000000, details.CreateTime);
+            Assert.True(details.UpdateTime > 1700000000);
         }
 
         [Fact]

@@ -11,7 +11,14 @@ namespace MinoLix.Tests.Network
     [Collection("Network")]
     public class LoginTests
     {
-        private static Login SignIn(string strUser, string strPwd, bool bRemember)
+        private readonly NetworkFixture m_Fixture;
+
+        public LoginTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        internal static Login SignIn(string strUser, string strPwd, bool bRemember)
         {
             Dictionary<string, string> fields = new Dictionary<string, string>();
             fields.Add("user", strUser);
@@ -35,6 +42,21 @@ namespace MinoLix.Tests.Network
             Assert.False(Login.IsLogin());
             Assert.Equal(30001, login.GetErrorcode());
             Assert.EndsWith("/files/captcha.png", login.GetCaptcha());
+        }
+
+        [Fact]
+        public void SignInOutlivesAServerRestart()
+        {
+            SignIn("alice", "alice-pass", true);
+            Assert.True(Login.IsLogin());
+
+            m_Fixture.Server.Restart();
+            Sington<UserHelper>.Instance().SetUserInfo(0, "", "");
+            Login.SetLoginState(false);
+            TokenSignIn();
+
+            Assert.True(Login.IsLogin());
+            Assert.Equal(1002, Sington<UserHelper>.Instance().GetUid());
         }
 
         [Fact]

@@ -12,7 +12,9 @@ namespace MinoLix.Tests.Network
     /// </summary>
     public sealed class ServerStandIn : IDisposable
     {
-        private readonly Process m_Process;
+        private readonly string m_strState = Path.Combine(Path.GetTempPath(), "minolix-server-" + Guid.NewGuid().ToString("N"));
+
+        private Process m_Process;
 
         public int Port { get; private set; }
 
@@ -29,11 +31,22 @@ namespace MinoLix.Tests.Network
             probe.Start();
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            Start();
+        }
+
+        /// <summary>Stops the server and starts it again on the same port and state folder.</summary>
+        public void Restart()
+        {
+            Dispose();
+            Start();
+        }
+
+        private void Start()
+        {
             string strServer = Path.Combine(ProjectLayout.Root, "stubs", "server");
-            string strState = Path.Combine(Path.GetTempPath(), "minolix-server-" + Guid.NewGuid().ToString("N"));
             // The tests reference the server project, so its exe sits beside the test assembly.
             ProcessStartInfo info = new ProcessStartInfo("mono",
-                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), strState));
+                string.Format("\"{0}\" {1} \"{2}\" \"{3}\"", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MinoLixServer.exe"), Port, Path.Combine(strServer, "data"), m_strState));
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             m_Process = new Process();
