@@ -477,15 +477,15 @@ namespace MinoLixServer
             return res;
         }
 
-        /// <summary>Goods of a category (cid1 or cid2), matching the keyword, one page of them.</summary>
+        /// <summary>Goods of a category (cid1 or cid2; an empty one, as a search sends, filters nothing), matching the keyword, one page of them.</summary>
         private JToken GoodsList(Request req)
         {
             IEnumerable<JObject> goods = ((JArray)Load("goods.json")).OfType<JObject>();
-            if (req["cid1"] != null)
+            if (!string.IsNullOrEmpty(req["cid1"]))
             {
                 goods = goods.Where(g => (string)g["cid1"] == req["cid1"]);
             }
-            if (req["cid2"] != null)
+            if (!string.IsNullOrEmpty(req["cid2"]))
             {
                 goods = goods.Where(g => (string)g["cid2"] == req["cid2"]);
             }

@@ -58,7 +58,7 @@ namespace MinoLix.CupboardTool
         {
             if (CatSubPanel == null)
             {
-                Transform parent = go != null ? go.transform.parent : null;
+                Transform parent = go != null ? go.transform : null;
                 CatSubPanel = UnityEngine.Object.Instantiate(panelTemplate, parent);
                 if (go != null)
                 {
