@@ -14,8 +14,9 @@ namespace MinoLix.Game
     /// light's model, shown while SpawnManager.GlobalShowLight is on), and tells its observers of
     /// every change by the matching ObservedEvent (LightIntensity, LightColor…). A setter that gets
     /// the value the light already has sends nothing, so linked lights that copy each other's
-    /// changes stop after one round.
+    /// changes stop after one round. It is picked under SelectMask.Light.
     /// </summary>
+    [Selection(SelectMask.Light)]
     public class EmLight : Object3D, ILightWrapper
     {
         protected LightType m_eLightType = LightType.Point;
