@@ -46,7 +46,8 @@ namespace MinoLix.WebPage
 
         /// <summary>
         /// The page's choice of a tile style (node[0] its guid): its details are fetched and it
-        /// is laid on the selected area; without a selected area the user is asked for one.
+        /// is laid on the selected area; without a selected area the user is asked for one. The mask
+        /// view takes the input while the server answers, so the selection cannot change meanwhile.
         /// </summary>
         public void ClickFloorItems(JSONNode node)
         {
@@ -64,7 +65,9 @@ namespace MinoLix.WebPage
             TileStyleInfo info = new TileStyleInfo();
             info.Guid = strGuid;
             TileStyleDetailRequest req = TileStyleDetailRequest.PostRequest(info);
+            Sington<UIHelper>.Instance().ShowMaskView(true);
             yield return new AsyncNetOp(req);
+            Sington<UIHelper>.Instance().ShowMaskView(false);
             if (req.GetState() != UploadState.Succeed)
             {
                 Sington<UIHelper>.Instance().LogMessage("铺贴样式请求失败(~@~)");
