@@ -1,19 +1,16 @@
-using System;
 using MinoLix;
 using MinoLix.Game;
 using UnityEngine;
 
 /// <summary>
 /// The program's start component, on the first scene's start object. It makes the game loop
-/// (MinoLix.Game.MainGameLoop, or the plain BaseGameLoop while that type is not in the
-/// assembly), runs its Init on Awake, PostInit on Start, Tick every frame and OnExit on quit,
-/// hosts the coroutines of code that is not a MonoBehaviour, and holds the scene's special cameras
+/// (MinoLix.Game.MainGameLoop) and runs its Init on Awake, then applies the saved settings
+/// (DefaultProperty.Init, the saved window size); PostInit on Start, Tick every frame and OnExit
+/// on quit; it hosts the coroutines of code that is not a MonoBehaviour, and holds the scene's special cameras
 /// and sun.
 /// </summary>
 public partial class SystemManager : SingtonWithComponent<SystemManager>
 {
-    private const string m_strGameLoopType = "MinoLix.Game.MainGameLoop";
-
     [SerializeField]
     private Camera m_MapCamera = null;
     [SerializeField]
@@ -86,15 +83,11 @@ public partial class SystemManager : SingtonWithComponent<SystemManager>
     protected override void Awake()
     {
         base.Awake();
-        Type loopType = Type.GetType(m_strGameLoopType);
-        if (null == loopType)
-        {
-            Debug.LogWarning("[SystemManager] " + m_strGameLoopType + " is not built; running the base game loop.");
-            loopType = typeof(BaseGameLoop);
-        }
-        m_GameLoop = (BaseGameLoop)Activator.CreateInstance(loopType);
+        m_GameLoop = new MainGameLoop();
         InitCameraCtrls();
         m_GameLoop.Init();
+        DefaultProperty.Init();
+        Sington<MinoLix.Tool.UIHelper>.Instance().InitResolution();
     }
 
     private void Start()

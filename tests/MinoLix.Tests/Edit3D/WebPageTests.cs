@@ -26,6 +26,7 @@ namespace MinoLix.Tests.Edit3D
             const string strUrl = "http://127.0.0.1:18480/files/probe.html?a=1";
             UIController ui = new UIController();
             ProbeWebView view = ui.Bind<ProbeWebView>("ProbeWebCanvas", null, false);
+            ui.Tick(0f);
 
             Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"0\",\"msg\":\"ok\",\"data\":{\"edit3d_probe_url\":"
                 + "{\"url\":\"" + strUrl + "\",\"title\":\"Probe\",\"width\":800,\"height\":600}}}");
@@ -34,6 +35,7 @@ namespace MinoLix.Tests.Edit3D
             Assert.Equal("", view.BrowserURL);
 
             ui.ShowView(typeof(ProbeWebView), true, ShowManner.OverLapped);
+            ui.Tick(0f);
             Assert.Equal(strUrl, view.BrowserURL);
 
             Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"1\",\"msg\":\"no\",\"data\":\"\"}");

@@ -44,6 +44,7 @@ namespace MinoLix.Tests.Framework
             Assert.False(view.gameObject.activeSelf);
 
             ui.ShowView(typeof(ProbeView), true, ShowManner.StateMain);
+            ui.Tick(0f);
             Assert.True(view.gameObject.activeSelf);
             Assert.Same(view, ui.StateMainView);
 

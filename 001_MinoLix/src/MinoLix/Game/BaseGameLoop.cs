@@ -24,14 +24,15 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Input first, so views and states see this frame's events before they tick; a state
-        /// switch asked for by GotoStateAsync is made in the StateMgr tick.
+        /// Input first, so views and states see this frame's events before they tick; then the
+        /// StateMgr tick, which makes a switch asked for by GotoStateAsync before the views tick,
+        /// so no view ticks on in a state that is being left.
         /// </summary>
         public virtual void Tick(float deltaTime)
         {
             Sington<InputController>.Instance().Tick();
-            Sington<UIController>.Instance().Tick(deltaTime);
             Sington<StateMgr>.Instance().Tick(deltaTime);
+            Sington<UIController>.Instance().Tick(deltaTime);
         }
 
         /// <summary>
@@ -42,8 +43,13 @@ namespace MinoLix.Game
         {
         }
 
+        /// <summary>
+        /// A clean exit: the crash logs of this session's autosave folders go, so they are not
+        /// offered for recovery at the next start.
+        /// </summary>
         public virtual void OnExit()
         {
+            Sington<MinoLix.Tool.UserHelper>.Instance().RemoveCrashLogs();
         }
     }
 }

@@ -71,7 +71,9 @@ namespace MinoLix.Game
 
         /// <summary>
         /// Reads this frame's input and delivers its events: buttons down, then up, movement,
-        /// scroll, then keys.
+        /// scroll, then keys. A key event carries the other modifier keys held, not the key itself:
+        /// holding Ctrl alone gives its hold events PK_None, holding Ctrl and Shift gives Shift's
+        /// PK_LeftCtrl.
         /// </summary>
         public void Tick()
         {
@@ -97,7 +99,7 @@ namespace MinoLix.Game
             {
                 Deliver(p => p.OnMouseScroll(fScroll));
             }
-            PressedKey eKeyStat = GetKeyState();
+            PressedKey eHeld = GetKeyState();
             for (int i = 0; i < s_AllKeys.Length; i++)
             {
                 KeyCode key = s_AllKeys[i];
@@ -105,9 +107,27 @@ namespace MinoLix.Game
                 {
                     continue;
                 }
+                PressedKey eKeyStat = eHeld & ~ModifierOf(key);
                 if (Input.GetKeyDown(key)) Deliver(p => p.OnKeyDown(key, eKeyStat));
                 else if (Input.GetKeyUp(key)) Deliver(p => p.OnKeyUp(key, eKeyStat));
                 else if (Input.GetKey(key)) Deliver(p => p.OnKeyHold(key, eKeyStat));
+            }
+        }
+
+        /// <summary>
+        /// The PressedKey bit of a modifier key; PK_None for any other key.
+        /// </summary>
+        private static PressedKey ModifierOf(KeyCode key)
+        {
+            switch (key)
+            {
+                case KeyCode.LeftControl: return PressedKey.PK_LeftCtrl;
+                case KeyCode.RightControl: return PressedKey.PK_RightCtrl;
+                case KeyCode.LeftShift: return PressedKey.PK_LeftShift;
+                case KeyCode.RightShift: return PressedKey.PK_RightShift;
+                case KeyCode.LeftAlt: return PressedKey.PK_LeftAlt;
+                case KeyCode.RightAlt: return PressedKey.PK_RightAlt;
+                default: return PressedKey.PK_None;
             }
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using LitJson;
+using MinoLix.Game.HouseManager;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Utility;
 using UnityEngine;
@@ -20,6 +21,7 @@ namespace MinoLix.Tool
     public class UserHelper : Sington<UserHelper>
     {
         private const string m_strUserFile = "userinfo.json";
+        private const string m_strCrashLogFile = "crash.log";
 
         private int m_nUid = 0;
         private string m_strToken = "";
@@ -33,6 +35,7 @@ namespace MinoLix.Tool
         private volatile bool m_bLogoFinished = false;
         private volatile bool m_bLogoSuccess = false;
         private string m_strNickname = "";
+        private List<string> m_lstCrashLogs = new List<string>();
 
         /// <summary>
         /// The build type sent with version checks and sign-ins ([App] AppName in DefaultProperty).
@@ -99,18 +102,50 @@ namespace MinoLix.Tool
         }
 
         /// <summary>
-        /// This session's autosave folder (named after the start time). With bExistOnly it is
-        /// returned only when it exists already ("" otherwise); else it is created.
+        /// The open house's autosave folder, named after the house's id as AutoSaveManager reads it
+        /// (its file guid, else the initial house or plan guid of its type; this session's start
+        /// time for a house with none). With bExistOnly it is returned only when it exists already
+        /// ("" otherwise); else it is created and holds a crash log while this session runs, so a
+        /// session that never exits cleanly (RemoveCrashLogs) is offered for recovery.
         /// </summary>
         public string GetDetailAutoSaveDirectory(bool bExistOnly)
         {
-            string strDir = Path.Combine(GetAutoSaveDirectory(), m_strSessionTime);
+            HouseInfo info = Sington<House>.Instance().HouseInfos;
+            string strId = info.m_strFileGuid;
+            if (string.IsNullOrEmpty(strId))
+            {
+                strId = info.m_eHouseType == HouseType.e_2DType ? info.m_strInitHouseGuid
+                    : (info.m_eHouseType == HouseType.e_3DType ? info.m_strInitPlanGuid : "");
+            }
+            string strDir = Path.Combine(GetAutoSaveDirectory(), string.IsNullOrEmpty(strId) ? m_strSessionTime : strId);
             if (bExistOnly)
             {
                 return Directory.Exists(strDir) ? strDir : "";
             }
             Directory.CreateDirectory(strDir);
+            string strCrashLog = Path.Combine(strDir, m_strCrashLogFile);
+            if (!File.Exists(strCrashLog))
+            {
+                File.WriteAllText(strCrashLog, "session " + m_strSessionTime + " started\n");
+                m_lstCrashLogs.Add(strCrashLog);
+            }
             return strDir;
+        }
+
+        /// <summary>
+        /// Removes the crash logs this session wrote (a clean exit); logs already gone (a saved
+        /// house's, a deleted folder's) are skipped, logs left by an earlier session stay.
+        /// </summary>
+        public void RemoveCrashLogs()
+        {
+            foreach (string strCrashLog in m_lstCrashLogs)
+            {
+                if (File.Exists(strCrashLog))
+                {
+                    File.Delete(strCrashLog);
+                }
+            }
+            m_lstCrashLogs.Clear();
         }
 
         /// <summary>

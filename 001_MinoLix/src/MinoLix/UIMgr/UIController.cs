@@ -21,6 +21,7 @@ namespace MinoLix.UIMgr
         private Dictionary<Type, ViewPresenter> m_dicViews = new Dictionary<Type, ViewPresenter>();
         private List<ViewPresenter> m_lstViews = new List<ViewPresenter>();
         private List<ViewPresenter> m_lstShown = new List<ViewPresenter>();
+        private List<ViewPresenter> m_lstPendingInit = new List<ViewPresenter>();
         private ViewPresenter m_MainView = null;
         private ViewPresenter m_StateMainView = null;
         private int m_nScreenWidth = 0;
@@ -65,10 +66,11 @@ namespace MinoLix.UIMgr
 
         /// <summary>
         /// Binds view TView to the canvas named canvasName under the UI root and to model (null for
-        /// none) and runs its PostInit. The view starts hidden (ShowView shows it); bShow false also
+        /// none); its PostInit runs at the next Tick, once the whole batch is bound, or when it is
+        /// first shown. The view starts hidden (ShowView shows it); bShow false also
         /// switches its canvas off, true leaves the canvas on as the scene holds it (a web view keeps
         /// loading its page). Binding a type again replaces the earlier binding. Returns the view;
-        /// null when the canvas is missing (logged). A PostInit that throws is logged.
+        /// null when the canvas is missing (logged).
         /// </summary>
         public TView Bind<TView>(string canvasName, UIModel model = null, bool bShow = true) where TView : ViewPresenter
         {
@@ -93,16 +95,8 @@ namespace MinoLix.UIMgr
             }
             m_dicViews[typeof(TView)] = view;
             m_lstViews.Add(view);
-            try
-            {
-                view.Init(model, canvas.GetComponent<Canvas>());
-            }
-            catch (System.Exception e)
-            {
-                // As Unity logs an exception thrown by one script's start-up and goes on with the
-                // others: the view stays bound (a placeholder canvas may lack scene data it reads).
-                Debug.LogError("[UIController.Bind] " + typeof(TView).Name + " failed to initialise: " + e);
-            }
+            view.Init(model, canvas.GetComponent<Canvas>());
+            m_lstPendingInit.Add(view);
             if (!bShow)
             {
                 canvas.SetActive(false);
@@ -185,17 +179,38 @@ namespace MinoLix.UIMgr
         }
 
         /// <summary>
-        /// Ticks the visible views; tells every view when the screen size changed.
+        /// Runs the PostInit of the views bound since the last Tick and the OnShow of the views
+        /// shown since then, tells the visible views when the screen size changed, then ticks the
+        /// visible views.
         /// </summary>
         public void Tick(float deltaTime)
         {
+            ViewPresenter[] pending = m_lstPendingInit.ToArray();
+            m_lstPendingInit.Clear();
+            foreach (ViewPresenter view in pending)
+            {
+                try
+                {
+                    view.RunPostInit();
+                }
+                catch (System.Exception e)
+                {
+                    // As Unity logs an exception thrown by one script's start-up and goes on with
+                    // the others: the view stays bound.
+                    Debug.LogError("[UIController] " + view.GetType().Name + " failed to initialise: " + e);
+                }
+            }
+            ViewPresenter.RunPendingShows();
             if (Screen.width != m_nScreenWidth || Screen.height != m_nScreenHeight)
             {
                 m_nScreenWidth = Screen.width;
                 m_nScreenHeight = Screen.height;
                 foreach (ViewPresenter view in m_lstViews.ToArray())
                 {
-                    view.OnResolutionChanged(m_nScreenWidth, m_nScreenHeight);
+                    if (view.IsVisible())
+                    {
+                        view.OnResolutionChanged(m_nScreenWidth, m_nScreenHeight);
+                    }
                 }
             }
             foreach (ViewPresenter view in m_lstViews.ToArray())

@@ -1,13 +1,15 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace MinoLix.UIMgr
 {
     /// <summary>
     /// Base of every view: a component on its canvas object, bound by UIController.Bind to a model.
-    /// Bind calls PostInit once (where views hook their controls with UIEventListener); Show turns
-    /// the canvas on (PreShow, then OnShow) or off (OnHide). While visible and capturing, a view is
-    /// offered the mouse and key events before the current state; a handler returns true when it
-    /// used the event. Tick, OnRender and OnRenderUI run only while the view is visible.
+    /// PostInit runs once, after the whole batch of bindings (where views hook their controls with
+    /// UIEventListener and look up the other views); Show turns the canvas on (PreShow at once,
+    /// OnShow at the next UI tick, after the caller's own lines) or off (OnHide). While visible
+    /// and capturing, a view is offered the mouse and key events before the current state; a
+    /// handler returns true when it used the event. Tick, OnRender and OnRenderUI run only while the view is visible.
     /// </summary>
     public class ViewPresenter : MonoBehaviour, IEventProcessor
     {
@@ -21,6 +23,9 @@ namespace MinoLix.UIMgr
         private bool m_bVisible = false;
         private bool m_bCapture = true;
         private ViewType m_eViewType = ViewType.Normal;
+        private bool m_bPostInitDone = false;
+        private bool m_bShowPending = false;
+        private static List<ViewPresenter> s_lstPendingShow = new List<ViewPresenter>();
 
         /// <summary>
         /// A camera the view draws its overlays for while it renders off screen (the map render);
@@ -29,7 +34,8 @@ namespace MinoLix.UIMgr
         public Camera ExtraRenderCamera { get; set; }
 
         /// <summary>
-        /// Called by UIController.Bind: keeps the model and the canvas, then runs PostInit.
+        /// Called by UIController.Bind: keeps the model and the canvas; PostInit runs later
+        /// (RunPostInit).
         /// </summary>
         internal void Init(UIModel model, Canvas canvas)
         {
@@ -40,7 +46,40 @@ namespace MinoLix.UIMgr
             {
                 model.AddView(this);
             }
+        }
+
+        /// <summary>
+        /// Runs PostInit the first time it is called; later calls do nothing.
+        /// </summary>
+        internal void RunPostInit()
+        {
+            if (m_bPostInitDone)
+            {
+                return;
+            }
+            m_bPostInitDone = true;
             PostInit();
+        }
+
+        /// <summary>
+        /// Runs the OnShow of every view shown since the last call and still visible, in the order
+        /// they were shown; views an OnShow shows get theirs in the same call.
+        /// </summary>
+        internal static void RunPendingShows()
+        {
+            while (s_lstPendingShow.Count > 0)
+            {
+                ViewPresenter[] views = s_lstPendingShow.ToArray();
+                s_lstPendingShow.Clear();
+                foreach (ViewPresenter view in views)
+                {
+                    if (view.m_bShowPending && view.m_bVisible)
+                    {
+                        view.m_bShowPending = false;
+                        view.OnShow();
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -56,11 +95,14 @@ namespace MinoLix.UIMgr
         }
 
         /// <summary>
-        /// Shows (PreShow, activate, OnShow) or hides (OnHide, deactivate) the view. Showing a
-        /// visible view or hiding a hidden one does nothing.
+        /// Shows (PreShow, activate; OnShow at the next UI tick, so the caller's next lines run
+        /// first) or hides (OnHide, deactivate) the view. A view shown before its PostInit ran gets
+        /// it first. Showing a visible view or hiding a hidden one does nothing; hiding a view
+        /// before its OnShow ran drops that OnShow.
         /// </summary>
         public virtual void Show(bool active, ViewType eType)
         {
+            RunPostInit();
             if (active == m_bVisible)
             {
                 return;
@@ -71,11 +113,13 @@ namespace MinoLix.UIMgr
                 PreShow();
                 m_bVisible = true;
                 gameObject.SetActive(true);
-                OnShow();
+                m_bShowPending = true;
+                s_lstPendingShow.Add(this);
             }
             else
             {
                 m_bVisible = false;
+                m_bShowPending = false;
                 OnHide();
                 gameObject.SetActive(false);
             }
