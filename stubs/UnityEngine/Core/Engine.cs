@@ -305,11 +305,14 @@ namespace UnityEngine
                 && type != typeof(Behaviour) && type != typeof(MonoBehaviour));
         }
 
-        /// <summary>A blank child of parent named name standing for one element of a collection: the GameObject, or its component of type.</summary>
-        private static object CreatePlaceholderElement(GameObject parent, string name, Type type)
+        /// <summary>A blank child of parent named name standing for one element of a collection: the GameObject, or its component of type.
+        /// With a key ("Script.field[i]"), the scene data for that key names and sets up the child.</summary>
+        private static object CreatePlaceholderElement(GameObject parent, string name, Type type, string strKey = null)
         {
-            GameObject child = CreatePlaceholderChild(parent, name);
-            return type == typeof(GameObject) ? (object)child : child.GetComponent(type);
+            GameObject child = CreatePlaceholderChild(parent, strKey == null ? name : SceneData.NameOf(strKey, name));
+            object element = type == typeof(GameObject) ? (object)child : child.GetComponent(type);
+            if (strKey != null) SceneData.Apply(strKey, parent, child);
+            return element;
         }
 
         /// <summary>
@@ -362,15 +365,11 @@ namespace UnityEngine
                     object value = f.GetValue(mb);
                     if (value != null) continue;
                     if (!bDeclared && !(ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) || ft.IsArray)) continue;
-                    if (ft == typeof(GameObject))
-                    {
-                        f.SetValue(mb, CreatePlaceholderChild(go, f.Name));
-                    }
-                    else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                    string strKey = t.Name + "." + f.Name;
+                    if (ft == typeof(GameObject) || (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract))
                     {
                         if (s_setFilling.Contains(ft)) continue;
-                        GameObject child = CreatePlaceholderChild(go, f.Name);
-                        f.SetValue(mb, child.GetComponent(ft));
+                        f.SetValue(mb, CreatePlaceholderElement(go, f.Name, ft, strKey));
                     }
                     else if (ft == typeof(string))
                     {
@@ -379,14 +378,14 @@ namespace UnityEngine
                     else if (ft.IsArray)
                     {
                         Array arr = Array.CreateInstance(ft.GetElementType(), IsPlaceholderElement(ft.GetElementType()) ? PlaceholderCollectionCount : 0);
-                        for (int i = 0; i < arr.Length; i++) arr.SetValue(CreatePlaceholderElement(go, f.Name + "[" + i + "]", ft.GetElementType()), i);
+                        for (int i = 0; i < arr.Length; i++) arr.SetValue(CreatePlaceholderElement(go, f.Name + "[" + i + "]", ft.GetElementType(), strKey + "[" + i + "]"), i);
                         f.SetValue(mb, arr);
                     }
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
                     {
                         IList list = (IList)Activator.CreateInstance(ft);
                         Type et = ft.GetGenericArguments()[0];
-                        for (int i = 0; IsPlaceholderElement(et) && i < PlaceholderCollectionCount; i++) list.Add(CreatePlaceholderElement(go, f.Name + "[" + i + "]", et));
+                        for (int i = 0; IsPlaceholderElement(et) && i < PlaceholderCollectionCount; i++) list.Add(CreatePlaceholderElement(go, f.Name + "[" + i + "]", et, strKey + "[" + i + "]"));
                         f.SetValue(mb, list);
                     }
                     else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
@@ -885,7 +884,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>One frame: mouse messages, Start of new scripts, Update, coroutines, LateUpdate, end-of-frame coroutines, Destroy queue.</summary>
+        /// <summary>One frame: mouse messages, Start of new scripts, Update, coroutines, LateUpdate, OnPostRender of the cameras' scripts, end-of-frame coroutines, Destroy queue.</summary>
         internal static void RunFrame()
         {
             Time.BeginFrame();
@@ -904,6 +903,12 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in all)
             {
                 if (mb.m_bStarted && IsRunnable(mb)) CallMessage(mb, "LateUpdate");
+            }
+            // Each enabled camera renders (nothing is drawn); the scripts on its object get OnPostRender after it.
+            foreach (MonoBehaviour mb in all)
+            {
+                Camera cam = mb.m_bStarted && IsRunnable(mb) ? mb.m_gameObject.FindComponent(typeof(Camera)) as Camera : null;
+                if (cam != null && cam.enabled) CallMessage(mb, "OnPostRender");
             }
             StepCoroutines(true);
             Input.EndFrame();

@@ -41,7 +41,7 @@ namespace UnityEngine
             return Array.IndexOf(s_astrImageExt, Path.GetExtension(file).ToLowerInvariant()) >= 0;
         }
 
-        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject, Material, RenderTexture or component is a placeholder and a texture/sprite a blank one when not shipped; null otherwise.</summary>
+        /// <summary>The asset at path of systemTypeInstance: image files give textures/sprites, other files text assets; a GameObject, Material (with a shader), Shader, RenderTexture or component is a placeholder and a texture/sprite a blank one when not shipped; null otherwise.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (path == null) return null;
@@ -85,9 +85,14 @@ namespace UnityEngine
             }
             if (type == typeof(Material))
             {
-                Material m = new Material((Shader)null);
+                // A material asset that is not shipped: a blank one, with the engine's default shader as every material has one.
+                Material m = new Material(Shader.Find("Standard"));
                 m.name = assetName;
                 return m;
+            }
+            if (type == typeof(Shader))
+            {
+                return Shader.Find(assetName);
             }
             if (type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Sprite))
             {

@@ -1,0 +1,132 @@
+// Stand-in for the Unity engine: the scene and prefab data that are not written. What the code reads
+// from them (a name, a rectangle, a tag, a slider's range, a camera's projection, a script the scene
+// puts on an object, a parent) comes from stubs/SceneData.ini (copied beside UnityEngine.dll), which
+// the engine applies when it makes a placeholder for a script's serialized field.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    /// <summary>The entries of SceneData.ini, keyed "ScriptType.field" (an element of a collection: "ScriptType.field[i]").</summary>
+    internal static class SceneData
+    {
+        private static Dictionary<string, Dictionary<string, string>> s_dicEntries;
+
+        /// <summary>
+        /// The sections of SceneData.ini beside this assembly, read once: "[key]" starts one, "name = value" lines
+        /// fill it, lines starting with ';' or '#' are comments. No file: no entries.
+        /// </summary>
+        private static Dictionary<string, Dictionary<string, string>> Entries
+        {
+            get
+            {
+                if (s_dicEntries != null) return s_dicEntries;
+                var entries = new Dictionary<string, Dictionary<string, string>>();
+                string strFile = Path.Combine(Path.GetDirectoryName(typeof(SceneData).Assembly.Location), "SceneData.ini");
+                Dictionary<string, string> section = null;
+                foreach (string strRaw in File.Exists(strFile) ? File.ReadAllLines(strFile) : new string[0])
+                {
+                    string strLine = strRaw.Trim();
+                    if (strLine.Length == 0 || strLine[0] == ';' || strLine[0] == '#') continue;
+                    if (strLine[0] == '[' && strLine.EndsWith("]"))
+                    {
+                        string strKey = strLine.Substring(1, strLine.Length - 2).Trim();
+                        if (!entries.TryGetValue(strKey, out section)) entries[strKey] = section = new Dictionary<string, string>();
+                        continue;
+                    }
+                    int nEq = strLine.IndexOf('=');
+                    if (section != null && nEq > 0) section[strLine.Substring(0, nEq).Trim()] = strLine.Substring(nEq + 1).Trim();
+                }
+                return s_dicEntries = entries;
+            }
+        }
+
+        /// <summary>The object name the data gives the placeholder for key, or strDefault when it gives none.</summary>
+        internal static string NameOf(string strKey, string strDefault)
+        {
+            Dictionary<string, string> entry;
+            string strName;
+            return Entries.TryGetValue(strKey, out entry) && entry.TryGetValue("name", out strName) ? strName : strDefault;
+        }
+
+        /// <summary>
+        /// Applies the entry for key to the placeholder go (made under parent), if there is one:
+        /// parent (a child of parent by that name, made when missing, becomes go's parent), rect = x y w h (go's
+        /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
+        /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
+        /// (world pose), script (a component type by name, added).
+        /// </summary>
+        internal static void Apply(string strKey, GameObject parent, GameObject go)
+        {
+            Dictionary<string, string> entry;
+            if (!Entries.TryGetValue(strKey, out entry)) return;
+            string v;
+            if (entry.TryGetValue("parent", out v)) go.transform.SetParent(Engine.CreatePlaceholderChild(parent, v).transform, false);
+            if (entry.TryGetValue("rect", out v))
+            {
+                float[] r = Numbers(v);
+                RectTransform rt = go.GetComponent<RectTransform>();
+                rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);
+                rt.sizeDelta = new Vector2(r[2], r[3]);
+                rt.position = new Vector3(r[0] + r[2] * 0.5f, r[1] + r[3] * 0.5f, 0f);
+            }
+            if (entry.TryGetValue("tag", out v)) go.tag = v;
+            if (entry.TryGetValue("layer", out v)) go.layer = int.Parse(v, CultureInfo.InvariantCulture);
+            if (entry.TryGetValue("position", out v)) go.transform.position = Vector(v);
+            if (entry.TryGetValue("euler", out v)) go.transform.eulerAngles = Vector(v);
+            if (entry.ContainsKey("min") || entry.ContainsKey("max") || entry.ContainsKey("value"))
+            {
+                UI.Slider slider = go.GetComponent<UI.Slider>();
+                if (entry.TryGetValue("max", out v)) slider.maxValue = Numbers(v)[0];
+                if (entry.TryGetValue("min", out v)) slider.minValue = Numbers(v)[0];
+                if (entry.TryGetValue("value", out v)) slider.value = Numbers(v)[0];
+            }
+            if (entry.ContainsKey("orthographic") || entry.ContainsKey("size") || entry.ContainsKey("fov"))
+            {
+                Camera cam = go.GetComponent<Camera>();
+                if (entry.TryGetValue("orthographic", out v)) cam.orthographic = bool.Parse(v);
+                if (entry.TryGetValue("size", out v)) cam.orthographicSize = Numbers(v)[0];
+                if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
+            }
+            if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
+            if (entry.TryGetValue("active", out v)) go.SetActive(bool.Parse(v));
+        }
+
+        private static float[] Numbers(string strValue)
+        {
+            string[] parts = strValue.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            return Array.ConvertAll(parts, s => float.Parse(s, CultureInfo.InvariantCulture));
+        }
+
+        private static Vector3 Vector(string strValue)
+        {
+            float[] n = Numbers(strValue);
+            return new Vector3(n[0], n[1], n[2]);
+        }
+
+        /// <summary>The loaded type with that name or full name; null (AddComponent then logs it) when none.</summary>
+        private static Type FindType(string strName)
+        {
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = a.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+                foreach (Type t in types)
+                {
+                    if (t != null && (t.Name == strName || t.FullName == strName)) return t;
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using MinoLix.Tests.Network;
+using Xunit;
+
+namespace MinoLix.Tests.Player
+{
+    /// <summary>
+    /// Jobs of the 2D editor run from the start on typed input, on the scene data the checkout
+    /// ships: login, a new house, rooms drawn with the mouse, the plan's message boxes.
+    /// </summary>
+    [Collection("Network")]
+    public class PlanDrawingTests
+    {
+        /// <summary>From the start into the 2D editor of a new house, as README tells.</summary>
+        internal static readonly string[] IntoTheEditor =
+        {
+            "frames 120", "type UIRoot/LoginCanvas/NameFed demo", "type UIRoot/LoginCanvas/PwdFed demo123",
+            "click UIRoot/LoginCanvas/LoginBtn", "frames 60", "js UIRoot/DesignNavWebCanvas MH_CreateHouseModel []", "frames 60",
+            "type UIRoot/HouseInfoCanvas/m_CommunityNameInput Elm Court", "click UIRoot/HouseInfoCanvas/m_EnterBtn", "frames 10"
+        };
+
+        /// <summary>Room drawing on, then two rooms side by side, each by two clicks on opposite corners.</summary>
+        private static readonly string[] TwoRooms =
+        {
+            "click UIRoot/Draw2DCanvas/m_tglDrawRoom",
+            "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+            "mouse 600 300", "down 0", "up 0", "mouse 800 450", "down 0", "up 0", "frames 10"
+        };
+
+        private readonly NetworkFixture m_Fixture;
+
+        public PlanDrawingTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        [Fact]
+        public void TwoRoomsDrawnWithTheMouseGetTheirLabels()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[] { "dump" }));
+
+            Assert.Equal(2, Regex.Matches(strOutput, "Area  \\[Text \"\\d+\\.\\d\\d㎡\"\\]").Count);
+            Assert.Matches("m_textArea  \\[Text \"[1-9]", strOutput);
+        }
+
+        [Fact]
+        public void ClearPlanKeepsTheRoomsOnNoAndClearsThemOnYes()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_ClearBtn", "click UIRoot/MessageBoxCanvas/NoBtn", "dump UIRoot/SidePanel2DCanvas",
+                "click UIRoot/Draw2DCanvas/m_ClearBtn", "click UIRoot/MessageBoxCanvas/YesBtn", "dump UIRoot/SidePanel2DCanvas"
+            }));
+
+            int nYes = strOutput.IndexOf("> click UIRoot/MessageBoxCanvas/YesBtn", StringComparison.Ordinal);
+            Assert.True(nYes > 0, strOutput);
+            Assert.Matches("m_textArea  \\[Text \"[1-9]", strOutput.Substring(0, nYes));
+            Assert.Contains("m_textArea  [Text \"0.00\"]", strOutput.Substring(nYes));
+        }
+
+        private static string[] Lines(params string[][] parts)
+        {
+            var all = new System.Collections.Generic.List<string>();
+            foreach (string[] part in parts)
+            {
+                all.AddRange(part);
+            }
+            return all.ToArray();
+        }
+
+        /// <summary>
+        /// Runs UnityPlayer.exe (SystemManager) on a copy of the shipped data whose URLConfig points
+        /// at the fixture's server, feeds it the lines and returns what it printed.
+        /// </summary>
+        internal static string RunPlayer(NetworkFixture fixture, params string[] lines)
+        {
+            string strRoot = Path.Combine(Path.GetTempPath(), "minolix-scene-" + Guid.NewGuid().ToString("N"));
+            string strData = Path.Combine(strRoot, "data");
+            foreach (string strFile in Directory.GetFiles(ProjectLayout.DataPath, "*", SearchOption.AllDirectories))
+            {
+                string strTo = Path.Combine(strData, strFile.Substring(ProjectLayout.DataPath.Length).TrimStart('/', '\\'));
+                Directory.CreateDirectory(Path.GetDirectoryName(strTo));
+                File.Copy(strFile, strTo);
+            }
+            string strUrls = Path.Combine(strData, "StreamingAssets", "Config", "URLConfig.ini");
+            File.WriteAllText(strUrls, File.ReadAllText(strUrls).Replace("127.0.0.1:18480", "127.0.0.1:" + fixture.Server.Port));
+            var info = new ProcessStartInfo("mono")
+            {
+                Arguments = string.Format("UnityPlayer.exe --data \"{0}\" --persistent \"{1}\"", strData, Path.Combine(strRoot, "persistent")),
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            try
+            {
+                using (Process player = Process.Start(info))
+                {
+                    var stderr = player.StandardError.ReadToEndAsync();
+                    foreach (string strLine in lines)
+                    {
+                        player.StandardInput.WriteLine(strLine);
+                    }
+                    player.StandardInput.Close();
+                    string strOutput = player.StandardOutput.ReadToEnd();
+                    Assert.True(player.WaitForExit(120000), "the player did not end");
+                    return strOutput + stderr.Result;
+                }
+            }
+            finally
+            {
+                Directory.Delete(strRoot, true);
+            }
+        }
+    }
+}
