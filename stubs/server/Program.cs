@@ -204,14 +204,11 @@ namespace MinoLixServer
                     return Ok(Load("categories.json"));
                 case "/goods/categories/flat":
                     {
-                        // Leaf categories as {id: title}.
+                        // Leaf categories as {id: title}, at any depth (kind, room, type).
                         JObject flat = new JObject();
-                        foreach (JProperty top in ((JObject)Load("categories.json")).Properties())
+                        foreach (JObject leaf in ((JObject)Load("categories.json")).Descendants().OfType<JObject>().Where(c => c["id"] != null && c["child"] == null))
                         {
-                            foreach (JProperty leaf in ((JObject)top.Value["child"] ?? new JObject()).Properties())
-                            {
-                                flat[leaf.Name] = leaf.Value["title"];
-                            }
+                            flat[(string)leaf["id"]] = leaf["title"];
                         }
                         return Ok(flat);
                     }
