@@ -237,6 +237,16 @@ namespace MinoLix
         }
 
         /// <summary>
+        /// The same in space (plan points widen to z = 0): distance from vPoint to the line
+        /// through vStart along vDir; vFoot is the nearest point of the line.
+        /// </summary>
+        public static float PointDistToLine(Vector3 vStart, Vector3 vDir, Vector3 vPoint, out Vector3 vFoot)
+        {
+            vFoot = ProjectPointToLine(vStart, vDir, vPoint);
+            return Vector3.Distance(vFoot, vPoint);
+        }
+
+        /// <summary>
         /// Where the projection of vPoint on the line vStart-vEnd falls: 1 strictly inside the
         /// segment, 0 on an end, -1 outside it (also for a zero-length segment).
         /// </summary>
@@ -959,9 +969,9 @@ namespace MinoLix
         #region point sets for drawing
         /// <summary>
         /// nNumSides + 1 points of the circle around vCenter with radius fRadius in the plane of
-        /// the unit axes vX and vY; the last point repeats the first.
+        /// the unit axes vX and vY; the last point repeats the first. Without nNumSides, 64 sides.
         /// </summary>
-        public static Vector3[] CirclePoints(Vector3 vCenter, Vector3 vX, Vector3 vY, float fRadius, uint nNumSides)
+        public static Vector3[] CirclePoints(Vector3 vCenter, Vector3 vX, Vector3 vY, float fRadius, uint nNumSides = 64)
         {
             Vector3[] points = new Vector3[nNumSides + 1];
             for (int i = 0; i <= nNumSides; i++)
@@ -1037,11 +1047,11 @@ namespace MinoLix
         /// Arc from vStart to vEnd through vMiddle as nCount + 1 plan points; vCenter is its
         /// circle's centre. False (empty points) when the three points are collinear.
         /// </summary>
-        public static bool CirclePartPoints(Vector2 vStart, Vector2 vEnd, Vector2 vMiddle, int nCount, out List<Vector2> points, out Vector2 vCenter)
+        public static bool CirclePartPoints(Vector2 vStart, Vector2 vEnd, Vector2 vMiddle, uint nCount, out List<Vector2> points, out Vector2 vCenter)
         {
             points = new List<Vector2>();
             vCenter = CaculateTriangleOutCircleCenter(vStart, vMiddle, vEnd);
-            if (vCenter == INVALID_VECTOR2 || nCount <= 0)
+            if (vCenter == INVALID_VECTOR2 || nCount == 0)
             {
                 return false;
             }

@@ -2407,7 +2407,7 @@ namespace MinoLix.DropCeilings
                         }
 
                         // curver
-                        Vector3[] pts = CGMath.CirclePoints(curver.CenterPoint, Vector2.right, Vector2.up, radius, 64);
+                        Vector3[] pts = CGMath.CirclePoints(curver.CenterPoint, Vector2.right, Vector2.up, radius);
                         // The points are converted from Vector3 to Vector2.
                         List<Vector2> aimPts = new List<Vector2>();
                         for (int j = 0; j < pts.Length; ++j)

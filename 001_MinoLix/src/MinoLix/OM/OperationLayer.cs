@@ -849,7 +849,7 @@ namespace MinoLix.OM
                     {
                         continue;
                     }
-                    Vector2 vIntersection = Vector2.zero;
+                    Vector3 vIntersection = Vector3.zero;
                     float fDistance = CGMath.PointDistToLine(vSegStart, vSegEnd - vSegStart, vPoint, out vIntersection);
                     float fExt = m_arrSegment[i].GetExtent() * 0.5f;
                     // A segment qualifies when three things hold. The point must be within half

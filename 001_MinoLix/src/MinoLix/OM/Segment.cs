@@ -446,7 +446,7 @@ namespace MinoLix.OM
             // 64 samples. The cut points sit 32 samples in from each end, the arc midpoint, when
             // the arc bulges against m_Normal, or 10 in otherwise, which sets isInside. This needs
             // at least 33 sampled points.
-            int uSegmentNum = 64;
+            uint uSegmentNum = 64;
             int iCutPointIndex = 32;
             int iCutPointIndex2 = 10;
             List<Vector2> arr = new List<Vector2>();
