@@ -114,10 +114,10 @@ namespace MinoLix.CupboardTool
             lock (m_objSync)
             {
                 // 组装
-                MinoLix.DatabaseTableObj.GroupResource grpTmp = Sington<MinoLix.ResManager.ResourceManager>.Instance().GetGroupResourcesByGuid(res.Guid);
-                if (grpTmp != null)
+                resTmp = Sington<MinoLix.ResManager.ResourceManager>.Instance().GetGroupResourcesByGuid(res.Guid);
+                if (resTmp != null)
                 {
-                    if (grpTmp.UpdateTime != res.UpdateTime)
+                    if (resTmp.UpdateTime != res.UpdateTime)
                     {
                         return true;
                     }

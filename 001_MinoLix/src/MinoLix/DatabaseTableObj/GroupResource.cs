@@ -1,23 +1,16 @@
 namespace MinoLix.DatabaseTableObj
 {
     /// <summary>
-    /// A goods group's resource record (row of GroupResource).
+    /// A goods group's resource record (row of GroupResource): a Resource, as the cupboard model
+    /// reads it, of which the table keeps the name, guid and times, with the group's own fields.
     /// </summary>
-    public class GroupResource : TableBase
+    public class GroupResource : Resource
     {
-        public string Name { get; set; }
-
-        public string Guid { get; set; }
-
         public string GroupType { get; set; }
 
         public string GroupBrand { get; set; }
 
         public string GroupDescription { get; set; }
-
-        public int UpdateTime { get; set; }
-
-        public int CreateTime { get; set; }
 
         public override string GetTableName()
         {

@@ -89,7 +89,7 @@ namespace MinoLix.DescribeMgr
             if (bDirty)
             {
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).End(Sington<UIController>.Instance().GetView<DropCeilingEditView>().UpdateUndoRedoBtn);
-                Sington<Game.DropCeilOpera>.Instance().MarkDirty(true);
+                Sington<Game.DropCeilOpera>.Instance().MarkDirty();
             }
 
             // The field is rewritten from the stored thickness, so the text shows whatever the

@@ -561,7 +561,7 @@ namespace MinoLix.Draw2D
                     }
                 case "NoBtn":
                     {
-                        StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), new Game.States.StateCallBackFunc(OnCreateCallBack));
+                        StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), OnCreateCallBack);
                         break;
                     }
             }
@@ -578,7 +578,7 @@ namespace MinoLix.Draw2D
             // asking to save.
             if (Sington<Game.HouseManager.House>.Instance().GetCurrentFloor().IsEmpty())
             {
-                StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), new Game.States.StateCallBackFunc(OnCreateCallBack));
+                StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), OnCreateCallBack);
             }
             else
             {
@@ -590,7 +590,7 @@ namespace MinoLix.Draw2D
                 }
                 else
                 {
-                    StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), new Game.States.StateCallBackFunc(OnCreateCallBack));
+                    StateMgr.Instance().GotoStateAsync(typeof(Game.States.DeskTopState), OnCreateCallBack);
                 }
             }
         }

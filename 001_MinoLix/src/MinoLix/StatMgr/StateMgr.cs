@@ -88,6 +88,14 @@ namespace MinoLix.StatMgr
         }
 
         /// <summary>
+        /// The same with a callback as the next state's UserData, so a caller may pass a method.
+        /// </summary>
+        public bool GotoStateAsync(Type stateType, MinoLix.Game.States.StateCallBackFunc cbFunc)
+        {
+            return GotoStateAsync(stateType, (object)cbFunc);
+        }
+
+        /// <summary>
         /// Makes a requested switch, then ticks the current state.
         /// </summary>
         public void Tick(float deltaTime)

@@ -273,7 +273,7 @@ namespace MinoLix.Game.InnerLine
                         m_CurrentLayer.AddLine(firstPoint, secondPoint, true);
                     }
                     m_CurrentLayer.PostChanged(m_cbOnEndOperation);
-                    FloorBaseStructureChangeAction.End(false);
+                    FloorBaseStructureChangeAction.End();
                 }
                 else
                 {
@@ -294,7 +294,7 @@ namespace MinoLix.Game.InnerLine
                             m_CurrentLayer.AddLine(firstPoint, secondPoint, true);
                         }
                         m_CurrentLayer.PostChanged(m_cbOnEndOperation);
-                        FloorBaseStructureChangeAction.End(false);
+                        FloorBaseStructureChangeAction.End();
                     }
                     else //两端平切
                     {
@@ -309,7 +309,7 @@ namespace MinoLix.Game.InnerLine
                             m_CurrentLayer.AddLine(firstPoint, secondPoint, true);
                         }
                         m_CurrentLayer.PostChanged(m_cbOnEndOperation);
-                        FloorBaseStructureChangeAction.End(false);
+                        FloorBaseStructureChangeAction.End();
                     }
                 }
             }
