@@ -44,14 +44,6 @@ namespace MinoLix
         }
 
         /// <summary>
-        /// True when the value is a byte block (a file to upload).
-        /// </summary>
-        public bool IsBytes()
-        {
-            return m_objValue is byte[];
-        }
-
-        /// <summary>
         /// Text form of the value; a null string gives "", a byte block is decoded as UTF-8.
         /// </summary>
         public override string ToString()

@@ -1,8 +1,7 @@
 // Stand-in for the embedded browser plug-in's browser component (ZenFulcrum.EmbeddedBrowser.Browser).
 // A browser is a renderer, and no page is rendered here: the component keeps its id, the URL it
-// was sent to, the JavaScript functions the project registers on it and the calls the project
-// makes into the page (printed to the log), and lets a caller fire a registered function as the
-// page would.
+// was sent to and the calls the project makes into the page (printed to the log), and lets a
+// caller fire a global page function of JsFuncManager as the page would.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,11 +11,6 @@ namespace ZenFulcrum.EmbeddedBrowser
     public class Browser : MonoBehaviour
     {
         /// <summary>
-        /// A function the page can call, registered on one browser.
-        /// </summary>
-        public delegate void JSCallback(JSONNode args);
-
-        /// <summary>
         /// A function the page can call on any browser; it is told which browser called.
         /// </summary>
         public delegate void GlobalSubJsCallback(int browserId, JSONNode args);
@@ -24,7 +18,6 @@ namespace ZenFulcrum.EmbeddedBrowser
         private static readonly Dictionary<int, Browser> s_mapBrowsers = new Dictionary<int, Browser>();
         private static int s_nNextId = 1;
 
-        private readonly Dictionary<string, JSCallback> m_mapFunctions = new Dictionary<string, JSCallback>();
         private int m_nBrowserId;
 
         /// <summary>
@@ -95,15 +88,6 @@ namespace ZenFulcrum.EmbeddedBrowser
         }
 
         /// <summary>
-        /// Makes a C# function callable from the page under that name; a second registration
-        /// under the same name replaces the first.
-        /// </summary>
-        public void RegisterFunction(string name, JSCallback callback)
-        {
-            m_mapFunctions[name] = callback;
-        }
-
-        /// <summary>
         /// Calls a function of the page. No page runs here, so the call is printed to the log.
         /// </summary>
         public void CallFunction(string name, params JSONNode[] arguments)
@@ -113,19 +97,12 @@ namespace ZenFulcrum.EmbeddedBrowser
         }
 
         /// <summary>
-        /// Calls a function as the page would, with the arguments as a JSON array: the one
-        /// registered on this browser, else the global one of JsFuncManager (told this browser's
-        /// id). Returns false when neither exists under that name.
+        /// Calls a function as the page would, with the arguments as a JSON array: the global one
+        /// of JsFuncManager (told this browser's id). Returns false when none has that name.
         /// </summary>
         public bool FireFunction(string name, JSONNode args)
         {
             args = args ?? new JSONNode(new List<JSONNode>());
-            JSCallback callback;
-            if (m_mapFunctions.TryGetValue(name, out callback) && callback != null)
-            {
-                callback(args);
-                return true;
-            }
             GlobalSubJsCallback global = JsFuncManager.GetGlobalSubFunction(name);
             if (global == null)
             {

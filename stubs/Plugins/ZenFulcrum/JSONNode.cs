@@ -33,11 +33,6 @@ namespace ZenFulcrum.EmbeddedBrowser
             get { return m_objValue; }
         }
 
-        public bool IsNull
-        {
-            get { return m_objValue == null; }
-        }
-
         /// <summary>
         /// The number of items of an array or object; 0 for any other value.
         /// </summary>

@@ -123,15 +123,6 @@ namespace UnityEngine
             return result;
         }
 
-        /// <summary>The first live, active object of type in the scene, or null.</summary>
-        public static Object FindObjectOfType(Type type)
-        {
-            List<Object> found = Engine.FindObjectsOfType(type);
-            return found.Count > 0 ? found[0] : null;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
         /// <summary>A shallow copy with a fresh identity, for assets (materials, meshes…).</summary>
         internal virtual Object CloneAsset()
         {

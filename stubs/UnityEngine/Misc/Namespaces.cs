@@ -18,11 +18,9 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.Profiling
 {
-    /// <summary>Profiler markers: accepted, nothing is measured.</summary>
+    /// <summary>Holds the namespace the code's using lines name; no marker of it is called.</summary>
     public static class Profiler
     {
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
     }
 }
 

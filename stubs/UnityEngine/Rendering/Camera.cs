@@ -145,16 +145,14 @@ namespace UnityEngine
             return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
 
-        /// <summary>Ray from the near plane through viewport point (x, y).</summary>
-        public Ray ViewportPointToRay(Vector3 position)
+        /// <summary>Ray from the near plane through screen pixel (x, y).</summary>
+        public Ray ScreenPointToRay(Vector3 position)
         {
-            Vector3 a = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-            Vector3 b = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane + 1f));
+            Vector3 v = ScreenToViewportPoint(position);
+            Vector3 a = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
+            Vector3 b = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1f));
             return new Ray(a, b - a);
         }
-
-        /// <summary>Ray from the near plane through screen pixel (x, y).</summary>
-        public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 
         /// <summary>Drawing is not rebuilt: accepted, nothing is rendered.</summary>
         public void Render() { }

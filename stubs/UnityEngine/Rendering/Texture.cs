@@ -167,16 +167,6 @@ namespace UnityEngine
             return data;
         }
 
-        /// <summary>The texture as a PNG file.</summary>
-        public byte[] EncodeToPNG()
-        {
-            using (MemoryStream ms = new MemoryStream())
-            {
-                new ImageWriter().WritePng(TopDownRgba(), m_nWidth, m_nHeight, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, ms);
-                return ms.ToArray();
-            }
-        }
-
         /// <summary>The texture as a JPG file (quality 1..100).</summary>
         public byte[] EncodeToJPG(int quality)
         {

@@ -2105,7 +2105,7 @@ namespace MinoLix.CupboardTool
                 var curGroup = item.BelongGroup;
                 var placeT = curGroup.MainItem.GetSpawnInfo().GetPlaceType();
                 // Distances are drawn only for groups whose main item is wall-placed.
-                if (curGroup != null && placeT == PlaceType.Wall)
+                if (curGroup != null && placeT == PlaceType.FCL_Wall)
                 {
                     DrawWallDistance(curGroup);
                 }

@@ -132,7 +132,7 @@ namespace MinoLix.CupboardTool
                 {
                     CupboardItem cupboard = obj as CupboardItem;
                     if (cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Wall
-                        || cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Floor)
+                        || cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Regular)
                     {
                         num++;
                         // From the second counted cabinet on, this runs for every counted one, so

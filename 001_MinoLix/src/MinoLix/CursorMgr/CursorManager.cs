@@ -20,11 +20,6 @@ namespace MinoLix.CursorMgr
             return m_eCurrentType;
         }
 
-        public CursorTexturePos GetCurrentPos()
-        {
-            return m_eCurrentPos;
-        }
-
         public void SetCursorType(CursorType eType, CursorTexturePos ePos)
         {
             m_eCurrentType = eType;

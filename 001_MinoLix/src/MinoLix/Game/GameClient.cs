@@ -532,7 +532,7 @@ namespace MinoLix.Game
         {
             ImageDownloadEvent imgEvent = eb as ImageDownloadEvent;
             ResMessages ret = imgEvent.ResponseMsg;
-            if (ResMessages.Success == ret)
+            if (ResMessages.RES_MESSAGE_SUCCESS == ret)
 			{
 				Sington<LoadImg>.Instance().ReloadTexture(imgEvent.ImgPath, delegate(string filePath, Texture2D texture, object objt)
 				{

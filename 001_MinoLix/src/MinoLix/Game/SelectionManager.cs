@@ -301,7 +301,7 @@ namespace MinoLix.Game
 					BaseState curState = MinoLix.StatMgr.StateMgr.Instance().GetCurState();
 					// The assist axis appears only for ground-placed movable objects while the 3D
 					// state is active.
-					if ( obj.GetSpawnInfo().GetPlaceType() == PlaceType.Floor && curState is ThreeDState)
+					if ( obj.GetSpawnInfo().GetPlaceType() == PlaceType.Ground && curState is ThreeDState)
 						MoveObjAxisManager.Instance().ShowAssistAxis(movableObj);
 				}
 			}

@@ -14,11 +14,8 @@ namespace MinoLix.Tool
 
         private float m_fLastNotifyTime = 0f;
 
-        public int Total { get { return m_nTotal; } }
-        public int Done { get { return m_nDone; } }
-
         /// <summary>
-        /// How many resources are to load (the same as Total).
+        /// How many resources are to load.
         /// </summary>
         public int ResourceCount { get { return m_nTotal; } }
 
@@ -41,14 +38,6 @@ namespace MinoLix.Tool
         public string GetResourceStatisticalData()
         {
             return string.Format("资源加载 {0}/{1}", m_nDone, m_nTotal);
-        }
-
-        /// <summary>
-        /// Done / Total, from 0 to 1; 1 when nothing is to load.
-        /// </summary>
-        public float Progress
-        {
-            get { return 0 == m_nTotal ? 1f : (float)m_nDone / m_nTotal; }
         }
 
         public void AddResourceCount(int nCount)

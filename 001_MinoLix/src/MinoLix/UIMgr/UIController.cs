@@ -35,14 +35,6 @@ namespace MinoLix.UIMgr
         }
 
         /// <summary>
-        /// The view shown in the Main role, or an empty stand-in view when there is none.
-        /// </summary>
-        public ViewPresenter MainView
-        {
-            get { return null != m_MainView ? m_MainView : EmptyView.View(0); }
-        }
-
-        /// <summary>
         /// Finds the UI root of the scene, loading it when the scene has none. Calling it again
         /// keeps the root found first.
         /// </summary>

@@ -1674,7 +1674,7 @@ namespace MinoLix.Game.AreaOpe
         public bool CreateCustomModel(Area selectedArea, TileStyleInfo info)
         {
             //瓷砖类型
-            PaveStyle paveStyle = PaveStyle.None;
+            PaveStyle paveStyle = PaveStyle.none;
             try
             {
                  // Enum.Parse throws for an unknown name. The catch turns that into a message and
@@ -1849,7 +1849,7 @@ namespace MinoLix.Game.AreaOpe
             }
 
             //瓷砖类型
-            PaveStyle paveStyle = MinoLix.FloorTile.PaveStyle.None;
+            PaveStyle paveStyle = MinoLix.FloorTile.PaveStyle.none;
             try
             {
                 paveStyle = (MinoLix.FloorTile.PaveStyle)Enum.Parse(typeof(MinoLix.FloorTile.PaveStyle), tileDataPack.TileData.TileParamsData.Type);
