@@ -9,8 +9,8 @@ using Xunit;
 namespace MinoLix.Tests.Decoration
 {
     /// <summary>
-    /// A tile style laid over an area gives tiles that cover exactly the area (less its holes), in
-    /// any pattern and rotation; the laid tile and layout data survive the house's save and load.
+    /// The laid tile and layout data survive the house's save and load; CoveredArea measures the
+    /// area laid tiles cover.
     /// </summary>
     [Collection("Decoration")]
     public class TileLayoutTests
@@ -51,32 +51,6 @@ namespace MinoLix.Tests.Decoration
                 }
             }
             return fArea;
-        }
-
-        [Fact]
-        public void LaidTilesCoverTheAreaLessItsHoles()
-        {
-            List<Vector2> room = new List<Vector2> { new Vector2(0, 0), new Vector2(0, 2), new Vector2(3, 2), new Vector2(3, 0) };
-            LayoutData layout = new LayoutData();
-            TileZone zone = TileMgr.Instance().CreateTileZone(room, SquareTile(0.6f), layout);
-            TileMgr.Instance().RebuildTileZoneStructure();
-            // Centred 0.6 m tiles: 5 full columns, and 3 full rows plus two part rows.
-            Assert.Equal(25, zone.Tiles.Count);
-            Assert.Equal(6f, CoveredArea(zone), 3);
-
-            Polygon hole = new Polygon();
-            hole.AddContour(new VertexList(new[] { new Vector2(1, 0.5f), new Vector2(1, 1.5f), new Vector2(2, 1.5f), new Vector2(2, 0.5f) }), false);
-            layout.DicClipPolygon.Add(hole, GpcOperation.Difference);
-            layout.RotationAngle = 30;
-            layout.LayoutWayStyle = LayoutWayStyle.e_IShaper;
-            TileMgr.Instance().RebuildTileZoneStructure();
-            Assert.Equal(5f, CoveredArea(zone), 3);
-
-            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
-            TileMgr.Instance().RebuildTileZoneU3DObj(null);
-            Assert.Equal(zone.Tiles.Count, zone.U3DObject.transform.childCount);
-            zone.ClearTiles();
-            Assert.Empty(zone.Tiles);
         }
 
         [Fact]

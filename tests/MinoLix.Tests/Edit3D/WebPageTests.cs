@@ -6,9 +6,8 @@ using ZenFulcrum.EmbeddedBrowser;
 namespace MinoLix.Tests.Edit3D
 {
     /// <summary>
-    /// The backend's page list reaching a bound web view under its WebName, the page loading in
-    /// the view's browser when the view shows, a refused list changing nothing, and a page's MH_
-    /// call (through GlobalJSFunctions) reaching the view above its browser.
+    /// A page's MH_ call (through GlobalJSFunctions) reaching the view above its browser; the
+    /// backend's page list reaching the desktop's page is in StartTests.
     /// </summary>
     public class WebPageTests
     {
@@ -18,26 +17,6 @@ namespace MinoLix.Tests.Edit3D
             {
                 get { return "edit3d_probe_url"; }
             }
-        }
-
-        [Fact]
-        public void PageListReachesViewWhichLoadsItOnShow()
-        {
-            const string strUrl = "http://127.0.0.1:18480/files/probe.html?a=1";
-            UIController ui = new UIController();
-            ProbeWebView view = ui.Bind<ProbeWebView>("ProbeWebCanvas", null, false);
-
-            Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"0\",\"msg\":\"ok\",\"data\":{\"edit3d_probe_url\":"
-                + "{\"url\":\"" + strUrl + "\",\"title\":\"Probe\",\"width\":800,\"height\":600}}}");
-            Assert.Equal("Probe", view.PageInfo.TitleName);
-            Assert.Equal(600f, view.PageInfo.PageSize.y);
-            Assert.Equal("", view.BrowserURL);
-
-            ui.ShowView(typeof(ProbeWebView), true, ShowManner.OverLapped);
-            Assert.Equal(strUrl, view.BrowserURL);
-
-            Sington<WebPageManager>.Instance().SetPages("{\"errorcode\":\"1\",\"msg\":\"no\",\"data\":\"\"}");
-            Assert.Equal(strUrl, Sington<WebPageManager>.Instance().GetAllPageInfo()["edit3d_probe_url"].Url);
         }
 
         [Fact]

@@ -1,32 +1,40 @@
-using System.Threading;
+using System.IO;
+using System.Runtime.InteropServices;
 using Xunit;
 
 namespace MinoLix.Tests.Network
 {
-    /// <summary>The console Ping command through the native HttpWebRequest stand-in.</summary>
+    /// <summary>The console's ping command tells the user, in a message box, that the host answered.</summary>
     [Collection("Network")]
     public class PingTests
     {
-        private readonly NetworkFixture m_Fixture;
+        [DllImport("libc")]
+        private static extern int dup(int fd);
 
-        public PingTests(NetworkFixture fixture)
-        {
-            m_Fixture = fixture;
-        }
+        [DllImport("libc")]
+        private static extern int dup2(int fd, int fd2);
 
         [Fact]
-        public void PingOfTheFixedHostReachesTheServerStandIn()
+        public void PingShowsTheHostsReply()
         {
             MinoLix.Game.Console console = Sington<MinoLix.Game.Console>.Instance();
             console.Init();
-            console.ExecuteCommand(new[] { "ping" });
-
-            // The server logs each request it gets.
-            for (int i = 0; i < 100 && !m_Fixture.Server.Requests.Contains("HEAD /"); i++)
+            // The message box (the native stand-in) prints to the process's standard output.
+            string strFile = Path.GetTempFileName();
+            int nStdout = dup(1);
+            using (FileStream fs = new FileStream(strFile, FileMode.Open, FileAccess.Write))
             {
-                Thread.Sleep(20);
+                dup2((int)fs.SafeFileHandle.DangerousGetHandle(), 1);
+                try
+                {
+                    console.ExecuteCommand(new[] { "ping" });
+                }
+                finally
+                {
+                    dup2(nStdout, 1);
+                }
             }
-            Assert.Contains("HEAD /", m_Fixture.Server.Requests);
+            Assert.Contains("[MessageBox] Ping: Reply from rc.remotehost.example (127.0.0.1): HTTP 200", File.ReadAllText(strFile));
         }
     }
 }

@@ -32,6 +32,8 @@ namespace MinoLix.Tests.Network
             Assert.Contains("m_NickName  [Text \"Demo", strDesktop);
             Assert.DoesNotContain("\n  LoginCanvas", strDesktop);
             Assert.Contains("DesignNavWebCanvas", strDesktop);
+            // The page the backend's page list names for the desktop's navigation view.
+            Assert.Contains("load http://127.0.0.1:" + m_Fixture.Server.Port + "/files/webpage.html?page=design_nav_url", strOutput);
         }
 
         /// <summary>

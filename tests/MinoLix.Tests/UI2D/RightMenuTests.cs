@@ -27,6 +27,8 @@ namespace MinoLix.Tests.UI2D
             UIController ui = Sington<UIController>.Instance();
             Draw2DView draw2D = ui.Bind<Draw2DView>("Draw2DCanvas", new Draw2DModel(), false);
             RightMenuView view = ui.Bind<RightMenuView>("RightMenuCanvas", null, false);
+            // The plan's tips go to the HUD, which the start binds before any state runs.
+            ui.Bind<MinoLix.HUD.HUDView>("HUDCanvas", new MinoLix.HUD.HUDModel(), false);
             ProjectLayout.ResetSington<RightMenuImplement>();
             Sington<RightMenuImplement>.Instance().InitMenus();
             Sington<House>.Instance().ForceCreateNew();

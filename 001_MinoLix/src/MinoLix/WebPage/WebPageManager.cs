@@ -55,7 +55,7 @@ namespace MinoLix.WebPage
         /// Reads a page list answer and hands each known panel its page; an answer whose
         /// errorcode is not "0", or that is not JSON, is logged and changes nothing.
         /// </summary>
-        public void SetPages(string strReceive)
+        private void SetPages(string strReceive)
         {
             try
             {
