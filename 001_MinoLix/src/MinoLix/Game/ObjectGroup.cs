@@ -107,49 +107,14 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Size, pivot, rotation, place type and owner a group of objs gets: the box around all
-        /// of them, its pivot on the bottom centre for floor objects, top centre for ceiling
-        /// ones, the back for wall ones (turned as the first object); the place type and owner of
-        /// the main object (nMainIndex, clamped; the first by default). Fewer than two objects
-        /// give the defaults (zero size, origin, identity, Floor, no owner).
+        /// Size, pivot, rotation, place type and owner a group of objs gets, worked out as for a
+        /// goods group (Main.Group.CaculateSpawnInfo); fewer than two objects give the defaults.
         /// </summary>
         public static void CaculateSpawnInfo(List<Object3D> objs,
             out Vector3 vSize, out Vector3 vPosition, out Quaternion rotation, out PlaceType eType, out LogicObject owner,
             int nMainIndex = -1)
         {
-            vSize = Vector3.zero;
-            vPosition = Vector3.zero;
-            rotation = Quaternion.identity;
-            eType = PlaceType.Floor;
-            owner = null;
-            if (objs == null || objs.Count < 2)
-                return;
-
-            nMainIndex = Mathf.Clamp(nMainIndex, 0, objs.Count - 1);
-            Object3D main = objs[nMainIndex];
-            eType = main.GetSpawnInfo().GetPlaceType();
-            owner = main.GetOwner<LogicObject>();
-
-            Bounds bounds = objs[0].GetBounds();
-            for (int n = 1; n < objs.Count; ++n)
-            {
-                bounds.Encapsulate(objs[n].GetBounds());
-            }
-            vSize = bounds.size;
-            vPosition = bounds.center;
-            if (IsFloorPivot(eType))
-            {
-                vPosition = bounds.center + Vector3.down * (bounds.size.y * 0.5f);
-            }
-            else if (IsCeilingPivot(eType))
-            {
-                vPosition = bounds.center + Vector3.up * (bounds.size.y * 0.5f);
-            }
-            else if (IsWallPivot(eType))
-            {
-                rotation = Quaternion.AngleAxis(main.GetRotation().eulerAngles.y, Vector3.up);
-                vPosition = bounds.center + rotation * (Vector3.back * (vSize.z * 0.5f));
-            }
+            Main.Group.CaculateSpawnInfo(objs, out vSize, out vPosition, out rotation, out eType, out owner, nMainIndex);
         }
 
         /// <summary>
