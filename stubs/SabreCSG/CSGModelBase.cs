@@ -1,5 +1,5 @@
 // Stand-in for the missing part of the CSG library (Sellelia.SabreCSG), whose first-commit part
-// sits beside it. A CSG engine outgrows its callers, so this is a plain one: a build turns each
+// is in 001_MinoLix/src/Sellelia/SabreCSG; both build into the application. A CSG engine outgrows its callers, so this is a plain one: a build turns each
 // enabled additive brush under the model into its own faces (no boolean cuts; subtractive brushes
 // draw nothing), one mesh object per material under the model, indexed per face so single faces
 // can change material later. Written from the project's calls (BrushModel, EmBrush, ThreeDState).
