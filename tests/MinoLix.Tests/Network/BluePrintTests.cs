@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
+using MinoLix.Game;
 using MinoLix.Game.Event;
 using MinoLix.Game.HouseManager;
 using MinoLix.Impl;
@@ -26,10 +27,19 @@ namespace MinoLix.Tests.Network
             Assert.Equal("Bedroom idea", details.Title);
             Assert.EndsWith("bp0002.hpack", details.FilePath);
 
+            // Downloaded afresh, not kept from an earlier run.
+            File.Delete(details.FilePath);
             DownloadHouseFileEvent downloaded = new DownloadHouseFileEvent(details.FilePath);
             NetworkFixture.Wait(ThreadHelper.CreateDesignDownloader<MyBluePrintDataFileDownload>(details.FileUrl, details.FilePath, 5000, details, downloaded));
             Assert.Equal(ResMessages.Success, downloaded.ResponseMsg);
-            Assert.Equal("placeholder design pack bp0002\n", File.ReadAllText(details.FilePath));
+            // A house pack the program saved: the bedroom plan with its double bed.
+            string strOut = Path.Combine(Path.GetTempPath(), "minolix-bp-" + System.Guid.NewGuid().ToString("N"));
+            List<LinkInfo> lstLinks;
+            Assert.True(HPackCompress.UnpackFiles(strOut, details.FilePath, out lstLinks));
+            string strHouse = File.ReadAllText(Path.Combine(strOut, "House.xml"));
+            Directory.Delete(strOut, true);
+            Assert.Contains("<Name>Bedroom idea</Name>", strHouse);
+            Assert.Contains("<AssetID>res0006</AssetID>", strHouse);
             Dictionary<string, object> where = new Dictionary<string, object> { { "Guid", "bp0002" } };
             Assert.NotNull(Sington<DatabaseHelper>.Instance().SelectDataOne<MyBluePrintDetails>("MyBluePrintDetails", where));
 
