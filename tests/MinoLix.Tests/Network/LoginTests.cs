@@ -53,9 +53,9 @@ namespace MinoLix.Tests.Network
             m_Fixture.Server.Restart();
             Sington<UserHelper>.Instance().SetUserInfo(0, "", "");
             Login.SetLoginState(false);
-            TokenSignIn();
+            Login again = TokenSignIn();
 
-            Assert.True(Login.IsLogin());
+            Assert.True(Login.IsLogin(), again.GetErrorcode() + " " + again.GetErrorMsg() + " " + again.GetState());
             Assert.Equal(1002, Sington<UserHelper>.Instance().GetUid());
         }
 
