@@ -11,7 +11,7 @@ namespace UnityPlayer
 {
     internal static class ScreenDump
     {
-        /// <summary>Prints the object's active subtree, or every active root's when the object is null.</summary>
+        /// <summary>Prints the object's active subtree, or the screen's size and every active root's when the object is null.</summary>
         public static void Dump(GameObject root)
         {
             if (root != null)
@@ -19,6 +19,7 @@ namespace UnityPlayer
                 Print(root.transform, 0);
                 return;
             }
+            Console.WriteLine("screen " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " full screen" : ""));
             foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
             {
                 if (t.parent == null)
