@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using MinoLix.Game;
+using MinoLix.Game.HouseManager;
+using MinoLix.HUD;
+using MinoLix.Impl;
+using MinoLix.Tests.Network;
+using MinoLix.UIMgr;
+using Xunit;
+
+namespace MinoLix.Tests.Framework
+{
+    /// <summary>
+    /// What a user does from the start (the player stand-in, typed lines): the start's own log,
+    /// the HUD's console, the saved window size, crash recovery.
+    /// </summary>
+    [Collection("Network")]
+    public class StartJobTests
+    {
+        private readonly NetworkFixture m_Fixture;
+
+        public StartJobTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        private static string[] Lines(params string[] more)
+        {
+            return PlayerRun.Login.Concat(more).ToArray();
+        }
+
+        /// <summary>The lines the program logged as errors or exceptions.</summary>
+        private static string[] Errors(string strOutput)
+        {
+            return strOutput.Split('\n').Where(l => l.StartsWith("Error:") || l.StartsWith("Exception:")).ToArray();
+        }
+
+        [Fact]
+        public void StartLogsNoErrorAndTheHudAnswersATypedCommand()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Lines("type UIRoot/HUDCanvas/m_inputCommand Animates", "frames 5", "dump UIRoot/HUDCanvas"));
+
+                Assert.Empty(Errors(strOut));
+                Assert.Contains("m_txtMessages  [Text \"<color=black>没有动画组件</color>\"]", strOut);
+            }
+        }
+
+        [Fact]
+        public void ResolutionChosenOnTheDesktopIsAppliedAtTheNextStart()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Lines("click UIRoot/MainBarCanvas/m_btnSet", "frames 5",
+                    "type UIRoot/SettingViewCanvas/m_Resolution 2", "click UIRoot/SettingViewCanvas/m_btnCertain", "frames 30"));
+                Assert.Empty(Errors(strOut));
+
+                strOut = run.Run(false, null, "frames 5", "dump");
+                Assert.Contains("\nscreen 1440x900\n", strOut.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void KilledRunIsOfferedForRecoveryAndItsHouseReopens()
+        {
+            string strPack = Path.Combine(Path.GetTempPath(), "minolix-crash-" + Guid.NewGuid().ToString("N") + ".hpack");
+            SaveNewHouse(strPack, "恢复测试");
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(true, strPack, Lines("type UIRoot/HUDCanvas/m_inputCommand LoadHome", "frames 120"));
+                File.Delete(strPack);
+                DirectoryInfo crashed = new DirectoryInfo(Path.Combine(run.PersistentPath, "AutoSave")).GetDirectories().Single();
+                string strBackup = crashed.GetFiles("backups_*.hpack").Single().FullName;
+
+                string strOut = run.Run(false, null, Lines("js UIRoot/AutoSaveWebCanvas MH_sendDataToMH []",
+                    "js UIRoot/AutoSaveWebCanvas MH_ClickOpenBtn [\"" + crashed.Name + "\",\"" + strBackup + "\"]", "frames 120",
+                    "type UIRoot/HUDCanvas/m_inputCommand isreplace", "frames 5", "dump UIRoot/Draw2DCanvas"));
+
+                Assert.Contains("call editorClient_setAutoSaveData[[{\"id\":\"" + crashed.Name + "\"", strOut);
+                Assert.Contains("Load House Name = 恢复测试", strOut);
+                Assert.Contains("m_strInitHouseGuid " + crashed.Name, strOut);
+                Assert.Contains("> dump UIRoot/Draw2DCanvas\nDraw2DCanvas\n", strOut.Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void QuitRunLeavesNoCrashLog()
+        {
+            string strPack = Path.Combine(Path.GetTempPath(), "minolix-quit-" + Guid.NewGuid().ToString("N") + ".hpack");
+            SaveNewHouse(strPack, "退出测试");
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(false, strPack, Lines("type UIRoot/HUDCanvas/m_inputCommand LoadHome", "frames 120"));
+                File.Delete(strPack);
+
+                DirectoryInfo session = new DirectoryInfo(Path.Combine(run.PersistentPath, "AutoSave")).GetDirectories().Single();
+                Assert.Single(session.GetFiles("backups_*.hpack"));
+                Assert.Empty(session.GetFiles("*crash*"));
+            }
+        }
+
+        /// <summary>
+        /// A new 2D house named strName saved to strPack, as the program saves one.
+        /// </summary>
+        private static void SaveNewHouse(string strPack, string strName)
+        {
+            if (null == Sington<UIController>.Instance().GetModel<HUDView>())
+            {
+                Sington<UIController>.Instance().Bind<HUDView>("HUDCanvas", new HUDModel(), false);
+            }
+            House house = Sington<House>.Instance();
+            house.ForceCreateNew();
+            HouseInfo info = house.GetHouseInfoCopy();
+            info.m_strName = strName;
+            info.m_eHouseType = HouseType.e_2DType;
+            house.SetHouseInfo(info, false);
+            bool bSaved = false;
+            Run(Sington<GameClient>.Instance().SaveGamePure(strPack, "", null, new CommonListener((data, ok) => bSaved = ok, null)));
+            Assert.True(bSaved);
+        }
+
+        private static void Run(IEnumerator routine)
+        {
+            while (routine.MoveNext())
+            {
+                if (routine.Current is IEnumerator)
+                {
+                    Run((IEnumerator)routine.Current);
+                }
+            }
+        }
+    }
+}
