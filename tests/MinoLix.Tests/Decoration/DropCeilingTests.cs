@@ -80,6 +80,7 @@ namespace MinoLix.Tests.Decoration
             GameObject item = menuView.transform.Find("m_BaseMenu").GetChild(1).gameObject;
             Assert.Equal("灯带设置", item.GetComponentInChildren<Text>().text);
             ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            ui.Tick(0f);
             Assert.True(dialog.IsVisible());
             InputField width = dialog.transform.Find("m_widthField").GetComponent<InputField>();
             Assert.Equal("200", width.text);
