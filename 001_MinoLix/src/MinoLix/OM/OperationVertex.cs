@@ -8,7 +8,8 @@ namespace MinoLix.OM
     /// A point of the plan's wall graph. It holds its position and the vertices it is linked to
     /// by segments, kept in counter-clockwise order round the point starting from the first link,
     /// so link i and link i+1 bound one corner and the first link keeps index 0.
-    /// Equality is by reference: two vertices at the same spot are still two vertices.
+    /// Equals compares positions (Segment.Equals matches a saved wall to the layer's by its ends);
+    /// the hash code stays by reference, so hashed collections still tell two vertices apart.
     /// </summary>
     public class OperationVertex
     {
@@ -177,6 +178,21 @@ namespace MinoLix.OM
             {
                 m_arrLinked.Add(item.Value);
             }
+        }
+
+        /// <summary>
+        /// True for a vertex at the same position (Vector2 ==, so within 1e-5); false for null or
+        /// any other type.
+        /// </summary>
+        public override bool Equals(object o)
+        {
+            OperationVertex vertex = o as OperationVertex;
+            return vertex != null && vertex.m_vPos == m_vPos;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
         }
 
         public override string ToString()
