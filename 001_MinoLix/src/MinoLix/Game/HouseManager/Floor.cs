@@ -1047,8 +1047,10 @@ namespace MinoLix.Game.HouseManager
                 List<WallFacePolygonData> pieces = ResolveCurverWall(wall.GetPolygon().Contour[0].ToPoints().ToList(), wall.GetSegment());
                 for (int j = 0; j < pieces.Count; j++)
                 {
-                    datas.Add(CreatePrismBrush(wall, pieces[j].m_Polygon, BrushFlag.Wall, DefaultProperty.WALL_MATERIAL,
-                        m_fStartHeight + wall.GetHeight(), wall.GetHeight(), "wall_" + i + "_" + j));
+                    BrushData data = CreatePrismBrush(wall, pieces[j].m_Polygon, BrushFlag.Wall, DefaultProperty.WALL_MATERIAL,
+                        m_fStartHeight + wall.GetHeight(), wall.GetHeight(), "wall_" + i + "_" + j);
+                    data.m_cbOnCreate = OnWallPolygonCreate;
+                    datas.Add(data);
                 }
             }
             for (int i = 0; i < m_lstFlues.Count; i++)
@@ -1126,6 +1128,34 @@ namespace MinoLix.Game.HouseManager
             {
                 callback(null, true);
             }
+        }
+
+        /// <summary>
+        /// Flags a face of a wall brush and binds it to its wall, so the wall can be picked and
+        /// painted: a side facing a room the wall bounds is Wall and takes that face's material,
+        /// any other side is OuterWall (recorded as a face of no room); the top and bottom are
+        /// OuterWallTop / OuterWallBottom and stay unbound.
+        /// </summary>
+        private static LogicObject OnWallPolygonCreate(BrushData inst, FlagPolygon polygon)
+        {
+            Wall wall = inst.m_objOwner as Wall;
+            Vector3 vNormal = polygon.GetNormal();
+            if (Mathf.Abs(vNormal.y) > 0.5f)
+            {
+                polygon.PolyFlag = vNormal.y > 0f ? PolygonFlag.OuterWallTop : PolygonFlag.OuterWallBottom;
+                return null;
+            }
+            FaceInfo face = wall.GetFaceInfo(vNormal);
+            polygon.PolyFlag = (face != null && face.m_Owner != null) ? PolygonFlag.Wall : PolygonFlag.OuterWall;
+            if (face != null && face.m_Material != null)
+            {
+                polygon.SetMaterial(face.m_Material);
+            }
+            else
+            {
+                wall.AddFace(vNormal, polygon.Material, null);
+            }
+            return wall;
         }
 
         private static void AddIfNotNull(List<BrushData> datas, BrushData data)
