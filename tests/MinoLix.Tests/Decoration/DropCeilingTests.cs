@@ -77,7 +77,7 @@ namespace MinoLix.Tests.Decoration
             RightMenuParamter param = new RightMenuParamter();
             param.userData = ceil;
             Sington<RightMenuImplement>.Instance().ShowMenu(ERightContentType.DropCeiling, param, "吊顶");
-            GameObject item = menuView.transform.Find("m_BaseMenu").GetChild(1).gameObject;
+            GameObject item = menuView.transform.Find("m_BaseMenu").GetChild(0).gameObject;
             Assert.Equal("灯带设置", item.GetComponentInChildren<Text>().text);
             ExecuteEvents.Execute(item, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             ui.Tick(0);

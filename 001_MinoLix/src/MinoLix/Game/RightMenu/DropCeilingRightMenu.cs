@@ -15,8 +15,8 @@ namespace MinoLix.Game.RightMenu
 
         public DropCeilingRightMenu()
         {
-            AddItem(null, "删除", OnDelete);
             m_LampSettingItem = AddItem(null, "灯带设置", OnLampSetting);
+            AddItem(null, "删除", OnDelete);
         }
 
         /// <summary>
