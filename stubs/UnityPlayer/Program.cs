@@ -23,7 +23,7 @@ namespace UnityPlayer
             "  --persistent DIR  writable folder (Application.persistentDataPath); default: run/persistent in the checkout\n" +
             "  --start TYPE      start component's type in Assembly-CSharp; default SystemManager, else SplashLoad\n" +
             "  --frames N        frames run at start and after each input line; default 5\n" +
-            "input lines: click PATH | mouse X Y | down B | up B | key K | type PATH TEXT | frames N | dump [PATH] |\n" +
+            "input lines: click PATH | mouse X Y | down B | up B (B: mouse button number or key name) | key K | type PATH TEXT | frames N | dump [PATH] |\n" +
             "  js PATH NAME [JSON-ARRAY] (the page in the browser under PATH calls NAME) | quit";
 
         /// <summary>Milliseconds each frame lasts at least, so that timed waits and loads move on.</summary>
@@ -140,7 +140,16 @@ namespace UnityPlayer
                     break;
                 case "down":
                 case "up":
-                    Player.SetMouseButton(int.Parse(strArg), parts[0] == "down");
+                    // A number is a mouse button; a key name is a key, held until its `up`.
+                    int nButton;
+                    if (int.TryParse(strArg, out nButton))
+                    {
+                        Player.SetMouseButton(nButton, parts[0] == "down");
+                    }
+                    else
+                    {
+                        Player.SetKey(ParseKey(strArg), parts[0] == "down");
+                    }
                     break;
                 case "key":
                     KeyCode key = ParseKey(strArg);

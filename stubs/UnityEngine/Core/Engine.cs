@@ -260,12 +260,16 @@ namespace UnityEngine
         /// script stands for scene or prefab data that was there since the object was loaded, and Unity starts the scripts
         /// of a loaded scene in its first frame before any Update: so once that frame has begun, a script made here for a
         /// live object gets its Start at once, after Awake and OnEnable (before the first frame, the frame loop starts it).
-        /// An engine component is put ahead of the object's scripts.
+        /// An engine component is put ahead of the object's scripts. An object that holds a UI control (Selectable) gets
+        /// no control of an unrelated kind (a script deriving from its control is still added).
         /// </summary>
         internal static Component CreateForPlaceholder(GameObject go, Type type)
         {
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
             if (type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour)) return null;
+            // A prefab's control is one kind: a button is not also a text field (UIHelper.cs:1161 asks the selected one).
+            Component control = typeof(UI.Selectable).IsAssignableFrom(type) ? go.FindComponent(typeof(UI.Selectable)) : null;
+            if (control != null && !control.GetType().IsAssignableFrom(type)) return null;
             Component c = AddComponent(go, type, true);
             if (c == null) return null;
             // An engine component made here (a control, a graphic) is built into the prefab, ahead of the scripts the
@@ -306,12 +310,12 @@ namespace UnityEngine
         }
 
         /// <summary>A blank child of parent named name standing for one element of a collection: the GameObject, or its component of type.
-        /// With a key ("Script.field[i]"), the scene data for that key names and sets up the child.</summary>
+        /// With a key ("Script.field[i]"), the scene data for that key names it, places it and sets it up.</summary>
         private static object CreatePlaceholderElement(GameObject parent, string name, Type type, string strKey = null)
         {
-            GameObject child = CreatePlaceholderChild(parent, strKey == null ? name : SceneData.NameOf(strKey, name));
+            GameObject child = strKey == null ? CreatePlaceholderChild(parent, name) : CreatePlaceholderChild(SceneData.ParentOf(strKey, parent), SceneData.NameOf(strKey, name));
             object element = type == typeof(GameObject) ? (object)child : child.GetComponent(type);
-            if (strKey != null) SceneData.Apply(strKey, parent, child);
+            if (strKey != null) SceneData.Apply(strKey, child);
             return element;
         }
 

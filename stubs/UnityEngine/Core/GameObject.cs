@@ -211,15 +211,22 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>First component of type in this object or its parents.</summary>
+        /// <summary>First component of type in this object or its parents. On a placeholder that finds no engine component
+        /// (a Canvas), the outermost placeholder of its chain of parents (the prefab's root) gets a new one, as GetComponent
+        /// does there; a script is only looked for, since the code asks whether an object belongs to one (ThreeDState.cs:815).</summary>
         public Component GetComponentInParent(Type type)
         {
+            GameObject objRoot = null;
             for (Transform t = m_transform; t != null; t = t.m_parent)
             {
                 Component c = t.gameObject.FindComponent(type);
                 if (c != null) return c;
             }
-            return null;
+            for (Transform t = m_transform; t != null && t.gameObject.m_bPlaceholder && type.Assembly == typeof(Object).Assembly; t = t.m_parent)
+            {
+                objRoot = t.gameObject;
+            }
+            return objRoot == null ? null : Engine.CreateForPlaceholder(objRoot, type);
         }
 
         public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }

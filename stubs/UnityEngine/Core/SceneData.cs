@@ -53,18 +53,38 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Applies the entry for key to the placeholder go (made under parent), if there is one:
-        /// parent (a child of parent by that name, made when missing, becomes go's parent), rect = x y w h (go's
+        /// Where the placeholder for key goes: the object its entry's "parent" names (a path under the script's object
+        /// go, or a scene path "/Root/A/B"; placeholders on the way are made as Transform.Find makes them), else go.
+        /// </summary>
+        internal static GameObject ParentOf(string strKey, GameObject go)
+        {
+            Dictionary<string, string> entry;
+            string v;
+            if (!Entries.TryGetValue(strKey, out entry) || !entry.TryGetValue("parent", out v)) return go;
+            Transform from = go.transform;
+            if (v.StartsWith("/"))
+            {
+                string[] parts = v.Substring(1).Split(new[] { '/' }, 2);
+                GameObject root = Engine.FindInScene("/" + parts[0]);
+                if (root == null) return go;
+                from = root.transform;
+                v = parts.Length > 1 ? parts[1] : "";
+            }
+            Transform found = v.Length == 0 ? from : from.Find(v);
+            return found != null ? found.gameObject : go;
+        }
+
+        /// <summary>
+        /// Applies the entry for key to the placeholder go, if there is one: rect = x y w h (go's
         /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
         /// (world pose), script (a component type by name, added).
         /// </summary>
-        internal static void Apply(string strKey, GameObject parent, GameObject go)
+        internal static void Apply(string strKey, GameObject go)
         {
             Dictionary<string, string> entry;
             if (!Entries.TryGetValue(strKey, out entry)) return;
             string v;
-            if (entry.TryGetValue("parent", out v)) go.transform.SetParent(Engine.CreatePlaceholderChild(parent, v).transform, false);
             if (entry.TryGetValue("rect", out v))
             {
                 float[] r = Numbers(v);
