@@ -149,20 +149,69 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A capsule-shaped collider that moves by Move; here it is only a position holder.</summary>
+    /// <summary>An upright capsule that moves by Move, stopped by the scene's colliders along its centre line.</summary>
     public class CharacterController : Collider
     {
         public float height { get; set; } = 2f;
         public float radius { get; set; } = 0.5f;
         public Vector3 center { get; set; }
         public float skinWidth { get; set; } = 0.08f;
+        public float stepOffset { get; set; } = 0.3f;
         public bool isGrounded { get; private set; }
 
-        /// <summary>Moves by motion (no collision response here).</summary>
+        /// <summary>
+        /// Moves by motion as far as the colliders let it. Sideways, rays at the step height, the middle and the head
+        /// stop it radius short of a wall, and it slides along the wall with the rest (Sides). Down, a ray from the
+        /// centre stands its bottom on the ground (Below: isGrounded); up, one stops its top under a ceiling (Above).
+        /// Colliders of layers set to ignore its layer (Physics.IgnoreLayerCollision) are passed through.
+        /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            return CollisionFlags.None;
+            CollisionFlags flags = CollisionFlags.None;
+            float fHalf = Mathf.Max(height * 0.5f, radius);
+            Vector3 side = new Vector3(motion.x, 0f, motion.z);
+            for (int nTry = 0; nTry < 2 && side.sqrMagnitude > 1E-12f; nTry++)
+            {
+                Vector3 c = transform.position + center;
+                float fLen = side.magnitude;
+                Vector3 dir = side / fLen;
+                RaycastHit nearest = new RaycastHit();
+                foreach (float fHeight in new[] { -fHalf + Mathf.Min(stepOffset, fHalf), 0f, fHalf - radius })
+                {
+                    RaycastHit hit;
+                    if (Physics.CastFor(this, new Ray(c + Vector3.up * fHeight, dir), fLen + radius, out hit)
+                        && (nearest.collider == null || hit.distance < nearest.distance))
+                    {
+                        nearest = hit;
+                    }
+                }
+                if (nearest.collider == null)
+                {
+                    transform.position += side;
+                    break;
+                }
+                flags |= CollisionFlags.Sides;
+                Vector3 reach = dir * Mathf.Max(0f, nearest.distance - radius);
+                transform.position += reach;
+                Vector3 n = new Vector3(nearest.normal.x, 0f, nearest.normal.z).normalized;
+                side -= reach;
+                side -= n * Vector3.Dot(side, n);
+            }
+            if (motion.y != 0f)
+            {
+                Vector3 c = transform.position + center;
+                Vector3 dir = motion.y < 0f ? Vector3.down : Vector3.up;
+                float fDist = Mathf.Abs(motion.y);
+                RaycastHit hit;
+                if (Physics.CastFor(this, new Ray(c, dir), fHalf + fDist + skinWidth, out hit))
+                {
+                    fDist = Mathf.Min(fDist, Mathf.Max(0f, hit.distance - fHalf));
+                    flags |= motion.y < 0f ? CollisionFlags.Below : CollisionFlags.Above;
+                }
+                transform.position += dir * fDist;
+            }
+            isGrounded = (flags & CollisionFlags.Below) != 0;
+            return flags;
         }
     }
 
@@ -236,7 +285,22 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
 
-        /// <summary>Collisions between the two layers are ignored (kept for queries that ask).</summary>
+        /// <summary>Nearest hit of the ray on a collider that self collides with (its own layer not ignored against it).</summary>
+        internal static bool CastFor(Collider self, Ray ray, float maxDistance, out RaycastHit hitInfo)
+        {
+            foreach (RaycastHit hit in RaycastAll(ray, maxDistance, ~0))
+            {
+                if (hit.collider != self && !s_abIgnore[self.gameObject.layer, hit.collider.gameObject.layer])
+                {
+                    hitInfo = hit;
+                    return true;
+                }
+            }
+            hitInfo = new RaycastHit();
+            return false;
+        }
+
+        /// <summary>Collisions between the two layers are ignored by CharacterController.Move.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) return;
