@@ -89,6 +89,13 @@ namespace UnityPlayer
                     strState = string.Format("Dropdown {0} \"{1}\" of {2}{3}", dropdown.value,
                         bHasValue ? dropdown.options[dropdown.value].text : string.Empty, dropdown.options.Count, Disabled(dropdown));
                 }
+                else if (c is Camera && ((Camera)c).enabled)
+                {
+                    // The view drawn on the screen: projection, place and the direction it looks in.
+                    Camera cam = (Camera)c;
+                    strState = string.Format("Camera {0} at {1} looking {2}", cam.orthographic ? "orthographic size " + cam.orthographicSize.ToString("0.##")
+                        : "perspective fov " + cam.fieldOfView.ToString("0.##"), cam.transform.position.ToString("F2"), cam.transform.forward.ToString("F2"));
+                }
                 else if (c is MonoBehaviour && !((MonoBehaviour)c).enabled)
                 {
                     strState = c.GetType().Name + " disabled";
