@@ -355,7 +355,11 @@ namespace MinoLixServer
                 case "/tile/list":
                     return Ok(new JArray(((JArray)Load("tiles.json")["list"]).OfType<JObject>()
                         .Where(t => (req["brand"] == null || (string)t["brand"] == req["brand"]) && (req["style"] == null || (string)t["style"] == req["style"]))
-                        .Select(t => new JObject(t.Properties().Where(p => p.Name != "ext")) { ["img"] = FileUrl(req, (string)t["img"]) })));
+                        .Select(t => new JObject(t.Properties().Where(p => p.Name != "ext"))
+                        {
+                            // Shipped styles name a data file; uploaded ones already hold a URL.
+                            ["img"] = ((string)t["img"] ?? "").StartsWith("http") ? (string)t["img"] : FileUrl(req, (string)t["img"]),
+                        })));
                 case "/tile/details":
                     {
                         JObject tile = ((JArray)Load("tiles.json")["list"]).OfType<JObject>().FirstOrDefault(t => (string)t["guid"] == req["guid"]);
