@@ -34,9 +34,18 @@ namespace MinoLix.Game
         protected Dictionary<int, Object3DMaterialInfo> m_dictChangeMaterialInfo = new Dictionary<int, Object3DMaterialInfo>();
 
         /// <summary>
-        /// Objects attached to this one (resting on it, or members of a group).
+        /// Objects attached to this one (resting on it, or members of a group); TryAttach keeps it.
         /// </summary>
-        public List<Object3D> Children = new List<Object3D>();
+        protected List<Object3D> m_lstChildren = new List<Object3D>();
+
+        /// <summary>
+        /// A copy of the attached objects, so a caller may change it (SelectionManager removes a
+        /// member, then hands the list to UpdateMembers) or walk it while members leave.
+        /// </summary>
+        public List<Object3D> Children
+        {
+            get { return new List<Object3D>(m_lstChildren); }
+        }
 
         /// <summary>
         /// Materials each renderer of the model shows now, as the material slots last set them.
@@ -582,7 +591,7 @@ namespace MinoLix.Game
                 // from a real group (as they do on attach).
                 if (old is ObjectGroup)
                     Notify(new Obj3DDetachFromGroup());
-                old.Children.Remove(this);
+                old.m_lstChildren.Remove(this);
                 m_Attached = null;
                 if (m_GameObject != null)
                     m_GameObject.transform.SetParent(null, true);
@@ -591,8 +600,8 @@ namespace MinoLix.Game
             if (target != null)
             {
                 m_Attached = target;
-                if (!target.Children.Contains(this))
-                    target.Children.Add(this);
+                if (!target.m_lstChildren.Contains(this))
+                    target.m_lstChildren.Add(this);
                 if (m_GameObject != null && target.m_GameObject != null)
                     m_GameObject.transform.SetParent(target.m_GameObject.transform, true);
                 if (target is ObjectGroup)

@@ -87,14 +87,16 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// The template is moved to the members' pivot before they are attached, so they keep
-        /// their places; it takes the main member's owner and place type.
+        /// Makes members the template's whole membership (SelectionManager hands it the selection
+        /// with one object taken out or added); the template is moved to the members' pivot
+        /// before they are attached, so they keep their places, and takes the main member's owner
+        /// and place type.
         /// </summary>
         public override void UpdateMembers(List<Object3D> members)
         {
             if (members == null)
                 return;
-            List<Object3D> all = new List<Object3D>(Children);
+            List<Object3D> all = new List<Object3D>();
             foreach (Object3D obj in members)
             {
                 if (obj != null && obj != this && !all.Contains(obj))
@@ -108,7 +110,7 @@ namespace MinoLix.Game
                 PlaceType eType;
                 LogicObject owner;
                 DetachAll();
-                Children.Clear();
+                m_lstChildren.Clear();
                 CaculateSpawnInfo(all, out vSize, out vPos, out qRot, out eType, out owner);
                 if (all.Count == 1)
                 {
