@@ -1,0 +1,67 @@
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text.RegularExpressions;
+using MinoLix.Tests.Framework;
+using MinoLix.Tests.Network;
+using MinoLix.Tests.Player;
+using Xunit;
+
+namespace MinoLix.Tests.Lights
+{
+    /// <summary>
+    /// The light editor run from the start on typed input: two lights placed from its buttons, one
+    /// of them set in its side panel (a value out of the slider's range is refused first), and the
+    /// saved house holding both.
+    /// </summary>
+    [Collection("Network")]
+    public class LightEditorTests
+    {
+        /// <summary>Two rooms drawn in a new house, then Finish into the 3D editor.</summary>
+        internal static readonly string[] Into3D = PlanDrawingTests.IntoTheEditor.Concat(new[]
+        {
+            "click UIRoot/Draw2DCanvas/m_tglDrawRoom",
+            "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+            "mouse 600 300", "down 0", "up 0", "mouse 800 450", "down 0", "up 0", "frames 10",
+            "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200"
+        }).ToArray();
+
+        private readonly NetworkFixture m_Fixture;
+
+        public LightEditorTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        [Fact]
+        public void TwoLightsPlacedOneSetAndSaved()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120",
+                    "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120",
+                    "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
+                    "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20",
+                    "type PointLightPanel/m_PointIntensityInputField 99", "dump PointLightPanel/m_PointIntensityInputField",
+                    "type PointLightPanel/m_PointIntensityInputField 3.5", "dump PointLightPanel/m_PointIntensityInputField",
+                    "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                Assert.Contains("m_PointIntensityInputField  [InputField \"1.00\"]", strOut);
+                Assert.Contains("m_PointIntensityInputField  [InputField \"3.50\"]", strOut);
+                string strHouse;
+                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
+                using (StreamReader reader = new StreamReader(zip))
+                {
+                    strHouse = reader.ReadToEnd();
+                }
+                // The floor's current group: the spot light (type 0) as placed, the point light (type 2) at 3.5.
+                string[] lights = Regex.Matches(strHouse, @"<Type>(\d)</Type>\s*<Location>[^<]*</Location>\s*<Rotation>[^<]*</Rotation>\s*<Intensity>([^<]*)</Intensity>")
+                    .Cast<Match>().Select(m => m.Groups[1].Value + ":" + m.Groups[2].Value).ToArray();
+                Assert.Equal(new[] { "0:1", "2:3.5" }, lights);
+            }
+        }
+    }
+}
