@@ -1,0 +1,62 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using MinoLix.Tests.Framework;
+using MinoLix.Tests.Lights;
+using MinoLix.Tests.Network;
+using Xunit;
+
+namespace MinoLix.Tests.Cupboard
+{
+    /// <summary>
+    /// The new cabinet editor from the start on typed input: the cupboard page's define-your-own
+    /// button opens it, an upload with no parts selected is refused, its category tree and goods
+    /// list come from the server, a search lists the matching goods, and a listed part dragged
+    /// into the room is placed there.
+    /// </summary>
+    [Collection("Network")]
+    public class NewCupboardEditorTests
+    {
+        private const string Tree = "UIRoot/NewCupnboardCanvas/CategoryRoot/CategoryItemBtn(Clone)";
+        private const string Sub = "/CatSubPanel(Clone)/CategoryItemBtn(Clone)";
+
+        private readonly NetworkFixture m_Fixture;
+
+        public NewCupboardEditorTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        private static int ListedGoods(string strDump)
+        {
+            return Regex.Matches(strDump, @"GoodsListBtn\[\d\]  \[Image").Count;
+        }
+
+        [Fact]
+        public void ListsSearchAndAPartPlacedInTheRoom()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
+                    "js UIRoot/CupLeftPanel MH_ClickSelfDefineBtn []", "frames 100",
+                    "click UIRoot/NewCupnboardCanvas/m_UploadBtn", "frames 5", "dump UIRoot/HUDCanvas/m_txtMessages",
+                    "click " + Tree, "click " + Tree + Sub, "click " + Tree + Sub + Sub, "frames 60",
+                    "dump UIRoot/NewCupnboardCanvas", "# sofas",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText a", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "dump UIRoot/NewCupnboardCanvas", "# search",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60",
+                    "mouse 560 360", "down 0", "up 0", "frames 30"
+                }).ToArray());
+
+                Assert.Contains("请按住CTRL键选择两个及以上数量橱柜部件", strOut);
+                string strSofas = strOut.Substring(0, strOut.IndexOf("> # sofas"));
+                Assert.Contains("[Text \"Sofas\"]", strSofas);
+                Assert.Equal(3, ListedGoods(strSofas.Substring(strSofas.LastIndexOf("> dump"))));
+                string strSearch = strOut.Substring(strOut.IndexOf("> # sofas"), strOut.IndexOf("> # search") - strOut.IndexOf("> # sofas"));
+                Assert.Equal(4, ListedGoods(strSearch));
+                Assert.Contains("Create Spawn! name : CupboardItem_0", strOut);
+            }
+        }
+    }
+}
