@@ -64,6 +64,23 @@ namespace MinoLix.Tests.Framework
         }
 
         [Fact]
+        public void FirstClickOnAWallOpensItsPanel()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Lines("js UIRoot/DesignNavWebCanvas MH_CreateHouseModel []", "frames 60",
+                    "type UIRoot/HouseInfoCanvas/m_CommunityNameInput Elm Court", "click UIRoot/HouseInfoCanvas/m_EnterBtn", "frames 10",
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+                    "frames 10", "key Escape", "mouse 400 380", "frames 2", "down 0", "frames 2", "up 0", "frames 5",
+                    "dump UIRoot/SidePanel2DCanvas"));
+
+                Assert.Empty(Errors(strOut));
+                Assert.Contains("Wall2DPanel", strOut);
+                Assert.Contains("m_txtWallLength  [InputField \"1620\" not interactable]", strOut);
+            }
+        }
+
+        [Fact]
         public void KilledRunIsOfferedForRecoveryAndItsHouseReopens()
         {
             string strPack = Path.Combine(Path.GetTempPath(), "minolix-crash-" + Guid.NewGuid().ToString("N") + ".hpack");

@@ -225,7 +225,7 @@ namespace MinoLix.Game.States
             }
 
             // Ctrl is tested on the modifier state, not the key, so any key held with Ctrl sets
-            // this flag. OnKeyDown then reads it to choose ungroup for Ctrl+G.
+            // this flag. OnKeyDown then reads it to choose ungroup for Ctrl+Shift+G.
             if (eKeyStat == PressedKey.PK_LeftCtrl || eKeyStat == PressedKey.PK_RightCtrl)
             {
                 m_IsPressCtrlAndShift = true;
