@@ -204,14 +204,11 @@ namespace MinoLixServer
                     return Ok(Load("categories.json"));
                 case "/goods/categories/flat":
                     {
-                        // Leaf categories as {id: title}.
+                        // Leaf categories as {id: title}, at any depth (kind, room, type).
                         JObject flat = new JObject();
-                        foreach (JProperty top in ((JObject)Load("categories.json")).Properties())
+                        foreach (JObject leaf in ((JObject)Load("categories.json")).Descendants().OfType<JObject>().Where(c => c["id"] != null && c["child"] == null))
                         {
-                            foreach (JProperty leaf in ((JObject)top.Value["child"] ?? new JObject()).Properties())
-                            {
-                                flat[leaf.Name] = leaf.Value["title"];
-                            }
+                            flat[(string)leaf["id"]] = leaf["title"];
                         }
                         return Ok(flat);
                     }
@@ -481,15 +478,15 @@ namespace MinoLixServer
             return res;
         }
 
-        /// <summary>Goods of a category (cid1 or cid2), matching the keyword, one page of them.</summary>
+        /// <summary>Goods of a category (cid1 or cid2; an empty one, as a search sends, filters nothing), matching the keyword, one page of them.</summary>
         private JToken GoodsList(Request req)
         {
             IEnumerable<JObject> goods = ((JArray)Load("goods.json")).OfType<JObject>();
-            if (req["cid1"] != null)
+            if (!string.IsNullOrEmpty(req["cid1"]))
             {
                 goods = goods.Where(g => (string)g["cid1"] == req["cid1"]);
             }
-            if (req["cid2"] != null)
+            if (!string.IsNullOrEmpty(req["cid2"]))
             {
                 goods = goods.Where(g => (string)g["cid2"] == req["cid2"]);
             }
