@@ -8,7 +8,7 @@ namespace MinoLix.Tests.Plan2D
 {
     /// <summary>
     /// The floor follows its drawn plan: walls on the layer's segments, a room on each closed
-    /// ring with the ring's area, and a floor read back from what it wrote has the same plan.
+    /// ring with the area inside its walls (0.24 thick), and a floor read back from what it wrote has the same plan.
     /// </summary>
     [Collection("House")]
     public class FloorTests
@@ -23,13 +23,13 @@ namespace MinoLix.Tests.Plan2D
             floor.OpLayer.PostChanged(floor.OnFinishDraw);
             Assert.Equal(4, floor.GetWalls().Count);
             Assert.Equal(1, floor.GetRoomsCount());
-            Assert.Equal(20f, floor.GetAcreage(true), 3);
+            Assert.Equal(4.76f * 3.76f, floor.GetAcreage(true), 3);
 
             floor.OpLayer.AddLine(new Vector2(2, 0), new Vector2(2, 4));
             floor.OpLayer.PostChanged(floor.OnFinishDraw);
             Assert.Equal(7, floor.GetWalls().Count);
             Assert.Equal(2, floor.GetRoomsCount());
-            Assert.Equal(20f, floor.GetAcreage(true), 3);
+            Assert.Equal((1.76f + 2.76f) * 3.76f, floor.GetAcreage(true), 3);
 
             XmlDocument doc = new XmlDocument();
             XmlNode node = doc.AppendChild(doc.CreateElement("Floor"));
@@ -42,7 +42,7 @@ namespace MinoLix.Tests.Plan2D
             }
             Assert.Equal(7, copy.GetWalls().Count);
             Assert.Equal(2, copy.GetRoomsCount());
-            Assert.Equal(20f, copy.GetAcreage(true), 3);
+            Assert.Equal((1.76f + 2.76f) * 3.76f, copy.GetAcreage(true), 3);
         }
     }
 }

@@ -376,15 +376,31 @@ namespace MinoLix.Game.HouseManager
                 if (room == null)
                 {
                     room = new Room(this);
-                    room.Init(rings[i]);
+                    InitRoom(room, rings[i]);
                     m_lstRooms.Add(room);
                 }
                 else if (bUpdateAll || rings[i].IsDirty())
                 {
-                    room.Init(rings[i]);
+                    InitRoom(room, rings[i]);
                 }
             }
             MapWallFaces();
+        }
+
+        /// <summary>
+        /// Sets the room on its ring, then cuts the walls out of it: the ring runs along the walls'
+        /// centre lines, the room's outline along their inner faces.
+        /// </summary>
+        private void InitRoom(Room room, Ring ring)
+        {
+            room.Init(ring);
+            for (int i = 0; i < m_lstWalls.Count; i++)
+            {
+                if (m_lstWalls[i].IsValid() && m_lstWalls[i].GetPolygon() != null)
+                {
+                    room.Cut(m_lstWalls[i].GetPolygon());
+                }
+            }
         }
 
         /// <summary>
@@ -1343,7 +1359,7 @@ namespace MinoLix.Game.HouseManager
                 Room room = new Room(this);
                 if (room.SerializeIn(doc, node))
                 {
-                    room.Init(room.GetRing());
+                    InitRoom(room, room.GetRing());
                     m_lstRooms.Add(room);
                 }
             }
