@@ -2,7 +2,9 @@
 // format and are not read: a bundle made from bytes holds one placeholder GameObject, which
 // stands for the model the bundle carries. A blank placeholder bundle (shipped for missing art)
 // is the "UnityFS" signature and two NUL-ended texts: the class of the asset it holds (Material
-// or GameObject) and the asset's name; it holds that asset, blank.
+// or GameObject) and the asset's name; it holds that asset, blank. A model's bundle may add a third
+// text, its size "X Y Z" in metres: the blank model then carries the box collider its prefab would,
+// of that size and standing on its pivot, so that a click in the 3D view picks it.
 namespace UnityEngine
 {
     /// <summary>A set of assets loaded together.</summary>
@@ -24,6 +26,15 @@ namespace UnityEngine
                 if (bPlaceholder)
                 {
                     asset.name = arrHead[2];
+                }
+                string[] arrSize = bPlaceholder && asset is GameObject && arrHead.Length > 3 ? arrHead[3].Split(' ') : new string[0];
+                if (arrSize.Length == 3)
+                {
+                    Vector3 vSize = new Vector3(float.Parse(arrSize[0], System.Globalization.CultureInfo.InvariantCulture),
+                        float.Parse(arrSize[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(arrSize[2], System.Globalization.CultureInfo.InvariantCulture));
+                    BoxCollider box = ((GameObject)asset).AddComponent<BoxCollider>();
+                    box.size = vSize;
+                    box.center = new Vector3(0f, vSize.y * 0.5f, 0f);
                 }
                 bundle.m_aAssets = new Object[] { asset };
                 req.assetBundle = bundle;

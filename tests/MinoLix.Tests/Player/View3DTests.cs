@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using MinoLix.Tests.Network;
+using Xunit;
+
+namespace MinoLix.Tests.Player
+{
+    /// <summary>
+    /// Jobs of the 3D view run from the start on typed input: a room drawn in 2D, then Finish, then
+    /// the top view and a good picked in it, or a walk in the roam view.
+    /// </summary>
+    [Collection("Network")]
+    public class View3DTests
+    {
+        private static readonly string[] RoomIn3D =
+        {
+            "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+            "frames 10", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 120"
+        };
+
+        private readonly NetworkFixture m_Fixture;
+
+        public View3DTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        [Fact]
+        public void TopViewLooksDownAndARightClickPicksThePlacedGood()
+        {
+            string strOutput = PlanDrawingTests.RunPlayer(m_Fixture, PlanDrawingTests.IntoTheEditor.Concat(RoomIn3D).Concat(new[]
+            {
+                "key 3", "frames 30", "dump SystemManager",
+                "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0001\"]", "frames 120",
+                "mouse 640 360", "frames 2", "down 1", "up 1", "frames 10", "dump UIRoot/RightMenuCanvas"
+            }).ToArray());
+
+            Assert.Matches(@"m_TopViewCamera  \[Camera orthographic size [\d.]+ at \([-\d.]+, 20\.00, [-\d.]+\) looking \(0\.00, -1\.00, 0\.00\)\]", strOutput);
+            string strMenu = strOutput.Substring(strOutput.IndexOf("> dump UIRoot/RightMenuCanvas", StringComparison.Ordinal));
+            Assert.Contains("m_txtTitle  [Text \"家具\"]", strMenu);
+        }
+
+        [Fact]
+        public void RoamViewWalksOnTheFloorUntilAWall()
+        {
+            string strOutput = PlanDrawingTests.RunPlayer(m_Fixture, PlanDrawingTests.IntoTheEditor.Concat(RoomIn3D).Concat(new[]
+            {
+                "key 1", "frames 30", "dump SystemManager/m_RoamCharacter",
+                "down W", "frames 20", "up W", "dump SystemManager/m_RoamCharacter",
+                "down W", "frames 300", "up W", "dump SystemManager/m_RoamCharacter",
+                "down W", "frames 60", "up W", "dump SystemManager/m_RoamCharacter"
+            }).ToArray());
+
+            var places = Regex.Matches(strOutput, @"RoamCamera  \[Camera perspective fov [\d.]+ at \(([-\d.]+), ([-\d.]+), ([-\d.]+)\)").Cast<Match>()
+                .Select(m => new[] { float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture), float.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture), float.Parse(m.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture) }).ToList();
+            Assert.Equal(4, places.Count);
+            Assert.NotEqual(places[0][0], places[1][0]);
+            Assert.Equal(places[1][1], places[3][1]);
+            Assert.Equal(places[2], places[3]);
+        }
+    }
+}
