@@ -8,7 +8,7 @@ namespace MinoLix.Tests.Player
 {
     /// <summary>
     /// Jobs of the 3D view run from the start on typed input: a room drawn in 2D, then Finish, then
-    /// the top view and a good picked in it, or a walk in the roam view.
+    /// the top view and a good dropped and picked in it, or a walk in the roam view.
     /// </summary>
     [Collection("Network")]
     public class View3DTests
@@ -32,8 +32,8 @@ namespace MinoLix.Tests.Player
             string strOutput = PlanDrawingTests.RunPlayer(m_Fixture, PlanDrawingTests.IntoTheEditor.Concat(RoomIn3D).Concat(new[]
             {
                 "key 3", "frames 30", "dump SystemManager",
-                "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0001\"]", "frames 120",
-                "mouse 640 360", "frames 2", "down 1", "up 1", "frames 10", "dump UIRoot/RightMenuCanvas"
+                "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0001\"]", "frames 60",
+                "mouse 640 360", "frames 2", "down 0", "up 0", "frames 120", "down 1", "up 1", "frames 10", "dump UIRoot/RightMenuCanvas"
             }).ToArray());
 
             Assert.Matches(@"m_TopViewCamera  \[Camera orthographic size [\d.]+ at \([-\d.]+, 20\.00, [-\d.]+\) looking \(0\.00, -1\.00, 0\.00\)\]", strOutput);
