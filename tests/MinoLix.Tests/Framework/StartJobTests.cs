@@ -80,6 +80,47 @@ namespace MinoLix.Tests.Framework
             }
         }
 
+        /// <summary>From the desktop: a new house, one room drawn, then the 3D editor.</summary>
+        private static readonly string[] IntoThe3DEditor =
+        {
+            "js UIRoot/DesignNavWebCanvas MH_CreateHouseModel []", "frames 60",
+            "type UIRoot/HouseInfoCanvas/m_CommunityNameInput Elm Court", "click UIRoot/HouseInfoCanvas/m_EnterBtn", "frames 10",
+            "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+            "frames 10", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200"
+        };
+
+        [Fact]
+        public void RenderFromTheRoamViewIsSentAsRoam()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Lines(IntoThe3DEditor.Concat(new[] { "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 100",
+                    "click UIRoot/RenderIn3DCanvas/m_RenderBtn", "frames 20", "js UIRoot/RenderPriceWebCanvas MH_ClickRender []", "frames 100" }).ToArray()));
+
+                Assert.Contains("[StartRender] Roam", strOut);
+                Assert.Contains("[RenderTaskPanelView] 渲染任务提交成功.", strOut);
+            }
+        }
+
+        [Fact]
+        public void FloorTileEditorIsLeftCleanly()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Lines(IntoThe3DEditor.Concat(new[] { "click UIRoot/Edit3DCanvas/m_FlootBtn", "frames 20",
+                    "mouse 640 300", "frames 2", "down 0", "frames 2", "up 0", "frames 5", "click UIRoot/FloorToolEnterCanvas/m_EnterBtn",
+                    "frames 30", "mouse 600 300", "frames 5", "dump UIRoot/Edit3DCanvas", "click UIRoot/FloorTileEditCanvas/m_BtnExit",
+                    "frames 30", "mouse 620 320", "frames 30", "dump UIRoot/Edit3DCanvas" }).ToArray()));
+
+                int nExit = strOut.IndexOf("> click UIRoot/FloorTileEditCanvas/m_BtnExit", StringComparison.Ordinal);
+                Assert.True(nExit > 0, strOut);
+                Assert.Contains("page=floor_tile_url", strOut.Substring(0, nExit));
+                Assert.DoesNotContain("\nEdit3DCanvas", strOut.Substring(0, nExit));
+                Assert.Empty(Errors(strOut.Substring(nExit)));
+                Assert.Contains("\nEdit3DCanvas", strOut.Substring(nExit));
+            }
+        }
+
         [Fact]
         public void KilledRunIsOfferedForRecoveryAndItsHouseReopens()
         {

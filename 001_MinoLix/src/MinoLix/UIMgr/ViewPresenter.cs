@@ -63,7 +63,8 @@ namespace MinoLix.UIMgr
 
         /// <summary>
         /// Runs the OnShow of every view shown since the last call and still visible, in the order
-        /// they were shown; views an OnShow shows get theirs in the same call.
+        /// they were shown; views an OnShow shows get theirs in the same call. An OnShow that throws
+        /// is logged and the others still run, as Unity runs each script's callback.
         /// </summary>
         internal static void RunPendingShows()
         {
@@ -76,7 +77,14 @@ namespace MinoLix.UIMgr
                     if (view.m_bShowPending && view.m_bVisible)
                     {
                         view.m_bShowPending = false;
-                        view.OnShow();
+                        try
+                        {
+                            view.OnShow();
+                        }
+                        catch (System.Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
                     }
                 }
             }
