@@ -58,5 +58,33 @@ namespace MinoLix.Tests.Cupboard
                 Assert.Contains("Create Spawn! name : CupboardItem_0", strOut);
             }
         }
+
+        [Fact]
+        public void TwoPartsSelectedWithCtrlAreUploadedAsACabinet()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
+                    "js UIRoot/CupLeftPanel MH_ClickSelfDefineBtn []", "frames 100",
+                    "click " + Tree, "click " + Tree + Sub, "click " + Tree + Sub + Sub, "frames 60",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 450 360", "down 0", "up 0", "frames 30",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText door", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 455 330", "down 0", "up 0", "frames 30",
+                    "mouse 380 370", "down 0", "up 0", "frames 5",
+                    "down LeftControl", "mouse 455 330", "down 0", "up 0", "frames 5", "up LeftControl",
+                    "click UIRoot/NewCupnboardCanvas/m_UploadBtn", "frames 30",
+                    "click UIRoot/CupboardUploadCanvas/m_BtnOk", "frames 60", "dump UIRoot/HUDCanvas/m_txtMessages"
+                }).ToArray());
+
+                Assert.Contains("Create Spawn! name : ObjectGroupTemplate_0", strOut);
+                Assert.Contains("[Text \"<color=black>橱柜上传成功</color>\"]", strOut);
+                lock (m_Fixture.Server.Requests)
+                {
+                    Assert.Contains(m_Fixture.Server.Requests, r => r.Contains("/group/upload"));
+                }
+            }
+        }
     }
 }
