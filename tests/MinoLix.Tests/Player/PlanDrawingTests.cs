@@ -61,6 +61,16 @@ namespace MinoLix.Tests.Player
             Assert.Contains("m_textArea  [Text \"0.00\"]", strOutput.Substring(nYes));
         }
 
+        [Fact]
+        public void ZoomSliderTakesThePercentageTyped()
+        {
+            string strPanel = "UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/2DGlobalPanel";
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[] { "type " + strPanel + "/m_sliderScale 250", "dump " + strPanel }));
+
+            Assert.Contains("m_sliderScale  [Slider 250 (10..1000)]", strOutput);
+            Assert.Contains("m_textScale  [Text \"250 %\"]", strOutput);
+        }
+
         private static string[] Lines(params string[][] parts)
         {
             var all = new System.Collections.Generic.List<string>();

@@ -42,10 +42,12 @@ namespace MinoLix.Tests.Player
         }
 
         [Fact]
-        public void RoamViewWalksOnTheFloorUntilAWall()
+        public void AfterAButtonKeyOneRoamsAndTheWalkerStaysOnTheFloorUntilAWall()
         {
             string strOutput = PlanDrawingTests.RunPlayer(m_Fixture, PlanDrawingTests.IntoTheEditor.Concat(RoomIn3D).Concat(new[]
             {
+                // The mini map's top-view button takes the click and the selection; key 1 still switches to roaming.
+                "click UIRoot/SidePanel3DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/MiniMapPanel/m_TopViewBtn", "frames 30",
                 "key 1", "frames 30", "dump SystemManager/m_RoamCharacter",
                 "down W", "frames 20", "up W", "dump SystemManager/m_RoamCharacter",
                 "down W", "frames 300", "up W", "dump SystemManager/m_RoamCharacter",
