@@ -63,5 +63,30 @@ namespace MinoLix.Tests.Lights
                 Assert.Equal(new[] { "0:1", "2:3.5" }, lights);
             }
         }
+
+        /// <summary>A custom light group is kept with the house: the code has no caller of /lightgroup/add.</summary>
+        [Fact]
+        public void CustomLightGroupSavedWithTheHouse()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120",
+                    "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120",
+                    "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
+                    "click UIRoot/LightsEditCanvas/m_SaveCustomLightsBtn", "frames 20",
+                    "dump UIRoot/LightsEditCanvas/m_CustomListPanel",
+                    "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                Assert.Contains("m_CustomItem(Clone)  [InputField \"自定义Hray灯光1\"]", strOut);
+                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
+                using (StreamReader reader = new StreamReader(zip))
+                {
+                    Assert.Contains("<Name>自定义Hray灯光1</Name>", reader.ReadToEnd());
+                }
+            }
+        }
     }
 }
