@@ -854,7 +854,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>OnMouseEnter/Exit/Down/Drag/Up for the collider under the mouse, seen from the main camera, as Unity sends them.</summary>
+        /// <summary>OnMouseEnter/Exit/Down/Drag/Up for the collider under the mouse (to its Rigidbody's object when it has one), seen from the main camera, as Unity sends them.</summary>
         private static void SendMouseEvents()
         {
             GameObject hitGo = null;
@@ -863,7 +863,7 @@ namespace UnityEngine
             {
                 RaycastHit hit;
                 Ray ray = cam.ScreenPointToRay(Input.mousePosition);
-                if (Physics.Raycast(ray, out hit, cam.farClipPlane, cam.cullingMask & Physics.DefaultRaycastLayers)) hitGo = hit.collider.gameObject;
+                if (Physics.Raycast(ray, out hit, cam.farClipPlane, cam.cullingMask & Physics.DefaultRaycastLayers)) hitGo = hit.collider.attachedRigidbody != null ? hit.collider.attachedRigidbody.gameObject : hit.collider.gameObject;
             }
             if (hitGo != s_objMouseOver)
             {

@@ -81,7 +81,10 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || type == typeof(Object))
             {
-                return new GameObject(assetName, true, false);
+                // A prefab that is not shipped: a placeholder, set up by the scene data's [Resources/path] entry if any.
+                GameObject prefab = new GameObject(assetName, true, false);
+                SceneData.Apply("Resources/" + path, prefab);
+                return prefab;
             }
             if (type == typeof(Material))
             {

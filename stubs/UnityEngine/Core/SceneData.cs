@@ -112,6 +112,7 @@ namespace UnityEngine
                 if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
             }
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
+            if (entry.TryGetValue("materials", out v)) go.GetComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[(int)Numbers(v)[0]], i => new Material(Shader.Find("Standard")));
             if (entry.TryGetValue("active", out v)) go.SetActive(bool.Parse(v));
         }
 

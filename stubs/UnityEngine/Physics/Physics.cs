@@ -10,6 +10,22 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
 
+        /// <summary>The Rigidbody on this object or its nearest ancestor holding one (a compound collider's body); null when none.</summary>
+        public Rigidbody attachedRigidbody
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    foreach (Component c in t.gameObject.m_lstComponents)
+                    {
+                        if (c is Rigidbody) return (Rigidbody)c;
+                    }
+                }
+                return null;
+            }
+        }
+
         /// <summary>World-space box around the shape.</summary>
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -55,6 +71,11 @@ namespace UnityEngine
             public float m_fT;
             public Vector3 m_vNormal;
         }
+    }
+
+    /// <summary>A body the colliders under it belong to; nothing is simulated (only mouse messages go to its object).</summary>
+    public class Rigidbody : Component
+    {
     }
 
     /// <summary>A box given by center and size in local space.</summary>

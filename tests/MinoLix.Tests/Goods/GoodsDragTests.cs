@@ -1,4 +1,8 @@
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using MinoLix.Tests.Framework;
 using MinoLix.Tests.Lights;
 using MinoLix.Tests.Network;
@@ -38,6 +42,30 @@ namespace MinoLix.Tests.Goods
                 int nRelease = strOut.IndexOf("> # release");
                 Assert.DoesNotContain("name : Furniture_", strOut.Substring(0, nRelease));
                 Assert.Contains("Create Spawn! name : Furniture_0", strOut.Substring(nRelease));
+            }
+        }
+
+        /// <summary>A placed good picked by a click, then lifted by dragging its arrow up: the saved house holds it raised.</summary>
+        [Fact]
+        public void PickedGoodIsLiftedByItsArrow()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 600 380", "down 0", "up 0", "frames 30",
+                    "down 0", "up 0", "frames 10",
+                    "mouse 593 486", "frames 2", "down 0", "frames 2", "mouse 593 500", "frames 2", "mouse 593 520", "frames 2", "up 0", "frames 10",
+                    "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
+                using (StreamReader reader = new StreamReader(zip))
+                {
+                    Match location = Regex.Match(reader.ReadToEnd(), @"name=""Furniture_0"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>[^,]*,([^,]*),");
+                    Assert.True(location.Success);
+                    Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0.5f, 1.5f);
+                }
             }
         }
     }
