@@ -3,7 +3,8 @@ using MinoLix.Game;
 using UnityEngine;
 
 /// <summary>
-/// The program's start component, on the first scene's start object. It makes the game loop
+/// The program's start component, on the first scene's start object. It takes the file paths
+/// (FilePathManager.Init), makes the game loop
 /// (MinoLix.Game.MainGameLoop) and runs its Init on Awake, then applies the saved settings
 /// (DefaultProperty.Init, the saved window size); PostInit on Start, Tick every frame and OnExit
 /// on quit; it hosts the coroutines of code that is not a MonoBehaviour, and holds the scene's special cameras
@@ -83,6 +84,9 @@ public partial class SystemManager : SingtonWithComponent<SystemManager>
     protected override void Awake()
     {
         base.Awake();
+        // The splash's start (SplashLoad.LoadTexture) is the first commit's only caller of this:
+        // the paths are taken before anything reads the streaming or persistent folders.
+        MinoLix.FilePathMgr.FilePathManager.Init();
         m_GameLoop = new MainGameLoop();
         InitCameraCtrls();
         m_GameLoop.Init();

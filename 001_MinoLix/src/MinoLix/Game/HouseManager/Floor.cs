@@ -437,16 +437,15 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// Mirrors the plan about its centre and rebuilds walls and rooms.
+        /// Mirrors the plan about its centre and rebuilds walls and rooms. They are rebuilt inside
+        /// PostChanged, while the moved segments are still marked dirty (PostChanged clears it).
         /// </summary>
         public void TurnOver(TurnOverType type)
         {
             m_OpLayer.TurnOver(GetBound().center, type);
             m_OpLayer.RecaculateAllIntersection();
-            m_OpLayer.PostChanged(null);
             m_eTurnOverType = type;
-            UpdateRegions();
-            UpdateRoomRegion(true);
+            m_OpLayer.PostChanged(layer => { UpdateRegions(); UpdateRoomRegion(true); });
             Sington<House>.Instance().MarkRecreate();
         }
 
