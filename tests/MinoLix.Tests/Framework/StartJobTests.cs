@@ -160,6 +160,28 @@ namespace MinoLix.Tests.Framework
             }
         }
 
+        [Fact]
+        public void CtrlGGroupsTwoPlacedGoodsAndCtrlShiftGUngroupsThem()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Lines(IntoThe3DEditor.Concat(new[] { "key 3", "frames 30",
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0005\"]", "frames 60", "mouse 520 360", "frames 2", "down 0", "up 0", "frames 120",
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0005\"]", "frames 60", "mouse 760 360", "frames 2", "down 0", "up 0", "frames 120",
+                    "mouse 520 360", "frames 2", "down 0", "up 0", "frames 10", "down LeftControl", "mouse 760 360", "frames 2", "down 0", "up 0",
+                    "key G", "up LeftControl", "frames 5", "dump",
+                    "down LeftControl", "down LeftShift", "key G", "up LeftShift", "up LeftControl", "frames 5", "dump" }).ToArray()));
+
+                int nUngroup = strOut.IndexOf("> down LeftShift", StringComparison.Ordinal);
+                Assert.True(nUngroup > 0, strOut);
+                Assert.Matches(@"\nObjectGroup_0\n  Furniture_0\n(    .*\n)*  Furniture_1\n", strOut.Substring(0, nUngroup).Replace("\r", ""));
+                string strAfter = strOut.Substring(nUngroup).Replace("\r", "");
+                Assert.DoesNotContain("ObjectGroup_0", strAfter);
+                Assert.Contains("\nFurniture_0\n", strAfter);
+                Assert.Contains("\nFurniture_1\n", strAfter);
+            }
+        }
+
         /// <summary>
         /// A new 2D house named strName saved to strPack, as the program saves one.
         /// </summary>
