@@ -20,6 +20,13 @@ namespace MinoLix.Tests.Decoration
     [Collection("Network")]
     public class FloorTileStyleTests
     {
+        private readonly NetworkFixture m_Fixture;
+
+        public FloorTileStyleTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
         [Fact]
         public void ServedStyleIsLaidOnTheSelectedAreaBehindTheMask()
         {
@@ -44,8 +51,18 @@ namespace MinoLix.Tests.Decoration
             Assert.False(mask.IsVisible());
 
             model.SelectedArea = area;
-            page.ClickFloorItems(JSONNode.Parse("[\"tile0002\"]"));
-            Assert.True(mask.IsVisible());
+            // The server answers only once the mask has been looked at: a reply that came at
+            // once would let the page hide the mask before the click returns.
+            m_Fixture.Server.Pause(true);
+            try
+            {
+                page.ClickFloorItems(JSONNode.Parse("[\"tile0002\"]"));
+                Assert.True(mask.IsVisible());
+            }
+            finally
+            {
+                m_Fixture.Server.Pause(false);
+            }
             DateTime end = DateTime.Now.AddSeconds(20);
             while (area.TileZone == null && DateTime.Now < end)
             {

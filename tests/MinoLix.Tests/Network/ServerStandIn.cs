@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using Xunit;
 
 namespace MinoLix.Tests.Network
 {
@@ -40,6 +42,21 @@ namespace MinoLix.Tests.Network
             Dispose();
             Start();
         }
+
+        /// <summary>
+        /// Stops (true) or resumes (false) the server process: while it is stopped a request is
+        /// taken by the system but waits for its answer, so a test can look at the client meanwhile.
+        /// </summary>
+        public void Pause(bool bPause)
+        {
+            Assert.Equal(0, kill(m_Process.Id, bPause ? SIGSTOP : SIGCONT));
+        }
+
+        private const int SIGCONT = 18;
+        private const int SIGSTOP = 19;
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int kill(int nPid, int nSignal);
 
         private void Start()
         {
