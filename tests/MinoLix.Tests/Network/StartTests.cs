@@ -36,50 +36,9 @@ namespace MinoLix.Tests.Network
             Assert.Contains("load http://127.0.0.1:" + m_Fixture.Server.Port + "/files/webpage.html?page=design_nav_url", strOutput);
         }
 
-        /// <summary>
-        /// Runs UnityPlayer.exe (SystemManager) on a copy of the shipped data whose URLConfig points
-        /// at the fixture's server, feeds it the lines and returns what it printed.
-        /// </summary>
         private string RunPlayer(params string[] lines)
         {
-            string strRoot = Path.Combine(Path.GetTempPath(), "minolix-start-" + Guid.NewGuid().ToString("N"));
-            string strData = Path.Combine(strRoot, "data");
-            foreach (string strFile in Directory.GetFiles(ProjectLayout.DataPath, "*", SearchOption.AllDirectories))
-            {
-                string strTo = Path.Combine(strData, strFile.Substring(ProjectLayout.DataPath.Length).TrimStart('/', '\\'));
-                Directory.CreateDirectory(Path.GetDirectoryName(strTo));
-                File.Copy(strFile, strTo);
-            }
-            string strUrls = Path.Combine(strData, "StreamingAssets", "Config", "URLConfig.ini");
-            File.WriteAllText(strUrls, File.ReadAllText(strUrls).Replace("127.0.0.1:18480", "127.0.0.1:" + m_Fixture.Server.Port));
-            var info = new ProcessStartInfo("mono")
-            {
-                Arguments = string.Format("UnityPlayer.exe --data \"{0}\" --persistent \"{1}\"", strData, Path.Combine(strRoot, "persistent")),
-                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
-            try
-            {
-                using (Process player = Process.Start(info))
-                {
-                    var stderr = player.StandardError.ReadToEndAsync();
-                    foreach (string strLine in lines)
-                    {
-                        player.StandardInput.WriteLine(strLine);
-                    }
-                    player.StandardInput.Close();
-                    string strOutput = player.StandardOutput.ReadToEnd();
-                    Assert.True(player.WaitForExit(60000), "the player did not end");
-                    return strOutput + stderr.Result;
-                }
-            }
-            finally
-            {
-                Directory.Delete(strRoot, true);
-            }
+            return MinoLix.Tests.Player.PlanDrawingTests.RunPlayer(m_Fixture, lines);
         }
     }
 }
