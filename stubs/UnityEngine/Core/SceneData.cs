@@ -93,6 +93,8 @@ namespace UnityEngine
                 rt.sizeDelta = new Vector2(r[2], r[3]);
                 rt.position = new Vector3(r[0] + r[2] * 0.5f, r[1] + r[3] * 0.5f, 0f);
             }
+            // cell = w h: the size of each cell of its GridLayoutGroup.
+            if (entry.TryGetValue("cell", out v)) go.GetComponent<UI.GridLayoutGroup>().cellSize = new Vector2(Numbers(v)[0], Numbers(v)[1]);
             if (entry.TryGetValue("tag", out v)) go.tag = v;
             if (entry.TryGetValue("layer", out v)) go.layer = int.Parse(v, CultureInfo.InvariantCulture);
             if (entry.TryGetValue("position", out v)) go.transform.position = Vector(v);

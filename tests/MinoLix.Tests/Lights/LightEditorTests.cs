@@ -64,7 +64,44 @@ namespace MinoLix.Tests.Lights
             }
         }
 
-        /// <summary>A custom light group is kept with the house: the code has no caller of /lightgroup/add.</summary>
+        /// <summary>
+        /// Two lights framed in the top view, their right menu's 打组并上传 opens the upload page,
+        /// and the page's commit groups them and uploads the group: the server keeps it and the
+        /// saved house holds the group under the guid the server answered.
+        /// </summary>
+        [Fact]
+        public void TwoLightsGroupedAndUploadedFromTheirMenu()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120",
+                    "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120",
+                    "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
+                    "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20",
+                    "mouse 150 100", "down 0", "mouse 700 400", "up 0",
+                    "mouse 640 360", "down 1", "up 1", "mouse 660 340", "dump UIRoot/RightMenuCanvas",
+                    "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#7", "frames 20",
+                    "js UIRoot/HSLightObjGroupUploadWebCanvas MH_Commit [{\"name\":\"two lights\"}]", "frames 100",
+                    "dump UIRoot/HUDCanvas/m_txtMessages",
+                    "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                Assert.Contains("RightMenuItem(Clone)  [Text \"打组并上传\"]", strOut);
+                Assert.Contains("load " + m_Fixture.Server.BaseUrl + "/files/webpage.html?page=light_objgroup_upload_url&upload=1", strOut);
+                Assert.Contains("已打组！", strOut);
+                Assert.Contains("打组上传成功", strOut);
+                Assert.Contains(m_Fixture.Server.Requests, r => r.Contains("/lightgroup/add"));
+                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
+                using (StreamReader reader = new StreamReader(zip))
+                {
+                    Assert.Matches("<DataInfo>{\"guid\":\"[0-9a-f]{32}\"", reader.ReadToEnd());
+                }
+            }
+        }
+
+        /// <summary>A custom light group saved from the editor's button is listed and kept with the house.</summary>
         [Fact]
         public void CustomLightGroupSavedWithTheHouse()
         {

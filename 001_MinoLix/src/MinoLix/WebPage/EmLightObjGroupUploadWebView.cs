@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using LitJson;
 using MinoLix.CameraMgr;
 using MinoLix.Game;
+using MinoLix.Game.Main;
 using MinoLix.Impl;
 using MinoLix.Tool;
 using ZenFulcrum.EmbeddedBrowser;
@@ -50,10 +52,22 @@ namespace MinoLix.WebPage
         /// <summary>
         /// The page's form (node[0], a JSON object of its fields) is uploaded with the group and
         /// a picture of the current view; the backend's answer is reported by the upload and the
-        /// form closes.
+        /// form closes. Opened without a group (the menu's 打组 / 打组并上传 on selected lights),
+        /// the selected lights are grouped first, and only uploaded when the page's upload
+        /// argument is 1; fewer than two lights make no group and nothing is sent.
         /// </summary>
         public void Commit(JSONNode node)
         {
+            if (m_ObjGroup == null)
+            {
+                Sington<GroupActionMgr>.Instance().GroupHSLight(new List<Object3D>(Sington<SelectionManager>.Instance().Selected));
+                m_ObjGroup = Sington<SelectionManager>.Instance().Selected0 as ObjectGroup;
+            }
+            if (m_ObjGroup == null || m_nUpload != 1)
+            {
+                CancelUpload(node);
+                return;
+            }
             string strImage = Sington<UserHelper>.Instance().GetScreenShotPath(System.Guid.NewGuid() + ".jpg");
             ScreenShot.TakeWithSize(Sington<CameraManager>.Instance().GetCamera(), 400, 300, strImage);
             LightsGroupUpload.Create(m_ObjGroup, strImage, JsonMapper.ToObject(node[0].AsJSON));
