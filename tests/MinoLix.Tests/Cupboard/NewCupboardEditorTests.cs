@@ -10,8 +10,8 @@ namespace MinoLix.Tests.Cupboard
     /// <summary>
     /// The new cabinet editor from the start on typed input: the cupboard page's define-your-own
     /// button opens it, an upload with no parts selected is refused, its category tree and goods
-    /// list come from the server, a search lists the matching goods, and a listed part dragged
-    /// into the room is placed there.
+    /// list come from the server, a search lists the matching goods page by page (a search
+    /// with no match says so), and a listed part dragged into the room is placed there.
     /// </summary>
     [Collection("Network")]
     public class NewCupboardEditorTests
@@ -56,6 +56,43 @@ namespace MinoLix.Tests.Cupboard
                 string strSearch = strOut.Substring(strOut.IndexOf("> # sofas"), strOut.IndexOf("> # search") - strOut.IndexOf("> # sofas"));
                 Assert.Equal(4, ListedGoods(strSearch));
                 Assert.Contains("Create Spawn! name : CupboardItem_0", strOut);
+            }
+        }
+
+        [Fact]
+        public void SearchedCabinetsArePagedAndAMissIsTold()
+        {
+            int nStart;
+            lock (m_Fixture.Server.Requests)
+            {
+                nStart = m_Fixture.Server.Requests.Count;
+            }
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
+                    "js UIRoot/CupLeftPanel MH_ClickSelfDefineBtn []", "frames 100",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText cabinet", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "dump UIRoot/NewCupnboardCanvas", "click UIRoot/NewCupnboardCanvas/PageDnBtn", "frames 60",
+                    "click UIRoot/NewCupnboardCanvas/PageDnBtn", "frames 60", "# past the last page",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText zzz", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "dump UIRoot/NewCupnboardCanvas"
+                }).ToArray());
+
+                // Thirteen cabinets at twelve a page (ResetPageSize) make two page buttons; the grid's
+                // four placeholder buttons ask four at a time, so page 2 lists the fifth to eighth
+                // (their images are fetched). A click past the last page asks for nothing.
+                string strFirst = strOut.Substring(0, strOut.IndexOf("> # past"));
+                Assert.Equal(4, ListedGoods(strFirst));
+                Assert.Contains("PageBtnList[1]  [Button]  [Text \"2\"]", strFirst);
+                Assert.Contains("m_ResponseMsg(Clone)  [Text \"暂无数据\"]", strOut.Substring(strOut.IndexOf("> # past")));
+                lock (m_Fixture.Server.Requests)
+                {
+                    System.Collections.Generic.List<string> lstRun = m_Fixture.Server.Requests.Skip(nStart).ToList();
+                    Assert.Equal(3, lstRun.Count(r => r.Contains("/goods/list")));
+                    Assert.All(new[] { "res0012", "res0013", "res0014", "res0015" }, strRes => Assert.Contains(lstRun, r => r.Contains("/img/" + strRes + ".png")));
+                }
             }
         }
 
