@@ -78,7 +78,7 @@ namespace UnityEngine
         /// Applies the entry for key to the placeholder go, if there is one: rect = x y w h (go's
         /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
-        /// (world pose), script (a component type by name, added).
+        /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -112,6 +112,7 @@ namespace UnityEngine
                 if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
             }
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
+            if (entry.TryGetValue("box", out v)) go.GetComponent<BoxCollider>().size = Vector(v);
             if (entry.TryGetValue("materials", out v)) go.GetComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[(int)Numbers(v)[0]], i => new Material(Shader.Find("Standard")));
             if (entry.TryGetValue("active", out v)) go.SetActive(bool.Parse(v));
         }

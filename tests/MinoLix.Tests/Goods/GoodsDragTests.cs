@@ -45,6 +45,24 @@ namespace MinoLix.Tests.Goods
             }
         }
 
+        /// <summary>A placed good picked by a click, then turned by dragging its ring a quarter round: the goods panel shows its new angle.</summary>
+        [Fact]
+        public void PickedGoodIsTurnedByItsRing()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 600 380", "down 0", "up 0", "frames 30",
+                    "down 0", "up 0", "frames 10",
+                    "mouse 690 380", "frames 2", "down 0", "frames 2", "mouse 660 420", "frames 2", "mouse 604 436", "frames 2", "up 0", "frames 10",
+                    "dump GoodsContextPanel/m_txtRotate"
+                }).ToArray());
+
+                Assert.Contains("m_txtRotate  [InputField \"270\"]", strOut);
+            }
+        }
+
         /// <summary>A placed good picked by a click, then lifted by dragging its arrow up: the saved house holds it raised.</summary>
         [Fact]
         public void PickedGoodIsLiftedByItsArrow()
