@@ -78,7 +78,8 @@ namespace UnityEngine
         /// Applies the entry for key to the placeholder go, if there is one: rect = x y w h (go's
         /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
-        /// (world pose), script (a component type by name, added).
+        /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size),
+        /// cell = w h (its GridLayoutGroup's cell size).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -93,7 +94,6 @@ namespace UnityEngine
                 rt.sizeDelta = new Vector2(r[2], r[3]);
                 rt.position = new Vector3(r[0] + r[2] * 0.5f, r[1] + r[3] * 0.5f, 0f);
             }
-            // cell = w h: the size of each cell of its GridLayoutGroup.
             if (entry.TryGetValue("cell", out v)) go.GetComponent<UI.GridLayoutGroup>().cellSize = new Vector2(Numbers(v)[0], Numbers(v)[1]);
             if (entry.TryGetValue("tag", out v)) go.tag = v;
             if (entry.TryGetValue("layer", out v)) go.layer = int.Parse(v, CultureInfo.InvariantCulture);
@@ -114,6 +114,7 @@ namespace UnityEngine
                 if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
             }
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
+            if (entry.TryGetValue("box", out v)) go.GetComponent<BoxCollider>().size = Vector(v);
             if (entry.TryGetValue("materials", out v)) go.GetComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[(int)Numbers(v)[0]], i => new Material(Shader.Find("Standard")));
             if (entry.TryGetValue("active", out v)) go.SetActive(bool.Parse(v));
         }
