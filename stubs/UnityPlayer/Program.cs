@@ -24,7 +24,8 @@ namespace UnityPlayer
             "  --start TYPE      start component's type in Assembly-CSharp; default SystemManager, else SplashLoad\n" +
             "  --frames N        frames run at start and after each input line; default 5\n" +
             "input lines: click PATH | mouse X Y | down B | up B (B: mouse button number or key name) | key K | type PATH TEXT | frames N | dump [PATH] |\n" +
-            "  js PATH NAME [JSON-ARRAY] (the page in the browser under PATH calls NAME) | quit";
+            "  js PATH NAME [JSON-ARRAY] (the page in the browser under PATH calls NAME) | quit\n" +
+            "  (a PATH ending in NAME#N: the N-th active child named NAME)";
 
         /// <summary>Milliseconds each frame lasts at least, so that timed waits and loads move on.</summary>
         private const int FrameMilliseconds = 16;
@@ -207,10 +208,30 @@ namespace UnityPlayer
             }
         }
 
-        /// <summary>The active object at the hierarchy path; throws when there is none.</summary>
+        /// <summary>
+        /// The active object at the hierarchy path; throws when there is none. A last part NAME#N
+        /// (when no object is named so) is the N-th, from 1, of the active children named NAME:
+        /// the pointer on one entry of a list whose entries share a name (clones of one prefab).
+        /// </summary>
         private static GameObject FindObject(string strPath)
         {
             GameObject go = GameObject.Find(strPath);
+            int nSlash = strPath.LastIndexOf('/');
+            int nHash = strPath.LastIndexOf('#');
+            int nNth;
+            if (go == null && nSlash > 0 && nHash > nSlash && int.TryParse(strPath.Substring(nHash + 1), out nNth))
+            {
+                Transform parent = FindObject(strPath.Substring(0, nSlash)).transform;
+                string strName = strPath.Substring(nSlash + 1, nHash - nSlash - 1);
+                for (int i = 0; i < parent.childCount && go == null; i++)
+                {
+                    GameObject child = parent.GetChild(i).gameObject;
+                    if (child.activeSelf && child.name == strName && --nNth == 0)
+                    {
+                        go = child;
+                    }
+                }
+            }
             if (go == null)
             {
                 throw new ArgumentException("no active object at " + strPath);
