@@ -78,7 +78,7 @@ namespace UnityEngine
         /// Applies the entry for key to the placeholder go, if there is one: rect = x y w h (go's
         /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
-        /// (world pose), script (a component type by name, added).
+        /// (world pose), scale (local scale), script (a component type by name, added).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -97,6 +97,7 @@ namespace UnityEngine
             if (entry.TryGetValue("layer", out v)) go.layer = int.Parse(v, CultureInfo.InvariantCulture);
             if (entry.TryGetValue("position", out v)) go.transform.position = Vector(v);
             if (entry.TryGetValue("euler", out v)) go.transform.eulerAngles = Vector(v);
+            if (entry.TryGetValue("scale", out v)) go.transform.localScale = Vector(v);
             if (entry.ContainsKey("min") || entry.ContainsKey("max") || entry.ContainsKey("value"))
             {
                 UI.Slider slider = go.GetComponent<UI.Slider>();

@@ -15,14 +15,13 @@ namespace MinoLix.Tests.Objects
     public class GroupMenuTests
     {
         /// <summary>
-        /// A right-click at 460,360 on the left good, off the assist arrow that stands over the
-        /// selection's pivot; the menu stands where RightMenuView.ValidPosition puts it (its fourth
-        /// entry clicked with the pointer inside it).
+        /// A right-click on the right good, then its fourth entry clicked with the pointer inside the
+        /// menu, which stands where RightMenuView.ValidPosition puts it.
         /// </summary>
         private static readonly string[] RightClickAndFourthEntry =
         {
-            "mouse 460 360", "frames 2", "down 1", "frames 2", "up 1", "frames 5", "dump UIRoot/RightMenuCanvas",
-            "mouse 460 600", "frames 2", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10", "dump"
+            "mouse 760 360", "frames 2", "down 1", "frames 2", "up 1", "frames 5", "dump UIRoot/RightMenuCanvas",
+            "mouse 760 600", "frames 2", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10", "dump"
         };
 
         private readonly NetworkFixture m_Fixture;
