@@ -21,7 +21,7 @@ namespace MinoLix.Tests.Objects
         private static readonly string[] RightClickAndFourthEntry =
         {
             "mouse 760 360", "frames 2", "down 1", "frames 2", "up 1", "frames 5", "dump UIRoot/RightMenuCanvas",
-            "mouse 760 600", "frames 2", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10", "dump"
+            "mouse 780 340", "frames 2", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10", "dump"
         };
 
         private readonly NetworkFixture m_Fixture;
