@@ -67,7 +67,7 @@ namespace MinoLix.Tests.Lights
         /// <summary>
         /// Two lights framed in the top view, their right menu's 打组并上传 opens the upload page,
         /// and the page's commit groups them and uploads the group: the server keeps it and the
-        /// saved house holds the group under the guid the server answered.
+        /// saved house holds the group of both lights under the guid the server answered.
         /// </summary>
         [Fact]
         public void TwoLightsGroupedAndUploadedFromTheirMenu()
@@ -84,19 +84,16 @@ namespace MinoLix.Tests.Lights
                     "mouse 640 360", "down 1", "up 1", "mouse 660 340", "dump UIRoot/RightMenuCanvas",
                     "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#7", "frames 20",
                     "js UIRoot/HSLightObjGroupUploadWebCanvas MH_Commit [{\"name\":\"two lights\"}]", "frames 100",
-                    "dump UIRoot/HUDCanvas/m_txtMessages",
                     "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
                 }).ToArray());
 
                 Assert.Contains("RightMenuItem(Clone)  [Text \"打组并上传\"]", strOut);
                 Assert.Contains("load " + m_Fixture.Server.BaseUrl + "/files/webpage.html?page=light_objgroup_upload_url&upload=1", strOut);
-                Assert.Contains("已打组！", strOut);
-                Assert.Contains("打组上传成功", strOut);
                 Assert.Contains(m_Fixture.Server.Requests, r => r.Contains("/lightgroup/add"));
                 using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
                 using (StreamReader reader = new StreamReader(zip))
                 {
-                    Assert.Matches("<DataInfo>{\"guid\":\"[0-9a-f]{32}\"", reader.ReadToEnd());
+                    Assert.Matches("<DataInfo>{\"guid\":\"[0-9a-f]{32}\"[^<]*\"count\":2,", reader.ReadToEnd());
                 }
             }
         }

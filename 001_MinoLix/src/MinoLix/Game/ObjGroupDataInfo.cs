@@ -151,13 +151,15 @@ namespace MinoLix.Game
 
         /// <summary>
         /// A light member under LightSingleDetailInfo.GetSingleJson's keys: "pos" and "rot", and
-        /// each other key "someKey" into the field m_SomeKey.
+        /// each other key "someKey" into the field m_SomeKey; no "scale" (lights write none) leaves
+        /// the scale empty, as for models.
         /// </summary>
         private static LightSingleDetailInfo ReadLight(JsonData item)
         {
             LightSingleDetailInfo light = new LightSingleDetailInfo();
             light.m_strRelativePosition = GetString(item, "pos");
             light.m_strRelativeRotation = GetString(item, "rot");
+            light.m_strRelativeScale = GetString(item, "scale");
             foreach (string strKey in item.Keys)
             {
                 if (strKey.Length == 0 || strKey == "pos" || strKey == "rot")

@@ -1,4 +1,8 @@
-using MinoLix.DatabaseTableObj;
+using MinoLix.Game.HouseManager;
+using MinoLix.LightsEdit;
+using MinoLix.PelvaRo;
+using MinoLix.UIMgr;
+using UnityEngine;
 using ZenFulcrum.EmbeddedBrowser;
 namespace MinoLix.WebPage
 {
@@ -13,15 +17,19 @@ namespace MinoLix.WebPage
         }
 
         /// <summary>
-        /// The page's choice of a light group (node[0] its guid, node[1] its description): the
-        /// group is placed at the view's drop point as object groups are.
+        /// The page's choice of a light group (node[0] its guid, node[1] its description, the ext
+        /// it was uploaded with): its lights are made from the description and grouped at the
+        /// middle of the current floor, just under the ceiling as the editor places a new light,
+        /// as one undoable step of the light editor. A description of fewer than two lights
+        /// places nothing.
         /// </summary>
         public void ClickLightGroupItem(JSONNode node)
         {
-            ObjGroupResource res = new ObjGroupResource();
-            res.Guid = (string)node[0];
-            res.ObjGroupDescription = (string)node[1];
-            GoodsWebView.PlaceObjGroup(res);
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
+            Vector3 vPos = floor.GetBound().center.Vector2ToVector3(floor.GetHeight() + floor.GetStartHeight() - 0.1f);
+            ActionManager mgr = ActionManager.Get(ActionType.AMT_Light2D);
+            mgr.Begin<LightObjGroupCreateAction>(floor, vPos, Quaternion.identity, (string)node[1]);
+            mgr.End(Sington<UIController>.Instance().GetView<LightsEditView>().UpdateRedoUndo);
         }
     }
 }
