@@ -1,8 +1,14 @@
 using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text.RegularExpressions;
 using MinoLix.FloorTile;
 using MinoLix.Game.HouseManager;
 using MinoLix.Mask;
+using MinoLix.Tests.Framework;
 using MinoLix.Tests.Network;
+using MinoLix.Tests.Player;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
@@ -71,6 +77,53 @@ namespace MinoLix.Tests.Decoration
             Assert.False(mask.IsVisible());
             Assert.Equal(0.8f, area.TileZone.TileData.XScale);
             Assert.Equal("tile0002", area.StyleInfo.Guid);
+        }
+
+        /// <summary>
+        /// From the start on typed input: the floor tool's room, two rectangles drawn in it, a
+        /// served style laid on each with its angle (an angle past 360 is refused first) and the
+        /// first's offset; the saved house keeps both layouts.
+        /// </summary>
+        [Fact]
+        public void TwoAreasTiledFromTheStartKeepTheirAnglesInTheSavedHouse()
+        {
+            string[] click = { "frames 2", "down 0", "up 0", "frames 5" };
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Edit3DCanvas/m_FlootBtn", "frames 20", "mouse 640 360"
+                }).Concat(click).Concat(new[]
+                {
+                    // The editor fits the room around (691, 342): two rectangles side by side in it.
+                    "click UIRoot/FloorToolEnterCanvas/m_EnterBtn", "frames 20", "js UIRoot/FloorTileWebCanvas MH_ClickDrawRect []",
+                    "mouse 560 250", "down 0", "up 0", "mouse 690 430", "down 0", "up 0", "mouse 700 250", "down 0", "up 0",
+                    "mouse 820 430", "down 0", "up 0", "down 1", "up 1", "mouse 620 340"
+                }).Concat(click).Concat(new[]
+                {
+                    "js UIRoot/FloorTileWebCanvas MH_ClickFloorItems [\"tile0002\"]", "frames 30",
+                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 400", "dump UIRoot/FloorTileEditCanvas/m_txtAngle",
+                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 45", "type UIRoot/FloorTileEditCanvas/m_txtXAxis 100", "mouse 760 340"
+                }).Concat(click).Concat(new[]
+                {
+                    "js UIRoot/FloorTileWebCanvas MH_ClickFloorItems [\"tile0001\"]", "frames 30",
+                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 30", "click UIRoot/FloorTileEditCanvas/m_BtnExit",
+                    "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 60"
+                }).ToArray());
+
+                Assert.Contains("m_txtAngle  [InputField \"0\"]", strOut);
+                string strHouse;
+                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
+                using (StreamReader reader = new StreamReader(zip))
+                {
+                    strHouse = reader.ReadToEnd();
+                }
+                string[] layouts = Regex.Matches(strHouse, "\"Offset\":\\{\"x\":([^,]*),\"y\":[^}]*\\},\"RotationAngle\":([^}]*)\\}")
+                    .Cast<Match>().Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value).Where(l => l != "0.0@0.0").ToArray();
+                Assert.Equal(new[] { "0.1@45.0", "0.0@30.0" }, layouts);
+            }
         }
     }
 }
