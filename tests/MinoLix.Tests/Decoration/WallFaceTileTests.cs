@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
+using MinoLix.Tests.Framework;
+using MinoLix.Tests.Network;
+using MinoLix.Tests.Player;
 using MinoLix.TileSpace;
 using MinoLix.WallFace;
 using PritaDex.OM.GPCWrapper;
@@ -45,6 +49,45 @@ namespace MinoLix.Tests.Decoration
                 }
             }
             Assert.Equal(6.5f, fArea, 3);
+        }
+    }
+
+    /// <summary>
+    /// The wall-face tool from the start on typed input: its enter button does nothing before a
+    /// wall is picked; a wall picked by the pointer opens the editor, a material dropped on the
+    /// face tiles it, and the tiles stand in the 3D view once the editor is left.
+    /// </summary>
+    [Collection("Network")]
+    public class WallFaceJobTests
+    {
+        private readonly NetworkFixture m_Fixture;
+
+        public WallFaceJobTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        [Fact]
+        public void WallPickedByThePointerIsTiledFromTheEditor()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Edit3DCanvas/m_WallFaceToolBtn", "frames 20", "click UIRoot/WallFaceToolEnterCanvas/m_EnterBtn",
+                    "frames 5", "dump UIRoot/WallFaceToolEnterCanvas", "mouse 640 650", "frames 2", "down 0", "up 0",
+                    "click UIRoot/WallFaceToolEnterCanvas/m_EnterBtn", "frames 20",
+                    "js UIRoot/WallFaceLeftPanelWebCanvas MH_ClickResItem [\"A58F7261-F482-B76E-50F6-F2A5ACBECC62\"]",
+                    "mouse 640 360", "frames 2", "down 0", "up 0", "click UIRoot/WallFaceEditCanvas/m_BtnExit",
+                    "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump"
+                }).ToArray()).Replace("\r", "");
+
+                Assert.DoesNotContain("\nError:", strOut);
+                Assert.Contains("WallFaceToolEnterCanvas\n  m_EnterBtn  [Button not interactable]", strOut);
+                Assert.Contains("\nTileZone\n  Tile", strOut.Substring(strOut.IndexOf("> click UIRoot/MessageBoxCanvas/YesBtn", StringComparison.Ordinal)));
+            }
         }
     }
 }
