@@ -335,7 +335,7 @@ namespace UnityEngine
 
         /// <summary>Fills each null serialized GameObject/Component field ([SerializeField] or public) of a placeholder's script with a
         /// blank child named after the field; null arrays (and [SerializeField] lists) of them get PlaceholderCollectionCount
-        /// blank children named field[i], other null arrays empty ones, and [SerializeField] strings, lists and serializable
+        /// (or the scene data's count) blank children named field[i], other null arrays empty ones, and [SerializeField] strings, lists and serializable
         /// classes empty ones, as Unity's deserialization gives.</summary>
         private static void FillSerializedFields(MonoBehaviour mb)
         {
@@ -381,7 +381,7 @@ namespace UnityEngine
                     }
                     else if (ft.IsArray)
                     {
-                        Array arr = Array.CreateInstance(ft.GetElementType(), IsPlaceholderElement(ft.GetElementType()) ? PlaceholderCollectionCount : 0);
+                        Array arr = Array.CreateInstance(ft.GetElementType(), IsPlaceholderElement(ft.GetElementType()) ? SceneData.CountOf(strKey, PlaceholderCollectionCount) : 0);
                         for (int i = 0; i < arr.Length; i++) arr.SetValue(CreatePlaceholderElement(go, f.Name + "[" + i + "]", ft.GetElementType(), strKey + "[" + i + "]"), i);
                         f.SetValue(mb, arr);
                     }
@@ -389,7 +389,7 @@ namespace UnityEngine
                     {
                         IList list = (IList)Activator.CreateInstance(ft);
                         Type et = ft.GetGenericArguments()[0];
-                        for (int i = 0; IsPlaceholderElement(et) && i < PlaceholderCollectionCount; i++) list.Add(CreatePlaceholderElement(go, f.Name + "[" + i + "]", et, strKey + "[" + i + "]"));
+                        for (int i = 0; IsPlaceholderElement(et) && i < SceneData.CountOf(strKey, PlaceholderCollectionCount); i++) list.Add(CreatePlaceholderElement(go, f.Name + "[" + i + "]", et, strKey + "[" + i + "]"));
                         f.SetValue(mb, list);
                     }
                     else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)

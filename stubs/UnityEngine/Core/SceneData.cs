@@ -52,6 +52,14 @@ namespace UnityEngine
             return Entries.TryGetValue(strKey, out entry) && entry.TryGetValue("name", out strName) ? strName : strDefault;
         }
 
+        /// <summary>How many elements the data gives the collection for key ("count"), or nDefault when it gives none.</summary>
+        internal static int CountOf(string strKey, int nDefault)
+        {
+            Dictionary<string, string> entry;
+            string v;
+            return Entries.TryGetValue(strKey, out entry) && entry.TryGetValue("count", out v) ? int.Parse(v, CultureInfo.InvariantCulture) : nDefault;
+        }
+
         /// <summary>
         /// Where the placeholder for key goes: the object its entry's "parent" names (a path under the script's object
         /// go, or a scene path "/Root/A/B"; placeholders on the way are made as Transform.Find makes them), else go.

@@ -28,7 +28,7 @@ namespace MinoLix.Tests.Cupboard
 
         private static int ListedGoods(string strDump)
         {
-            return Regex.Matches(strDump, @"GoodsListBtn\[\d\]  \[Image").Count;
+            return Regex.Matches(strDump, @"GoodsListBtn\[\d+\]  \[Image").Count;
         }
 
         [Fact]
@@ -54,7 +54,7 @@ namespace MinoLix.Tests.Cupboard
                 Assert.Contains("[Text \"Sofas\"]", strSofas);
                 Assert.Equal(3, ListedGoods(strSofas.Substring(strSofas.LastIndexOf("> dump"))));
                 string strSearch = strOut.Substring(strOut.IndexOf("> # sofas"), strOut.IndexOf("> # search") - strOut.IndexOf("> # sofas"));
-                Assert.Equal(4, ListedGoods(strSearch));
+                Assert.Equal(12, ListedGoods(strSearch));
                 Assert.Contains("Create Spawn! name : CupboardItem_0", strOut);
             }
         }
@@ -80,18 +80,17 @@ namespace MinoLix.Tests.Cupboard
                     "dump UIRoot/NewCupnboardCanvas"
                 }).ToArray());
 
-                // Thirteen cabinets at twelve a page (ResetPageSize) make two page buttons; the grid's
-                // four placeholder buttons ask four at a time, so page 2 lists the fifth to eighth
-                // (their images are fetched). A click past the last page asks for nothing.
+                // Thirteen cabinets fill the grid's twelve buttons and make two page buttons; page 2
+                // lists the thirteenth (its image is fetched). A click past the last page asks for nothing.
                 string strFirst = strOut.Substring(0, strOut.IndexOf("> # past"));
-                Assert.Equal(4, ListedGoods(strFirst));
+                Assert.Equal(12, ListedGoods(strFirst));
                 Assert.Contains("PageBtnList[1]  [Button]  [Text \"2\"]", strFirst);
                 Assert.Contains("m_ResponseMsg(Clone)  [Text \"暂无数据\"]", strOut.Substring(strOut.IndexOf("> # past")));
                 lock (m_Fixture.Server.Requests)
                 {
                     System.Collections.Generic.List<string> lstRun = m_Fixture.Server.Requests.Skip(nStart).ToList();
                     Assert.Equal(3, lstRun.Count(r => r.Contains("/goods/list")));
-                    Assert.All(new[] { "res0012", "res0013", "res0014", "res0015" }, strRes => Assert.Contains(lstRun, r => r.Contains("/img/" + strRes + ".png")));
+                    Assert.Contains(lstRun, r => r.Contains("/img/res0020.png"));
                 }
             }
         }
