@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MinoLix.FloorTile;
@@ -114,12 +112,7 @@ namespace MinoLix.Tests.Decoration
                 }).ToArray());
 
                 Assert.Contains("m_txtAngle  [InputField \"0\"]", strOut);
-                string strHouse;
-                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
-                using (StreamReader reader = new StreamReader(zip))
-                {
-                    strHouse = reader.ReadToEnd();
-                }
+                string strHouse = run.SavedHouse();
                 string[] layouts = Regex.Matches(strHouse, "\"Offset\":\\{\"x\":([^,]*),\"y\":[^}]*\\},\"RotationAngle\":([^}]*)\\}")
                     .Cast<Match>().Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value).Where(l => l != "0.0@0.0").ToArray();
                 Assert.Equal(new[] { "0.1@45.0", "0.0@30.0" }, layouts);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -95,6 +96,16 @@ namespace MinoLix.Tests.Framework
             lock (output)
             {
                 return output.ToString();
+            }
+        }
+
+        /// <summary>The house the program last saved (its cache pack, unzipped), as text.</summary>
+        public string SavedHouse()
+        {
+            using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
+            using (StreamReader reader = new StreamReader(zip))
+            {
+                return reader.ReadToEnd();
             }
         }
 

@@ -1,6 +1,4 @@
 using System.Globalization;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MinoLix.Tests.Framework;
@@ -77,13 +75,9 @@ namespace MinoLix.Tests.Goods
                     "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
                 }).ToArray());
 
-                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
-                using (StreamReader reader = new StreamReader(zip))
-                {
-                    Match location = Regex.Match(reader.ReadToEnd(), @"name=""Furniture_0"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>[^,]*,([^,]*),");
-                    Assert.True(location.Success);
-                    Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0.5f, 1.5f);
-                }
+                Match location = Regex.Match(run.SavedHouse(), @"name=""Furniture_0"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>[^,]*,([^,]*),");
+                Assert.True(location.Success);
+                Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0.5f, 1.5f);
             }
         }
     }

@@ -1,5 +1,3 @@
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text.RegularExpressions;
 using MinoLix.Tests.Framework;
@@ -26,6 +24,12 @@ namespace MinoLix.Tests.Lights
             "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200"
         }).ToArray();
 
+        /// <summary>Two rooms in 3D, then the render panel's light editor.</summary>
+        private static readonly string[] IntoTheLightEditor = Into3D.Concat(new[]
+        {
+            "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120", "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120"
+        }).ToArray();
+
         private readonly NetworkFixture m_Fixture;
 
         public LightEditorTests(NetworkFixture fixture)
@@ -38,10 +42,8 @@ namespace MinoLix.Tests.Lights
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
-                string strOut = run.Run(false, null, Into3D.Concat(new[]
+                string strOut = run.Run(false, null, IntoTheLightEditor.Concat(new[]
                 {
-                    "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120",
-                    "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120",
                     "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
                     "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20",
                     "type PointLightPanel/m_PointIntensityInputField 99", "dump PointLightPanel/m_PointIntensityInputField",
@@ -51,12 +53,7 @@ namespace MinoLix.Tests.Lights
 
                 Assert.Contains("m_PointIntensityInputField  [InputField \"1.00\"]", strOut);
                 Assert.Contains("m_PointIntensityInputField  [InputField \"3.50\"]", strOut);
-                string strHouse;
-                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
-                using (StreamReader reader = new StreamReader(zip))
-                {
-                    strHouse = reader.ReadToEnd();
-                }
+                string strHouse = run.SavedHouse();
                 // The floor's current group: the spot light (type 0) as placed, the point light (type 2) at 3.5.
                 string[] lights = Regex.Matches(strHouse, @"<Type>(\d)</Type>\s*<Location>[^<]*</Location>\s*<Rotation>[^<]*</Rotation>\s*<Intensity>([^<]*)</Intensity>")
                     .Cast<Match>().Select(m => m.Groups[1].Value + ":" + m.Groups[2].Value).ToArray();
@@ -74,10 +71,8 @@ namespace MinoLix.Tests.Lights
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
-                string strOut = run.Run(false, null, Into3D.Concat(new[]
+                string strOut = run.Run(false, null, IntoTheLightEditor.Concat(new[]
                 {
-                    "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120",
-                    "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120",
                     "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
                     "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20",
                     "mouse 150 100", "down 0", "mouse 700 400", "up 0",
@@ -90,11 +85,7 @@ namespace MinoLix.Tests.Lights
                 Assert.Contains("RightMenuItem(Clone)  [Text \"打组并上传\"]", strOut);
                 Assert.Contains("load " + m_Fixture.Server.BaseUrl + "/files/webpage.html?page=light_objgroup_upload_url&upload=1", strOut);
                 Assert.Contains(m_Fixture.Server.Requests, r => r.Contains("/lightgroup/add"));
-                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
-                using (StreamReader reader = new StreamReader(zip))
-                {
-                    Assert.Matches("<DataInfo>{\"guid\":\"[0-9a-f]{32}\"[^<]*\"count\":2,", reader.ReadToEnd());
-                }
+                Assert.Matches("<DataInfo>{\"guid\":\"[0-9a-f]{32}\"[^<]*\"count\":2,", run.SavedHouse());
             }
         }
 
@@ -104,10 +95,8 @@ namespace MinoLix.Tests.Lights
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
-                string strOut = run.Run(false, null, Into3D.Concat(new[]
+                string strOut = run.Run(false, null, IntoTheLightEditor.Concat(new[]
                 {
-                    "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120",
-                    "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120",
                     "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
                     "click UIRoot/LightsEditCanvas/m_SaveCustomLightsBtn", "frames 20",
                     "dump UIRoot/LightsEditCanvas/m_CustomListPanel",
@@ -115,11 +104,7 @@ namespace MinoLix.Tests.Lights
                 }).ToArray());
 
                 Assert.Contains("m_CustomItem(Clone)  [InputField \"自定义Hray灯光1\"]", strOut);
-                using (GZipStream zip = new GZipStream(File.OpenRead(Path.Combine(run.PersistentPath, "Cache", "cache.hpack")), CompressionMode.Decompress))
-                using (StreamReader reader = new StreamReader(zip))
-                {
-                    Assert.Contains("<Name>自定义Hray灯光1</Name>", reader.ReadToEnd());
-                }
+                Assert.Contains("<Name>自定义Hray灯光1</Name>", run.SavedHouse());
             }
         }
     }
