@@ -242,7 +242,8 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- placeholders
 
-        /// <summary>A blank placeholder child named name under parent (or the existing child of that name).</summary>
+        /// <summary>A blank placeholder child named name under parent (or the existing child of that name). Under a placeholder
+        /// that has a scene-data key, a new child gets the key parent's key + "/" + name and that entry is applied to it.</summary>
         internal static GameObject CreatePlaceholderChild(GameObject parent, string name)
         {
             foreach (Transform c in parent.m_transform.m_lstChildren)
@@ -252,6 +253,7 @@ namespace UnityEngine
             GameObject go = new GameObject(name, true, parent.m_bInScene);
             go.layer = parent.layer;
             go.m_transform.SetParent(parent.m_transform, false);
+            if (parent.m_strSceneKey != null) SceneData.Apply(go.m_strSceneKey = parent.m_strSceneKey + "/" + name, go);
             return go;
         }
 
@@ -315,7 +317,7 @@ namespace UnityEngine
         {
             GameObject child = strKey == null ? CreatePlaceholderChild(parent, name) : CreatePlaceholderChild(SceneData.ParentOf(strKey, parent), SceneData.NameOf(strKey, name));
             object element = type == typeof(GameObject) ? (object)child : child.GetComponent(type);
-            if (strKey != null) SceneData.Apply(strKey, child);
+            if (strKey != null) SceneData.Apply(child.m_strSceneKey = strKey, child);
             return element;
         }
 
@@ -577,6 +579,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(src.name, src.m_bPlaceholder, false);
             go.m_bActiveSelf = src.m_bActiveSelf;
+            go.m_strSceneKey = src.m_strSceneKey;
             go.tag = src.tag;
             go.layer = src.layer;
             map[src] = go;

@@ -12,6 +12,8 @@ namespace UnityEngine
         internal bool m_bActiveSelf = true;
         /// <summary>Stands for scene or prefab data that is not written: see Engine.Placeholder.</summary>
         internal bool m_bPlaceholder;
+        /// <summary>The scene-data key of a placeholder ("Script.field", "Resources/path", a parent's key + "/" + name); null for none.</summary>
+        internal string m_strSceneKey;
         /// <summary>False for prefab assets (Resources.Load), which are not in the scene and get no lifecycle.</summary>
         internal bool m_bInScene = true;
         private string m_strTag = "Untagged";

@@ -83,7 +83,7 @@ namespace UnityEngine
             {
                 // A prefab that is not shipped: a placeholder, set up by the scene data's [Resources/path] entry if any.
                 GameObject prefab = new GameObject(assetName, true, false);
-                SceneData.Apply("Resources/" + path, prefab);
+                SceneData.Apply(prefab.m_strSceneKey = "Resources/" + path, prefab);
                 return prefab;
             }
             if (type == typeof(Material))
