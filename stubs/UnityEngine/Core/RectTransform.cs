@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine: UnityEngine.RectTransform (anchors, pivot, size of UI elements).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -51,7 +53,22 @@ namespace UnityEngine
         public Vector2 anchorMin { get { return m_vAnchorMin; } set { m_vAnchorMin = value; } }
         public Vector2 anchorMax { get { return m_vAnchorMax; } set { m_vAnchorMax = value; } }
         public Vector2 pivot { get { return m_vPivot; } set { m_vPivot = value; } }
-        public Vector2 sizeDelta { get { return m_vSizeDelta; } set { m_vSizeDelta = value; } }
+
+        /// <summary>
+        /// The size less what the anchors give. As in Unity, each UI child keeps its anchored position when the size
+        /// changes, so a child anchored to an edge stays on that edge.
+        /// </summary>
+        public Vector2 sizeDelta
+        {
+            get { return m_vSizeDelta; }
+            set
+            {
+                List<RectTransform> children = m_lstChildren.OfType<RectTransform>().ToList();
+                List<Vector2> anchored = children.ConvertAll(c => c.anchoredPosition);
+                m_vSizeDelta = value;
+                for (int i = 0; i < children.Count; i++) children[i].anchoredPosition = anchored[i];
+            }
+        }
 
         /// <summary>Position of the pivot relative to the anchor reference point.</summary>
         public Vector2 anchoredPosition
@@ -80,7 +97,7 @@ namespace UnityEngine
             set
             {
                 Vector2 offset = value - offsetMin;
-                m_vSizeDelta -= offset;
+                sizeDelta -= offset;
                 anchoredPosition += Vector2.Scale(offset, Vector2.one - m_vPivot);
             }
         }
@@ -91,7 +108,7 @@ namespace UnityEngine
             set
             {
                 Vector2 offset = value - offsetMax;
-                m_vSizeDelta += offset;
+                sizeDelta += offset;
                 anchoredPosition += Vector2.Scale(offset, m_vPivot);
             }
         }
@@ -102,7 +119,7 @@ namespace UnityEngine
             int i = (int)axis;
             Vector2 sd = m_vSizeDelta;
             sd[i] = size - ParentRect.size[i] * (m_vAnchorMax[i] - m_vAnchorMin[i]);
-            m_vSizeDelta = sd;
+            sizeDelta = sd;
         }
 
         /// <summary>Corners in local space: bottom-left, top-left, top-right, bottom-right.</summary>

@@ -84,7 +84,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Applies the entry for key to the placeholder go, if there is one: rect = x y w h (go's
-        /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
+        /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), pivot = x y (its
+        /// rectangle's pivot, 0..1 across), anchor = x y w h (a w x h rectangle centred on the point x y, 0..1 across, of
+        /// its parent's rectangle, which it keeps as the parent's size changes), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
         /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size),
         /// cell = w h (its GridLayoutGroup's cell size).
@@ -101,6 +103,15 @@ namespace UnityEngine
                 rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);
                 rt.sizeDelta = new Vector2(r[2], r[3]);
                 rt.position = new Vector3(r[0] + r[2] * 0.5f, r[1] + r[3] * 0.5f, 0f);
+            }
+            if (entry.TryGetValue("pivot", out v)) go.GetComponent<RectTransform>().pivot = new Vector2(Numbers(v)[0], Numbers(v)[1]);
+            if (entry.TryGetValue("anchor", out v))
+            {
+                float[] a = Numbers(v);
+                RectTransform rt = go.GetComponent<RectTransform>();
+                rt.anchorMin = rt.anchorMax = new Vector2(a[0], a[1]);
+                rt.sizeDelta = new Vector2(a[2], a[3]);
+                rt.anchoredPosition = Vector2.zero;
             }
             if (entry.TryGetValue("cell", out v)) go.GetComponent<UI.GridLayoutGroup>().cellSize = new Vector2(Numbers(v)[0], Numbers(v)[1]);
             if (entry.TryGetValue("tag", out v)) go.tag = v;
