@@ -88,7 +88,8 @@ namespace UnityEngine
         /// rectangle's pivot, 0..1 across), anchor = x y w h (a w x h rectangle centred on the point x y, 0..1 across, of
         /// its parent's rectangle, which it keeps as the parent's size changes), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
-        /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size),
+        /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size), ring = r1 r2 y
+        /// (its mesh and MeshCollider: a flat ring between radii r1 and r2, y above its pivot, facing up),
         /// cell = w h (its GridLayoutGroup's cell size).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
@@ -134,8 +135,29 @@ namespace UnityEngine
             }
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
             if (entry.TryGetValue("box", out v)) go.GetComponent<BoxCollider>().size = Vector(v);
+            if (entry.TryGetValue("ring", out v)) go.GetComponent<MeshCollider>().sharedMesh = go.GetComponent<MeshFilter>().sharedMesh = Ring(Numbers(v));
             if (entry.TryGetValue("materials", out v)) go.GetComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[(int)Numbers(v)[0]], i => new Material(Shader.Find("Standard")));
             if (entry.TryGetValue("active", out v)) go.SetActive(bool.Parse(v));
+        }
+
+        /// <summary>A flat ring of 32 segments between the radii r[0] and r[1], r[2] above the origin, its faces up.</summary>
+        private static Mesh Ring(float[] r)
+        {
+            const int nSegments = 32;
+            Vector3[] vertices = new Vector3[nSegments * 2];
+            int[] triangles = new int[nSegments * 6];
+            for (int i = 0; i < nSegments; i++)
+            {
+                float fAngle = i * Mathf.PI * 2f / nSegments;
+                vertices[i * 2] = new Vector3(Mathf.Cos(fAngle) * r[0], r[2], Mathf.Sin(fAngle) * r[0]);
+                vertices[i * 2 + 1] = new Vector3(Mathf.Cos(fAngle) * r[1], r[2], Mathf.Sin(fAngle) * r[1]);
+                int n = (i + 1) % nSegments;
+                Array.Copy(new[] { i * 2 + 1, i * 2, n * 2 + 1, i * 2, n * 2, n * 2 + 1 }, 0, triangles, i * 6, 6);
+            }
+            Mesh mesh = new Mesh();
+            mesh.vertices = vertices;
+            mesh.triangles = triangles;
+            return mesh;
         }
 
         private static float[] Numbers(string strValue)
