@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using MinoLix.DropCeilings;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.RightMenu;
@@ -102,9 +103,10 @@ namespace MinoLix.Tests.Decoration
     }
 
     /// <summary>
-    /// The drop-ceiling editor from the start on typed input: a lamp ceiling whose second corner
-    /// lands outside the room is not made; one drawn inside is, its lamp width is set from the
-    /// ceiling menu's dialog and it is built in 3D.
+    /// The drop-ceiling editor from the start on typed input: the room is picked inside the room
+    /// list; a lamp ceiling whose second corner lands outside the room is not made; one drawn
+    /// inside is, its height label (turned on in the show list) keeps only a height below the
+    /// floor's, its lamp width is set from the ceiling menu's dialog and it is built in 3D.
     /// </summary>
     [Collection("Network")]
     public class DropCeilingJobTests
@@ -127,16 +129,26 @@ namespace MinoLix.Tests.Decoration
                 {
                     "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
                     "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
-                    // The room list is fitted around the unplaced panel's centre, the screen's
-                    // corner; the edited room then around (691, 342).
-                    "click UIRoot/Edit3DCanvas/m_CondoletopBtn", "frames 20", "mouse 10 10"
+                    // The room is picked inside the room list, fitted around the centre of its
+                    // drawing area (640, 340); the edited room is then fitted around (691, 342).
+                    "click UIRoot/Edit3DCanvas/m_CondoletopBtn", "frames 20", "mouse 640 340"
                 }).Concat(click).Concat(new[]
                 {
                     "click UIRoot/DropCeilingCanvas/m_BtnEnter", "frames 10", "js UIRoot/DropCeilWebCanvas MH_ClickDrawRectLamp []", "mouse 640 300"
                 }).Concat(click).Concat(new[] { "mouse 900 500" }).Concat(click).Concat(menu).Concat(new[]
                 {
                     "js UIRoot/DropCeilWebCanvas MH_ClickDrawRectLamp []", "mouse 640 300"
-                }).Concat(click).Concat(new[] { "mouse 740 380" }).Concat(click).Concat(menu).Concat(new[]
+                }).Concat(click).Concat(new[] { "mouse 740 380" }).Concat(click).Concat(new[]
+                {
+                    // The show list opens under the pointer on the menu bar's show button and
+                    // stays open; its height toggle shows the ceiling's height label, which
+                    // refuses an empty value and one above the floor's height.
+                    "mouse 730 690", "click UIRoot/DropCeilingCanvas/m_BtnShow", "frames 3",
+                    "click UIRoot/AlertSubPanelCanvas/m_DropCeilShow/Child0/Toggle[0]", "frames 3",
+                    "type DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField", "dump DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField",
+                    "type DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField 5000", "dump DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField",
+                    "type DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField 150", "dump DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField"
+                }).Concat(menu).Concat(new[]
                 {
                     "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
                     "type UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField 120", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
@@ -151,6 +163,7 @@ namespace MinoLix.Tests.Decoration
                 Assert.Contains("RightMenuItem(Clone)  [Text \"灯带设置\"]", menus[2]);
                 Assert.Contains("m_lampWidthField  [InputField \"120\"]", strOut);
                 Assert.Contains("\nSimpleCeilingBsp_0\n  SimpleDropCeiling_0_Add_0_0", strOut.Replace("\r", ""));
+                Assert.Equal(new[] { "90", "90", "150" }, Regex.Matches(strOut, "\nInputField  \\[InputField \"(\\d*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
             }
         }
     }

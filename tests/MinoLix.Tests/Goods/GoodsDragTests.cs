@@ -43,9 +43,12 @@ namespace MinoLix.Tests.Goods
             }
         }
 
-        /// <summary>A placed good picked by a click, then turned by dragging its ring a quarter round: the goods panel shows its new angle.</summary>
+        /// <summary>
+        /// A placed good picked by a click, then turned by dragging its ring a quarter round: the goods panel shows its
+        /// new angle; the panel's scale button scales it up and a typed length of 1.5 times its own is taken.
+        /// </summary>
         [Fact]
-        public void PickedGoodIsTurnedByItsRing()
+        public void PickedGoodIsTurnedByItsRingAndScaledOnItsPanel()
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
@@ -54,10 +57,39 @@ namespace MinoLix.Tests.Goods
                     "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 600 380", "down 0", "up 0", "frames 30",
                     "down 0", "up 0", "frames 10",
                     "mouse 690 380", "frames 2", "down 0", "frames 2", "mouse 660 420", "frames 2", "mouse 604 436", "frames 2", "up 0", "frames 10",
-                    "dump GoodsContextPanel/m_txtRotate"
+                    "dump GoodsContextPanel/m_txtRotate", "click GoodsContextPanel/m_ScaleUpBtn", "dump GoodsContextPanel/m_txtScale",
+                    "type GoodsContextPanel/m_txtLength 1800", "dump GoodsContextPanel/m_txtLength"
                 }).ToArray());
 
                 Assert.Contains("m_txtRotate  [InputField \"270\"]", strOut);
+                Assert.Contains("m_txtScale  [InputField \"1.10\"]", strOut);
+                // The coffee table is 1.2 m long.
+                Assert.Contains("m_txtLength  [InputField \"1800\"]", strOut);
+            }
+        }
+
+        /// <summary>
+        /// In the top view a placed (selected) good dragged 60 px down the screen moves on the floor by the distance the
+        /// pointer's rays cover there, its ring and arrow letting the rays pass: it ends level with a good placed 60 px
+        /// lower, its side unchanged.
+        /// </summary>
+        [Fact]
+        public void GoodDraggedInTheTopViewMovesByThePointersFloorDistance()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "key 3", "frames 30", "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 520 300", "down 0", "up 0", "frames 30",
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0005\"]", "frames 60", "mouse 760 360", "down 0", "up 0", "frames 30",
+                    "down 0", "mouse 760 340", "mouse 760 320", "mouse 760 300", "up 0", "frames 10", "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                float[][] places = Regex.Matches(run.SavedHouse(), @"name=""Furniture_\d"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>([^<]*)</Location>")
+                    .Cast<Match>().Select(m => m.Groups[1].Value.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+                Assert.Equal(2, places.Length);
+                Assert.Equal(places[0][2], places[1][2], 2);
+                Assert.InRange(places[1][0] - places[0][0], 1.5f, 1.7f);
             }
         }
 

@@ -45,12 +45,16 @@ namespace MinoLix.Tests.Lights
                 string strOut = run.Run(false, null, IntoTheLightEditor.Concat(new[]
                 {
                     "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
+                    "type SpotLightPanel/m_SpotAngleInputField 500", "dump SpotLightPanel/m_SpotAngleInputField",
+                    "type SpotLightPanel/m_SpotAngleInputField 45", "dump SpotLightPanel/m_SpotAngleInputField",
                     "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20",
                     "type PointLightPanel/m_PointIntensityInputField 99", "dump PointLightPanel/m_PointIntensityInputField",
                     "type PointLightPanel/m_PointIntensityInputField 3.5", "dump PointLightPanel/m_PointIntensityInputField",
                     "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
                 }).ToArray());
 
+                // The spot light's tilt: 500 is refused (the beam keeps pointing down), 45 is taken.
+                Assert.Equal(new[] { "90", "45" }, Regex.Matches(strOut, "m_SpotAngleInputField  \\[InputField \"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
                 Assert.Contains("m_PointIntensityInputField  [InputField \"1.00\"]", strOut);
                 Assert.Contains("m_PointIntensityInputField  [InputField \"3.50\"]", strOut);
                 string strHouse = run.SavedHouse();

@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace MinoLix.Tests.Network
@@ -22,13 +24,16 @@ namespace MinoLix.Tests.Network
         [Fact]
         public void VersionCheckThenTypedLoginReachesTheDesktop()
         {
-            string strOutput = RunPlayer("frames 30", "dump UIRoot/LoginCanvas",
+            string strOutput = RunPlayer("frames 30", "dump UIRoot",
                 "type UIRoot/LoginCanvas/NameFed demo", "type UIRoot/LoginCanvas/PwdFed demo123",
-                "click UIRoot/LoginCanvas/LoginBtn", "frames 60", "dump UIRoot");
+                "click UIRoot/LoginCanvas/LoginBtn", "frames 60", "dump UIRoot").Replace("\r", "");
 
             int nLogin = strOutput.IndexOf("> click UIRoot/LoginCanvas/LoginBtn", StringComparison.Ordinal);
-            Assert.Contains("NameFed  [InputField \"\"]", strOutput.Substring(0, nLogin));
-            string strDesktop = strOutput.Substring(strOutput.IndexOf("> dump UIRoot\n", StringComparison.Ordinal));
+            string strLoginScreen = strOutput.Substring(0, nLogin);
+            Assert.Contains("NameFed  [InputField \"\"]", strLoginScreen);
+            // No dialog is on screen before the code shows it: the login and the HUD only.
+            Assert.Equal(new[] { "LoginCanvas", "HUDCanvas" }, Regex.Matches(strLoginScreen, "\n  (\\S+)").Cast<Match>().Select(m => m.Groups[1].Value));
+            string strDesktop = strOutput.Substring(strOutput.LastIndexOf("> dump UIRoot\n", StringComparison.Ordinal));
             Assert.Contains("m_NickName  [Text \"Demo", strDesktop);
             Assert.DoesNotContain("\n  LoginCanvas", strDesktop);
             Assert.Contains("DesignNavWebCanvas", strDesktop);

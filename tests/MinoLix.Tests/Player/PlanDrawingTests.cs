@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
+using MinoLix.Tests.Framework;
 using MinoLix.Tests.Network;
 using Xunit;
 
@@ -69,6 +70,31 @@ namespace MinoLix.Tests.Player
 
             Assert.Contains("m_sliderScale  [Slider 250 (10..1000)]", strOutput);
             Assert.Contains("m_textScale  [Text \"250 %\"]", strOutput);
+        }
+
+        /// <summary>
+        /// A plan image imported through the file dialog (1 x 1 px, fitted into the render area as 500 x 500 px) shows its
+        /// ruler from (440, 570) to (540, 570) with a handle on each end: the end is dragged 100 px right, the whole ruler
+        /// by its start handle 70 px down, the end again 100 px right; 5000 mm typed over the 300 px ruler gives the
+        /// floor's background scale in the saved house. The pointer leaves the ruler before OK, whose click the view
+        /// also takes as a press.
+        /// </summary>
+        [Fact]
+        public void ImportedPlanIsScaledByItsDraggedRuler()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(false, Path.Combine(ProjectLayout.Root, "stubs", "server", "data", "files", "img", "hm0001.png"), Lines(IntoTheEditor, new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_HouseModelPic", "frames 30", "type UIRoot/ImportImageCanvas/m_inputLength 5000",
+                    "mouse 540 570", "down 0", "mouse 640 570", "up 0", "mouse 440 570", "down 0", "mouse 440 500", "up 0",
+                    "mouse 640 500", "down 0", "mouse 740 500", "up 0", "mouse 1000 600", "click UIRoot/ImportImageCanvas/m_btnOK", "frames 30"
+                }, TwoRooms, new[] { "click UIRoot/Draw2DCanvas/m_SaveBtn", "frames 100" }));
+
+                // 300 screen px over 250 per image px, for 5 m.
+                string strScale = Regex.Match(run.SavedHouse(), "<BgPixelPerMeter>([^<]*)<").Groups[1].Value;
+                Assert.Equal(0.12f, float.Parse(strScale, System.Globalization.CultureInfo.InvariantCulture), 4);
+            }
         }
 
         private static string[] Lines(params string[][] parts)
