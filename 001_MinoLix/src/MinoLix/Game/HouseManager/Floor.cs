@@ -1232,14 +1232,23 @@ namespace MinoLix.Game.HouseManager
             m_OpLayer.Reset(null);
         }
 
+        /// <summary>
+        /// Destroys the floor for good: its goods first, through the spawn manager (so a room
+        /// torn down after them hands none to the house, which has no current floor by then), then
+        /// the plan; the other placed objects are only forgotten.
+        /// </summary>
         public override void ForceDestroy()
         {
             base.ForceDestroy();
+            for (int i = 0; i < m_lstFurnitures.Count; i++)
+            {
+                Sington<SpawnManager>.Instance().Destroy(m_lstFurnitures[i]);
+            }
+            m_lstFurnitures.Clear();
             DestroyExceptObject3D();
             m_lstWinDoors.Clear();
             m_lstWallHoles.Clear();
             m_lstRails.Clear();
-            m_lstFurnitures.Clear();
             m_lstCupboardItems.Clear();
             m_lstGroups.Clear();
             m_lstObjectGroups.Clear();
