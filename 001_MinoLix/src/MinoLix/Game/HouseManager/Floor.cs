@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using MinoLix.DataMgr;
+using MinoLix.DescribeMgr;
 using MinoLix.Draw2D;
 using MinoLix.Game.CombineGame;
 using MinoLix.Game.WinDoor;
@@ -320,8 +321,8 @@ namespace MinoLix.Game.HouseManager
 
         /// <summary>
         /// Makes the walls follow the layer's segments: a segment with no wall gets a new one, a
-        /// wall whose segment changed is rebuilt, and a wall whose segment left the layer is
-        /// deleted.
+        /// wall whose segment changed is rebuilt, and its 2D length label (if it has one) is
+        /// measured again, on its inner line too; a wall whose segment left the layer is deleted.
         /// </summary>
         public void UpdateRegions()
         {
@@ -348,6 +349,8 @@ namespace MinoLix.Game.HouseManager
                 else if (segments[i].IsDirty())
                 {
                     wall.Init(segments[i]);
+                    Sington<DescribeManager>.Instance().SetSegDesInter(wall, wall.InterStart, wall.InterEnd);
+                    Sington<DescribeManager>.Instance().UpdateSegDes(wall, segments[i].GetStart().GetVector(), segments[i].GetEnd().GetVector());
                 }
             }
         }
