@@ -629,6 +629,7 @@ namespace MinoLix.Draw2D
 
             //绘制文字框
             OnRefreshDes(floor);
+            Sington<UIController>.Instance().GetView<Draw2DGlobalView>().RefreshHouseInfoShow();
         }
 
         /// <summary>

@@ -392,7 +392,8 @@ namespace MinoLix.Game.HouseManager
 
         /// <summary>
         /// Sets the room on its ring, then cuts the walls out of it: the ring runs along the walls'
-        /// centre lines, the room's outline along their inner faces.
+        /// centre lines, the room's outline along their inner faces. The area the room keeps (its
+        /// label reads it) is measured again on the cut outline.
         /// </summary>
         private void InitRoom(Room room, Ring ring)
         {
@@ -404,6 +405,7 @@ namespace MinoLix.Game.HouseManager
                     room.Cut(m_lstWalls[i].GetPolygon());
                 }
             }
+            room.GetRealtimeAcreage();
         }
 
         /// <summary>
