@@ -9,7 +9,8 @@ namespace MinoLix.Tests.Edit3D
 {
     /// <summary>
     /// The house model's jobs from the start on typed input: a plan drawn in 2D switches to 3D
-    /// and back, and a wall keeps its thickness through a flip and its undo. The mouse goes onto
+    /// and back, a wall keeps its thickness through a flip and its undo, and a blueprint opens
+    /// after one that holds goods. The mouse goes onto
     /// the tool column (SceneData.ini, m_ToolBG) before a button of the 2D editor is clicked, as
     /// a user's pointer would be on the button.
     /// </summary>
@@ -72,6 +73,30 @@ namespace MinoLix.Tests.Edit3D
                 string strThird = strOut.Substring(strOut.LastIndexOf("> click UIRoot/Draw2DCanvas/m_FinishBtn", StringComparison.Ordinal));
                 Assert.Equal(3, Regex.Matches(strThird, "\n  floor_add").Count);
                 Assert.Equal(3, Regex.Matches(strThird, "\n  ceiling_add").Count);
+            }
+        }
+
+        /// <summary>
+        /// A blueprint with two goods, home without saving, then another blueprint: the second
+        /// opens with its own good only (the first's goods went with their house).
+        /// </summary>
+        [Fact]
+        public void ABlueprintOpensAfterOneWithGoodsWithItsOwnGoodsOnly()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, PlayerRun.Login.Concat(new[]
+                {
+                    "js UIRoot/DesignNavWebCanvas MH_OpenBluePrint [\"bp0001\"]", "frames 200", "click UIRoot/MainBarCanvas/m_btnHome",
+                    "frames 20", "click UIRoot/MessageBoxCanvas/NoBtn", "frames 60",
+                    "js UIRoot/DesignNavWebCanvas MH_OpenBluePrint [\"bp0002\"]", "frames 200", "dump"
+                }).ToArray());
+
+                Assert.Empty(Errors(strOut));
+                string strSecond = After(strOut, "js UIRoot/DesignNavWebCanvas MH_OpenBluePrint [\"bp0002\"]");
+                Assert.Contains("\n  res0006(Clone)", strSecond);
+                Assert.DoesNotContain("res0001(Clone)", strSecond);
+                Assert.Contains("\n  floor_add", strSecond);
             }
         }
 

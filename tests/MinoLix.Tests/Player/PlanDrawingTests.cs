@@ -37,13 +37,29 @@ namespace MinoLix.Tests.Player
             m_Fixture = fixture;
         }
 
+        /// <summary>
+        /// The labels follow the walls: the right room's right wall dragged 100 px (1.08 m at the
+        /// editor's first scale) to the left, then the left room's left wall thickened to 240.
+        /// </summary>
         [Fact]
-        public void TwoRoomsDrawnWithTheMouseGetTheirLabels()
+        public void TwoRoomsDrawnWithTheMouseGetLabelsThatFollowTheirWalls()
         {
-            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[] { "dump" }));
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
+            {
+                "dump", "key Escape", "mouse 800 375", "down 0", "mouse 750 375", "mouse 700 375", "up 0", "key Escape",
+                "mouse 400 375", "down 0", "up 0",
+                "type UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/Wall2DPanel/m_txtWallThickness 240",
+                "key Escape", "dump"
+            }));
 
-            Assert.Equal(2, Regex.Matches(strOutput, "Area  \\[Text \"\\d+\\.\\d\\d㎡\"\\]").Count);
-            Assert.Matches("m_textArea  \\[Text \"[1-9]", strOutput);
+            int nEdited = strOutput.LastIndexOf("> dump", StringComparison.Ordinal);
+            Assert.Equal(2, Regex.Matches(strOutput.Substring(0, nEdited), "Area  \\[Text \"3.06㎡\"\\]").Count);
+            Assert.Contains("m_textArea  [Text \"6.12\"]", strOutput.Substring(0, nEdited));
+            string strEdited = strOutput.Substring(nEdited);
+            Assert.Equal(2, Regex.Matches(strEdited, "\\[Text \"1080\"\\]").Count);
+            Assert.Contains("Area  [Text \"2.97㎡\"]", strEdited);
+            Assert.Contains("Area  [Text \"1.44㎡\"]", strEdited);
+            Assert.Contains("m_textArea  [Text \"4.41\"]", strEdited);
         }
 
         [Fact]
