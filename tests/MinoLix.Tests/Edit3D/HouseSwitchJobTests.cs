@@ -96,6 +96,7 @@ namespace MinoLix.Tests.Edit3D
                 string strSecond = After(strOut, "js UIRoot/DesignNavWebCanvas MH_OpenBluePrint [\"bp0002\"]");
                 Assert.Contains("\n  res0006(Clone)", strSecond);
                 Assert.DoesNotContain("res0001(Clone)", strSecond);
+                Assert.DoesNotContain("res0004(Clone)", strSecond);
                 Assert.Contains("\n  floor_add", strSecond);
             }
         }
