@@ -87,7 +87,8 @@ namespace UnityEngine
         /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
         /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size),
-        /// cell = w h (its GridLayoutGroup's cell size).
+        /// cell = w h (its GridLayoutGroup's cell size), group = NAME (its Toggle joins the ToggleGroup on its
+        /// sibling NAME, made when missing), on = true|false (its Toggle's state).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -121,6 +122,8 @@ namespace UnityEngine
                 if (entry.TryGetValue("size", out v)) cam.orthographicSize = Numbers(v)[0];
                 if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
             }
+            if (entry.TryGetValue("group", out v)) go.GetComponent<UI.Toggle>().group = go.transform.parent.Find(v).gameObject.GetComponent<UI.ToggleGroup>();
+            if (entry.TryGetValue("on", out v)) go.GetComponent<UI.Toggle>().isOn = bool.Parse(v);
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
             if (entry.TryGetValue("box", out v)) go.GetComponent<BoxCollider>().size = Vector(v);
             if (entry.TryGetValue("materials", out v)) go.GetComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[(int)Numbers(v)[0]], i => new Material(Shader.Find("Standard")));

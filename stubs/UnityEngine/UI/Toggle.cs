@@ -5,7 +5,10 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    /// <summary>An on/off switch: a left click flips isOn; a change of isOn raises onValueChanged.</summary>
+    /// <summary>
+    /// An on/off switch: a left click flips isOn; a change of isOn raises onValueChanged. In a group,
+    /// turning it on turns the group's others off, and the group's last one on stays on.
+    /// </summary>
     public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
@@ -20,7 +23,14 @@ namespace UnityEngine.UI
 
         [SerializeField] private bool m_IsOn;
 
-        /// <summary>The state; setting a different value raises onValueChanged with it, the same value does nothing.</summary>
+        // Not [SerializeField]: a placeholder toggle would get a blank group of its own.
+        private ToggleGroup m_Group;
+
+        /// <summary>
+        /// The state; setting a different value raises onValueChanged with the new state, the same value
+        /// does nothing. While active in a group, on turns the group's others off, and off on the group's
+        /// only one on (without allowSwitchOff) keeps it on, still raising onValueChanged(true), as Unity does.
+        /// </summary>
         public bool isOn
         {
             get { return m_IsOn; }
@@ -31,7 +41,59 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_IsOn = value;
+                if (m_Group != null && IsActive() && (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff)))
+                {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this);
+                }
                 onValueChanged.Invoke(m_IsOn);
+            }
+        }
+
+        /// <summary>
+        /// The group the toggle belongs to, or null. Setting it joins the new group while active; an active
+        /// toggle that is on turns the new group's others off.
+        /// </summary>
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set
+            {
+                ToggleGroup old = m_Group;
+                m_Group = value;
+                SetToggleGroup(old);
+            }
+        }
+
+        /// <summary>Leaves old and joins m_Group while active; joining a new group on turns its others off.</summary>
+        private void SetToggleGroup(ToggleGroup old)
+        {
+            if (old != null)
+            {
+                old.UnregisterToggle(this);
+            }
+            if (m_Group != null && IsActive())
+            {
+                m_Group.RegisterToggle(this);
+                if (m_Group != old && m_IsOn)
+                {
+                    m_Group.NotifyToggleOn(this);
+                }
+            }
+        }
+
+        /// <summary>An enabled toggle is a member of its group.</summary>
+        protected virtual void OnEnable()
+        {
+            SetToggleGroup(m_Group);
+        }
+
+        /// <summary>A disabled toggle is no member of its group, but keeps it.</summary>
+        protected virtual void OnDisable()
+        {
+            if (m_Group != null)
+            {
+                m_Group.UnregisterToggle(this);
             }
         }
 
