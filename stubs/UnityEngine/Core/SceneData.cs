@@ -86,9 +86,10 @@ namespace UnityEngine
         /// Applies the entry for key to the placeholder go, if there is one: rect = x y w h (go's
         /// rectangle on the screen in pixels from the lower left, an overlay canvas's world space), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
-        /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size),
-        /// cell = w h (its GridLayoutGroup's cell size), group = NAME (its Toggle joins the ToggleGroup on its
-        /// sibling NAME, made when missing), on = true|false (its Toggle's state).
+        /// (world pose), target = w h (its Camera renders into a w x h texture), script (a component type by
+        /// name, added), box = x y z (its BoxCollider's size), cell = w h (its GridLayoutGroup's cell size),
+        /// group = NAME (its Toggle joins the ToggleGroup on its sibling NAME, made when missing), on = true|false
+        /// (its Toggle's state), highlighted = NAME (its Button's highlighted sprite: a blank one of that name).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -122,8 +123,16 @@ namespace UnityEngine
                 if (entry.TryGetValue("size", out v)) cam.orthographicSize = Numbers(v)[0];
                 if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
             }
+            if (entry.TryGetValue("target", out v)) go.GetComponent<Camera>().targetTexture = new RenderTexture((int)Numbers(v)[0], (int)Numbers(v)[1]);
             if (entry.TryGetValue("group", out v)) go.GetComponent<UI.Toggle>().group = go.transform.parent.Find(v).gameObject.GetComponent<UI.ToggleGroup>();
             if (entry.TryGetValue("on", out v)) go.GetComponent<UI.Toggle>().isOn = bool.Parse(v);
+            if (entry.TryGetValue("highlighted", out v))
+            {
+                UI.Button button = go.GetComponent<UI.Button>();
+                UI.SpriteState sprites = button.spriteState;
+                sprites.highlightedSprite = Resources.Load<Sprite>(v);
+                button.spriteState = sprites;
+            }
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
             if (entry.TryGetValue("box", out v)) go.GetComponent<BoxCollider>().size = Vector(v);
             if (entry.TryGetValue("materials", out v)) go.GetComponent<MeshRenderer>().sharedMaterials = Array.ConvertAll(new int[(int)Numbers(v)[0]], i => new Material(Shader.Find("Standard")));
