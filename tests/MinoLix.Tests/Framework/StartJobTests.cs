@@ -6,8 +6,10 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.HUD;
 using MinoLix.Impl;
+using MinoLix.Manager.ConfigMgr;
 using MinoLix.Tests.Network;
 using MinoLix.UIMgr;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace MinoLix.Tests.Framework
@@ -89,16 +91,28 @@ namespace MinoLix.Tests.Framework
             "frames 10", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200"
         };
 
+        /// <summary>
+        /// The render panel opens with the first resolution on; Res_4 then Res_3 (clicked twice: it
+        /// stays on) leaves level 3 alone on, and the roam task reaches the server at its size.
+        /// </summary>
         [Fact]
         public void RenderFromTheRoamViewIsSentAsRoam()
         {
+            const string strTgls = "click UIRoot/SidePanel3DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/RenderSettingPanel/m_resolutionTgls";
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
                 string strOut = run.Run(false, null, Lines(IntoThe3DEditor.Concat(new[] { "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 100",
+                    "dump UIRoot/SidePanel3DCanvas", strTgls + "[3]", strTgls + "[2]", strTgls + "[2]",
                     "click UIRoot/RenderIn3DCanvas/m_RenderBtn", "frames 20", "js UIRoot/RenderPriceWebCanvas MH_ClickRender []", "frames 100" }).ToArray()));
 
+                Assert.Contains("m_resolutionTgls[0]  [Toggle on]", strOut);
+                Assert.Contains("page=render_price_url&engine=Default&level=3&num=1", strOut);
                 Assert.Contains("[StartRender] Roam", strOut);
                 Assert.Contains("[RenderTaskPanelView] 渲染任务提交成功.", strOut);
+                LoginTests.SignIn("demo", "demo123", false);
+                JObject task = (JObject)RenderTaskTests.List(Sington<URLconfig>.Instance().RenderPicListUrl)[0];
+                Assert.Equal("3", (string)task["level"]);
+                Assert.Contains("\"width\":2560,\"height\":1440,\"render_level\":3,", (string)task["ext"]);
             }
         }
 
