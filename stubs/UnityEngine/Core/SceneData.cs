@@ -88,9 +88,11 @@ namespace UnityEngine
         /// rectangle's pivot, 0..1 across), anchor = x y w h (a w x h rectangle centred on the point x y, 0..1 across, of
         /// its parent's rectangle, which it keeps as the parent's size changes), tag, layer,
         /// active, min / max / value (its Slider), orthographic / size / fov (its Camera), position / euler
-        /// (world pose), script (a component type by name, added), box = x y z (its BoxCollider's size), ring = r1 r2 y
-        /// (its mesh and MeshCollider: a flat ring between radii r1 and r2, y above its pivot, facing up),
-        /// cell = w h (its GridLayoutGroup's cell size).
+        /// (world pose), target = w h (its Camera renders into a w x h texture), script (a component type by
+        /// name, added), box = x y z (its BoxCollider's size), ring = r1 r2 y (its mesh and MeshCollider: a flat ring
+        /// between radii r1 and r2, y above its pivot, facing up), cell = w h (its GridLayoutGroup's cell size),
+        /// group = NAME (its Toggle joins the ToggleGroup on its sibling NAME, made when missing), on = true|false
+        /// (its Toggle's state), highlighted = NAME (its Button's highlighted sprite: a blank one of that name).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -132,6 +134,16 @@ namespace UnityEngine
                 if (entry.TryGetValue("orthographic", out v)) cam.orthographic = bool.Parse(v);
                 if (entry.TryGetValue("size", out v)) cam.orthographicSize = Numbers(v)[0];
                 if (entry.TryGetValue("fov", out v)) cam.fieldOfView = Numbers(v)[0];
+            }
+            if (entry.TryGetValue("target", out v)) go.GetComponent<Camera>().targetTexture = new RenderTexture((int)Numbers(v)[0], (int)Numbers(v)[1]);
+            if (entry.TryGetValue("group", out v)) go.GetComponent<UI.Toggle>().group = go.transform.parent.Find(v).gameObject.GetComponent<UI.ToggleGroup>();
+            if (entry.TryGetValue("on", out v)) go.GetComponent<UI.Toggle>().isOn = bool.Parse(v);
+            if (entry.TryGetValue("highlighted", out v))
+            {
+                UI.Button button = go.GetComponent<UI.Button>();
+                UI.SpriteState sprites = button.spriteState;
+                sprites.highlightedSprite = Resources.Load<Sprite>(v);
+                button.spriteState = sprites;
             }
             if (entry.TryGetValue("script", out v)) go.AddComponent(FindType(v));
             if (entry.TryGetValue("box", out v)) go.GetComponent<BoxCollider>().size = Vector(v);
