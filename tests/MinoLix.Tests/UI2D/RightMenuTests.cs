@@ -29,6 +29,8 @@ namespace MinoLix.Tests.UI2D
             RightMenuView view = ui.Bind<RightMenuView>("RightMenuCanvas", null, false);
             // The plan's tips go to the HUD, which the start binds before any state runs.
             ui.Bind<MinoLix.HUD.HUDView>("HUDCanvas", new MinoLix.HUD.HUDModel(), false);
+            // A finished plan refreshes the house's total area in the 2D side panel, bound at the start too.
+            ui.Bind<Draw2DGlobalView>("2DGlobalPanel", draw2D.GetModel(), false);
             ProjectLayout.ResetSington<RightMenuImplement>();
             Sington<RightMenuImplement>.Instance().InitMenus();
             Sington<House>.Instance().ForceCreateNew();
