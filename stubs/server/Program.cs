@@ -10,12 +10,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Web;
+using System.Xml;
 using Newtonsoft.Json.Linq;
 
 namespace MinoLixServer
@@ -254,7 +256,7 @@ namespace MinoLixServer
                         JObject model = ((JArray)Load("housemodels.json")).OfType<JObject>().FirstOrDefault(m => (string)m["guid"] == req["guid"]);
                         if (model == null)
                         {
-                            return Fail("40004", "no such house model");
+                            return OwnHouseDetails(req);
                         }
                         model["imgs"] = new JArray(((JArray)model["imgs"]).Select(i => FileUrl(req, (string)i)));
                         model["file"] = FileUrl(req, (string)model["file"]);
@@ -286,15 +288,18 @@ namespace MinoLixServer
                     return Upload(req);
                 case "/image/upload":
                     {
-                        // A save's screenshot and floor background: kept as files, their URLs
-                        // answered in the order sent.
-                        string strDir = "uploads/img/" + Guid.NewGuid().ToString("N") + "/";
+                        // A save's screenshot and floor background: kept as files, each named
+                        // after its upload too (the client keeps a house's picture under the
+                        // URL's file name), their URLs answered in the order sent.
+                        string strId = Guid.NewGuid().ToString("N");
+                        string strDir = "uploads/img/" + strId + "/";
                         Directory.CreateDirectory(Path.Combine(m_strState, "files", strDir));
                         JArray urls = new JArray();
                         foreach (KeyValuePair<string, byte[]> file in req.Files)
                         {
-                            File.WriteAllBytes(Path.Combine(m_strState, "files", strDir + Path.GetFileName(file.Key)), file.Value);
-                            urls.Add(FileUrl(req, strDir + Path.GetFileName(file.Key)));
+                            string strFile = strDir + strId + "-" + Path.GetFileName(file.Key);
+                            File.WriteAllBytes(Path.Combine(m_strState, "files", strFile), file.Value);
+                            urls.Add(FileUrl(req, strFile));
                         }
                         return urls.Count == 0 ? Fail("40001", "no image") : Ok(urls);
                     }
@@ -513,6 +518,57 @@ namespace MinoLixServer
         private static List<JObject> Blueprints(JToken all, string strUid)
         {
             return all.OfType<JObject>().Where(p => strUid != null && (string)p["uid"] == strUid).ToList();
+        }
+
+        /// <summary>
+        /// The details of a house the signed-in account uploaded (/blueprint/upload), in the
+        /// library's shape: its title, picture and times as uploaded, its city, community, area
+        /// and room count from the house pack's DocInfo (empty or 0 when the pack has none).
+        /// </summary>
+        private JToken OwnHouseDetails(Request req)
+        {
+            JObject print = Blueprints(Load("blueprints.json"), Uid(req)).FirstOrDefault(m => (string)m["guid"] == req["guid"]);
+            if (print == null)
+            {
+                return Fail("40004", "no such house model");
+            }
+            XmlDocument house = new XmlDocument();
+            string strPack = Path.Combine(m_strState, "files", (string)print["file"]);
+            if (!File.Exists(strPack))
+            {
+                strPack = Path.Combine(m_strData, "files", (string)print["file"]);
+            }
+            using (BinaryReader reader = new BinaryReader(new GZipStream(File.OpenRead(strPack), CompressionMode.Decompress), Encoding.UTF8))
+            {
+                // The pack as HPackCompress writes it: tag, version, links (type, URL), files (name, bytes).
+                reader.ReadString();
+                reader.ReadInt32();
+                for (int n = reader.ReadInt32(); n > 0; --n)
+                {
+                    reader.ReadInt32();
+                    reader.ReadString();
+                }
+                for (int n = reader.ReadInt32(); n > 0; --n)
+                {
+                    string strName = reader.ReadString();
+                    byte[] arrFile = reader.ReadBytes(reader.ReadInt32());
+                    if (strName == "House.xml")
+                    {
+                        house.LoadXml(Encoding.UTF8.GetString(arrFile).TrimStart('\uFEFF'));
+                    }
+                }
+            }
+            Func<string, string, string> info = (strKey, strNone) =>
+            {
+                string strValue = (house.SelectSingleNode("/Root/DocInfo/" + strKey)?.InnerText ?? "").Trim();
+                return strValue.Length == 0 ? strNone : strValue;
+            };
+            return Ok(new JObject
+            {
+                ["guid"] = print["guid"], ["title"] = print["title"], ["city"] = info("City", ""), ["area"] = info("Area", "0"),
+                ["room"] = info("RoomCount", "0"), ["loupan_title"] = info("Community", ""), ["add_time"] = print["add_time"],
+                ["mdy_time"] = print["mdy_time"], ["imgs"] = new JArray(print["img"]), ["file"] = FileUrl(req, (string)print["file"]),
+            });
         }
 
         /// <summary>
