@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using MinoLix.Tests.Framework;
 using MinoLix.Tests.Lights;
 using MinoLix.Tests.Network;
@@ -95,8 +97,13 @@ namespace MinoLix.Tests.Cupboard
             }
         }
 
+        /// <summary>
+        /// A base cabinet and its door placed in the designer, selected with Ctrl and uploaded;
+        /// at the next start the cabinet page's choice of the guid the server kept places the
+        /// cabinet with both parts as one undoable step, and a good's guid places the good alone.
+        /// </summary>
         [Fact]
-        public void TwoPartsSelectedWithCtrlAreUploadedAsACabinet()
+        public void TwoPartsUploadedAsACabinetArePlacedBackFromTheCabinetPage()
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
@@ -104,22 +111,37 @@ namespace MinoLix.Tests.Cupboard
                 {
                     "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
                     "js UIRoot/CupLeftPanel MH_ClickSelfDefineBtn []", "frames 100",
-                    "click " + Tree, "click " + Tree + Sub, "click " + Tree + Sub + Sub, "frames 60",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText base cabinet 60", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
                     "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 450 360", "down 0", "up 0", "frames 30",
                     "type UIRoot/NewCupnboardCanvas/m_SearchText door", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
-                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 455 330", "down 0", "up 0", "frames 30",
-                    "mouse 380 370", "down 0", "up 0", "frames 5",
-                    "down LeftControl", "mouse 455 330", "down 0", "up 0", "frames 5", "up LeftControl",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 429 369", "down 0", "up 0", "frames 30",
+                    "mouse 437 347", "down 0", "up 0", "frames 5",
+                    "down LeftControl", "mouse 420 396", "down 0", "up 0", "frames 5", "up LeftControl",
                     "click UIRoot/NewCupnboardCanvas/m_UploadBtn", "frames 30",
                     "click UIRoot/CupboardUploadCanvas/m_BtnOk", "frames 60", "dump UIRoot/HUDCanvas/m_txtMessages"
                 }).ToArray());
 
-                Assert.Contains("Create Spawn! name : ObjectGroupTemplate_0", strOut);
                 Assert.Contains("[Text \"<color=black>橱柜上传成功</color>\"]", strOut);
-                lock (m_Fixture.Server.Requests)
+                // The cabinet the server kept: the base cabinet (res0011) holding its door (res0008).
+                JObject kept = (JObject)JArray.Parse(File.ReadAllText(Path.Combine(m_Fixture.Server.StatePath, "groups.json"))).Last;
+                JObject ext = JObject.Parse((string)kept["ext"]);
+                Assert.Equal("res0011", (string)ext["MainGUID"]);
+                Assert.Equal("res0008", (string)Assert.Single(ext["list"])["m_GUID"]);
+                string strGuid = (string)kept["guid"];
+
+                strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
                 {
-                    Assert.Contains(m_Fixture.Server.Requests, r => r.Contains("/group/upload"));
-                }
+                    "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
+                    "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"" + strGuid + "\"]", "frames 120", "dump", "# placed",
+                    "click UIRoot/CupnboardCanvas/m_BtnUndo", "frames 5", "dump", "# undone",
+                    "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"res0011\"]", "frames 120"
+                }).ToArray());
+
+                string strPlaced = strOut.Substring(0, strOut.IndexOf("> # placed"));
+                Assert.Matches("\nGroup_0\\s+CupboardItem_0\\s+SubObject\\s+CupboardItem_1\\s+res0008\\(Clone\\)\\s+res0011\\(Clone\\)", strPlaced);
+                Assert.Contains("editorClient_downloadSchedule[\"" + strGuid + "\",1]", strPlaced);
+                Assert.DoesNotContain("Group_0", strOut.Substring(strOut.IndexOf("> # placed"), strOut.IndexOf("> # undone") - strOut.IndexOf("> # placed")));
+                Assert.Contains("Create Spawn! name : CupboardItem_2", strOut.Substring(strOut.IndexOf("> # undone")));
             }
         }
     }

@@ -25,7 +25,7 @@ namespace MinoLix.Tests.Lights
         }).ToArray();
 
         /// <summary>Two rooms in 3D, then the render panel's light editor.</summary>
-        private static readonly string[] IntoTheLightEditor = Into3D.Concat(new[]
+        internal static readonly string[] IntoTheLightEditor = Into3D.Concat(new[]
         {
             "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 120", "click UIRoot/RenderIn3DCanvas/m_ligthViewBtn", "frames 120"
         }).ToArray();

@@ -1,7 +1,10 @@
 using System.IO;
+using System.Linq;
 using System.Xml;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
+using MinoLix.Tests.Framework;
+using MinoLix.Tests.Network;
 using UnityEngine;
 using Xunit;
 using MinoLix.Game.Main;
@@ -146,6 +149,41 @@ namespace MinoLix.Tests.Lights
 
             Assert.False(sun.IsLightOn);
             Assert.Equal(0f, sun.Intensity);
+        }
+    }
+
+    /// <summary>
+    /// A light group chosen in the light-group library from the start: the page hands its guid
+    /// and the description it was uploaded with; the group is placed as an undoable step and the
+    /// saved house keeps it under that guid with both its lights.
+    /// </summary>
+    [Collection("Network")]
+    public class LightGroupLibraryTests
+    {
+        private readonly NetworkFixture m_Fixture;
+
+        public LightGroupLibraryTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        [Fact]
+        public void GroupFromTheLibraryIsSavedWithItsGuidAndLights()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.IntoTheLightEditor.Concat(new[]
+                {
+                    "click UIRoot/LightsEditCanvas/m_ShowLightGroupList", "frames 20",
+                    @"js UIRoot/HSLightGroupListWebViewCanvas MH_LightGroupItem [""5d1e0c3b9a7f4e2d8c6b4a2918f7e6d5"", ""{\""count\"":2,\""list\"":["
+                        + @"{\""pos\"":\""(0, 0, 0)\"",\""rot\"":\""(0, 0, 0, 1)\"",\""lightType\"":\""0\"",\""color\"":\""RGBA(250, 250, 210, 255)\""},"
+                        + @"{\""pos\"":\""(1, 0, 0)\"",\""rot\"":\""(0, 0, 0, 1)\"",\""lightType\"":\""2\"",\""color\"":\""RGBA(250, 250, 210, 255)\""}]}""]", "frames 30",
+                    "dump UIRoot/LightsEditCanvas/m_UnDoBtn", "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                Assert.Contains("m_UnDoBtn  [Button]", strOut);
+                Assert.Matches("<DataInfo>{\"guid\":\"5d1e0c3b9a7f4e2d8c6b4a2918f7e6d5\"[^<]*\"count\":2,", run.SavedHouse());
+            }
         }
     }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Game;
@@ -7,6 +8,8 @@ using MinoLix.Game.Event;
 using MinoLix.Game.HouseManager;
 using MinoLix.Impl;
 using MinoLix.Manager.ConfigMgr;
+using MinoLix.Tests.Framework;
+using MinoLix.Tests.Lights;
 using MinoLix.Tool;
 using Xunit;
 
@@ -16,6 +19,33 @@ namespace MinoLix.Tests.Network
     [Collection("Network")]
     public class BluePrintTests
     {
+        private readonly NetworkFixture m_Fixture;
+
+        public BluePrintTests(NetworkFixture fixture)
+        {
+            m_Fixture = fixture;
+        }
+
+        /// <summary>
+        /// From the start, the 3D editor's plan info of a new house (uploaded as it went to 3D)
+        /// gets the house's details from the server: its picture is shown and the wait is taken down.
+        /// </summary>
+        [Fact]
+        public void PlanInfoOfTheUsersOwnHouseShowsItsPicture()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_PlanInfoBtn", "frames 30", "dump UIRoot/BluePrintInfoCanvas"
+                }).ToArray());
+
+                string strPanel = strOut.Substring(strOut.LastIndexOf("> dump"));
+                Assert.Matches("m_Img  \\[Image sprite=\"\" \\d+x\\d+\\]", strPanel);
+                Assert.DoesNotContain("m_waitPrefab(Clone)", strPanel);
+            }
+        }
+
         [Fact]
         public void BluePrintIsDownloadedThenDeleted()
         {

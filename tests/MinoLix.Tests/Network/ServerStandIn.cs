@@ -22,6 +22,9 @@ namespace MinoLix.Tests.Network
 
         public string BaseUrl { get { return "http://127.0.0.1:" + Port; } }
 
+        /// <summary>The server's state folder: what the client uploaded, as the server keeps it.</summary>
+        public string StatePath { get { return m_strState; } }
+
         /// <summary>
         /// The requests the server logged so far ("METHOD /path"), oldest first.
         /// </summary>
