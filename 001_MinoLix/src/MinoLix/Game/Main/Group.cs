@@ -690,8 +690,8 @@ namespace MinoLix.Game.Main
                 info.Width = float.Parse(json["width"].ToString());
                 info.Height = float.Parse(json["height"].ToString());
                 info.Depth = float.Parse(json["depth"].ToString());
-                info.Angle = float.Parse(json["height"].ToString());
-                info.Clearance = float.Parse(json["depth"].ToString());
+                info.Angle = float.Parse(json["angle"].ToString());
+                info.Clearance = float.Parse(json["clearance"].ToString());
                 info.MainObjScale = json["MainScale"].ToString();
 
                 int count = System.Convert.ToInt32(json["count"].ToString());
@@ -719,6 +719,8 @@ namespace MinoLix.Game.Main
                 info.SingleDetailInfos = lstInfo;
                 /// 生成组合
                 group.SpawnItems(null, info,pos, rot, Vector3.one);
+                group.SetCupboardInfo(info.Name, res.GroupType, res.GroupBrand, info.Width, info.Height, info.Depth, info.Angle, info.Clearance, info.MainObjScale);
+                group.GroupInfo.GroupGuid = info.GroupGuid;
                 return group;
             }
             catch (System.Exception)
