@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using MinoLix.DataMgr;
+using MinoLix.DescribeMgr;
 using MinoLix.Draw2D;
 using MinoLix.Game.CombineGame;
 using MinoLix.Game.WinDoor;
@@ -320,8 +321,8 @@ namespace MinoLix.Game.HouseManager
 
         /// <summary>
         /// Makes the walls follow the layer's segments: a segment with no wall gets a new one, a
-        /// wall whose segment changed is rebuilt, and a wall whose segment left the layer is
-        /// deleted.
+        /// wall whose segment changed is rebuilt, and its 2D length label (if it has one) is
+        /// measured again, on its inner line too; a wall whose segment left the layer is deleted.
         /// </summary>
         public void UpdateRegions()
         {
@@ -348,6 +349,8 @@ namespace MinoLix.Game.HouseManager
                 else if (segments[i].IsDirty())
                 {
                     wall.Init(segments[i]);
+                    Sington<DescribeManager>.Instance().SetSegDesInter(wall, wall.InterStart, wall.InterEnd);
+                    Sington<DescribeManager>.Instance().UpdateSegDes(wall, segments[i].GetStart().GetVector(), segments[i].GetEnd().GetVector());
                 }
             }
         }
@@ -389,7 +392,8 @@ namespace MinoLix.Game.HouseManager
 
         /// <summary>
         /// Sets the room on its ring, then cuts the walls out of it: the ring runs along the walls'
-        /// centre lines, the room's outline along their inner faces.
+        /// centre lines, the room's outline along their inner faces. The area the room keeps (its
+        /// label reads it) is measured again on the cut outline.
         /// </summary>
         private void InitRoom(Room room, Ring ring)
         {
@@ -401,6 +405,7 @@ namespace MinoLix.Game.HouseManager
                     room.Cut(m_lstWalls[i].GetPolygon());
                 }
             }
+            room.GetRealtimeAcreage();
         }
 
         /// <summary>
@@ -1232,14 +1237,23 @@ namespace MinoLix.Game.HouseManager
             m_OpLayer.Reset(null);
         }
 
+        /// <summary>
+        /// Destroys the floor for good: its goods first, through the spawn manager (so a room
+        /// torn down after them hands none to the house, which has no current floor by then), then
+        /// the plan; the other placed objects are only forgotten.
+        /// </summary>
         public override void ForceDestroy()
         {
             base.ForceDestroy();
+            for (int i = 0; i < m_lstFurnitures.Count; i++)
+            {
+                Sington<SpawnManager>.Instance().Destroy(m_lstFurnitures[i]);
+            }
+            m_lstFurnitures.Clear();
             DestroyExceptObject3D();
             m_lstWinDoors.Clear();
             m_lstWallHoles.Clear();
             m_lstRails.Clear();
-            m_lstFurnitures.Clear();
             m_lstCupboardItems.Clear();
             m_lstGroups.Clear();
             m_lstObjectGroups.Clear();
