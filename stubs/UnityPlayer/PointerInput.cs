@@ -14,14 +14,24 @@ namespace UnityPlayer
         private static GameObject s_objEntered;
 
         /// <summary>
-        /// A left click on the object at the mouse position: exit/enter as the pointer moves onto
-        /// it, then down (with the mouse button down for one frame), up and click, each sent to the
-        /// object or the nearest parent that handles it. The click goes out only when the object
-        /// that took the press also handles the click. Pressing clears the selection first (a
-        /// control selects itself as it takes the press).
+        /// A left click made over the object, as a user's pointer makes it: the pointer moves onto
+        /// the centre of the object's screen rectangle (an object without one keeps the mouse
+        /// position) with exit/enter as it leaves and comes onto objects, a frame passes, then down
+        /// (with the mouse button down for one frame), up and click, each sent to the object or the
+        /// nearest parent that handles it. The pointer stays over the object, so the event system
+        /// reports it over the UI and the scene does not take the press or its release. The click
+        /// goes out only when the object that took the press also handles the click. Pressing
+        /// clears the selection first (a control selects itself as it takes the press).
         /// </summary>
         public static void Click(GameObject go)
         {
+            RectTransform rect = go.transform as RectTransform;
+            if (rect != null)
+            {
+                var corners = new Vector3[4];
+                rect.GetWorldCorners(corners);
+                Player.SetMousePosition(new Vector3((corners[0].x + corners[2].x) * 0.5f, (corners[0].y + corners[2].y) * 0.5f, 0f));
+            }
             EventSystem eventSystem = EventSystem.current;
             var data = new PointerEventData(eventSystem)
             {
@@ -31,6 +41,7 @@ namespace UnityPlayer
                 clickCount = 1
             };
             MoveOnto(go, data);
+            Program.RunFrames(1);
 
             if (eventSystem != null)
             {
@@ -52,6 +63,20 @@ namespace UnityPlayer
             }
             data.pointerPress = null;
             Player.SetMouseButton(0, false);
+        }
+
+        /// <summary>
+        /// The mouse moves to the screen point; when that leaves the rectangle of the object the
+        /// pointer is over (or that object has none), the pointer leaves it (exit) for the scene.
+        /// </summary>
+        public static void Move(Vector3 vPos)
+        {
+            Player.SetMousePosition(vPos);
+            RectTransform rect = s_objEntered == null ? null : s_objEntered.transform as RectTransform;
+            if (rect == null || !RectTransformUtility.RectangleContainsScreenPoint(rect, vPos, null))
+            {
+                MoveOnto(null, new PointerEventData(EventSystem.current) { position = vPos });
+            }
         }
 
         /// <summary>
@@ -93,7 +118,8 @@ namespace UnityPlayer
 
         /// <summary>
         /// Sends exit to the objects the pointer leaves and enter to those it comes onto, as Unity
-        /// does: the parents both share get neither.
+        /// does: the parents both share get neither. The event system learns the object the
+        /// pointer is now over (null: the scene).
         /// </summary>
         private static void MoveOnto(GameObject go, PointerEventData data)
         {
@@ -119,6 +145,7 @@ namespace UnityPlayer
                 }
             }
             s_objEntered = go;
+            Player.SetPointerOver(go);
         }
 
         /// <summary>The object's component of type T, or null; unlike GetComponent it adds none to a placeholder.</summary>

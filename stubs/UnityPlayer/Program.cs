@@ -137,7 +137,7 @@ namespace UnityPlayer
                     PointerInput.Click(FindObject(strArg));
                     break;
                 case "mouse":
-                    Player.SetMousePosition(new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), 0f));
+                    PointerInput.Move(new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), 0f));
                     break;
                 case "down":
                 case "up":

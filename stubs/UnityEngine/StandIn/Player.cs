@@ -41,6 +41,15 @@ namespace UnityEngine.StandIn
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 
+        /// <summary>The UI object the pointer is over (null: the scene); EventSystem.IsPointerOverGameObject answers from it.</summary>
+        public static void SetPointerOver(GameObject go)
+        {
+            if (EventSystems.EventSystem.current != null)
+            {
+                EventSystems.EventSystem.current.SetPointerEnter(go);
+            }
+        }
+
         public static void SetScreenSize(int w, int h)
         {
             Screen.s_nWidth = w;

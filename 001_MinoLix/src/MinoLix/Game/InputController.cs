@@ -2,6 +2,7 @@ using System;
 using MinoLix.StatMgr;
 using MinoLix.UIMgr;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace MinoLix.Game
 {
@@ -18,6 +19,11 @@ namespace MinoLix.Game
         private Vector2 m_vMousePos = Vector2.zero;
         private Vector2 m_vMouseDelta = Vector2.zero;
         private bool m_bFirstTick = true;
+        /// <summary>
+        /// Per mouse button (left, right, middle): its last press went to the UI, so neither that
+        /// press nor its release is handed to the views and the state.
+        /// </summary>
+        private readonly bool[] m_abPressOnUI = new bool[3];
 
         public Vector2 GetMousePos()
         {
@@ -71,7 +77,8 @@ namespace MinoLix.Game
 
         /// <summary>
         /// Reads this frame's input and delivers its events: buttons down, then up, movement,
-        /// scroll, then keys. A key event carries the other modifier keys held, not the key itself:
+        /// scroll, then keys. A press made with the pointer over the UI (EventSystem
+        /// IsPointerOverGameObject) belongs to the UI: neither it nor its release is delivered. A key event carries the other modifier keys held, not the key itself:
         /// holding Ctrl alone gives its hold events PK_None, holding Ctrl and Shift gives Shift's
         /// PK_LeftCtrl.
         /// </summary>
@@ -83,12 +90,20 @@ namespace MinoLix.Game
             m_bFirstTick = false;
             Vector3 pos = vPos;
 
-            if (Input.GetMouseButtonDown(0)) Deliver(p => p.OnLButtonDown(pos));
-            if (Input.GetMouseButtonDown(1)) Deliver(p => p.OnRButtonDown(pos));
-            if (Input.GetMouseButtonDown(2)) Deliver(p => p.OnMButtonDown(pos));
-            if (Input.GetMouseButtonUp(0)) Deliver(p => p.OnLButtonUp(pos));
-            if (Input.GetMouseButtonUp(1)) Deliver(p => p.OnRButtonUp(pos));
-            if (Input.GetMouseButtonUp(2)) Deliver(p => p.OnMButtonUp(pos));
+            bool bOverUI = null != EventSystem.current && EventSystem.current.IsPointerOverGameObject();
+            for (int i = 0; i < m_abPressOnUI.Length; i++)
+            {
+                if (Input.GetMouseButtonDown(i))
+                {
+                    m_abPressOnUI[i] = bOverUI;
+                }
+            }
+            if (Input.GetMouseButtonDown(0) && !m_abPressOnUI[0]) Deliver(p => p.OnLButtonDown(pos));
+            if (Input.GetMouseButtonDown(1) && !m_abPressOnUI[1]) Deliver(p => p.OnRButtonDown(pos));
+            if (Input.GetMouseButtonDown(2) && !m_abPressOnUI[2]) Deliver(p => p.OnMButtonDown(pos));
+            if (Input.GetMouseButtonUp(0) && !m_abPressOnUI[0]) Deliver(p => p.OnLButtonUp(pos));
+            if (Input.GetMouseButtonUp(1) && !m_abPressOnUI[1]) Deliver(p => p.OnRButtonUp(pos));
+            if (Input.GetMouseButtonUp(2) && !m_abPressOnUI[2]) Deliver(p => p.OnMButtonUp(pos));
             if (m_vMouseDelta != Vector2.zero)
             {
                 PressedKey eState = GetMouseKeyState() | GetKeyState();
