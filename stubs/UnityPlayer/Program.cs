@@ -23,7 +23,7 @@ namespace UnityPlayer
             "  --persistent DIR  writable folder (Application.persistentDataPath); default: run/persistent in the checkout\n" +
             "  --start TYPE      start component's type in Assembly-CSharp; default SystemManager, else SplashLoad\n" +
             "  --frames N        frames run at start and after each input line; default 5\n" +
-            "input lines: click PATH | mouse X Y | down B | up B (B: mouse button number or key name) | key K | type PATH TEXT | frames N | dump [PATH] |\n" +
+            "input lines: click PATH | mouse X Y | scroll D (the wheel's turn for one frame) | down B | up B (B: mouse button number or key name) | key K | type PATH TEXT | frames N | dump [PATH] |\n" +
             "  js PATH NAME [JSON-ARRAY] (the page in the browser under PATH calls NAME) | quit\n" +
             "  (a PATH ending in NAME#N: the N-th active child named NAME)";
 
@@ -138,6 +138,9 @@ namespace UnityPlayer
                     break;
                 case "mouse":
                     PointerInput.Move(new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), 0f));
+                    break;
+                case "scroll":
+                    Player.SetMouseScroll(float.Parse(strArg));
                     break;
                 case "down":
                 case "up":

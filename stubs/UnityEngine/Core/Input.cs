@@ -10,6 +10,7 @@ namespace UnityEngine
         private static Vector3 s_vMouse;
         private static Vector3 s_vMouseLastFrame;
         private static Vector3 s_vMouseDelta;
+        private static float s_fScroll;
         private static readonly bool[] s_abHeld = new bool[3];
         private static readonly bool[] s_abDown = new bool[3];
         private static readonly bool[] s_abUp = new bool[3];
@@ -27,18 +28,24 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return s_setDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_setUp.Contains(key); }
 
-        /// <summary>"Mouse X"/"Mouse Y": the mouse movement of this frame (pixels / 10); other axes 0.</summary>
+        /// <summary>
+        /// "Mouse X"/"Mouse Y": the mouse movement of this frame (pixels / 10); "Mouse ScrollWheel":
+        /// the wheel's turn this frame (positive forward); other axes 0.
+        /// </summary>
         public static float GetAxis(string axisName)
         {
             switch (axisName)
             {
                 case "Mouse X": return s_vMouseDelta.x * 0.1f;
                 case "Mouse Y": return s_vMouseDelta.y * 0.1f;
+                case "Mouse ScrollWheel": return s_fScroll;
                 default: return 0f;
             }
         }
 
         internal static void SetMousePosition(Vector3 p) { s_vMouse = p; }
+
+        internal static void SetMouseScroll(float delta) { s_fScroll = delta; }
 
         internal static void SetMouseButton(int button, bool down)
         {
@@ -66,7 +73,7 @@ namespace UnityEngine
             s_vMouseLastFrame = s_vMouse;
         }
 
-        /// <summary>Down/up flags live for one frame.</summary>
+        /// <summary>Down/up flags and the wheel's turn live for one frame.</summary>
         internal static void EndFrame()
         {
             for (int i = 0; i < 3; i++)
@@ -76,6 +83,7 @@ namespace UnityEngine
             }
             s_setDown.Clear();
             s_setUp.Clear();
+            s_fScroll = 0f;
         }
     }
 }

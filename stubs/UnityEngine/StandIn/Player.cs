@@ -41,6 +41,9 @@ namespace UnityEngine.StandIn
 
         public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 
+        /// <summary>Turns the mouse wheel: Input.GetAxis("Mouse ScrollWheel") reads delta during the next frame.</summary>
+        public static void SetMouseScroll(float delta) { Input.SetMouseScroll(delta); }
+
         /// <summary>The UI object the pointer is over (null: the scene); EventSystem.IsPointerOverGameObject answers from it.</summary>
         public static void SetPointerOver(GameObject go)
         {
