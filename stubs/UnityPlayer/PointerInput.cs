@@ -81,8 +81,9 @@ namespace UnityPlayer
 
         /// <summary>
         /// Typing into the object: an InputField gets the text and ends the edit (onValueChanged
-        /// when the text differs, then onEndEdit); a Slider takes the text as its value, a
-        /// Dropdown as its index.
+        /// when the text differs, then onEndEdit); a Slider takes the text as its value; a Dropdown
+        /// takes it as the index of the item picked from its list (a DropDownExt on it hears the
+        /// item's click); an index outside the options throws.
         /// </summary>
         public static void Type(GameObject go, string strText)
         {
@@ -110,7 +111,19 @@ namespace UnityPlayer
             Dropdown dropdown = Find<Dropdown>(go);
             if (dropdown != null)
             {
-                dropdown.value = int.Parse(strText);
+                // As a user picks item N: the list opens, the item's toggle chooses its option, and
+                // the item script the prefab's items carry (the project's DropDownItemExt, the
+                // prefab is not written) hands the item to the DropDownExt beside the dropdown.
+                int nIndex = int.Parse(strText);
+                if (nIndex < 0 || nIndex >= dropdown.options.Count)
+                {
+                    throw new System.ArgumentException(go.name + " has no item " + nIndex);
+                }
+                dropdown.Show();
+                GameObject item = dropdown.transform.Find("Dropdown List/Viewport/Content").GetChild(nIndex + 1).gameObject;
+                dropdown.value = nIndex;
+                go.SendMessage("OnClickItem", item, SendMessageOptions.DontRequireReceiver);
+                dropdown.Hide();
                 return;
             }
             throw new System.ArgumentException(go.name + " has no InputField, Slider or Dropdown");

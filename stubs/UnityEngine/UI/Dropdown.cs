@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.UI.Dropdown (engine stand-in, UI half): the option list and the
-// chosen index; the pop-up list is not built.
+// chosen index; the pop-up list is built of blank items, one per option (nothing is drawn).
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -47,6 +47,7 @@ namespace UnityEngine.UI
         [SerializeField] private int m_Value;
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
         private List<OptionData> m_Options = new List<OptionData>();
+        private GameObject m_objList;
 
         /// <summary>The label that shows the chosen option.</summary>
         public Text captionText
@@ -89,6 +90,42 @@ namespace UnityEngine.UI
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
+        }
+
+        /// <summary>
+        /// Opens the list as Unity does from the template: a "Dropdown List" child whose
+        /// Viewport/Content holds the template's item, hidden, then one item per option in order
+        /// ("Item i: text"). An open list is built again.
+        /// </summary>
+        public void Show()
+        {
+            Hide();
+            m_objList = new GameObject("Dropdown List");
+            m_objList.transform.SetParent(transform, false);
+            Transform content = NewChild(NewChild(m_objList.transform, "Viewport"), "Content");
+            NewChild(content, "Item").gameObject.SetActive(false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                NewChild(content, "Item " + i + ": " + m_Options[i].text);
+            }
+        }
+
+        /// <summary>Closes the list (it is gone at once); does nothing when none is open.</summary>
+        public void Hide()
+        {
+            if (m_objList != null)
+            {
+                m_objList.transform.SetParent(null, false);
+                Destroy(m_objList);
+            }
+            m_objList = null;
+        }
+
+        private static Transform NewChild(Transform parent, string strName)
+        {
+            Transform child = new GameObject(strName).transform;
+            child.SetParent(parent, false);
+            return child;
         }
 
         /// <summary>Shows the chosen option's text in captionText (empty without options).</summary>
