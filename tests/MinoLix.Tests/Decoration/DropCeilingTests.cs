@@ -103,8 +103,9 @@ namespace MinoLix.Tests.Decoration
 
     /// <summary>
     /// The drop-ceiling editor from the start on typed input: a lamp ceiling whose second corner
-    /// lands outside the room is not made; one drawn inside is, its lamp width is set from the
-    /// ceiling menu's dialog and it is built in 3D.
+    /// lands outside the room is not made; one drawn inside is, the show button then opens its list
+    /// (its click starts no rectangle), the ceiling's lamp width is set from the ceiling menu's
+    /// dialog and it is built in 3D.
     /// </summary>
     [Collection("Network")]
     public class DropCeilingJobTests
@@ -126,7 +127,7 @@ namespace MinoLix.Tests.Decoration
                 string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
                 {
                     "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
                     // The room list is fitted around the unplaced panel's centre, the screen's
                     // corner; the edited room then around (691, 342).
                     "click UIRoot/Edit3DCanvas/m_CondoletopBtn", "frames 20", "mouse 10 10"
@@ -136,11 +137,15 @@ namespace MinoLix.Tests.Decoration
                 }).Concat(click).Concat(new[] { "mouse 900 500" }).Concat(click).Concat(menu).Concat(new[]
                 {
                     "js UIRoot/DropCeilWebCanvas MH_ClickDrawRectLamp []", "mouse 640 300"
-                }).Concat(click).Concat(new[] { "mouse 740 380" }).Concat(click).Concat(menu).Concat(new[]
+                }).Concat(click).Concat(new[] { "mouse 740 380" }).Concat(click).Concat(new[]
+                {
+                    // The show button's click opens its list and starts no rectangle, so the next right-click ends the tool.
+                    "click UIRoot/DropCeilingCanvas/m_BtnShow", "dump UIRoot/AlertSubPanelCanvas/m_DropCeilShow"
+                }).Concat(menu).Concat(new[]
                 {
                     "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
                     "type UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField 120", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
-                    "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
+                    "mouse 690 340", "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
                     "dump UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
                     "click UIRoot/DropCeilingCanvas/m_BtnExit", "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump"
                 }).ToArray());
@@ -148,6 +153,7 @@ namespace MinoLix.Tests.Decoration
                 string[] menus = strOut.Split(new[] { "> dump UIRoot/RightMenuCanvas" }, System.StringSplitOptions.None);
                 Assert.Equal(3, menus.Length);
                 Assert.StartsWith("\nSystem.ArgumentException: no active object at UIRoot/RightMenuCanvas", menus[1].Replace("\r", ""));
+                Assert.Contains("m_DropCeilShow\n  Child0\n    Toggle[0]", menus[1].Replace("\r", ""));
                 Assert.Contains("RightMenuItem(Clone)  [Text \"灯带设置\"]", menus[2]);
                 Assert.Contains("m_lampWidthField  [InputField \"120\"]", strOut);
                 Assert.Contains("\nSimpleCeilingBsp_0\n  SimpleDropCeiling_0_Add_0_0", strOut.Replace("\r", ""));

@@ -91,7 +91,7 @@ namespace MinoLix.Tests.Decoration
                 string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
                 {
                     "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
                     "click UIRoot/Edit3DCanvas/m_FlootBtn", "frames 20", "mouse 640 360"
                 }).Concat(click).Concat(new[]
                 {

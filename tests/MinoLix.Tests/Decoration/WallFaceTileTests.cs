@@ -75,7 +75,7 @@ namespace MinoLix.Tests.Decoration
                 string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
                 {
                     "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
                     "click UIRoot/Edit3DCanvas/m_WallFaceToolBtn", "frames 20", "click UIRoot/WallFaceToolEnterCanvas/m_EnterBtn",
                     "frames 5", "dump UIRoot/WallFaceToolEnterCanvas", "mouse 640 650", "frames 2", "down 0", "up 0",
                     "click UIRoot/WallFaceToolEnterCanvas/m_EnterBtn", "frames 20",

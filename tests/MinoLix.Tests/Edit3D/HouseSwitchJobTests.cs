@@ -54,13 +54,13 @@ namespace MinoLix.Tests.Edit3D
             {
                 string strOut = run.Run(false, null, PlayerRun.Login.Concat(TwoRooms).Concat(new[]
                 {
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200", "dump HouseBsp",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200", "dump HouseBsp",
                     "click UIRoot/Edit3DCanvas/m_WallFaceToolBtn", "frames 20", "mouse 640 650", "frames 2", "down 1", "up 1",
                     "frames 5", "dump UIRoot/RightMenuCanvas", "click UIRoot/WallFaceToolEnterCanvas/m_ExitBtn", "frames 20",
                     "click UIRoot/Edit3DCanvas/m_2DDraw", "frames 100", "dump",
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 300 150", "down 0", "up 0",
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 300 150", "down 0", "up 0",
                     "mouse 450 250", "down 0", "up 0", "frames 10",
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200", "dump HouseBsp"
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 200", "dump HouseBsp"
                 }).ToArray());
 
                 Assert.Empty(Errors(strOut));
@@ -84,8 +84,8 @@ namespace MinoLix.Tests.Edit3D
                 string strOut = run.Run(false, null, PlayerRun.Login.Concat(TwoRooms).Concat(new[] { "key Escape" }).Concat(pickLeftWall).Concat(new[]
                 {
                     "type UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/Wall2DPanel/m_txtWallThickness 240",
-                    "frames 5", "mouse 100 600", "click UIRoot/Draw2DCanvas/m_btnHouseModelHorizontal", "frames 10"
-                }).Concat(pickLeftWall).Concat(new[] { "mouse 100 600", "click UIRoot/Draw2DCanvas/m_UndoBtn", "frames 10" })
+                    "frames 5", "click UIRoot/Draw2DCanvas/m_btnHouseModelHorizontal", "frames 10"
+                }).Concat(pickLeftWall).Concat(new[] { "click UIRoot/Draw2DCanvas/m_UndoBtn", "frames 10" })
                     .Concat(pickLeftWall).ToArray());
 
                 Assert.Empty(Errors(strOut));

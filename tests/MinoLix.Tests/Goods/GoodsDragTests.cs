@@ -80,5 +80,25 @@ namespace MinoLix.Tests.Goods
                 Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0.5f, 1.5f);
             }
         }
+
+        /// <summary>A placed good's right menu, its 移动 (move), then the move axis's X handle dragged right: the saved house holds it moved.</summary>
+        [Fact]
+        public void GoodIsMovedByTheAxisOfItsMoveEntry()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "key 3", "frames 30", "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 520 360", "down 0", "up 0", "frames 120",
+                    "mouse 540 350", "down 1", "up 1", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#1", "frames 10",
+                    "mouse 611 360", "frames 5", "down 0", "frames 5", "mouse 641 360", "frames 5", "mouse 671 360", "frames 5", "up 0", "frames 20",
+                    "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                Match location = Regex.Match(run.SavedHouse(), @"name=""Furniture_0"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>([^,]*),");
+                Assert.True(location.Success);
+                Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0f, 1f);
+            }
+        }
     }
 }

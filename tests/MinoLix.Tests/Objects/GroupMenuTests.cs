@@ -14,14 +14,11 @@ namespace MinoLix.Tests.Objects
     [Collection("Network")]
     public class GroupMenuTests
     {
-        /// <summary>
-        /// A right-click on the right good, then its fourth entry clicked with the pointer inside the
-        /// menu, which stands where RightMenuView.ValidPosition puts it.
-        /// </summary>
+        /// <summary>A right-click on the right good, then the menu's fourth entry clicked.</summary>
         private static readonly string[] RightClickAndFourthEntry =
         {
             "mouse 760 360", "frames 2", "down 1", "frames 2", "up 1", "frames 5", "dump UIRoot/RightMenuCanvas",
-            "mouse 780 340", "frames 2", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10", "dump"
+            "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10", "dump"
         };
 
         private readonly NetworkFixture m_Fixture;

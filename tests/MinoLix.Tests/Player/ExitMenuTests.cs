@@ -18,7 +18,7 @@ namespace MinoLix.Tests.Player
         [Fact]
         public void ExitAsksAndNoStaysWhileYesQuits()
         {
-            string[] exit = { "mouse 1230 690", "click UIRoot/MainBarCanvas/m_btnOnExitPanel", "click UIRoot/MainBarCanvas/m_btnOnExitPanel/m_ExitBtn" };
+            string[] exit = { "click UIRoot/MainBarCanvas/m_btnOnExitPanel", "click UIRoot/MainBarCanvas/m_btnOnExitPanel/m_ExitBtn" };
             var lines = new System.Collections.Generic.List<string>(PlanDrawingTests.IntoTheEditor);
             lines.AddRange(exit);
             lines.AddRange(new[] { "dump UIRoot/MessageBoxCanvas", "click UIRoot/MessageBoxCanvas/NoBtn", "dump UIRoot/Draw2DCanvas/m_textTip" });

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using MinoLix.Tests.Network;
 using Xunit;
@@ -9,7 +10,8 @@ namespace MinoLix.Tests.Player
 {
     /// <summary>
     /// Jobs of the 2D editor run from the start on typed input, on the scene data the checkout
-    /// ships: login, a new house, rooms drawn with the mouse, the plan's message boxes.
+    /// ships: login, a new house and its address picker, rooms drawn with the mouse, the measure and
+    /// door tools, the plan's message boxes.
     /// </summary>
     [Collection("Network")]
     public class PlanDrawingTests
@@ -69,6 +71,45 @@ namespace MinoLix.Tests.Player
 
             Assert.Contains("m_sliderScale  [Slider 250 (10..1000)]", strOutput);
             Assert.Contains("m_textScale  [Text \"250 %\"]", strOutput);
+        }
+
+        /// <summary>The measure tool's button clicked with the pointer left on the rooms: two clicked points give their distance.</summary>
+        [Fact]
+        public void MeasureToolGivesTheDistanceOfTwoClickedPoints()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_MeasureBtn", "mouse 500 200", "down 0", "up 0", "mouse 500 500", "dump UIRoot/LengthLabelCanvas"
+            }));
+
+            Assert.Contains("LabelBackImg  [Text \"3241mm\"]", strOutput);
+        }
+
+        /// <summary>
+        /// The room tool ended by right-clicks on an empty part of the plan, the door tool's button
+        /// clicked plainly, then a click on a wall places a door in it.
+        /// </summary>
+        [Fact]
+        public void DoorToolPlacesADoorOnTheClickedWall()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
+            {
+                "mouse 1000 200", "down 1", "up 1", "down 1", "up 1", "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 500 300", "down 0", "up 0"
+            }));
+
+            Assert.Contains("Create Spawn! name : SingleDoor_0", strOutput);
+        }
+
+        /// <summary>The new house's dialog: a province picked by its index in the list fills the city list with its cities.</summary>
+        [Fact]
+        public void ProvincePickedFromItsListFillsTheCityList()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor.Take(7).ToArray(), new[]
+            {
+                "type UIRoot/HouseInfoCanvas/m_ProvinceDropdown/m_dropDown 1", "frames 30", "dump UIRoot/HouseInfoCanvas/m_CityDropdown/m_dropDown"
+            }));
+
+            Assert.Contains("m_dropDown  [Dropdown 0 \"Capital City\" of 1]", strOutput);
         }
 
         private static string[] Lines(params string[][] parts)

@@ -41,6 +41,32 @@ namespace MinoLix.Tests.Player
             Assert.Contains("m_txtTitle  [Text \"家具\"]", strMenu);
         }
 
+        /// <summary>
+        /// The mouse wheel zooms: turned forward in the overlook view the camera comes nearer; turned
+        /// back in the top view (which starts at its closest on one room) its size grows.
+        /// </summary>
+        [Fact]
+        public void WheelZoomsTheOverlookAndTopViews()
+        {
+            string strOutput = PlanDrawingTests.RunPlayer(m_Fixture, PlanDrawingTests.IntoTheEditor.Concat(RoomIn3D).Concat(new[]
+            {
+                "key 2", "frames 30", "dump SystemManager/m_OverlookCamera", "scroll 0.1", "dump SystemManager/m_OverlookCamera",
+                "key 3", "frames 30", "dump SystemManager/m_TopViewCamera", "scroll -0.1", "dump SystemManager/m_TopViewCamera"
+            }).ToArray());
+
+            float[] heights = Numbers(strOutput, @"m_OverlookCamera  \[Camera perspective fov [\d.]+ at \([-\d.]+, ([-\d.]+),");
+            float[] sizes = Numbers(strOutput, @"m_TopViewCamera  \[Camera orthographic size ([\d.]+)");
+            Assert.Equal(2, heights.Length);
+            Assert.True(heights[1] < heights[0], strOutput);
+            Assert.Equal(2, sizes.Length);
+            Assert.True(sizes[1] > sizes[0], strOutput);
+        }
+
+        private static float[] Numbers(string strOutput, string strPattern)
+        {
+            return Regex.Matches(strOutput, strPattern).Cast<Match>().Select(m => float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        }
+
         [Fact]
         public void AfterAButtonKeyOneRoamsAndTheWalkerStaysOnTheFloorUntilAWall()
         {
