@@ -105,8 +105,10 @@ namespace MinoLix.Tests.Decoration
     /// <summary>
     /// The drop-ceiling editor from the start on typed input: the room is picked inside the room
     /// list; a lamp ceiling whose second corner lands outside the room is not made; one drawn
-    /// inside is, its height label (turned on in the show list) keeps only a height below the
-    /// floor's, its lamp width is set from the ceiling menu's dialog and it is built in 3D.
+    /// inside is; the show button then opens its list under the pointer (its click starts no
+    /// rectangle), whose height toggle shows the ceiling's height label, which keeps only a height
+    /// below the floor's; the ceiling's lamp width is set from the ceiling menu's dialog and it is
+    /// built in 3D.
     /// </summary>
     [Collection("Network")]
     public class DropCeilingJobTests
@@ -128,7 +130,7 @@ namespace MinoLix.Tests.Decoration
                 string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
                 {
                     "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
-                    "mouse 100 600", "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
                     // The room is picked inside the room list, fitted around the centre of its
                     // drawing area (640, 340); the edited room is then fitted around (691, 342).
                     "click UIRoot/Edit3DCanvas/m_CondoletopBtn", "frames 20", "mouse 640 340"
@@ -140,10 +142,10 @@ namespace MinoLix.Tests.Decoration
                     "js UIRoot/DropCeilWebCanvas MH_ClickDrawRectLamp []", "mouse 640 300"
                 }).Concat(click).Concat(new[] { "mouse 740 380" }).Concat(click).Concat(new[]
                 {
-                    // The show list opens under the pointer on the menu bar's show button and
-                    // stays open; its height toggle shows the ceiling's height label, which
-                    // refuses an empty value and one above the floor's height.
-                    "mouse 730 690", "click UIRoot/DropCeilingCanvas/m_BtnShow", "frames 3",
+                    // The show button's click opens its list under the pointer and starts no rectangle, so
+                    // the next right-click ends the tool; the list's height toggle shows the ceiling's
+                    // height label, which refuses an empty value and one above the floor's height.
+                    "click UIRoot/DropCeilingCanvas/m_BtnShow", "frames 3", "dump UIRoot/AlertSubPanelCanvas/m_DropCeilShow",
                     "click UIRoot/AlertSubPanelCanvas/m_DropCeilShow/Child0/Toggle[0]", "frames 3",
                     "type DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField", "dump DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField",
                     "type DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField 5000", "dump DropCeilingDescribe(Clone)/InputPanel(Clone)/InputField",
@@ -152,7 +154,7 @@ namespace MinoLix.Tests.Decoration
                 {
                     "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
                     "type UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField 120", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
-                    "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
+                    "mouse 690 340", "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
                     "dump UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
                     "click UIRoot/DropCeilingCanvas/m_BtnExit", "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump"
                 }).ToArray());
@@ -160,6 +162,7 @@ namespace MinoLix.Tests.Decoration
                 string[] menus = strOut.Split(new[] { "> dump UIRoot/RightMenuCanvas" }, System.StringSplitOptions.None);
                 Assert.Equal(3, menus.Length);
                 Assert.StartsWith("\nSystem.ArgumentException: no active object at UIRoot/RightMenuCanvas", menus[1].Replace("\r", ""));
+                Assert.Contains("m_DropCeilShow\n  Child0\n    Toggle[0]", menus[1].Replace("\r", ""));
                 Assert.Contains("RightMenuItem(Clone)  [Text \"灯带设置\"]", menus[2]);
                 Assert.Contains("m_lampWidthField  [InputField \"120\"]", strOut);
                 Assert.Contains("\nSimpleCeilingBsp_0\n  SimpleDropCeiling_0_Add_0_0", strOut.Replace("\r", ""));

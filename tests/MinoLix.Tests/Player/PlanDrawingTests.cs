@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using MinoLix.Tests.Framework;
 using MinoLix.Tests.Network;
@@ -10,7 +11,8 @@ namespace MinoLix.Tests.Player
 {
     /// <summary>
     /// Jobs of the 2D editor run from the start on typed input, on the scene data the checkout
-    /// ships: login, a new house, rooms drawn with the mouse, the plan's message boxes.
+    /// ships: login, a new house and its address picker, rooms drawn with the mouse, the measure and
+    /// door tools, the plan's message boxes.
     /// </summary>
     [Collection("Network")]
     public class PlanDrawingTests
@@ -92,8 +94,7 @@ namespace MinoLix.Tests.Player
         /// A plan image imported through the file dialog (1 x 1 px, fitted into the render area as 500 x 500 px) shows its
         /// ruler from (440, 570) to (540, 570) with a handle on each end: the end is dragged 100 px right, the whole ruler
         /// by its start handle 70 px down, the end again 100 px right; 5000 mm typed over the 300 px ruler gives the
-        /// floor's background scale in the saved house. The pointer leaves the ruler before OK, whose click the view
-        /// also takes as a press.
+        /// floor's background scale in the saved house.
         /// </summary>
         [Fact]
         public void ImportedPlanIsScaledByItsDraggedRuler()
@@ -104,13 +105,52 @@ namespace MinoLix.Tests.Player
                 {
                     "click UIRoot/Draw2DCanvas/m_HouseModelPic", "frames 30", "type UIRoot/ImportImageCanvas/m_inputLength 5000",
                     "mouse 540 570", "down 0", "mouse 640 570", "up 0", "mouse 440 570", "down 0", "mouse 440 500", "up 0",
-                    "mouse 640 500", "down 0", "mouse 740 500", "up 0", "mouse 1000 600", "click UIRoot/ImportImageCanvas/m_btnOK", "frames 30"
+                    "mouse 640 500", "down 0", "mouse 740 500", "up 0", "click UIRoot/ImportImageCanvas/m_btnOK", "frames 30"
                 }, TwoRooms, new[] { "click UIRoot/Draw2DCanvas/m_SaveBtn", "frames 100" }));
 
                 // 300 screen px over 250 per image px, for 5 m.
                 string strScale = Regex.Match(run.SavedHouse(), "<BgPixelPerMeter>([^<]*)<").Groups[1].Value;
                 Assert.Equal(0.12f, float.Parse(strScale, System.Globalization.CultureInfo.InvariantCulture), 4);
             }
+        }
+
+        /// <summary>The measure tool's button clicked with the pointer left on the rooms: two clicked points give their distance.</summary>
+        [Fact]
+        public void MeasureToolGivesTheDistanceOfTwoClickedPoints()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_MeasureBtn", "mouse 500 200", "down 0", "up 0", "mouse 500 500", "dump UIRoot/LengthLabelCanvas"
+            }));
+
+            Assert.Contains("LabelBackImg  [Text \"3241mm\"]", strOutput);
+        }
+
+        /// <summary>
+        /// The room tool ended by right-clicks on an empty part of the plan, the door tool's button
+        /// clicked plainly, then a click on a wall places a door in it.
+        /// </summary>
+        [Fact]
+        public void DoorToolPlacesADoorOnTheClickedWall()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
+            {
+                "mouse 1000 200", "down 1", "up 1", "down 1", "up 1", "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 500 300", "down 0", "up 0"
+            }));
+
+            Assert.Contains("Create Spawn! name : SingleDoor_0", strOutput);
+        }
+
+        /// <summary>The new house's dialog: a province picked by its index in the list fills the city list with its cities.</summary>
+        [Fact]
+        public void ProvincePickedFromItsListFillsTheCityList()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor.Take(7).ToArray(), new[]
+            {
+                "type UIRoot/HouseInfoCanvas/m_ProvinceDropdown/m_dropDown 1", "frames 30", "dump UIRoot/HouseInfoCanvas/m_CityDropdown/m_dropDown"
+            }));
+
+            Assert.Contains("m_dropDown  [Dropdown 0 \"Capital City\" of 1]", strOutput);
         }
 
         private static string[] Lines(params string[][] parts)
