@@ -92,7 +92,8 @@ namespace UnityEngine
         /// name, added), box = x y z (its BoxCollider's size), ring = r1 r2 y (its mesh and MeshCollider: a flat ring
         /// between radii r1 and r2, y above its pivot, facing up), cell = w h (its GridLayoutGroup's cell size),
         /// group = NAME (its Toggle joins the ToggleGroup on its sibling NAME, made when missing), on = true|false
-        /// (its Toggle's state), highlighted = NAME (its Button's highlighted sprite: a blank one of that name).
+        /// (its Toggle's state), highlighted = NAME (its Button's highlighted sprite: a blank one of that name), label = TEXT
+        /// (the Text of its child Label, made when missing, shows TEXT).
         /// </summary>
         internal static void Apply(string strKey, GameObject go)
         {
@@ -138,6 +139,7 @@ namespace UnityEngine
             if (entry.TryGetValue("target", out v)) go.GetComponent<Camera>().targetTexture = new RenderTexture((int)Numbers(v)[0], (int)Numbers(v)[1]);
             if (entry.TryGetValue("group", out v)) go.GetComponent<UI.Toggle>().group = go.transform.parent.Find(v).gameObject.GetComponent<UI.ToggleGroup>();
             if (entry.TryGetValue("on", out v)) go.GetComponent<UI.Toggle>().isOn = bool.Parse(v);
+            if (entry.TryGetValue("label", out v)) go.transform.Find("Label").GetComponent<UI.Text>().text = v;
             if (entry.TryGetValue("highlighted", out v))
             {
                 UI.Button button = go.GetComponent<UI.Button>();

@@ -51,17 +51,36 @@ namespace MinoLix.Tests.Framework
             }
         }
 
+        /// <summary>
+        /// The settings window: low render quality hides only the model-shadow row and standard shows it again; the
+        /// confirmed window opens again from the main bar with the mesh level's name in its tip; the resolution and
+        /// low render quality are read back at the next start.
+        /// </summary>
         [Fact]
         public void ResolutionChosenOnTheDesktopIsAppliedAtTheNextStart()
         {
+            const string strDump = "dump UIRoot/SettingViewCanvas";
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
                 string strOut = run.Run(false, null, Lines("click UIRoot/MainBarCanvas/m_btnSet", "frames 5",
-                    "type UIRoot/SettingViewCanvas/m_Resolution 2", "click UIRoot/SettingViewCanvas/m_btnCertain", "frames 30"));
+                    "type UIRoot/SettingViewCanvas/m_Resolution 2", "click UIRoot/SettingViewCanvas/m_tglMesh",
+                    "click UIRoot/SettingViewCanvas/m_tglLowRender", "frames 5", strDump,
+                    "click UIRoot/SettingViewCanvas/m_tglNormalRender", "frames 5", strDump,
+                    "click UIRoot/SettingViewCanvas/m_tglLowRender", "click UIRoot/SettingViewCanvas/m_btnCertain", "frames 30",
+                    "click UIRoot/MainBarCanvas/m_btnSet", "frames 5", strDump));
                 Assert.Empty(Errors(strOut));
+                string[] views = strOut.Replace("\r", "").Split(new[] { "> " + strDump + "\n" }, StringSplitOptions.None);
+                Assert.Equal(4, views.Length);
+                Assert.Contains("  m_tglLowRender  [Toggle on]", views[1]);
+                Assert.DoesNotContain("m_tglModelShadows", views[1]);
+                Assert.Contains("  ModelShadowsRow\n    m_tglModelShadows  [Toggle", views[2]);
+                Assert.Contains("m_txtMeshLevelTip  [Text \"(已设置为标准模式,重启后应用)\"]", views[3]);
 
-                strOut = run.Run(false, null, "frames 5", "dump");
+                strOut = run.Run(false, null, new[] { "frames 5", "dump" }.Concat(Lines("click UIRoot/MainBarCanvas/m_btnSet", "frames 5", strDump)).ToArray());
                 Assert.Contains("\nscreen 1440x900\n", strOut.Replace("\r", ""));
+                string strView = strOut.Substring(strOut.LastIndexOf("> " + strDump, StringComparison.Ordinal));
+                Assert.Contains("  m_tglLowRender  [Toggle on]", strView);
+                Assert.DoesNotContain("m_tglModelShadows", strView);
             }
         }
 
