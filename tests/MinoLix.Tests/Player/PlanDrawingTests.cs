@@ -42,27 +42,44 @@ namespace MinoLix.Tests.Player
 
         /// <summary>
         /// The labels follow the walls: the right room's right wall dragged 100 px (1.08 m at the
-        /// editor's first scale) to the left, then the left room's left wall thickened to 240.
+        /// editor's first scale) to the left, then the left room's left wall thickened to 240. In the
+        /// wall panel each change is one undo step: undo takes back the thickness alone, redo puts it
+        /// back, and a height of 2000 likewise.
         /// </summary>
         [Fact]
         public void TwoRoomsDrawnWithTheMouseGetLabelsThatFollowTheirWalls()
         {
+            const string strWall = "UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/Wall2DPanel/";
+            const string strArea = "dump UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/2DGlobalPanel/m_textArea";
+            string[] pickLeftWall = { "key Escape", "mouse 400 375", "down 0", "up 0" };
             string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, TwoRooms, new[]
             {
                 "dump", "key Escape", "mouse 800 375", "down 0", "mouse 750 375", "mouse 700 375", "up 0", "key Escape",
                 "mouse 400 375", "down 0", "up 0",
                 "type UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/Wall2DPanel/m_txtWallThickness 240",
-                "key Escape", "dump"
-            }));
+                "key Escape", "dump", "click UIRoot/Draw2DCanvas/m_UndoBtn"
+            }, pickLeftWall, new[] { "dump " + strWall + "m_txtWallThickness", strArea, "key Escape", "click UIRoot/Draw2DCanvas/m_RecoverBtn" },
+                pickLeftWall, new[] { "dump " + strWall + "m_txtWallThickness", strArea, "type " + strWall + "m_txtWallHeight 2000",
+                "key Escape", "click UIRoot/Draw2DCanvas/m_UndoBtn" }, pickLeftWall, new[] { "dump " + strWall + "m_txtWallHeight",
+                "key Escape", "click UIRoot/Draw2DCanvas/m_RecoverBtn" }, pickLeftWall, new[] { "dump " + strWall + "m_txtWallHeight" }));
 
-            int nEdited = strOutput.LastIndexOf("> dump", StringComparison.Ordinal);
+            int nUndo = strOutput.IndexOf("> click UIRoot/Draw2DCanvas/m_UndoBtn", StringComparison.Ordinal);
+            int nEdited = strOutput.LastIndexOf("> dump", nUndo, StringComparison.Ordinal);
             Assert.Equal(2, Regex.Matches(strOutput.Substring(0, nEdited), "Area  \\[Text \"3.06㎡\"\\]").Count);
             Assert.Contains("m_textArea  [Text \"6.12\"]", strOutput.Substring(0, nEdited));
-            string strEdited = strOutput.Substring(nEdited);
+            string strEdited = strOutput.Substring(nEdited, nUndo - nEdited);
             Assert.Equal(2, Regex.Matches(strEdited, "\\[Text \"1080\"\\]").Count);
             Assert.Contains("Area  [Text \"2.97㎡\"]", strEdited);
             Assert.Contains("Area  [Text \"1.44㎡\"]", strEdited);
             Assert.Contains("m_textArea  [Text \"4.41\"]", strEdited);
+
+            // Undo gives back 120 with the dragged wall kept (4.50), redo 240; the height's undo
+            // gives back 2200, its redo 2000.
+            string strUndone = strOutput.Substring(nUndo);
+            Assert.Equal(new[] { "120", "4.50", "240", "4.41" }, Regex.Matches(strUndone,
+                "(?:m_txtWallThickness  \\[InputField|m_textArea  \\[Text) \"([\\d.]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
+            Assert.Equal(new[] { "2200", "2000" }, Regex.Matches(strUndone, "m_txtWallHeight  \\[InputField \"(\\d+)\"\\]")
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
         }
 
         [Fact]

@@ -191,13 +191,14 @@ namespace MinoLix.Draw2D
         /// <summary>
         /// Stops observing the wall for the duration of an undo step. Otherwise each change the
         /// step makes would reach OnNotify, which clears and rebuilds the listeners and rewrites
-        /// the sliders while they are being dragged.
+        /// the sliders while they are being dragged. FloorBaseStructureChangeAction records the
+        /// floor; every other step records the selected wall.
         /// </summary>
         void BeginAction<T>() where T : ActionBase, new()
         {
             m_SelectedWall.RemoveObserver(this);
             var curfloor = Sington<House>.Instance().GetCurrentFloor();
-            ActionManager.Get(ActionType.AMT_2D).Begin<T>(curfloor as Floor);
+            ActionManager.Get(ActionType.AMT_2D).Begin<T>(typeof(T) == typeof(FloorBaseStructureChangeAction) ? (object)(curfloor as Floor) : m_SelectedWall);
         }
         /// <summary>
         /// Closes the undo step, refreshes the undo and redo state, and resumes observing the wall.
