@@ -156,7 +156,8 @@ namespace MinoLix.Tests.Decoration
                     "type UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField 120", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
                     "mouse 690 340", "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
                     "dump UIRoot/SimpleCeilingSettingCanvas/m_lampWidthField", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
-                    "click UIRoot/DropCeilingCanvas/m_BtnExit", "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump"
+                    "click UIRoot/DropCeilingCanvas/m_BtnExit", "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump",
+                    "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
                 }).ToArray());
 
                 string[] menus = strOut.Split(new[] { "> dump UIRoot/RightMenuCanvas" }, System.StringSplitOptions.None);
@@ -167,6 +168,33 @@ namespace MinoLix.Tests.Decoration
                 Assert.Contains("m_lampWidthField  [InputField \"120\"]", strOut);
                 Assert.Contains("\nSimpleCeilingBsp_0\n  SimpleDropCeiling_0_Add_0_0", strOut.Replace("\r", ""));
                 Assert.Equal(new[] { "90", "90", "150" }, Regex.Matches(strOut, "\nInputField  \\[InputField \"(\\d*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+
+                // The saved house, opened from disk after a new plan taken to 3D, builds its
+                // ceiling again (its thickness and lamp strip are not saved: defaults); the editor shows
+                // its label and its menu deletes it.
+                string strSaved = Path.Combine(run.PersistentPath, "saved.hpack");
+                File.Copy(Path.Combine(run.PersistentPath, "Cache", "cache.hpack"), strSaved);
+                strOut = run.Run(false, strSaved, PlanDrawingTests.IntoTheEditor.Concat(new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Edit3DCanvas/m_OpenHouseBtn", "frames 20", "click UIRoot/MessageBoxCanvas/NoBtn", "frames 200", "dump",
+                    "click UIRoot/Edit3DCanvas/m_CondoletopBtn", "frames 20", "mouse 640 340"
+                }).Concat(click).Concat(new[]
+                {
+                    "click UIRoot/DropCeilingCanvas/m_BtnEnter", "frames 10", "click UIRoot/DropCeilingCanvas/m_BtnShow", "frames 3",
+                    "click UIRoot/AlertSubPanelCanvas/m_DropCeilShow/Child0/Toggle[0]", "frames 3", "dump DropCeilingDescribe(Clone)"
+                }).Concat(menu).Concat(new[]
+                {
+                    "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
+                    "click UIRoot/DropCeilingCanvas/m_BtnExit", "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump"
+                }).ToArray()).Replace("\r", "");
+                string[] parts = strOut.Split(new[] { "> click UIRoot/Edit3DCanvas/m_CondoletopBtn" }, System.StringSplitOptions.None);
+                Assert.Equal(2, parts.Length);
+                Assert.Contains("\nSimpleCeilingBsp_0\n  SimpleDropCeiling_0_Add_0_0", parts[0]);
+                Assert.Contains("InputField  [InputField \"10\"]", parts[1]);
+                Assert.Contains("RightMenuItem(Clone)  [Text \"删除\"]", parts[1]);
+                Assert.DoesNotContain("\nSimpleCeilingBsp_", parts[1]);
             }
         }
     }

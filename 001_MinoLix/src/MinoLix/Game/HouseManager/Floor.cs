@@ -1373,6 +1373,9 @@ namespace MinoLix.Game.HouseManager
                 if (room.SerializeIn(doc, node))
                 {
                     InitRoom(room, room.GetRing());
+                    // The room's drop ceilings are built from its loaded layer, as
+                    // SerializeInDropCeilingDataFromDoc does.
+                    room.CreateDropCeiling();
                     m_lstRooms.Add(room);
                 }
             }
