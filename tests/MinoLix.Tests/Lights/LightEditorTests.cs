@@ -93,6 +93,28 @@ namespace MinoLix.Tests.Lights
             }
         }
 
+        /// <summary>
+        /// The morning preset's sun picked in the top view opens its panel: the elevation slider shows the
+        /// field's 25, an elevation past 90 is refused and 40 is taken by both.
+        /// </summary>
+        [Fact]
+        public void SunElevationSliderShowsTheTypedElevation()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, IntoTheLightEditor.Concat(new[]
+                {
+                    "click UIRoot/LightsEditCanvas/m_VrayMorningToggle", "frames 30",
+                    "mouse 1032 213", "down 0", "up 0", "frames 10", "dump SunLightPanel",
+                    "type SunLightPanel/m_SunAngleInputField 120", "dump SunLightPanel/m_SunAngleInputField",
+                    "type SunLightPanel/m_SunAngleInputField 40", "dump SunLightPanel"
+                }).ToArray());
+
+                Assert.Equal(new[] { "25", "25", "40" }, Regex.Matches(strOut, "m_SunAngleInputField  \\[InputField \"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+                Assert.Equal(new[] { "25", "40" }, Regex.Matches(strOut, "m_SunAngleSlider  \\[Slider (\\d+) \\(0\\.\\.90\\)").Cast<Match>().Select(m => m.Groups[1].Value));
+            }
+        }
+
         /// <summary>A custom light group saved from the editor's button is listed and kept with the house.</summary>
         [Fact]
         public void CustomLightGroupSavedWithTheHouse()
