@@ -76,8 +76,8 @@ namespace UnityEngine
             set { m_projection = value; }
         }
 
-        /// <summary>The main camera: the first enabled camera tagged MainCamera. The scene's main camera
-        /// is scene data, so when there is none a placeholder "Main Camera" stands for it.</summary>
+        /// <summary>The main camera: the first enabled camera on an active object tagged MainCamera
+        /// (the scene data tags the scene's game cameras); null when there is none, as in Unity.</summary>
         public static Camera main
         {
             get
@@ -87,9 +87,7 @@ namespace UnityEngine
                     Camera c = (Camera)o;
                     if (c.enabled && c.gameObject.CompareTag("MainCamera")) return c;
                 }
-                GameObject go = new GameObject("Main Camera", true, true);
-                go.tag = "MainCamera";
-                return go.GetComponent<Camera>();
+                return null;
             }
         }
 

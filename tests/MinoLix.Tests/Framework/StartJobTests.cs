@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.HUD;
@@ -93,7 +96,8 @@ namespace MinoLix.Tests.Framework
 
         /// <summary>
         /// The render panel opens with the first resolution on; Res_4 then Res_3 (clicked twice: it
-        /// stays on) leaves level 3 alone on, and the roam task reaches the server at its size.
+        /// stays on) leaves level 3 alone on, and the roam task reaches the server at its size, its
+        /// scene file seen from the roam camera (the render's axes are Unity's x, z, y; places in cm).
         /// </summary>
         [Fact]
         public void RenderFromTheRoamViewIsSentAsRoam()
@@ -102,7 +106,7 @@ namespace MinoLix.Tests.Framework
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
                 string strOut = run.Run(false, null, Lines(IntoThe3DEditor.Concat(new[] { "click UIRoot/Edit3DCanvas/m_HRayRender", "frames 100",
-                    "dump UIRoot/SidePanel3DCanvas", strTgls + "[3]", strTgls + "[2]", strTgls + "[2]",
+                    "dump UIRoot/SidePanel3DCanvas", strTgls + "[3]", strTgls + "[2]", strTgls + "[2]", "dump SystemManager/m_RoamCharacter",
                     "click UIRoot/RenderIn3DCanvas/m_RenderBtn", "frames 20", "js UIRoot/RenderPriceWebCanvas MH_ClickRender []", "frames 100" }).ToArray()));
 
                 Assert.Contains("m_resolutionTgls[0]  [Toggle on]", strOut);
@@ -113,6 +117,20 @@ namespace MinoLix.Tests.Framework
                 JObject task = (JObject)RenderTaskTests.List(Sington<URLconfig>.Instance().RenderPicListUrl)[0];
                 Assert.Equal("3", (string)task["level"]);
                 Assert.Contains("\"width\":2560,\"height\":1440,\"render_level\":3,", (string)task["ext"]);
+                Match roam = Regex.Match(strOut, @"RoamCamera  \[Camera perspective fov [\d.]+ at \(([-\d.]+), ([-\d.]+), ([-\d.]+)\) looking \(([-\d.]+), ([-\d.]+), ([-\d.]+)\)");
+                Assert.True(roam.Success, strOut);
+                float[] pose = Enumerable.Range(1, 6).Select(i => float.Parse(roam.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
+                JToken camera;
+                using (WebClient web = new WebClient())
+                {
+                    camera = JObject.Parse(web.DownloadString((string)task["file"]))["Scene"]["CameraInfo"];
+                }
+                Assert.InRange((float)camera["CameraPos"]["X"], pose[0] * 100f - 1f, pose[0] * 100f + 1f);
+                Assert.InRange((float)camera["CameraPos"]["Y"], pose[2] * 100f - 1f, pose[2] * 100f + 1f);
+                Assert.InRange((float)camera["CameraPos"]["Z"], pose[1] * 100f - 1f, pose[1] * 100f + 1f);
+                Assert.InRange((float)camera["CameraW"]["X"], pose[3] - 0.01f, pose[3] + 0.01f);
+                Assert.InRange((float)camera["CameraW"]["Y"], pose[5] - 0.01f, pose[5] + 0.01f);
+                Assert.InRange((float)camera["CameraW"]["Z"], pose[4] - 0.01f, pose[4] + 0.01f);
             }
         }
 
