@@ -80,7 +80,7 @@ namespace MinoLix.Tests.Decoration
         /// <summary>
         /// From the start on typed input: the floor tool's room, two rectangles drawn in it, a
         /// served style laid on each with its angle (an angle past 360 is refused first) and the
-        /// first's offset; the saved house keeps both layouts.
+        /// first's offset and gap; the saved house keeps both layouts and the first's 3 mm gap.
         /// </summary>
         [Fact]
         public void TwoAreasTiledFromTheStartKeepTheirAnglesInTheSavedHouse()
@@ -103,7 +103,11 @@ namespace MinoLix.Tests.Decoration
                 {
                     "js UIRoot/FloorTileWebCanvas MH_ClickFloorItems [\"tile0002\"]", "frames 30",
                     "type UIRoot/FloorTileEditCanvas/m_txtAngle 400", "dump UIRoot/FloorTileEditCanvas/m_txtAngle",
-                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 45", "type UIRoot/FloorTileEditCanvas/m_txtXAxis 100", "mouse 760 340"
+                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 45", "type UIRoot/FloorTileEditCanvas/m_txtXAxis 100", "mouse 620 342"
+                }).Concat(click).Concat(new[]
+                {
+                    // selected again, the tiled rectangle shows its gap: 3 mm typed
+                    "type UIRoot/FloorTileEditCanvas/m_txtGapWidth 3", "mouse 760 340"
                 }).Concat(click).Concat(new[]
                 {
                     "js UIRoot/FloorTileWebCanvas MH_ClickFloorItems [\"tile0001\"]", "frames 30",
@@ -116,6 +120,7 @@ namespace MinoLix.Tests.Decoration
                 string[] layouts = Regex.Matches(strHouse, "\"Offset\":\\{\"x\":([^,]*),\"y\":[^}]*\\},\"RotationAngle\":([^}]*)\\}")
                     .Cast<Match>().Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value).Where(l => l != "0.0@0.0").ToArray();
                 Assert.Equal(new[] { "0.1@45.0", "0.0@30.0" }, layouts);
+                Assert.Contains("\"GapData\":{\"Width\":0.003,", strHouse);
             }
         }
     }

@@ -57,7 +57,7 @@ namespace MinoLix.Tests.Decoration
     /// The wall-face tool from the start on typed input: its enter button does nothing before a
     /// wall is picked; a wall picked by the pointer opens the editor, a material dropped on the
     /// face tiles it, and the tiles stand in the 3D view once the editor is left. A second wall is
-    /// tiled too; the angles typed for the two walls' tiles are saved with the house.
+    /// tiled too; the angles typed for the two walls' tiles and the first's gap are saved with the house.
     /// </summary>
     [Collection("Network")]
     public class WallFaceJobTests
@@ -84,7 +84,8 @@ namespace MinoLix.Tests.Decoration
                     "js UIRoot/WallFaceLeftPanelWebCanvas MH_ClickResItem [\"A58F7261-F482-B76E-50F6-F2A5ACBECC62\"]",
                     "mouse 640 360", "frames 2", "down 0", "up 0", "frames 20", "mouse 640 362", "frames 2", "down 0", "up 0", "frames 10",
                     "type UIRoot/WallFaceEditCanvas/m_txtAngle 400", "dump UIRoot/WallFaceEditCanvas/m_txtAngle",
-                    "type UIRoot/WallFaceEditCanvas/m_txtAngle 30", "click UIRoot/WallFaceEditCanvas/m_BtnExit",
+                    "type UIRoot/WallFaceEditCanvas/m_txtAngle 30", "type UIRoot/WallFaceEditCanvas/m_txtGapWidth 3",
+                    "click UIRoot/WallFaceEditCanvas/m_BtnExit",
                     "click UIRoot/MessageBoxCanvas/YesBtn", "frames 150", "dump",
                     // the room's right wall, tiled at 45 degrees
                     "click UIRoot/Edit3DCanvas/m_WallFaceToolBtn", "frames 20", "mouse 822 670", "frames 2", "down 0", "up 0",
@@ -101,6 +102,8 @@ namespace MinoLix.Tests.Decoration
                 // The tiles' angle: 400 is refused, 30 and 45 are kept on the two walls and saved.
                 Assert.Contains("m_txtAngle  [InputField \"0\"]", strOut);
                 Assert.Equal(new[] { "30.0", "45.0" }, Regex.Matches(run.SavedHouse(), "\"RotationAngle\":([^}]*)\\}").Cast<Match>().Select(m => m.Groups[1].Value));
+                // The first wall's tiles keep the 3 mm gap typed for them.
+                Assert.Contains("\"GapData\":{\"Width\":0.003,", run.SavedHouse());
             }
         }
     }

@@ -94,8 +94,9 @@ namespace MinoLix.Tests.Lights
         }
 
         /// <summary>
-        /// The morning preset's sun picked in the top view opens its panel: the elevation slider shows the
-        /// field's 25, an elevation past 90 is refused and 40 is taken by both.
+        /// The morning preset's sun picked in the top view opens its panel: the intensity slider shows the
+        /// sun's 2 as its field does, the elevation slider shows the field's 25, an elevation past 90 is
+        /// refused and 40 is taken by both.
         /// </summary>
         [Fact]
         public void SunElevationSliderShowsTheTypedElevation()
@@ -111,6 +112,7 @@ namespace MinoLix.Tests.Lights
                 }).ToArray());
 
                 Assert.Equal(new[] { "25", "25", "40" }, Regex.Matches(strOut, "m_SunAngleInputField  \\[InputField \"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+                Assert.Contains("m_SunIntensitySlider  [Slider 2 (0..8)]", strOut);
                 Assert.Equal(new[] { "25", "40" }, Regex.Matches(strOut, "m_SunAngleSlider  \\[Slider (\\d+) \\(0\\.\\.90\\)").Cast<Match>().Select(m => m.Groups[1].Value));
             }
         }
