@@ -46,8 +46,9 @@ namespace MinoLix.WebPage
 
         /// <summary>
         /// The page's choice of a tile style (node[0] its guid): its details are fetched and it
-        /// is laid on the selected area; without a selected area the user is asked for one. The mask
-        /// view takes the input while the server answers, so the selection cannot change meanwhile.
+        /// is laid on the selected area, and the editor shows the area's new values (its gap among
+        /// them); without a selected area the user is asked for one. The mask view takes the input
+        /// while the server answers, so the selection cannot change meanwhile.
         /// </summary>
         public void ClickFloorItems(JSONNode node)
         {
@@ -74,6 +75,7 @@ namespace MinoLix.WebPage
                 yield break;
             }
             Sington<AreaOperation>.Instance().CreateCustomModel(area, req.GetTileStyleInfo());
+            Sington<UIController>.Instance().GetView<FloorTileEditView>().UpdateAreaSetting(area);
         }
 
         /// <summary>
