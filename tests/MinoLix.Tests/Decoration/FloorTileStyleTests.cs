@@ -80,7 +80,8 @@ namespace MinoLix.Tests.Decoration
         /// <summary>
         /// From the start on typed input: the floor tool's room, two rectangles drawn in it, a
         /// served style laid on each with its angle (an angle past 360 is refused first) and the
-        /// first's offset and gap; the saved house keeps both layouts and the first's 3 mm gap.
+        /// first's offset and gap, its style's 2 mm gap shown as soon as it is laid; the saved house
+        /// keeps both layouts and the first's 3 mm gap.
         /// </summary>
         [Fact]
         public void TwoAreasTiledFromTheStartKeepTheirAnglesInTheSavedHouse()
@@ -101,12 +102,10 @@ namespace MinoLix.Tests.Decoration
                     "mouse 820 430", "down 0", "up 0", "down 1", "up 1", "mouse 620 340"
                 }).Concat(click).Concat(new[]
                 {
-                    "js UIRoot/FloorTileWebCanvas MH_ClickFloorItems [\"tile0002\"]", "frames 30",
+                    // right after the style is laid, with no second click, the editor shows its gap: 3 mm typed
+                    "js UIRoot/FloorTileWebCanvas MH_ClickFloorItems [\"tile0002\"]", "frames 30", "dump UIRoot/FloorTileEditCanvas",
                     "type UIRoot/FloorTileEditCanvas/m_txtAngle 400", "dump UIRoot/FloorTileEditCanvas/m_txtAngle",
-                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 45", "type UIRoot/FloorTileEditCanvas/m_txtXAxis 100", "mouse 620 342"
-                }).Concat(click).Concat(new[]
-                {
-                    // selected again, the tiled rectangle shows its gap: 3 mm typed
+                    "type UIRoot/FloorTileEditCanvas/m_txtAngle 45", "type UIRoot/FloorTileEditCanvas/m_txtXAxis 100",
                     "type UIRoot/FloorTileEditCanvas/m_txtGapWidth 3", "mouse 760 340"
                 }).Concat(click).Concat(new[]
                 {
@@ -116,6 +115,9 @@ namespace MinoLix.Tests.Decoration
                 }).ToArray());
 
                 Assert.Contains("m_txtAngle  [InputField \"0\"]", strOut);
+                // The laid style's 2 mm gap is shown at once, in its panel.
+                Assert.Contains("  m_GapPanel", strOut);
+                Assert.Contains("m_txtGapWidth  [InputField \"2\"]", strOut);
                 string strHouse = run.SavedHouse();
                 string[] layouts = Regex.Matches(strHouse, "\"Offset\":\\{\"x\":([^,]*),\"y\":[^}]*\\},\"RotationAngle\":([^}]*)\\}")
                     .Cast<Match>().Select(m => m.Groups[1].Value + "@" + m.Groups[2].Value).Where(l => l != "0.0@0.0").ToArray();
