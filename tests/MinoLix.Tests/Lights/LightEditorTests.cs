@@ -8,9 +8,9 @@ using Xunit;
 namespace MinoLix.Tests.Lights
 {
     /// <summary>
-    /// The light editor run from the start on typed input: two lights placed from its buttons, one
-    /// of them set in its side panel (a value out of the slider's range is refused first), and the
-    /// saved house holding both.
+    /// The light editor run from the start on typed input: three lights placed from its buttons, two
+    /// of them set in their side panels (a value out of the slider's range is refused first), and the
+    /// saved house holding all three.
     /// </summary>
     [Collection("Network")]
     public class LightEditorTests
@@ -37,31 +37,48 @@ namespace MinoLix.Tests.Lights
             m_Fixture = fixture;
         }
 
+        /// <summary>
+        /// Each panel's first show has its height and reach sliders at the light's 2.1 m and reach, as its
+        /// fields show them; the spot and area lights' tilts refuse 500 and 400 and take 45.
+        /// </summary>
         [Fact]
-        public void TwoLightsPlacedOneSetAndSaved()
+        public void ThreeLightsPlacedTwoSetAndSaved()
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
                 string strOut = run.Run(false, null, IntoTheLightEditor.Concat(new[]
                 {
-                    "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20",
+                    "click UIRoot/LightsEditCanvas/m_VraySpotLight", "frames 20", "dump SpotLightPanel",
                     "type SpotLightPanel/m_SpotAngleInputField 500", "dump SpotLightPanel/m_SpotAngleInputField",
                     "type SpotLightPanel/m_SpotAngleInputField 45", "dump SpotLightPanel/m_SpotAngleInputField",
-                    "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20",
+                    "click UIRoot/LightsEditCanvas/m_VrayPointLight", "frames 20", "dump PointLightPanel",
                     "type PointLightPanel/m_PointIntensityInputField 99", "dump PointLightPanel/m_PointIntensityInputField",
                     "type PointLightPanel/m_PointIntensityInputField 3.5", "dump PointLightPanel/m_PointIntensityInputField",
+                    "click UIRoot/LightsEditCanvas/m_VrayAreaLight", "frames 20", "dump AreaLightPanel",
+                    "type AreaLightPanel/m_AreaAngleInputField 400", "dump AreaLightPanel/m_AreaAngleInputField",
+                    "type AreaLightPanel/m_AreaAngleInputField 45", "dump AreaLightPanel",
                     "click UIRoot/LightsEditCanvas/m_SaveBtn", "frames 100"
                 }).ToArray());
 
-                // The spot light's tilt: 500 is refused (the beam keeps pointing down), 45 is taken.
-                Assert.Equal(new[] { "90", "45" }, Regex.Matches(strOut, "m_SpotAngleInputField  \\[InputField \"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+                foreach (string strSlider in new[] { "Spot", "Point", "Area" }.SelectMany(p => new[] { p + "HeightSlider  [Slider 2.1 ", p + "HeightShowSlider  [Slider 2.1 " }))
+                {
+                    Assert.Contains("m_" + strSlider, strOut);
+                }
+                Assert.Contains("m_SpotRangeSlider  [Slider 5 (0.1..20)]", strOut);
+                Assert.Contains("m_PointRangeSlider  [Slider 3 (0.1..20)]", strOut);
+                // The tilts as first shown, then 500 (spot) and 400 (area) refused (the light keeps facing down), 45 taken.
+                Assert.Equal(new[] { "90", "90", "45" }, Regex.Matches(strOut, "m_SpotAngleInputField  \\[InputField \"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+                Assert.Equal(new[] { "90", "90", "45" }, Regex.Matches(strOut, "m_AreaAngleInputField  \\[InputField \"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+                Assert.Contains("m_AreaAngleSlider  [Slider 45 (0..360)]", strOut);
                 Assert.Contains("m_PointIntensityInputField  [InputField \"1.00\"]", strOut);
                 Assert.Contains("m_PointIntensityInputField  [InputField \"3.50\"]", strOut);
                 string strHouse = run.SavedHouse();
-                // The floor's current group: the spot light (type 0) as placed, the point light (type 2) at 3.5.
+                // The floor's current group: the spot light (type 0) as placed, the point light (type 2) at 3.5,
+                // the area light (type 3) turned 45° about x.
                 string[] lights = Regex.Matches(strHouse, @"<Type>(\d)</Type>\s*<Location>[^<]*</Location>\s*<Rotation>[^<]*</Rotation>\s*<Intensity>([^<]*)</Intensity>")
                     .Cast<Match>().Select(m => m.Groups[1].Value + ":" + m.Groups[2].Value).ToArray();
-                Assert.Equal(new[] { "0:1", "2:3.5" }, lights);
+                Assert.Equal(new[] { "0:1", "2:3.5", "3:1" }, lights);
+                Assert.Matches(@"<Type>3</Type>\s*<Location>[^<]*</Location>\s*<Rotation>0\.38268\d*,0,0,0\.92387\d*</Rotation>", strHouse);
             }
         }
 
