@@ -2103,9 +2103,9 @@ namespace MinoLix.CupboardTool
             if (item != null)
             {
                 var curGroup = item.BelongGroup;
-                var placeT = curGroup.MainItem.GetSpawnInfo().GetPlaceType();
-                // Distances are drawn only for groups whose main item is wall-placed.
-                if (curGroup != null && placeT == PlaceType.FCL_Wall)
+                // Distances are drawn only for groups whose main item is wall-placed; a part
+                // placed alone belongs to no group and gets none.
+                if (curGroup != null && curGroup.MainItem.GetSpawnInfo().GetPlaceType() == PlaceType.FCL_Wall)
                 {
                     DrawWallDistance(curGroup);
                 }
