@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -31,6 +32,13 @@ namespace MinoLix.Tests.Cupboard
         private static int ListedGoods(string strDump)
         {
             return Regex.Matches(strDump, @"GoodsListBtn\[\d+\]  \[Image").Count;
+        }
+
+        /// <summary>The distances the active measure labels show, in the order the dump lists them.</summary>
+        private static decimal[] Distances(string strDump)
+        {
+            return Regex.Matches(strDump, @"SegmentDescribe\(Clone\)\s+Panel\s+InputField[^\n]*\s+m_TextComponent[^\n]*\s+Placeholder  \[Text ""([\d.]+)""\]")
+                .Cast<Match>().Select(m => decimal.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
         }
 
         [Fact]
@@ -98,9 +106,12 @@ namespace MinoLix.Tests.Cupboard
         }
 
         /// <summary>
-        /// A base cabinet and its door placed in the designer, selected with Ctrl and uploaded;
-        /// at the next start the cabinet page's choice of the guid the server kept places the
-        /// cabinet with both parts as one undoable step, and a good's guid places the good alone.
+        /// A wall cabinet and a base cabinet, each with its door, placed in the designer, selected
+        /// with Ctrl and uploaded; at the next start the cabinet page's choice of the guid the server
+        /// kept places the cabinet with both parts as one undoable step, and a good's guid places the
+        /// good alone. One click shows the measure lines: the lone part picked draws none, the wall
+        /// cabinet picked shows its distances, and 0.5 typed into the first moves it along its wall
+        /// (empty text and -1 are refused).
         /// </summary>
         [Fact]
         public void TwoPartsUploadedAsACabinetArePlacedBackFromTheCabinetPage()
@@ -111,6 +122,13 @@ namespace MinoLix.Tests.Cupboard
                 {
                     "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
                     "js UIRoot/CupLeftPanel MH_ClickSelfDefineBtn []", "frames 100",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText wall cabinet 60", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 505 500", "down 0", "up 0", "frames 30",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText door", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 505 540", "down 0", "up 0", "frames 30",
+                    "mouse 505 500", "down 0", "up 0", "frames 5",
+                    "down LeftControl", "mouse 505 600", "down 0", "up 0", "frames 5", "up LeftControl",
+                    "click UIRoot/NewCupnboardCanvas/m_UploadBtn", "frames 30", "click UIRoot/CupboardUploadCanvas/m_BtnOk", "frames 60",
                     "type UIRoot/NewCupnboardCanvas/m_SearchText base cabinet 60", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
                     "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 450 360", "down 0", "up 0", "frames 30",
                     "type UIRoot/NewCupnboardCanvas/m_SearchText door", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
@@ -123,18 +141,27 @@ namespace MinoLix.Tests.Cupboard
 
                 Assert.Contains("[Text \"<color=black>橱柜上传成功</color>\"]", strOut);
                 // The cabinet the server kept: the base cabinet (res0011) holding its door (res0008).
-                JObject kept = (JObject)JArray.Parse(File.ReadAllText(Path.Combine(m_Fixture.Server.StatePath, "groups.json"))).Last;
+                JArray groups = JArray.Parse(File.ReadAllText(Path.Combine(m_Fixture.Server.StatePath, "groups.json")));
+                JObject kept = (JObject)groups.Last;
                 JObject ext = JObject.Parse((string)kept["ext"]);
                 Assert.Equal("res0011", (string)ext["MainGUID"]);
                 Assert.Equal("res0008", (string)Assert.Single(ext["list"])["m_GUID"]);
                 string strGuid = (string)kept["guid"];
+                string strWall = (string)groups.Last(g => (string)JObject.Parse((string)g["ext"])["MainGUID"] == "res0019")["guid"];
 
                 strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
                 {
                     "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
                     "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"" + strGuid + "\"]", "frames 120", "dump", "# placed",
                     "click UIRoot/CupnboardCanvas/m_BtnUndo", "frames 5", "dump", "# undone",
-                    "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"res0011\"]", "frames 120"
+                    "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"res0011\"]", "frames 120",
+                    "click UIRoot/CupnboardCanvas/m_showMesToggle", "frames 2", "dump UIRoot/CupnboardCanvas/m_showMesToggle",
+                    "mouse 640 360", "down 0", "up 0", "frames 5", "click UIRoot/CupnboardCanvas/m_BtnUndo", "frames 5",
+                    "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"" + strWall + "\"]", "frames 120",
+                    "mouse 640 360", "down 0", "up 0", "frames 30", "dump", "# measured",
+                    "type SegmentDescribe(Clone)/Panel/InputField 0.5", "frames 10", "dump", "# moved",
+                    "type SegmentDescribe(Clone)/Panel/InputField", "frames 10",
+                    "type SegmentDescribe(Clone)/Panel/InputField -1", "frames 10", "dump"
                 }).ToArray());
 
                 string strPlaced = strOut.Substring(0, strOut.IndexOf("> # placed"));
@@ -142,6 +169,14 @@ namespace MinoLix.Tests.Cupboard
                 Assert.Contains("editorClient_downloadSchedule[\"" + strGuid + "\",1]", strPlaced);
                 Assert.DoesNotContain("Group_0", strOut.Substring(strOut.IndexOf("> # placed"), strOut.IndexOf("> # undone") - strOut.IndexOf("> # placed")));
                 Assert.Contains("Create Spawn! name : CupboardItem_2", strOut.Substring(strOut.IndexOf("> # undone")));
+                Assert.Contains("m_showMesToggle  [Toggle on]", strOut);
+                Assert.DoesNotContain("Error:", strOut);
+                // The first label and the one on the other side: the cabinet moves along its wall.
+                decimal[] measured = Distances(strOut.Substring(0, strOut.IndexOf("> # measured")));
+                decimal[] moved = Distances(strOut.Substring(strOut.IndexOf("> # measured"), strOut.IndexOf("> # moved") - strOut.IndexOf("> # measured")));
+                Assert.Equal(0.50m, moved[0]);
+                Assert.Equal(measured[1] + measured[0] - 0.50m, moved[1]);
+                Assert.Equal(moved, Distances(strOut.Substring(strOut.IndexOf("> # moved"))));
             }
         }
     }
