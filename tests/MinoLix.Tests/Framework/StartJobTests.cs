@@ -57,7 +57,8 @@ namespace MinoLix.Tests.Framework
         /// <summary>
         /// The settings window: low render quality hides only the model-shadow row and standard shows it again; the
         /// confirmed window opens again from the main bar with the mesh level's name in its tip; the resolution and
-        /// low render quality are read back at the next start.
+        /// low render quality are read back at the next start. Metres chosen while a plan is open relabel its walls at
+        /// once, and millimetres again relabel them back.
         /// </summary>
         [Fact]
         public void ResolutionChosenOnTheDesktopIsAppliedAtTheNextStart()
@@ -84,6 +85,23 @@ namespace MinoLix.Tests.Framework
                 string strView = strOut.Substring(strOut.LastIndexOf("> " + strDump, StringComparison.Ordinal));
                 Assert.Contains("  m_tglLowRender  [Toggle on]", strView);
                 Assert.DoesNotContain("m_tglModelShadows", strView);
+
+                const string strWall = "dump SegmentDescribe(Clone)";
+                strOut = run.Run(false, null, Lines("js UIRoot/DesignNavWebCanvas MH_CreateHouseModel []", "frames 60",
+                    "type UIRoot/HouseInfoCanvas/m_CommunityNameInput Elm Court", "click UIRoot/HouseInfoCanvas/m_EnterBtn", "frames 10",
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+                    "frames 10", "key Escape", "frames 5", strWall,
+                    "click UIRoot/MainBarCanvas/m_btnSet", "frames 5", "click UIRoot/SettingViewCanvas/m_tglMeter",
+                    "click UIRoot/SettingViewCanvas/m_btnCertain", "frames 30", strWall,
+                    "click UIRoot/MainBarCanvas/m_btnSet", "frames 5", "click UIRoot/SettingViewCanvas/m_tglMillimeter",
+                    "click UIRoot/SettingViewCanvas/m_btnCertain", "frames 30", strWall));
+                Assert.Empty(Errors(strOut));
+                string[] walls = strOut.Replace("\r", "").Split(new[] { "> " + strWall + "\n" }, StringSplitOptions.None);
+                Assert.Equal(4, walls.Length);
+                // The room's first wall at the 1440x900 screen chosen above.
+                Assert.Contains("[Text \"1728\"]", walls[1]);
+                Assert.Contains("[Text \"1.728\"]", walls[2]);
+                Assert.Contains("[Text \"1728\"]", walls[3]);
             }
         }
 

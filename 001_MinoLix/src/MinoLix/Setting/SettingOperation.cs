@@ -1,4 +1,5 @@
 using MinoLix.AutoSaveMgr;
+using MinoLix.DescribeMgr;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.States;
@@ -9,8 +10,8 @@ using UnityEngine;
 namespace MinoLix.Setting
 {
     /// <summary>
-    /// Applies the settings while the program runs: tells the unit fields when the length unit
-    /// changed, gives the cameras the default field of view, and saves the plan automatically
+    /// Applies the settings while the program runs: tells the unit fields and the wall labels when
+    /// the length unit changed, gives the cameras the default field of view, and saves the plan automatically
     /// every DefaultProperty.AUTOSAVEINTERVAL minutes while auto-save is on and a plan is open in
     /// the 2D or 3D editor (the plan goes to the cache file, which is then copied into this
     /// session's auto-save folder). Saving by hand restarts the interval (ResetAutoSaveTime).
@@ -30,6 +31,7 @@ namespace MinoLix.Setting
             {
                 UpdateUnitEvent();
             }
+            Sington<DescribeManager>.Instance().OnRefreshSegDesUnit();
         }
 
         /// <summary>
