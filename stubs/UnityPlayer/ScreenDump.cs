@@ -48,7 +48,7 @@ namespace UnityPlayer
             }
         }
 
-        /// <summary>What each UI component of the object would show: its controls first, then its graphics.</summary>
+        /// <summary>What each UI component or 3D text of the object would show: its controls first, then its graphics.</summary>
         private static IEnumerable<string> Describe(GameObject go)
         {
             foreach (Component c in go.GetComponents<Component>().OrderBy(c => c is Graphic ? 1 : 0))
@@ -57,6 +57,10 @@ namespace UnityPlayer
                 if (c is Text)
                 {
                     strState = "Text \"" + ((Text)c).text + "\"";
+                }
+                else if (c is TextMesh)
+                {
+                    strState = "TextMesh \"" + ((TextMesh)c).text + "\"";
                 }
                 else if (c is Image)
                 {
