@@ -11,7 +11,7 @@ namespace MinoLix.Tests.Goods
     /// <summary>
     /// A good dragged from the goods library into the room, from the start on typed input: a
     /// pick the server does not know starts no drag, a known one is placed only where the
-    /// pointer is released.
+    /// pointer is released; a wall cabinet dragged along its wall in overlook shows its distances.
     /// </summary>
     [Collection("Network")]
     public class GoodsDragTests
@@ -33,13 +33,17 @@ namespace MinoLix.Tests.Goods
                     "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res9999\"]", "frames 40",
                     "mouse 560 360", "down 0", "up 0", "frames 10", "dump UIRoot/HUDCanvas/m_txtMessages",
                     "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 600 380", "# release",
-                    "down 0", "up 0", "frames 30"
+                    "down 0", "up 0", "frames 30",
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0019\"]", "frames 60", "mouse 505 500", "frames 2", "down 0", "up 0", "frames 60",
+                    "mouse 505 500", "frames 2", "down 0", "up 0", "frames 30", "down 0", "frames 5", "mouse 540 500", "frames 5", "dump 3Dtext(Clone)", "up 0"
                 }).ToArray());
 
                 Assert.Contains("下载资源失败", strOut);
                 int nRelease = strOut.IndexOf("> # release");
                 Assert.DoesNotContain("name : Furniture_", strOut.Substring(0, nRelease));
                 Assert.Contains("Create Spawn! name : Furniture_0", strOut.Substring(nRelease));
+                // The wall cabinet dragged along its wall in overlook shows its distances, 1.49 up to the 2.2 m ceiling line.
+                Assert.Contains("3Dtext(Clone)  [TextMesh \"1.49\"]", strOut);
             }
         }
 
