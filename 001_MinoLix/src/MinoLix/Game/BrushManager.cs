@@ -257,7 +257,7 @@ namespace MinoLix.Game
 
         /// <summary>
         /// The nearest face the ray hits among the model's faces that can be hit (bound to an
-        /// object, not see-through); null when none.
+        /// object, not see-through) and turned towards the ray; null when none.
         /// </summary>
         public FlagPolygon Raycast(Ray ray)
         {
@@ -268,6 +268,9 @@ namespace MinoLix.Game
             foreach (FlagPolygon polygon in m_Model.GetHitableFlagPolys())
             {
                 if (polygon.Polygon == null || polygon.Brush == null || polygon.Polygon.Vertices.Length < 3)
+                    continue;
+                // Like the physics (mesh colliders), a face turned away from the ray is not hit.
+                if (Vector3.Dot(polygon.Brush.transform.TransformDirection(polygon.GetNormal()), ray.direction) >= 0)
                     continue;
                 float fDistance;
                 if (HitPolygon(ray, polygon.Polygon, polygon.Brush.transform.localToWorldMatrix, out fDistance) && fDistance < fNearest)
