@@ -401,11 +401,12 @@ namespace MinoLix
         /// <summary>
         /// The item position is taken as the middle of its top edge: x spans half the width either
         /// way, and y goes a full height downward. For example, width 2 and height 1 give corners
-        /// at x ±1 with the bottom edge 1 lower.
+        /// at x ±1 with the bottom edge 1 lower. The item faces the viewer, so corner 0 (left as
+        /// seen from in front, where the wall segment starts) lies on its local right.
         /// </summary>
         protected Vector3[] GetWallObject3DSidePoint(Object3D obj3D, Vector3 obj3DPos)
         {
-            Vector3 xSpan = obj3D.GetRoot().transform.localToWorldMatrix.MultiplyVector(Vector3.right).normalized * 0.5f * (obj3D.GetSpawnInfo().GetSize().x * obj3D.GetAbsScale().x);
+            Vector3 xSpan = obj3D.GetRoot().transform.localToWorldMatrix.MultiplyVector(Vector3.left).normalized * 0.5f * (obj3D.GetSpawnInfo().GetSize().x * obj3D.GetAbsScale().x);
             Vector3 ySpan = obj3D.GetRoot().transform.localToWorldMatrix.MultiplyVector(Vector3.up).normalized * (obj3D.GetSpawnInfo().GetSize().y * obj3D.GetAbsScale().y);
             return new[] { obj3DPos - xSpan, obj3DPos + xSpan, obj3DPos + xSpan - ySpan, obj3DPos - xSpan - ySpan };
         }

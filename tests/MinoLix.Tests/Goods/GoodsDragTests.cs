@@ -35,15 +35,17 @@ namespace MinoLix.Tests.Goods
                     "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 600 380", "# release",
                     "down 0", "up 0", "frames 30",
                     "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0019\"]", "frames 60", "mouse 505 500", "frames 2", "down 0", "up 0", "frames 60",
-                    "mouse 505 500", "frames 2", "down 0", "up 0", "frames 30", "down 0", "frames 5", "mouse 540 500", "frames 5", "dump 3Dtext(Clone)", "up 0"
+                    "mouse 505 500", "frames 2", "down 0", "up 0", "frames 30", "down 0", "frames 5", "mouse 540 500", "frames 5", "dump", "up 0"
                 }).ToArray());
 
                 Assert.Contains("下载资源失败", strOut);
                 int nRelease = strOut.IndexOf("> # release");
                 Assert.DoesNotContain("name : Furniture_", strOut.Substring(0, nRelease));
                 Assert.Contains("Create Spawn! name : Furniture_0", strOut.Substring(nRelease));
-                // The wall cabinet dragged along its wall in overlook shows its distances, 1.49 up to the 2.2 m ceiling line.
-                Assert.Contains("3Dtext(Clone)  [TextMesh \"1.49\"]", strOut);
+                // The wall cabinet dragged to the start of the far wall (2.04 m) in overlook shows its distances: 1.49 up to the
+                // 2.2 m ceiling line, 0.01 down to the floor, 0.00 to the wall's left end and 1.44 to its right end.
+                Assert.Contains("3Dtext(Clone)  [TextMesh \"1.49\"]\n3Dtext(Clone)  [TextMesh \"0.01\"]\n" +
+                    "3Dtext(Clone)  [TextMesh \"0.00\"]\n3Dtext(Clone)  [TextMesh \"1.44\"]", strOut);
             }
         }
 

@@ -446,15 +446,17 @@ namespace MinoLix.OM
 
         /// <summary>
         /// Returns the object's front-face quad in world space. It spans half the scaled width to
-        /// each side of obj3DPos along local right, and the scaled height downward. For example,
-        /// width 2, scale 1 and height 1 at the origin give (-1,0,0), (1,0,0), (1,-1,0), (-1,-1,0).
+        /// each side of obj3DPos, and the scaled height downward. The object faces the viewer, so
+        /// corner 0 (left as seen from in front) lies on its local right, the side the wall
+        /// segment starts at. For example, width 2, scale 1 and height 1 at the origin give
+        /// (1,0,0), (-1,0,0), (-1,-1,0), (1,-1,0).
         /// </summary>
         protected Vector3[] GetWallObject3DSidePoint(Game.Object3D obj3D, Vector3 obj3DPos)
         {
             var obj3DTransform = obj3D.GetRoot().transform;
             var scale = obj3D.GetAbsScale();
             var size = obj3D.GetSpawnInfo().GetSize();
-            Vector3 obj3DFurnitureDir = obj3DTransform.localToWorldMatrix.MultiplyVector(Vector3.right).normalized * 0.5f * (size.x * scale.x);
+            Vector3 obj3DFurnitureDir = obj3DTransform.localToWorldMatrix.MultiplyVector(Vector3.left).normalized * 0.5f * (size.x * scale.x);
             Vector3 obj3DUp = obj3DTransform.localToWorldMatrix.MultiplyVector(Vector3.up).normalized * (size.y * scale.y);
             return new Vector3[]{
             obj3DPos - obj3DFurnitureDir,
