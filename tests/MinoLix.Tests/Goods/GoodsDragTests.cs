@@ -84,11 +84,11 @@ namespace MinoLix.Tests.Goods
         {
             using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
             {
-                run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
                 {
                     "key 3", "frames 30", "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 520 300", "down 0", "up 0", "frames 30",
                     "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0005\"]", "frames 60", "mouse 760 360", "down 0", "up 0", "frames 30",
-                    "down 0", "mouse 760 340", "mouse 760 320", "mouse 760 300", "up 0", "frames 10", "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
+                    "down 0", "mouse 760 340", "mouse 760 320", "mouse 760 300", "frames 2", "dump", "up 0", "frames 10", "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
                 }).ToArray());
 
                 float[][] places = Regex.Matches(run.SavedHouse(), @"name=""Furniture_\d"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>([^<]*)</Location>")
@@ -96,6 +96,8 @@ namespace MinoLix.Tests.Goods
                 Assert.Equal(2, places.Length);
                 Assert.Equal(places[0][2], places[1][2], 2);
                 Assert.InRange(places[1][0] - places[0][0], 1.5f, 1.7f);
+                // While dragged its floor distances show, 0.10 from its front side to the room's wall.
+                Assert.Contains("3Dtext(Clone)  [TextMesh \"0.10\"]", strOut);
             }
         }
 
