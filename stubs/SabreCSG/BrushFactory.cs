@@ -9,8 +9,10 @@ namespace Sellelia.SabreCSG
         /// <summary>
         /// Makes the polygons of a slab: the outline as one face, the outline moved by thickness as
         /// the other, and a side per outline edge, all facing out of the slab (the outline should
-        /// be convex). The slab grows along normal when it is given, else along the outline's own
-        /// normal turned upwards for a level outline, so a negative thickness grows it downwards.
+        /// be convex). The slab grows along normal when it is given, else along minus the outline's
+        /// own normal (cross(p1 - p0, p2 - p0)), turned upwards for a level outline: a negative
+        /// thickness grows a level slab downwards, and a wall hole (wound up, then along the wall,
+        /// on the wall's normal side) through its wall.
         /// Texture coordinates: with useUV, the two faces are measured from uvBase along vDir (V)
         /// and normal × vDir (U); without, they are projected on the outline's plane. With
         /// setSideUV the sides run U along the outline (from uvBaseDistance[i] where given) and V
@@ -25,7 +27,7 @@ namespace Sellelia.SabreCSG
             {
                 return polygons;
             }
-            Vector3 faceNormal = NewellNormal(facePoints);
+            Vector3 faceNormal = -NewellNormal(facePoints);
             if (faceNormal == Vector3.zero)
             {
                 return polygons;
