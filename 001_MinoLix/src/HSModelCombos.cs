@@ -103,12 +103,12 @@ public class RoomInfo
         foreach (var item in lstFurnitures)
         {
             var single = item.GetDataInfo();
-            // A null data info is skipped here, but the material loop below still reads
-            // single.m_lstMats and would throw on it.
-            if ( single != null )
+            // A null data info is skipped here, together with its material loop.
+            if ( single == null )
             {
-                m_lstFursInfo.Add(single);
+                continue;
             }
+            m_lstFursInfo.Add(single);
 
             foreach (MatPartInfo info in single.m_lstMats)
             {
@@ -123,10 +123,11 @@ public class RoomInfo
         foreach (var item in lstObjGroup)
         {
             var objGroup = item.DataInfo;
-            if ( objGroup != null )
+            if ( objGroup == null )
             {
-                m_objGroupInfo.Add(objGroup);
+                continue;
             }
+            m_objGroupInfo.Add(objGroup);
 
             foreach (var single in objGroup.SingleInfos)
             {
@@ -200,8 +201,8 @@ public class RoomInfo
             }
         }
 
-        // Windows and doors come from the current floor, not from this room's own floor.
-        List<WinDoorBase> WinDoorBases = Sington<House>.Instance().GetCurrentFloor().GetWinDoorsFromRoom(room);
+        // Windows and doors come from this room's own floor.
+        List<WinDoorBase> WinDoorBases = room.GetOwner<Floor>().GetWinDoorsFromRoom(room);
         if (WinDoorBases != null)
         {
             foreach (WinDoorBase windoor in WinDoorBases)
