@@ -393,7 +393,7 @@ namespace MinoLix
             Group group = (m_Obj3D as CupboardItem)?.BelongGroup;
             if (group != null)
             {
-                ActionManager mgr = ActionManager.Get(ActionType.AMT_3D);
+                ActionManager mgr = ActionManager.Get(ActionType.AMT_Cupboard);
                 switch (m_eHoverAxis)
                 {
                     case AssistHoverType.Rotate:
