@@ -182,10 +182,15 @@ namespace MinoLix
                 return;
             }
 
-            // If the floor has no rooms, list_room[0] throws. Rooms with equal area keep the
+            // If the floor has no rooms, the camera is left as it is. Rooms with equal area keep the
             // earliest one in the list.
             Floor floor = House.Instance().GetCurrentFloor();
             List<Room> list_room = floor.GetRooms();
+            if (list_room.Count == 0)
+            {
+                Debug.LogWarning("[Roam.InitCameraInfo] no room on current floor.");
+                return;
+            }
             Room biggest_room = list_room[0];
             float value_biggest_room = biggest_room.GetAcreage();
             for (int i = 1; i < list_room.Count; i++)
