@@ -747,8 +747,8 @@ namespace MinoLix.CupboardTool
                 // 3.0 gives 0.8.
                 float fHeightFromFloor = vCurObjPos.y - fFloorStartHeight;
 
-                // Left, front and up always start at 0 after a refresh, whatever the group's real
-                // offset.
+                // Left and front always start at 0 after a refresh, whatever the group's real
+                // offset. Up takes the height above the floor once its range is set below.
                 m_angleSlider.value = m_SelectedGroup.GetAxisAngle();
                 m_widthSlider.value = width;
                 m_depthSlider.value = thickness;
@@ -756,7 +756,6 @@ namespace MinoLix.CupboardTool
                 m_disFloorSlider.value = fHeightFromFloor;
                 m_leftSlider.value = 0;
                 m_frontSlider.value = 0;
-                m_upSlider.value = 0;
 
                 m_widthSlider.minValue = 0.2f;
                 m_widthSlider.maxValue = 2.5f;
@@ -781,6 +780,7 @@ namespace MinoLix.CupboardTool
 
                 m_upSlider.maxValue = fFloorHeight;
                 m_upSlider.minValue = 0;
+                m_upSlider.value = fHeightFromFloor;
 
                 // Later left and front slider moves are measured from this position, not from the
                 // position at the time of the move.
@@ -1212,7 +1212,7 @@ namespace MinoLix.CupboardTool
                     Vector3 center = obj.GetPosition();
                     // The direction comes from TransformVector, so a step of 0.01 on an item with
                     // scale.x 2 moves 0.02.
-                    Vector3 moveDir = obj.GetTransform().TransformVector(Vector3.right);
+                    Vector3 moveDir = obj.GetTransform().TransformVector(Vector3.left);
                     Vector3 moveTarget = center + moveDir * fDelta;
                     obj.SetPosition(moveTarget);
                 });
@@ -1308,7 +1308,8 @@ namespace MinoLix.CupboardTool
 
         /// <summary>
         /// Any event from the observed main item rebuilds the whole panel. This also zeroes the
-        /// left, front and up sliders and recaptures their base position.
+        /// left and front sliders, sets the up slider to the height above the floor, and
+        /// recaptures their base position.
         /// </summary>
         public void OnNotify(object sender, ObservedEvent e)
         {
