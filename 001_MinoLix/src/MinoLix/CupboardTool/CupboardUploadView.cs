@@ -126,6 +126,7 @@ namespace MinoLix.CupboardTool
                 return false;
             }
             int num = 0;
+            bool reduced = false;
             foreach (Object3D obj in objs)
             {
                 if (obj is CupboardItem)
@@ -135,10 +136,11 @@ namespace MinoLix.CupboardTool
                         || cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Regular)
                     {
                         num++;
-                        // From the second counted cabinet on, this runs for every counted one, so
-                        // items with category "1842" are taken off again each time.
-                        if (num >= 2)
+                        // Runs once, when the second cabinet is counted, so items with category
+                        // "1842" are taken off a single time.
+                        if (num >= 2 && !reduced)
                         {
+                            reduced = true;
                             //计算除了强制挂墙的柜体个数，如果不大于1个就刚刚好只是墙柜
                             foreach(Object3D o in objs)
                             {    
