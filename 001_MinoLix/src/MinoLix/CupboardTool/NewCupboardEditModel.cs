@@ -213,8 +213,8 @@ namespace MinoLix.CupboardTool
         //物品分页
         private Dictionary<string, PagerList<GoodsItem>> m_dicPager = new Dictionary<string, PagerList<GoodsItem>>();
         /// <summary>
-        /// A null or empty category sets the current pager, and then still goes through the cached
-        /// lookup; a null id throws when used as a key.
+        /// A null or empty category sets the current pager and returns without using the cached
+        /// lookup.
         /// </summary>
         public void GoodsPager(IList<GoodsItem> lists, string categoryId, int total, int pageIndex = 1, int pageSize = 12)
         {
@@ -223,6 +223,7 @@ namespace MinoLix.CupboardTool
             {
                 pager = new PagerList<GoodsItem>(lists, total, pageIndex, pageSize, categoryId);
                 GoodsItemPager = pager;
+                return;
             }
 
             // Reuses the cached pager for this category, keeping the page size it was first built
