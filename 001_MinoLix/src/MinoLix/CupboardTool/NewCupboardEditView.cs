@@ -471,10 +471,15 @@ namespace MinoLix.CupboardTool {
 					case PlaceType.Wall:
 					case PlaceType.DropCeiling:
 					case PlaceType.Ceiling:
-						// For wall, drop-ceiling and ceiling parts only the height-above-floor
-						// range changes; the width, depth and height sliders keep the range from
-						// the last part shown. Example: a 0.7 tall wall unit on a floor of height
-						// 2.8 gets a range of 0.7 to 2.8.
+						// For wall, drop-ceiling and ceiling parts the width, depth and height
+						// sliders use the same range as floor units. Example: a 0.7 tall wall unit
+						// on a floor of height 2.8 gets a height-above-floor range of 0.7 to 2.8.
+						m_widthSlider.minValue = 0.2f;
+						m_widthSlider.maxValue = 2.5f;
+						m_depthSlider.minValue = 0.2f;
+						m_depthSlider.maxValue = 2.5f;
+						m_heightSlider.minValue = 0.2f;
+						m_heightSlider.maxValue = 2.5f;
 						m_disFloorSlider.maxValue = minHight;
 						m_disFloorSlider.minValue = fHeight;
 						break;
