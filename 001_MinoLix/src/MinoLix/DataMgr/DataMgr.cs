@@ -72,8 +72,8 @@ namespace MinoLix.DataMgr
             {
                 if (data.ContainsKey(name))
                 {
-                    // Only double JSON values count; an integer such as 3 gives 0, not 3.
-                    if (data[name].IsDouble)
+                    // Only numeric JSON values count; a string such as "3" gives 0.
+                    if (data[name].IsDouble || data[name].IsInt || data[name].IsLong)
                         result = float.Parse(data[name].ToString());
                 }
             }
