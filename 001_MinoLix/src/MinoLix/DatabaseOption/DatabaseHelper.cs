@@ -469,7 +469,7 @@ namespace MinoLix.DatabaseOption
             lock (m_objSync)
             {
                 Dictionary<string, object> dicCond = new Dictionary<string, object>();
-                dicCond.Add("ResGuid", item.ResGuid);
+                dicCond.Add("GoodsGuid", item.GoodsGuid);
                 GoodsItem obj = m_SqlHelper.SelectOne<GoodsItem>(item.GetTableName(), dicCond);
                 if (obj == null)
                 {
