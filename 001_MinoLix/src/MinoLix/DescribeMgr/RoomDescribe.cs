@@ -471,6 +471,10 @@ namespace MinoLix.DescribeMgr
             {
                 ShowDivideTxts();
             }
+            if (m_bInEdit)
+            {
+                m_InputField.gameObject.SetActive(true);
+            }
         }
 
         /// <summary>
@@ -525,9 +529,16 @@ namespace MinoLix.DescribeMgr
             if (null == m_goObj)
             {
                 m_goObj = Object.Instantiate(Resources.Load(strResourcesPath + "SegmentDescribe", typeof(GameObject))) as GameObject;
+                m_Panel = m_goObj.gameObject.transform.Find("Panel").gameObject;
+                m_Text = m_Panel.GetComponentInChildren<Text>();
+                m_InputField = m_Panel.GetComponentInChildren<InputField>();
                 if (m_lstText.Count <= 0)
                 {
                     m_lstText.Add(m_Panel);
+                }
+                else
+                {
+                    m_lstText[0] = m_Panel;
                 }
             }
             OnRefresh();
@@ -650,7 +661,7 @@ namespace MinoLix.DescribeMgr
                     m_lstText[_i].SetActive(true);
                 }
             }
-            for (int _i = 0; _i < m_lstText.Count; ++_i)
+            for (int _i = 0; _i < m_lstText.Count && 2 * _i + 1 < m_lstDivideVectors.Count; ++_i)
             {
                 Vector2 vCenter = (m_lstDivideVectors[2 * _i] + m_lstDivideVectors[2 * _i + 1]) / 2;
                 m_lstText[_i].transform.localPosition = MeterToScreen(vCenter) - new Vector2(m_goObj.transform.position.x, m_goObj.transform.position.y);
@@ -667,7 +678,7 @@ namespace MinoLix.DescribeMgr
                     m_lstText[_i].SetActive(true);
                 }
             }
-            for (int _i = 0; _i < m_lstText.Count; ++_i)
+            for (int _i = 0; _i < m_lstText.Count && 2 * _i + 1 < m_lstDivideVectors.Count; ++_i)
             {
                 Vector2 vCenter = (m_lstDivideVectors[2 * _i] + m_lstDivideVectors[2 * _i + 1]) / 2;
                 m_lstText[_i].transform.localPosition = meterToScreen(vCenter) - new Vector2(m_goObj.transform.position.x, m_goObj.transform.position.y);
