@@ -76,6 +76,8 @@ namespace UnityEngine.Networking
         public bool isDone { get { return m_bSent && m_transfer.m_bDone; } }
         /// <summary>True when the request failed before an HTTP answer came (connection, file…).</summary>
         public bool isNetworkError { get { return isDone && m_transfer.m_strError != null && m_transfer.m_lStatus == 0; } }
+        /// <summary>True when the server answered with an error status (400 or more).</summary>
+        public bool isHttpError { get { return isDone && m_transfer.m_lStatus >= 400; } }
         public string error { get { return isDone ? m_transfer.m_strError : null; } }
         public float downloadProgress { get { return m_bSent ? m_transfer.DownloadProgress : -1f; } }
         public ulong downloadedBytes { get { return (ulong)m_transfer.m_lDownloaded; } }

@@ -355,7 +355,7 @@ namespace MinoLix.DownloadMgr
 					yield return null;
 				}
 				this.OnProgressChanged(request.downloadProgress, 100);
-				if (request.isNetworkError)
+				if (request.isNetworkError || request.isHttpError)
 				{
 					this.m_strError = request.error;
 					state = DownloadState.DownState_ServerError;
@@ -383,11 +383,12 @@ namespace MinoLix.DownloadMgr
 						{
 							this.SetState(DownloadState.DownState_ExceptionBase);
 						}
+						state = this.GetState();
 						this.m_strError = ex.Message;
 					}
 				}
-				// The local state stays Success when only the file write fails, and it overwrites
-				// the exception state set in the catch.
+				// The local state holds the final outcome, including any exception state taken
+				// in the catch.
 				this.SetState(state);
 				this.PostDownload(this.m_strError);
 				this.Finish();
@@ -443,6 +444,7 @@ namespace MinoLix.DownloadMgr
 						{
 							this.SetState(DownloadState.DownState_ExceptionBase);
 						}
+						state = this.GetState();
 						this.m_strError = ex.Message;
 					}
 				}
