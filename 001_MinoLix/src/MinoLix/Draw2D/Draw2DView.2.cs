@@ -219,6 +219,11 @@ namespace MinoLix.Draw2D
 			m_tglCenter.GetComponent<Toggle>().isOn		= m_wallLineType == WallDesLineType.Center;
 			m_tglInter.GetComponent<Toggle>().isOn		= m_wallLineType == WallDesLineType.Inter;
 			m_tglDivide.GetComponent<Toggle>().isOn		= m_wallLineType == WallDesLineType.Divide;
+
+			// The labels are shown again before they are rebuilt: a hidden label's text is not
+			// found for the divided lengths.
+			Sington<DescribeManager>.Instance().ShowSegDescribe(m_wallLineType != WallDesLineType.DontDisplay);
+			Sington<DescribeManager>.Instance().UpdateSegDesByType(m_wallLineType);
 		}
 
         /// <summary>
