@@ -576,7 +576,7 @@ namespace MinoLix.Draw2D
             {
                 // The mouse delta is converted from screen units into meters before the curve tool
                 // uses it.
-                Vector2 moveDelte = ScreenToMeter(Sington<InputController>.Instance().GetMouseMoveDelta());
+                Vector2 moveDelte = ScreenToMeter(Sington<InputController>.Instance().GetMouseMoveDelta()) - ScreenToMeter(Vector2.zero);
                 Sington<CircleCurverOperation>.Instance().Update(vMeterPos, moveDelte);
                 return true;
             }
