@@ -94,7 +94,8 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            m_Flue.RemoveObserver(this);
+            if (m_Flue != null)
+                m_Flue.RemoveObserver(this);
         }
 
         public void InitData()
