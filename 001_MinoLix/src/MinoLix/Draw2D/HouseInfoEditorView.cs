@@ -198,6 +198,10 @@ namespace MinoLix.Draw2D
                 m_CityDropdown.Text = m_oldCity;
                 m_AreaDropdown.Text = m_oldArea;
 
+                m_provinceId = m_oldProvinceId;
+                m_cityId = m_oldCityId;
+                m_areaId = m_oldAreaId;
+
                 // 启动请求
                 StartCoroutine(RequestAddressInfo("0", m_ProvinceDropdown));
                 StartCoroutine(RequestAddressInfo(m_oldProvinceId, m_CityDropdown));
