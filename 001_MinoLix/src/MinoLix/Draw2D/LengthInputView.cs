@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.UIMgr;
@@ -136,7 +137,7 @@ namespace MinoLix.Draw2D
         /// </summary>
         protected bool IsStrValueAvailable(out float length)
         {
-            if (float.TryParse(m_strValue, out length))
+            if (float.TryParse(m_strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out length))
             {
                 if (length / DefaultProperty.UNIT_RATIO > m_fMinLimit && length / DefaultProperty.UNIT_RATIO <= m_fMaxLimit)
                 {
