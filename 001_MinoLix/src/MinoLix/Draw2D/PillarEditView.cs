@@ -92,7 +92,10 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            m_Pillar.RemoveObserver(this);
+            if (m_Pillar != null)
+            {
+                m_Pillar.RemoveObserver(this);
+            }
         }
 
         /// <summary>
