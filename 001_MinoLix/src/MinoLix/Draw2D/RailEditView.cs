@@ -271,7 +271,10 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            m_Rail.RemoveObserver(this);
+            if (m_Rail != null)
+            {
+                m_Rail.RemoveObserver(this);
+            }
         }
 
         private void OnDelete(GameObject obj)
@@ -346,7 +349,7 @@ namespace MinoLix.Draw2D
                 fDistance = Mathf.Min((v2WinDoorMinPos - v2PosRail).magnitude, (v2WinDoorMaxPos - v2PosRail).magnitude);
                 if (fDistance - fRailHalfSizeX > 0.0001f)
                 {
-                    minMaxValue = fDistance / fRailHalfSizeX;
+                    minMaxValue = Mathf.Min(minMaxValue, fDistance / fRailHalfSizeX);
                 }
             }
 
