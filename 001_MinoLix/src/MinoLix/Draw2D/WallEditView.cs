@@ -478,10 +478,7 @@ namespace MinoLix.Draw2D
             Floor floor = Sington<House>.Instance().GetCurrentFloor();
             floor.OpLayer.UpdateSegmentStruct(seg);
             floor.OpLayer.PostChanged(Sington<UIController>.Instance().GetView<Draw2DView>().OnFinishFloorDraw);
-            float fOldValue = (float)obj.GetComponent<UIEventListener>().m_UserData;
-            Slider slider = obj.GetComponent<Slider>();
-            if (CGMath.IsZeroFloat(fOldValue - slider.value, 0.01f))
-                FloorBaseStructureChangeAction.End(false);
+            FloorBaseStructureChangeAction.End(false);
                 
         }
         private void OnDownCurverCtrlSlider(GameObject obj)
@@ -525,6 +522,10 @@ namespace MinoLix.Draw2D
                     MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(false);
                     m_CurverCtrlInput.text = newValue.ToString();
                     m_CurverCtrlSlider.value = newValue;
+                }
+                else
+                {
+                    MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(true);
                 }
 
             }
@@ -579,6 +580,7 @@ namespace MinoLix.Draw2D
 			Vector2 ctrlDir = seg.CircleCurverCtrlPoint.GetVector() - startPoint;
 
 			Vector2 newCenterPoint;
+			float fSide = -1f;
 			// Keeps the bulge on the side where the current control point lies. For arcs under 180
 			// the center is on the opposite side from the bulge, and for arcs over 180 it is on
 			// the same side. At exactly 180 the center distance is about zero, so the side does
@@ -593,16 +595,17 @@ namespace MinoLix.Draw2D
 			}
 			else
 			{
-				newCenterPoint = midPoint + seg.m_Normal * fCenterDistance;
+				fSide = 1f;
+				newCenterPoint = midPoint - seg.m_Normal * fCenterDistance;
 				if (angle > 180f)
 				{
-					newCenterPoint = midPoint - seg.m_Normal * fCenterDistance;
+					newCenterPoint = midPoint + seg.m_Normal * fCenterDistance;
 				}
 			}
 			circleCenterPoint = newCenterPoint;
-			// The control point is the far point of the circle from the center, along the negative
-			// normal.
-			ctrlPoint = newCenterPoint - seg.m_Normal * fRadius;
+			// The control point is the far point of the circle from the center, along the normal
+			// on the bulge side.
+			ctrlPoint = newCenterPoint + seg.m_Normal * (fSide * fRadius);
 		}
 
         private void OnSetNewWallHeight(string strValue)
@@ -748,6 +751,7 @@ namespace MinoLix.Draw2D
             opLayer.GetSegmentMinMaxLength(seg, out fMinLength, out fMaxLength);
             sldrWallLength.minValue = fMinLength;
             sldrWallLength.maxValue = fMaxLength;
+            sldrWallLength.value = fCurLen;
         }
 
         /// <summary>
