@@ -140,7 +140,10 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            m_EditWallHole.RemoveObserver(this);
+            if (m_EditWallHole != null)
+            {
+                m_EditWallHole.RemoveObserver(this);
+            }
         }
 
         public void RefreshData()
@@ -418,7 +421,7 @@ namespace MinoLix.Draw2D
             // Gap from the wall start to the near hole edge. Example: centre 1.5 from the start
             // with a width of 0.8 gives 1.1.
             var leftNumber = ((segment2D.m_vStart - vSegmentCenter).magnitude - m_DragInfo.GetWidth() * 0.5f);
-            var upNumber = wall.GetHeight() - m_DragInfo.GetHeight() + m_DragInfo.GetBaseHeight();
+            var upNumber = wall.GetHeight() - m_DragInfo.GetHeight() - m_DragInfo.GetBaseHeight();
             var rightNumber = ((segment2D.m_vEnd - vSegmentCenter).magnitude - m_DragInfo.GetWidth() * 0.5f);
             var downNumber = m_DragInfo.GetBaseHeight();
             m_LeftText.text = (leftNumber * DefaultProperty.UNIT_RATIO).ToString(DefaultProperty.UNIT_DECIMAL_DIGITS);
@@ -470,7 +473,7 @@ namespace MinoLix.Draw2D
             // The highest base keeps the hole top inside the wall: wall height 2.8 with hole
             // height 2.1 gives 0.7.
             m_SliderWallBottom.maxValue = wall.GetHeight() - m_DragInfo.GetHeight();
-            var fBottom = wall.GetOwner<Floor>().GetStartHeight() + m_DragInfo.m_fBaseHeight;
+            var fBottom = m_DragInfo.m_fBaseHeight;
             m_SliderWallBottom.value = fBottom;
             m_TextWallBottom.GetComponent<EmInputField>().SetText(fBottom);
             AddWallHoleBottomListener();
@@ -603,7 +606,7 @@ namespace MinoLix.Draw2D
             float fNewValue = 0;
             if (!float.TryParse(strValue, out fNewValue) || fNewValue > m_SliderWallBottom.maxValue * DefaultProperty.UNIT_RATIO || fNewValue < m_SliderWallBottom.minValue * DefaultProperty.UNIT_RATIO)
             {
-                var fBottom = m_EditWallHole.GetOwner<Wall>().GetOwner<Floor>().GetStartHeight() + m_DragInfo.m_fBaseHeight;
+                var fBottom = m_DragInfo.m_fBaseHeight;
                 m_TextWallBottom.GetComponent<EmInputField>().SetText(fBottom);
                 return;
             }
