@@ -193,7 +193,10 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            m_EditWinDoor.RemoveObserver(this);
+            if (m_EditWinDoor != null)
+            {
+                m_EditWinDoor.RemoveObserver(this);
+            }
         }
 
         public override Vector2 GetSize()
@@ -570,7 +573,7 @@ namespace MinoLix.Draw2D
                 fRightLen = Mathf.Min((currWinDoorStartPos-vWinDoorOriginPos).magnitude, (currWinDoorEndPos - vWinDoorOriginPos).magnitude);
                 if (fRightLen - fMinSize > 0.0001f)
                 {
-                    fMaxSliderValue = fRightLen / fMinSize;
+                    fMaxSliderValue = Mathf.Min(fMaxSliderValue, fRightLen / fMinSize);
                 }
             }
             //WinDoor表现拉伸限制
