@@ -900,7 +900,7 @@ namespace MinoLix.DropCeilings
             {
                 if (IsCurverPoint(retPts[i].GetVector()))
                 {
-                    return false;
+                    continue;
                 }
                 // The corner pick radius is 0.04 m, half the radius used for curver points.
                 if (CGMath.VectorSize(vpos - retPts[i].GetVector()) < 0.04f)
@@ -2738,10 +2738,11 @@ namespace MinoLix.DropCeilings
             {
                 for (int i = 0; i < drops.Count; i++)
                 {
-                    if (SameDropCeiling(drops[i], m_lstDropCeilings) >= 0)
+                    int idx = SameDropCeiling(drops[i], m_lstDropCeilings);
+                    if (idx >= 0)
                     {
-                        drops[i].Data.Thickness = m_lstDropCeilDesData[i];
-                        drops[i].IsAttachLamp = m_lstDropCeilLamp[i];
+                        drops[i].Data.Thickness = m_lstDropCeilDesData[idx];
+                        drops[i].IsAttachLamp = m_lstDropCeilLamp[idx];
                     }
                 }
             }
