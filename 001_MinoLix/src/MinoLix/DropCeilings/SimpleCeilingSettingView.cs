@@ -45,7 +45,13 @@ namespace MinoLix.DropCeilings
             // becomes 200.
             m_thickness = data.Thickness == 0 ? 200 : data.Thickness * 1000;
             if (!data.LampStripData.HasValue)     // 如果之前没有保存过，则为空-->创建
-                data.LampStripData = new CeilingLampStripData();
+            {
+                CeilingLampStripData defaults = new CeilingLampStripData();
+                defaults.Width = 200f / 1000;
+                defaults.LampWidth = 160f / 1000;
+                defaults.LampHeight = 80f / 1000;
+                data.LampStripData = defaults;
+            }
             CeilingLampStripData lampData = data.LampStripData.Value;
             m_width = lampData.Width * 1000;
             m_lampHeight = lampData.LampHeight * 1000;
@@ -54,8 +60,8 @@ namespace MinoLix.DropCeilings
 
         protected override void PostInit()
         {
-            // The thickness field has no listener, so its edits are never read back or saved.
             m_widthField.onEndEdit.AddListener(OnWidthEndEdit);
+            m_thicknessField.onEndEdit.AddListener(OnThicknessEndEdit);
             m_lampWidthField.onEndEdit.AddListener(OnLampWidthEndEdit);
             m_lampHeightField.onEndEdit.AddListener(OnLampHeightEndEdit);
 
@@ -85,6 +91,19 @@ namespace MinoLix.DropCeilings
                 if (!CGMath.IsZeroFloat(width - m_width))
                 {
                     m_width = width;
+                    m_bDirty = true;
+                }
+            }
+        }
+
+        void OnThicknessEndEdit(string value)
+        {
+            float thickness = 0;
+            if (float.TryParse(value, out thickness))
+            {
+                if (!CGMath.IsZeroFloat(thickness - m_thickness))
+                {
+                    m_thickness = thickness;
                     m_bDirty = true;
                 }
             }
@@ -160,6 +179,7 @@ namespace MinoLix.DropCeilings
             lampData.LampWidth = m_lampWidth / 1000;
             lampData.LampHeight = m_lampHeight / 1000;
             m_ceilingData.LampStripData = lampData;
+            m_ceilingData.Thickness = m_thickness / 1000;
         }
     }
 }
