@@ -162,8 +162,10 @@ namespace MinoLix.Edit3D
                 m_bExporting = false;
                 m_MaskPanel.SetActive(m_bExporting);
             }
-            // These listeners are added on every OnShow and never removed, so each handler runs
-            // once per time the view has been shown.
+            // These listeners are removed before being added on every OnShow, so each handler
+            // runs once per toggle change.
+            m_ToggleAllRoom.onValueChanged.RemoveListener(OnSelectAllRoomToggleValueChange);
+            m_ToggleArea.onValueChanged.RemoveListener(OnSelectAreaToggleValueChange);
             m_ToggleAllRoom.onValueChanged.AddListener(OnSelectAllRoomToggleValueChange);
             m_ToggleArea.onValueChanged.AddListener(OnSelectAreaToggleValueChange);
 
@@ -359,9 +361,9 @@ namespace MinoLix.Edit3D
                 if (HitRoom != null)
                 {
                     HittingSpace = true;
-                    // Rooms are matched by name rather than by reference, so clicking a room that
-                    // is already selected removes it. Two rooms with the same name count as one.
-                    int index = m_SelectedRooms.FindIndex(x => x.GetName() == HitRoom.GetName());
+                    // Rooms are matched by reference, so clicking a room that is already selected
+                    // removes it. Two rooms with the same name count as two.
+                    int index = m_SelectedRooms.FindIndex(x => x == HitRoom);
                     if (index == -1)
                     {
                         m_SelectedRooms.Add(HitRoom);
