@@ -50,6 +50,11 @@ namespace MinoLix
             UpdateUnitText();
         }
 
+        void OnDestroy()
+        {
+            Sington<SettingOperation>.Instance().UpdateUnitEvent -= UpdateUnit;
+        }
+
         /// <summary>
         /// Runs on a unit change: a parsable value is converted by UNIT_CHANGE_RATIO; text that
         /// does not parse stays as is.
