@@ -312,6 +312,7 @@ namespace MinoLix.Exporter
             List<Object3D> obj3Dlist = obj3DFilter.GetVisibleObjs();
             for (int i = 0; i < obj3Dlist.Count; i++)
             {
+                int addedBefore = huaJiaoMeshs.Count;
 
                 Object3D obj3D = obj3Dlist[i];
 
@@ -336,9 +337,9 @@ namespace MinoLix.Exporter
 
                 SceneCollector.Object3DInfo obj3DInfo = new SceneCollector.Object3DInfo();
                 obj3DInfo.Object3DName = obj3D.GetName();
-                // The full MeshFilter count is stored here, including "_part" duplicates that were
-                // skipped above. The offsets use this count.
-                obj3DInfo.Object3DMeshCount = MeshFilters.Length;
+                // The number of meshes actually added above is stored here, without the "_part"
+                // duplicates that were skipped. The offsets use this count.
+                obj3DInfo.Object3DMeshCount = huaJiaoMeshs.Count - addedBefore;
                 obj3Ds.Add(obj3DInfo);
 
             }
@@ -514,6 +515,7 @@ namespace MinoLix.Exporter
 
                 }
                 UnityEngine.MeshFilter[] MeshFilters = AllSpawns[i].GetRoot().GetComponentsInChildren<UnityEngine.MeshFilter>();
+                int addedBefore = huaJiaoMeshs.Count;
 
                 List<string> name = new List<string>();
                 for (int j = 0; j < MeshFilters.Length; j++)
@@ -533,7 +535,7 @@ namespace MinoLix.Exporter
 
                 SceneCollector.Object3DInfo obj3DInfo = new SceneCollector.Object3DInfo();
                 obj3DInfo.Object3DName = AllSpawns[i].GetName();
-                obj3DInfo.Object3DMeshCount = MeshFilters.Length;
+                obj3DInfo.Object3DMeshCount = huaJiaoMeshs.Count - addedBefore;
                 Object3DList.Add(obj3DInfo);
             }
 
@@ -600,12 +602,13 @@ namespace MinoLix.Exporter
             List<UnityEngine.GameObject> meshObjectTiles = new List<UnityEngine.GameObject>();
             Floor curFloor = House.Instance().GetCurrentFloor();
             List<Room> rooms = curFloor.GetRooms();
-            // Each room's tiles are appended to Meshes1. Afterward meshObjectTiles holds only the
-            // last room's list, so only those tiles add materials below.
+            // Each room's tiles are appended to Meshes1 and to meshObjectTiles, so every room's
+            // tiles add materials below.
             for (int i = 0; i < rooms.Count; i++)
             {
-                meshObjectTiles = curFloor.CombinGameObjMgr.GetCombineGameObj(rooms[i].GetExportableVisibelMeshesTile());
-                Meshes1.AddRange(meshObjectTiles);
+                List<UnityEngine.GameObject> roomTiles = curFloor.CombinGameObjMgr.GetCombineGameObj(rooms[i].GetExportableVisibelMeshesTile());
+                Meshes1.AddRange(roomTiles);
+                meshObjectTiles.AddRange(roomTiles);
             }
 
             if (null != meshObjectTiles)
