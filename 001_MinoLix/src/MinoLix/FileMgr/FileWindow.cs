@@ -11,14 +11,14 @@ namespace MinoLix.FileMgr
 	/// </summary>
 	internal class FileWindow
 	{
-		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+		[UnmanagedFunctionPointer(CallingConvention.StdCall)]
 		public delegate bool WNDENUMPROC(IntPtr hwnd, uint lParam);
 
 		public const string HpackFilter = "hpack文件\0*.hpack\0\0";
 
 		public const string HpackFilter_ = "hpack文件(*.hpack)|*.hpack";
 
-		public const string ImgFilter = "图片文件(*.jpg*.png)\0*.jpg;*.png";
+		public const string ImgFilter = "图片文件(*.jpg*.png)\0*.jpg;*.png\0\0";
 
 		public const string HpackExt = "hpack";
 
@@ -63,8 +63,8 @@ namespace MinoLix.FileMgr
 			openFileName.initialDir = initPath;
 			openFileName.title = "保存为";
 			openFileName.defExt = defaultExt;
-			// The save flags differ from the open flags by exactly 2.
-			openFileName.flags = 530954;
+			// The save flags add the overwrite prompt to the open flags and drop the file-must-exist flag.
+			openFileName.flags = 526858;
 			if (FileWindow.GetSaveFileName(openFileName))
 			{
 				UnityEngine.Debug.Log("Selected file with full path: {0}" + openFileName.file);
