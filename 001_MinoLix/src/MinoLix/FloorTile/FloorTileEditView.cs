@@ -355,7 +355,7 @@ namespace MinoLix.FloorTile
 				Area area = m_FloorTileEditModel.SelectedArea;
 				// The tile preview is drawn only while the style panel is open and no captured
 				// image is covering it.
-				if (area != null && area.TileZone != null || area.GetOwner<Area>() != null)
+				if (area != null && (area.TileZone != null || area.GetOwner<Area>() != null))
 				{
 					DrawTileImgUI(m_StyleSettingImgTrans, area);
 					if (m_StyleSavePanel.activeInHierarchy)
@@ -472,7 +472,7 @@ namespace MinoLix.FloorTile
 						// An item only ever moves up. It is raised to the top of the highest area
 						// that contains it, which is the area's height plus the floor's start
 						// height, using a tolerance of 0.001.
-						if (CGMath.IsPointInPolygon(itemPos2D, alllist, 0.001f) && v < height) {
+						if (v >= floor.GetStartHeight() && CGMath.IsPointInPolygon(itemPos2D, alllist, 0.001f) && v < height) {
                             v = height;
                             itemPos.y = v;
                             cbItem.SetPosition(itemPos);
