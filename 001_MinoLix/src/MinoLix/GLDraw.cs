@@ -236,7 +236,7 @@ namespace MinoLix
                         GL.End();
                     }
                 }
-                else if (item[0].GetDrawType() == DrawItem.DrawType.DT_MATERIALTEXTURE && null != UITextures)
+                else if (item[0].GetDrawType() == DrawItem.DrawType.DT_MATERIALTEXTURE)
                 {
                     // Each item sets its own material and pass, so items in the same group may use
                     // different materials.
