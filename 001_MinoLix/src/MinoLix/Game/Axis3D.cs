@@ -381,13 +381,18 @@ namespace MinoLix.Game
 		
 		/// <summary>
 		/// A plain GameObject has no observer and no undo support; only move drags are handled for
-		/// it, by OnGameObjectMouseMove. m_obj3D is not cleared here.
+		/// it, by OnGameObjectMouseMove. Any previously shown Object3D is cleared here.
 		/// </summary>
 		public void ShowAxis(GameObject obj, Axis3D.EAxisType AxisType)
 		{
 			if (null == obj)
 			{
 				return;
+			}
+			if (this.m_obj3D != null)
+			{
+				this.m_obj3D.RemoveObserver(this);
+				this.m_obj3D = null;
 			}
 			this.m_gameObj = obj;
 			this.m_Transform = obj.transform;
@@ -401,6 +406,10 @@ namespace MinoLix.Game
 		/// </summary>
 		public void HideAxis()
 		{
+			if (this.m_bDragAxis)
+			{
+				this.EndDrag();
+			}
 			this.m_bShowAxis = false;
 			if (this.m_obj3D != null)
 			{
@@ -444,15 +453,15 @@ namespace MinoLix.Game
 		
 		/// <summary>
 		/// Must close on the same ActionManager that AddAction opened on. An object group whose
-		/// first child is a light begins on AMT_Light2D but ends here on AMT_3D, and a cupboard
-		/// item begins on AMT_3D but ends on AMT_Cupboard.
+		/// first child is a light ends on AMT_Light2D, and a cupboard item ends on AMT_Cupboard.
 		/// </summary>
 		private void EndDrag()
 		{
 			if (this.m_obj3D != null)
 			{
 				this.m_bDragAxis = false;
-				if (this.m_obj3D is EmLight)
+				ObjectGroup objectGroup = this.m_obj3D as ObjectGroup;
+				if (this.m_obj3D is EmLight || (objectGroup != null && objectGroup.ChildrenCount > 0 && objectGroup.Children[0] is EmLight))
 				{
 					ActionManager.Get(ActionType.AMT_Light2D).End(this.UpdateUndoRedo);
 					return;
@@ -544,6 +553,10 @@ namespace MinoLix.Game
 				// Rotation follows whichever mouse axis moved more this frame, so a diagonal drag
 				// rotates by the dominant component only.
 				float d = (Mathf.Abs(axis) > Mathf.Abs(axis2)) ? axis : axis2;
+				if (this.m_obj3D == null)
+				{
+					return false;
+				}
 				Axis3D.EHoverType hoverAxis = Axis3D.EHoverType.None;
 				EmLight light = this.m_obj3D as EmLight;
 				bool flag = light != null;
@@ -763,10 +776,9 @@ namespace MinoLix.Game
 						vOffset = new Vector3(0f, 0f, axis2 * 0.25f * d3);
 					}
 				}
-				// Unlike the Object3D path, the offset here is transformed by the object's local
-				// matrix, so a rotated or scaled GameObject moves along its own axes, scaled by
-				// its scale.
-				this.m_gameObj.transform.position += this.m_gameObj.transform.localToWorldMatrix.MultiplyVector(vOffset);
+				// Like the Object3D path, the offset is applied in world space, along the drawn
+				// axis arrow.
+				this.m_gameObj.transform.position += vOffset;
 				return true;
 			}
 			return false;
@@ -1010,7 +1022,7 @@ namespace MinoLix.Game
 			{
 				if (this.m_obj3D is CupboardItem)
 				{
-					ActionManager actionManager2 = ActionManager.Get(ActionType.AMT_3D);
+					ActionManager actionManager2 = ActionManager.Get(ActionType.AMT_Cupboard);
 					CupboardItem cupboardItem = this.m_obj3D as CupboardItem;
 					// Cupboard items that belong to a group record the change as a group action.
 					if (cupboardItem.BelongGroup != null)
