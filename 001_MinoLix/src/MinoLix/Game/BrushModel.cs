@@ -152,9 +152,10 @@ namespace MinoLix.Game
             }
             if (!m_bUpdating && m_arrUpdateCommand.Count == 0 && m_arrShowCommand.Count > 0)
             {
-                // Only the newest show/hide request is applied. The list is never cleared here, so
-                // the last state is applied again on every idle frame.
-                ShowExcutor(m_arrShowCommand[m_arrShowCommand.Count - 1].bShow);
+                // Only the newest show/hide request is applied, then the list is cleared.
+                bool bShow = m_arrShowCommand[m_arrShowCommand.Count - 1].bShow;
+                m_arrShowCommand.Clear();
+                ShowExcutor(bShow);
             }
 
             // Applies at most one successful material swap per frame. The loop breaks right after
@@ -294,10 +295,18 @@ namespace MinoLix.Game
             m_arrUpdateCommand.Add(cmd);
         }
         /// <summary>
-        /// Only queues the request; Update applies the newest one once the model is idle.
+        /// Queues the request; Update applies the newest one once the model is idle. A show
+        /// request for an inactive model, which gets no Update, is applied at once.
         /// </summary>
         public void Show(bool bShow)
         {
+            // An inactive object gets no Update, so a show request is applied at once.
+            if (bShow && !gameObject.activeSelf)
+            {
+                m_arrShowCommand.Clear();
+                ShowExcutor(true);
+                return;
+            }
             m_arrShowCommand.Add(new ShowHideCommand { bShow = bShow });
         }
         void ShowExcutor(bool bShow)
