@@ -247,15 +247,14 @@ namespace MinoLix.Game
             Vector2 vend = seg.GetEnd().GetVector();
 
             // These are assigned up front so every return path leaves both out values set.
-            start = new Segment();
-            end = new Segment();
+            start = null;
+            end = null;
 
             Vector2 contolPoint;
             if (!CGMath.CirclePartPoints(vstart, vend, ctrlPoint, 64, out ret, out contolPoint))
             {
                 UnityEngine.Debug.Log("计算圆上的点失败！");
-                // On failure the probe segments stay as empty Segment objects. Callers then check
-                // the angles against those probes rather than null.
+                // On failure the probe segments stay null, so callers reject the arc.
                 return ret;
             }
             // A control point on the normal side of the chord's midpoint counts as "inside". This
