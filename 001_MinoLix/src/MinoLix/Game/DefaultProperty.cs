@@ -2969,9 +2969,9 @@ public static class DefaultProperty {
             Debug.LogWarning("默认材质：AreaMaterial 节点不存在");
         }
 
-        // Read from a "DropCeilingMaterial" node, whereas SerializeOut writes the drop-ceiling
-        // material under "AreaMaterial".
-        System.Xml.XmlNode dropCeilingNode = defaultNode.SelectSingleNode("DropCeilingMaterial");
+        // Read from a "DropCeilingMaterial" node, or else from the "AreaMaterial" node, where
+        // SerializeOut writes the drop-ceiling material.
+        System.Xml.XmlNode dropCeilingNode = defaultNode.SelectSingleNode("DropCeilingMaterial") ?? areaNode;
         if (dropCeilingNode != null)
         {
             m_strDropCeilingMaterial = DataMgr.XmlWrapper.GetNodeValue(dropCeilingNode, "Name");
