@@ -70,10 +70,16 @@ namespace MinoLix.Game
 
             Sington<House>.Instance().SetHouseInfo(houseInfo, false);
 
-            // If SaveXml fails the house info is left on the overridden copy, and neither listener
-            // outcome is fired.
+            // If SaveXml fails the house info is restored to oldHouseInfo, and the listener is
+            // fired as unsuccessful.
             if (!Sington<House>.Instance().SaveXml(strHouseFile))
             {
+                Sington<House>.Instance().SetHouseInfo(oldHouseInfo, false);
+                if (null != cbPostSave)
+                {
+                    cbPostSave.IsSuccess = false;
+                    cbPostSave.Fire();
+                }
                 yield break;
             }
             Sington<House>.Instance().SetHouseInfo(oldHouseInfo, false);
@@ -185,8 +191,7 @@ namespace MinoLix.Game
 
         /// <summary>
         /// Runs after the screenshot upload finishes. Every failure path marks the listener
-        /// unsuccessful, fires it and resets OpenOrder, except a failed SaveXml, which leaves the
-        /// save silently.
+        /// unsuccessful, fires it and resets OpenOrder.
         /// </summary>
         IEnumerator WaitForPostImageUploaded(EventBase eb)
         {
@@ -258,10 +263,18 @@ namespace MinoLix.Game
             }
             houseInfo.m_strFileGuid = strFileGuid;
             // The house info is committed with the new guid before packing. A pack failure
-            // restores oldInfo, but an early return from SaveXml does not.
+            // restores oldInfo, and so does a failed SaveXml.
             Sington<House>.Instance().SetHouseInfo(houseInfo, true);
             if (!Sington<House>.Instance().SaveXml(uploadEvent.HousePath))
             {
+                Sington<House>.Instance().SetHouseInfo(oldInfo, true);
+                if (uploadEvent.SaveLoadListener != null)
+                {
+                    uploadEvent.SaveLoadListener.IsSuccess = false;
+                    uploadEvent.SaveLoadListener.Fire();
+                }
+                Debug.LogWarning("[PostImageUploaded] save house xml failed.");
+                Sington<UIController>.Instance().GetModel<Edit3DView, Edit3DModel>().OpenOrder = false;
                 yield break;
             }
 
