@@ -381,8 +381,8 @@ namespace MinoLix.Game.HouseManager
 
 			if(firstFloor != null && secondFloor != null)
 			{
-				// The dirty flag is cleared here, not set.
-				m_bDirty = false;
+				// Deleting a floor is a real change, so the plan is marked dirty.
+				m_bDirty = true;
 				firstFloor.DeleteMe();
 				if(firstFloor == m_CurrentFloor)
 				{
