@@ -110,6 +110,8 @@ namespace MinoLix.Game.HouseManager
 
             m_strInitHouseGuid = copy.m_strInitHouseGuid;
             m_strInitPlanGuid = copy.m_strInitPlanGuid;
+
+            m_OutDoorData = copy.m_OutDoorData;
         }
 
         /// <summary>
