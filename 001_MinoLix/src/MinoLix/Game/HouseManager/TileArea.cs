@@ -240,8 +240,8 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// Replaces the outline with one clockwise contour taken from the ring. It does not mark
-        /// the layer stale.
+        /// Replaces the outline with one clockwise contour taken from the ring. It marks the
+        /// layer stale.
         /// </summary>
         public void UpdatePolygon(Ring ring)
         {
@@ -253,6 +253,7 @@ namespace MinoLix.Game.HouseManager
             Vector2[] vertices = polyon.ToArray();
             this.OuterPoly = new Polygon();
             this.OuterPoly.AddContour(new VertexList(vertices), false);
+            this.m_bUpdateLayer = true;
         }
 
         /// <summary>
