@@ -22,6 +22,7 @@ namespace MinoLix.Game.HouseManager
         protected float m_fHeight = DefaultProperty.MIN_FLOOR_HEIGHT;
         protected Polygon m_Polygon = null;
         protected Tristrip m_Tristrip = null;
+        private float m_fThicknessBeforeChange = 0.0f;
 
         protected List<Segment2D> m_drawLines = new List<Segment2D>();
         protected List<FaceInfo> m_Faces = new List<FaceInfo>();
@@ -831,9 +832,10 @@ namespace MinoLix.Game.HouseManager
                 XmlNodeList epoints = curverCtrlPoints.SelectNodes("CtrlPoint");
                 foreach (XmlNode p in epoints)
                 {
-                    // Each pass reads through curverCtrlPoints, not through p, and so gets the
-                    // same point every time.
-                    XmlWrapper.GetVector3(curverCtrlPoints, "CtrlPoint", out vPos);
+                    // Each pass reads its own point through a holder that contains only p.
+                    XmlNode holder = p.OwnerDocument.CreateElement("CtrlPoints");
+                    holder.AppendChild(p.CloneNode(true));
+                    XmlWrapper.GetVector3(holder, "CtrlPoint", out vPos);
                     pSegment.m_CurverCtrlPoints.Add(new OperationVertex(vPos));
                 }
             }
@@ -1218,14 +1220,15 @@ namespace MinoLix.Game.HouseManager
         public bool TrySetThickness(float fNewThickness)
         {
             Floor floor = GetOwner<Floor>();
+            m_fThicknessBeforeChange = GetThickness();
             bool r = Sington<OpVertexManager>.Instance().
                 ThickeningSegment(floor.OpLayer, GetSegment(), fNewThickness,
                     Sington<UIController>.Instance().GetView<Draw2DView>().OnFinishFloorDraw);
             if(r)
             {
                 floor.UpdateBrushes(this);
-                // This must run before the segment's stored thickness changes. GetThickness inside
-                // it is read as the old value, giving the scale ratio. For example, going from 0.2
+                // The thickness read before thickening is used as the old value, giving the scale
+                // ratio. For example, going from 0.2
                 // to 0.3 scales each hole's depth by 1.5.
                 UpdateWallHolesByThickness(fNewThickness);
                 Notify(new WallThicknessChanged());
@@ -1236,7 +1239,7 @@ namespace MinoLix.Game.HouseManager
 
         private void UpdateWallHolesByThickness(float fNewValue)
         {
-            float fOldThickness = GetThickness();
+            float fOldThickness = m_fThicknessBeforeChange;
             List<WallHole> holeList = GetOwner<Floor>().GetWallHoles();
             float fScale = fNewValue / fOldThickness;
             foreach(WallHole hole in holeList)
