@@ -144,7 +144,10 @@ namespace MinoLix.Game.HouseManager
             if (this.m_PaveStyle == PaveStyle.wujiaozhuan)
             {
                 List<MatData.MatInfo> list = new List<MatData.MatInfo>();
-                list.Add(new MatData.MatInfo { Guid = noCornerAreas[0].AreaMaterial.AssetID, Material = noCornerAreas[0].AreaMaterial });
+                if (noCornerAreas.Count > 0)
+                {
+                    list.Add(new MatData.MatInfo { Guid = noCornerAreas[0].AreaMaterial.AssetID, Material = noCornerAreas[0].AreaMaterial });
+                }
                 List<MatData.MatInfo> list1 = list;
                 this.TileData.MatData.MatInfos = list1;
             }
