@@ -221,7 +221,7 @@ namespace MinoLix.Game.Main
 
                 // The saved relative rotation is applied before the unit's rotation, so the child
                 // keeps its orientation inside the main item and then turns with the whole unit.
-                Quaternion rotation = singleInfo.GetRelativeRotation() * vRot;
+                Quaternion rotation = vRot * singleInfo.GetRelativeRotation();
                 // MultiplyVector applies only the rotation and scale of the TRS matrix, so the
                 // saved local offset is turned and stretched with the main item. vPos is added
                 // separately as the translation.
@@ -1008,10 +1008,10 @@ namespace MinoLix.Game.Main
                             info.Name = XmlWrapper.GetNodeValue(item, "Name");
                             info.PartName = XmlWrapper.GetNodeValue(item, "PartName");
                             info.Bussiness = XmlWrapper.GetNodeValue(item, "Bussiness");
-                            string isIM = XmlWrapper.GetAttribute(item, "IsMulti");
-                            // Any value other than "false", including a missing one, is read as
-                            // true.
-                            info.IsMulti = isIM == "false" ? false : true;
+                            string isIM = XmlWrapper.GetNodeValue(item, "IsMulti");
+                            // Any value other than "false" in any letter case, including a missing
+                            // one, is read as true.
+                            info.IsMulti = string.Equals(isIM, "false", System.StringComparison.OrdinalIgnoreCase) ? false : true;
                             subMats.Add(info);
                         }
                         GroupInfo.MainMaterials = subMats;
@@ -1059,8 +1059,8 @@ namespace MinoLix.Game.Main
                                 singleMat.Name = XmlWrapper.GetNodeValue(item, "Name");
                                 singleMat.PartName = XmlWrapper.GetNodeValue(item, "PartName");
                                 singleMat.Bussiness = XmlWrapper.GetNodeValue(item, "Bussiness");
-                                string isM = XmlWrapper.GetAttribute(item, "IsMulti");
-                                singleMat.IsMulti = isM == "false" ? false : true;
+                                string isM = XmlWrapper.GetNodeValue(item, "IsMulti");
+                                singleMat.IsMulti = string.Equals(isM, "false", System.StringComparison.OrdinalIgnoreCase) ? false : true;
                                 subMats.Add(singleMat);
                             }
                             info.m_lstMats = subMats;
@@ -1110,6 +1110,8 @@ namespace MinoLix.Game.Main
                     yield return new Net.AsyncNetOp(res);
                 }
             }
+            if (null == final)
+                yield break;
             for (int i = 0; i < GroupInfo.SingleDetailInfos.Count; i++)
             {
                 SingleDetailInfo singleInfo = GroupInfo.SingleDetailInfos[i];
@@ -1133,6 +1135,8 @@ namespace MinoLix.Game.Main
                         yield return new Net.AsyncNetOp(res);
                     }
                 }
+                if (null == subsRes)
+                    yield break;
             }
 
             SpawnItems(null, info, pos, rot, scale);
@@ -1161,7 +1165,7 @@ namespace MinoLix.Game.Main
         public void RefreshGroupInfo()
         {
             // 缩放信息
-            GroupInfo.MainObjScale = MainItem.GetTransform().localScale.ToString();
+            GroupInfo.MainObjScale = MainItem.GetTransform().localScale.ToString("f10");
             GroupInfo.MainMaterials = MainItem.GetMatPartsInfoList();
             // 材质个数
             GroupInfo.MaterialCount = GroupInfo.MainMaterials.Count;
