@@ -242,7 +242,7 @@ namespace MinoLix.Game.Main
             // existing trough lights and the dictionary untouched.
             if (layoutType == LightsLayoutType.NightCold || layoutType == LightsLayoutType.NightMiddle || layoutType == LightsLayoutType.NightWarmth)
             {
-                List<LightParameter> parameterList = null;
+                List<LightParameter> parameterList = new List<LightParameter>();
                 switch (appliedType)
                 {
                     case LightAppliedType.AppliedRenderServer:
