@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 
@@ -104,11 +105,11 @@ namespace MinoLix.Game.Main
             string[] sVec = p_sVec3.Split(',');
             if (sVec != null && sVec.Length == 3)
             {
-                // float.Parse follows the current culture and throws on unparsable parts. Only a
+                // float.Parse uses the invariant culture and throws on unparsable parts. Only a
                 // wrong component count falls back to zero.
-                float x = float.Parse(sVec[0]);
-                float y = float.Parse(sVec[1]);
-                float z = float.Parse(sVec[2]);
+                float x = float.Parse(sVec[0], CultureInfo.InvariantCulture);
+                float y = float.Parse(sVec[1], CultureInfo.InvariantCulture);
+                float z = float.Parse(sVec[2], CultureInfo.InvariantCulture);
                 return new UnityEngine.Vector3(x, y, z);
             }
 
@@ -135,10 +136,10 @@ namespace MinoLix.Game.Main
             // yields identity.
             if (sVec != null && sVec.Length == 4)
             {
-                float x = float.Parse(sVec[0]);
-                float y = float.Parse(sVec[1]);
-                float z = float.Parse(sVec[2]);
-                float w = float.Parse(sVec[3]);
+                float x = float.Parse(sVec[0], CultureInfo.InvariantCulture);
+                float y = float.Parse(sVec[1], CultureInfo.InvariantCulture);
+                float z = float.Parse(sVec[2], CultureInfo.InvariantCulture);
+                float w = float.Parse(sVec[3], CultureInfo.InvariantCulture);
                 return new UnityEngine.Quaternion(x, y, z, w);
             }
 
