@@ -315,7 +315,7 @@ namespace MinoLix.Game
                     else
                     {
                         var polyRelated = hit.HitPolyon.ObjRelated;
-                        var floor = polyRelated.GetOwner<Floor>();
+                        var floor = polyRelated != null ? polyRelated.GetOwner<Floor>() : null;
                         bool bCalculated = false;
                         if (polyRelated != null)
                         {
