@@ -190,7 +190,7 @@ namespace MinoLix.Game
                 m_process.SetPath(Path.Combine(strPath, "Em720.exe"));
                 // Type 0 passes the cache folder holding the six fixed file names; type 1 passes a
                 // JSON index.
-                m_process.SetArguments($"-type 0 -Path {jPath}");
+                m_process.SetArguments($"-type 0 -Path \"{jPath}\"");
                 m_process.SetStartShowWindow(ShowWindowFlags.ShowMaximized);
                 m_process.Start();
             }
@@ -234,7 +234,7 @@ namespace MinoLix.Game
             {
                 m_process = new CppProcess();
                 m_process.SetPath(Path.Combine(strPath, "Em720.exe"));
-                m_process.SetArguments($"-type 1 -Path {JsonPath}");
+                m_process.SetArguments($"-type 1 -Path \"{JsonPath}\"");
                 m_process.SetStartShowWindow(ShowWindowFlags.ShowMaximized);
                 m_process.Start();
             }
