@@ -66,23 +66,24 @@ namespace MinoLix.Game
             }
             else if(EStructure2DOperation.Add == eType)
             {
+                m_vDPos = Vector2.zero;
                 NewPillar(vPos);
                 UpdateDrawData(vPos);
             }
         }
 
         /// <summary>
-        /// Copy spawns with the source pillar's asset, size and scale, and records the create step
-        /// at once, so EndOperation(true) records it a second time.
+        /// Copy spawns with the source pillar's asset, size and scale; the create step is recorded
+        /// by EndOperation(true).
         /// </summary>
         public void BeginCopy(Vector2 vPos, Pillar pillar)
         {
             m_eType = EStructure2DOperation.Add;
             m_bInOperation = true;
+            m_vDPos = Vector2.zero;
 
             NewPillar(vPos, pillar);
             UpdateDrawData(vPos);                                               // Update the drawdata when Add pillar
-            PillarCreateAction.DoAction(m_DragInstance);
         }
 
         /// <summary>
