@@ -28,6 +28,8 @@ namespace MinoLix.Game
 	{
 		private bool m_bDirty = false;
 
+		private Room m_OnlyRoom = null;
+
 		private string m_AssetPath;
 
 		//墙瓦的大小
@@ -107,7 +109,7 @@ namespace MinoLix.Game
 				for (int j = 0; j < faceInfos.Count; ++j)
 				{
 					FaceInfo faceInfo = faceInfos[j];
-					if (!faceInfo.AllowCreateSkirtingLine)
+					if (!faceInfo.AllowCreateSkirtingLine || (m_OnlyRoom != null && faceInfo.m_Owner != m_OnlyRoom))
 					{
 						continue;
 					}
@@ -342,7 +344,15 @@ namespace MinoLix.Game
 				faceInfos[i].AllowCreateSkirtingLine = true;
 			}
 			List<MinoLix.Game.HouseManager.Wall> walls = room.GetWalls();
-			CreateSkirtingLinesByWalls(walls);
+			m_OnlyRoom = room;
+			try
+			{
+				CreateSkirtingLinesByWalls(walls);
+			}
+			finally
+			{
+				m_OnlyRoom = null;
+			}
 		}
 
 		public void ChangeRoomSkirtingLineMats(EmMaterial mat)
