@@ -35,6 +35,10 @@ namespace MinoLix.Game.States
 
 		public override void Exit(BaseState NextState)
 		{
+			Edit3DView view = UIController.Instance().GetView<Edit3DView>();
+			view.ShowFurnitures(true);
+			view.ShowDropCelling(true);
+			view.ShowDecorativeLighting(true);
 			base.Exit(NextState);
 		}
 
