@@ -173,6 +173,11 @@ namespace MinoLix.Game.States
 
             Floor currentFloor = Sington<House>.Instance().GetCurrentFloor();
             List<Room> currentRooms = currentFloor.GetRooms();
+            if (currentRooms == null || currentRooms.Count == 0)
+            {
+                Debug.LogWarning("[Roam.InitCameraInfo] can not find room on current floor.");
+                return;
+            }
             // When areas are equal the earlier room is kept.
             Room furthestRoom = currentRooms[0];
             float maxAcreage = furthestRoom.GetAcreage();
