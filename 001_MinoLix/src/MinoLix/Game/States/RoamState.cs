@@ -286,7 +286,12 @@ namespace MinoLix.Game.States
             Floor floor = House.Instance().GetCurrentFloor();
             List<Room> rooms = floor.GetRooms();
             // Indexing rooms[0] requires the current floor to have at least one room; an empty
-            // floor throws here.
+            // floor leaves the camera where it is.
+            if (rooms == null || rooms.Count == 0)
+            {
+                Debug.LogWarning("[Roam.InitCameraInfo] current floor has no room.");
+                return;
+            }
             Room room = rooms[0];
             float acreage = room.GetAcreage();
             for (int i = 1; i < rooms.Count; i++)
