@@ -699,9 +699,9 @@ namespace MinoLix.Game.WinDoor
                                      );
                     break;
                 case DragType.MoveableDoor:
-                    // The scale is computed from SINGLE_DOOR_SIZE while the spawn uses
-                    // MOVE_DOOR_SIZE0.
-                    Vector3 vNewScale2 = CalculateScale(vSize1, DefaultProperty.SINGLE_DOOR_SIZE);
+                    // The scale is computed from MOVE_DOOR_SIZE0, the same base size the spawn
+                    // uses.
+                    Vector3 vNewScale2 = CalculateScale(vSize1, DefaultProperty.MOVE_DOOR_SIZE0);
                     newDoor = SpawnManager.Instance().Spawn<MoveableDoor>(
                                          parent,
                                          strResName,
