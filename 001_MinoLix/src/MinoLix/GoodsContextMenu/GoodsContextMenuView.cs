@@ -627,7 +627,7 @@ namespace MinoLix.GoodsContextMenu
             if(Current != null)
             {
                 Vector3 vSize = Current.GetSpawnInfo().GetSize();
-                float fNewLength = m_LengthSlider.value * m_SignX;
+                float fNewLength = m_LengthSlider.value;
                 
                 string strText = ((vSize.x * fNewLength + fDelta) * DefaultProperty.UNIT_RATIO).ToString();
                 OnSetLengthText(strText);
@@ -639,7 +639,7 @@ namespace MinoLix.GoodsContextMenu
             if (Current != null)
             {
                 Vector3 vSize = Current.GetSpawnInfo().GetSize();
-                float fNewLength = m_ThinknessSlider.value * m_SignZ;
+                float fNewLength = m_ThinknessSlider.value;
                 string strText = ((vSize.z * fNewLength + fDelta) * DefaultProperty.UNIT_RATIO).ToString();
                 OnSetThinknessText(strText);
             }
@@ -771,8 +771,13 @@ namespace MinoLix.GoodsContextMenu
             // The model is passed with the request. InitGoodsInfo reads the result from the model,
             // not from the request.
             object[] parameter = new object[] { Sington<URLconfig>.Instance().GoodsInfoDetailUrl, guid, m_Model.Cast<GoodsContextMenuModel>()};
-            m_reqGoodsInfo = GoodsInfoRequest.PostRequest(parameter);
-            yield return new AsyncNetOp(m_reqGoodsInfo);
+            GoodsInfoRequest req = GoodsInfoRequest.PostRequest(parameter);
+            m_reqGoodsInfo = req;
+            yield return new AsyncNetOp(req);
+            if (m_reqGoodsInfo != req)
+            {
+                yield break;
+            }
             RequestGoodsInfoData();
             // Cleared after handling, so RequestGoodsInfoData returns early for a request that is
             // no longer current.
