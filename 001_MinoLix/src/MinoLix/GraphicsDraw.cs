@@ -60,7 +60,7 @@ namespace MinoLix
             {
                 if (null == s_UIMaterial)
                 {
-                    s_UIMaterial = Resources.Load<Material>("Materials\\Material-UI");
+                    s_UIMaterial = Resources.Load<Material>("Materials/Material-UI");
                 }
 
                 return s_UIMaterial;
