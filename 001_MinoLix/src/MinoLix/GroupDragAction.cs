@@ -39,9 +39,10 @@ namespace MinoLix
 
         public override bool Execute()
         {
-            // A dot product above 0.9999 treats the start and end rotations as the same. In that
-            // case this returns true without consulting the base position check.
-            if (m_objMoving != null && Quaternion.Dot(m_InitRot, m_EndRot) > 0.9999f)
+            // Execute runs before OnEnd, so the rotation is read from the item itself. A dot
+            // product above 0.9999 treats the start and current rotations as the same. Otherwise
+            // this returns true without consulting the base position check.
+            if (m_objMoving != null && Quaternion.Dot(m_InitRot, m_objMoving.GetRotation()) <= 0.9999f)
             {
                 return true;
             }
