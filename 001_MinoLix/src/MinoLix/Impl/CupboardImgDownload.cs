@@ -59,8 +59,8 @@ namespace MinoLix.Impl
         private object m_objSync = new object();
         public static void Download(object[] obj)
         {
-            // The downloader created here is GoodsImgDownload, not this class.
-            ThreadHelper.CreateImageDownloader<GoodsImgDownload>(obj);
+            // The downloader created here is this class.
+            ThreadHelper.CreateImageDownloader<CupboardImgDownload>(obj);
         }
     }
 }
