@@ -66,7 +66,10 @@ namespace MinoLix.Impl
                     Sington<UIHelper>.Instance().LogMessage("打组上传成功", HUD.MessageColor.Black);
                     // Runs inside the try, so a missing "data" field is reported as a stream
                     // error, not a success.
-                    m_ObjectGroup.DataInfo.Guid = jsonData["data"].ToString();
+                    if (m_ObjectGroup != null)
+                    {
+                        m_ObjectGroup.DataInfo.Guid = jsonData["data"].ToString();
+                    }
                     return UploadState.UpState_Success;
                 }
                 string msg = string.Format("打组上传失败(错误码{0}):{1}", jsonData["errorcode"].ToString(), jsonData["msg"].ToString());
