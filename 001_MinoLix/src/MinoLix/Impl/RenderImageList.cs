@@ -44,6 +44,8 @@ namespace MinoLix.Impl
 
         protected Dictionary<string, string> m_Dic = new Dictionary<string, string>();
 
+        public List<ImageListInfo> m_ImageList = new List<ImageListInfo>();
+
         /// <summary>
         /// Every parameter is sent as text, including the default -1 values, and home_guid is sent
         /// even when it is empty.
@@ -87,6 +89,7 @@ namespace MinoLix.Impl
                 UnityEngine.Debug.Log("[RenderImageList]   " + json["msg"].ToString());
                 // Expects the jobs under data.list. An empty list still counts as success.
                 JsonData data = json["data"]["list"];
+                m_ImageList.Clear();
 
                 for(int i =0;i<data.Count;i++)
                 {
@@ -97,6 +100,7 @@ namespace MinoLix.Impl
                     info.m_nAddTime = int.Parse(data[i]["add_time"].ToString());
                     info.m_nMdyTime = int.Parse(data[i]["mdy_time"].ToString());
                     info.m_strImage = data[i]["img"].ToString();
+                    m_ImageList.Add(info);
                 }
 
                 return UploadState.UpState_Success;
