@@ -571,6 +571,10 @@ namespace MinoLix.LightsEdit
 
                 ChangePanelColor(colorValue);
             }
+            else
+            {
+                OnActionUp(m_AreaColorImg);
+            }
         }
 
         private void ChangePanelColor(Color32 col)
@@ -603,12 +607,12 @@ namespace MinoLix.LightsEdit
                 float fBottomHeight = 0;
                 float fHeight = m_SelectedLight.GetPosition().y - floor.GetStartHeight();
                 m_AreaHeightInputField.GetComponent<EmInputField>().SetText(fHeight);
-                m_AreaHeightSlider.value = fHeight;
                 m_AreaHeightSlider.maxValue = fTopHeight;
                 m_AreaHeightSlider.minValue = fBottomHeight;
-                m_AreaHeightShowSlider.value = fHeight;
+                m_AreaHeightSlider.value = fHeight;
                 m_AreaHeightShowSlider.maxValue = fTopHeight;
                 m_AreaHeightShowSlider.minValue = fBottomHeight;
+                m_AreaHeightShowSlider.value = fHeight;
 
                 float fAngle = m_SelectedLight.GetRotation().eulerAngles.x;
                 fAngle = CalculateAngle(fAngle);
@@ -770,9 +774,15 @@ namespace MinoLix.LightsEdit
 
                 if (e is Obj3DRotated)
                 {
-                    m_AreaAngleSlider.value = light.GetRotation().eulerAngles.x;
-                    m_AreaAngleInputField.text = light.GetRotation().eulerAngles.x.ToString("f0");
-                    UpdateArrowRotation(360 - light.GetRotation().eulerAngles.x);
+                    float fAngle = CalculateAngle(light.GetRotation().eulerAngles.x);
+                    // The slider's handler is detached while it takes the angle, as in
+                    // InitPanelData: SetLightAngle keeps the read-back yaw, which would turn a light
+                    // with z at 180 round.
+                    UIEventListener.AddSliderOnValueChanged(m_AreaAngleSlider.gameObject, null);
+                    m_AreaAngleSlider.value = fAngle;
+                    UIEventListener.AddSliderOnValueChanged(m_AreaAngleSlider.gameObject, AreaAngleSliderValueChanged);
+                    m_AreaAngleInputField.text = fAngle.ToString("f0");
+                    UpdateArrowRotation(360 - fAngle);
                     return;
                 }
 
