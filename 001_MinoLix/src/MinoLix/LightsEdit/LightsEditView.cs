@@ -1319,7 +1319,7 @@ namespace MinoLix.LightsEdit
                         // m_TempLightOptype and does not call UpdateToggle, so the preset toggles
                         // keep whatever state they had.
                         UpdateOutDoorByDay(m_TempLightOptype);
-                        StateMgr.Instance().GotoStateAsync(GetPreStateType(), null);
+                        StateMgr.Instance().GotoStateAsync(typeof(Render_RoamState), null);
                     }
                     break;
             }
