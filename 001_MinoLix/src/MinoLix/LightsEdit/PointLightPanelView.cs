@@ -230,6 +230,7 @@ namespace MinoLix.LightsEdit
             OnAttributeSliderDown(obj);
             Image backgroundImg = obj.GetComponent<Image>();
             OnPanelColorClick(backgroundImg.color);
+            OnActionUp(obj);
         }
         private void OnPointIntensitySliderValueChanged(float value)
         {
@@ -444,13 +445,13 @@ namespace MinoLix.LightsEdit
                 float fCenterHeight = m_SelectedLight.GetPosition().y - floor.GetStartHeight();
                 //高度
                 m_PointHeightInputField.GetComponent<EmInputField>().SetText(fCenterHeight);
-                m_PointHeightSlider.value = fCenterHeight;
                 m_PointHeightSlider.maxValue = fMaxHeight;
                 m_PointHeightSlider.minValue = fMinHeight;
+                m_PointHeightSlider.value = fCenterHeight;
 
-                m_PointHeightShowSlider.value = fCenterHeight;
                 m_PointHeightShowSlider.maxValue = fMaxHeight;
                 m_PointHeightShowSlider.minValue = fMinHeight;
+                m_PointHeightShowSlider.value = fCenterHeight;
                 //演示范围
                 float fRange = m_SelectedLight.GetRange();
                 m_PointRangeSlider.value = fRange;
