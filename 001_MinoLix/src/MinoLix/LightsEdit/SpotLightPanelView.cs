@@ -559,6 +559,10 @@ namespace MinoLix.LightsEdit
                 }
                 ChangePanelColor(col);
             }
+            else
+            {
+                OnActionUp(m_SpotColorImg);
+            }
         }
 
         void ChangePanelColor(Color32 col)
@@ -594,13 +598,13 @@ namespace MinoLix.LightsEdit
                     float fStartHeightWall = 0;
                     float fPos = (m_SelectedLight.GetPosition().y - currentFloor.GetStartHeight());
                     m_SpotHeightInputField.GetComponent<EmInputField>().SetText(fPos);
-                    m_SpotHeightSlider.value = fPos;
                     m_SpotHeightSlider.maxValue = fFloorHeight;
                     m_SpotHeightSlider.minValue = fStartHeightWall;
+                    m_SpotHeightSlider.value = fPos;
 
-                    m_SpotHeightShowSlider.value = fPos;
                     m_SpotHeightShowSlider.maxValue = fFloorHeight;
                     m_SpotHeightShowSlider.minValue = fStartHeightWall;
+                    m_SpotHeightShowSlider.value = fPos;
 
                     // Init light angle
                     float angle = m_SelectedLight.GetRotation().eulerAngles.x;
@@ -829,10 +833,16 @@ namespace MinoLix.LightsEdit
                             Obj3DRotated rotateEvent = e as Obj3DRotated;
                             if (rotateEvent != null)
                             {
-                                m_SpotAngleSlider.value = light.GetRotation().eulerAngles.x;
-                                m_SpotAngleInputField.text = light.GetRotation().eulerAngles.x.ToString("f0");
+                                float angle = CalculateAngle(light.GetRotation().eulerAngles.x);
+                                // The slider's handler is detached while it takes the angle, as
+                                // in InitPanelData: SetLightAngle keeps the read-back yaw, which
+                                // would turn a beam with z at 180 round.
+                                UIEventListener.AddSliderOnValueChanged(m_SpotAngleSlider.gameObject, null);
+                                m_SpotAngleSlider.value = angle;
+                                UIEventListener.AddSliderOnValueChanged(m_SpotAngleSlider.gameObject, SpotAngleSliderValueChanged);
+                                m_SpotAngleInputField.text = angle.ToString("f0");
 
-                                UpdateArrowRotation(360 - light.GetRotation().eulerAngles.x);
+                                UpdateArrowRotation(360 - angle);
                             }
                             else
                             {
