@@ -81,6 +81,7 @@ namespace MinoLix.Main
                     m_objSky = sky;
                     m_objSky.SetActive(m_bVisible);
                     m_CurrentSkyName = strOutDoorPath;
+                    UpdateSunVisibility();
                 }
                 else
                 {
@@ -124,6 +125,7 @@ namespace MinoLix.Main
                 yield return null;
             }
             m_objSky.SetActive(bVisible);
+            UpdateSunVisibility();
         }
 
         void  UpdateSunVisibility()
@@ -162,6 +164,7 @@ namespace MinoLix.Main
                 if (m_objSky != null)
                 {
                     m_CurrentSkyName = path;
+                    UpdateSunVisibility();
                     m_objSky.SetActive(m_bVisible);
                     AddSkyObject(m_loadOutDoorType,m_objSky);
                     m_IsLoadingSkyBox = false;
