@@ -46,6 +46,8 @@ namespace MinoLix.Net
                 {
                     m_downloadSpeed =  (double)m_DownLoadSize /temp * 1000;
                     m_DownLoadSize = 0;
+                    m_uploadSpeed = (double)m_UpLoadSize / temp * 1000;
+                    m_UpLoadSize = 0;
                     // ElementAt walks the values each time; the lock keeps registration from
                     // changing the dictionary mid-loop.
                     lock (m_dicSubSpeed)
@@ -192,6 +194,8 @@ namespace MinoLix.Net
             {
                 m_downloadSpeed = (double)m_DownLoadSize / talSec * 1000;
                 m_DownLoadSize = 0;
+                m_uploadSpeed = (double)m_UpLoadSize / talSec * 1000;
+                m_UpLoadSize = 0;
 
                 //取最大下载速度
                 if (-1 == s_GlobalSubSpeedOfDown || s_GlobalSubSpeedOfDown < m_downloadSpeed)
