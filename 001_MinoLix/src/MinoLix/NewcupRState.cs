@@ -170,8 +170,13 @@ namespace MinoLix
             }
 
             Floor floor = House.Instance().GetCurrentFloor();
-            // An empty room list throws at index 0. Ties keep the earliest room.
+            // An empty room list leaves the camera where it is. Ties keep the earliest room.
             List<Room> list_room = floor.GetRooms();
+            if (list_room.Count == 0)
+            {
+                Debug.LogWarning("[Roam.InitCameraInfo] current floor has no rooms.");
+                return;
+            }
             Room biggest_room = list_room[0];
             float value_biggest_room = biggest_room.GetAcreage();
             for (int i = 1; i < list_room.Count; i++)
