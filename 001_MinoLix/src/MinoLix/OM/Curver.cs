@@ -116,7 +116,7 @@ namespace MinoLix.OM
         /// <summary>
         /// One area per pair of consecutive split points, wrapping around. A split point missing
         /// from the polygon gives index -1, and the loop then throws. When end is below start, for
-        /// example on the wrap pair, the area comes back empty.
+        /// example on the wrap pair, the area runs past the last point and on from the first.
         /// </summary>
         public List<List<Vector2>> Split()
         {
@@ -130,9 +130,10 @@ namespace MinoLix.OM
 
                 //以右手定则为围绕方向
                 List<Vector2> arrPoints = new List<Vector2>();
-                for (int i = start; i <= end; i++)
+                int last = (end < start && end >= 0) ? end + CurverPoints.Count : end;
+                for (int i = start; i <= last; i++)
                 {
-                    arrPoints.Add(CurverPoints[i]);
+                    arrPoints.Add(CurverPoints[i % CurverPoints.Count]);
                 }
 
                 arrArear.Add(arrPoints);
