@@ -1924,8 +1924,9 @@ namespace MinoLix.OM
 
         /// <summary>
         /// Matches each stored segment to a live one by Equals and loads its data. The stored order
-        /// replaces m_arrSegment only when every live segment was matched. Scanning stops at the
-        /// first stored segment with no match.
+        /// replaces m_arrSegment only when every live segment was matched; otherwise the matched
+        /// ones go first, in stored order, before the unmatched ones. Scanning stops at the first
+        /// stored segment with no match.
         /// </summary>
         private void SerializeInAndSortSegments(XmlDocument doc, XmlNode parent)
         {
@@ -1958,6 +1959,10 @@ namespace MinoLix.OM
                     if (m_arrSegment.Count <= 0)
                     {
                         m_arrSegment = arrTempSegments;
+                    }
+                    else
+                    {
+                        m_arrSegment.InsertRange(0, arrTempSegments);
                     }
                 }
             }
@@ -2217,8 +2222,8 @@ namespace MinoLix.OM
         /// <summary>
         /// Splits a ring at chords. If two vertices that are not neighbours along the ring are
         /// directly linked, the ring is cut in two along that link, and both parts are checked
-        /// again. For i = 0, the last vertex is excluded because it is the closing repeat of vertex
-        /// 0.
+        /// again. For i = 0, the chord search skips the last real vertex, a neighbour of vertex 0;
+        /// the closing repeat of vertex 0 is never part of a new ring.
         /// </summary>
         protected bool SplitClosedRing(Ring ring, ref List<Ring> NewRings)
         {
@@ -2252,7 +2257,7 @@ namespace MinoLix.OM
                         {
                             arrNewVertex.Add(vertices[k]);
                         }
-                        for (int k = j; k < upperLimit; ++k)
+                        for (int k = j; k < maxLoop; ++k)
                         {
                             arrNewVertex.Add(vertices[k]);
                         }
@@ -3266,7 +3271,7 @@ namespace MinoLix.OM
                 else
                 {
                     int nPre = (0 == nIndex ? arrLinkedPoints.Count - 1 : nIndex - 1);
-                    int nNext = (0 == nIndex ? 0 : nIndex);
+                    int nNext = (0 == nIndex ? 0 : nIndex % arrLinkedPoints.Count);
                     Segment segFoward = GetSegment(arrLinkedPoints[nPre], vSrc);
                     Segment segBack = GetSegment(arrLinkedPoints[nNext], vSrc);
                     arrIntersection = GetIntersectionsWithCurver(arrLinkedPoints[nPre], vSrc, arrLinkedPoints[nNext],
@@ -3976,7 +3981,7 @@ namespace MinoLix.OM
                         vNewStart, vNewEnd, out fDistance))
                     {
                         float fTestThickness = GetSegmentTolerance(testSeg);
-                        float fClearance = Mathf.Max(fMoveThickness, fTestThickness);
+                        float fClearance = fMoveThickness + fTestThickness + m_fPointEqualTolerance;
                         if (fDistance < fClearance)
                         {
                             return false;
@@ -4063,6 +4068,7 @@ namespace MinoLix.OM
                         {
                             ringTest.Delete();
                             m_arrClosedRing.RemoveAt(j);
+                            arrBounds.RemoveAt(j);
                             j--;
                             continue;
                         }
