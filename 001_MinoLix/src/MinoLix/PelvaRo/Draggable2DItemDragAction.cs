@@ -27,6 +27,9 @@ namespace MinoLix.PelvaRo
         private float m_fStartBaseHeight;
         private float m_fEndBaseHeight;
 
+        private WinDoorBase.RotateAroundState m_StartRotateState;
+        private WinDoorBase.RotateAroundState m_EndRotateState;
+
         public override void OnInstantiate(object obj, params object[] args)
         {
             m_DragItem = obj as Draggable2DItem;
@@ -39,6 +42,11 @@ namespace MinoLix.PelvaRo
                 m_vStartPoint = m_DragInfo.GetvPos();
                 m_fStartBaseHeight = m_DragInfo.GetBaseHeight();
                 m_StartAttach = m_DragInfo.GetAttachSeg();
+                WinDoorBase startWinDoor = m_DragItem as WinDoorBase;
+                if (startWinDoor != null)
+                {
+                    m_StartRotateState = startWinDoor.GetRotateAroundState();
+                }
             }
         }
 
@@ -54,6 +62,11 @@ namespace MinoLix.PelvaRo
                 m_vEndPoint = m_DragInfo.GetvPos();
                 m_fEndBaseHeight = m_DragInfo.GetBaseHeight();
                 m_EndAttach = m_DragInfo.GetAttachSeg();
+                WinDoorBase endWinDoor = m_DragItem as WinDoorBase;
+                if (endWinDoor != null)
+                {
+                    m_EndRotateState = endWinDoor.GetRotateAroundState();
+                }
             }
         }
 
@@ -88,16 +101,8 @@ namespace MinoLix.PelvaRo
                 WinDoorBase winDoor = m_DragItem as WinDoorBase;
                 if (winDoor != null)
                 {
-                    // The rotation state is toggled between X and Z rather than restored, so Undo
-                    // and Redo both flip it no matter what the drag changed.
-                    if (winDoor.GetRotateAroundState() == WinDoorBase.RotateAroundState.State_X)
-                    {
-                        winDoor.SetRotateAroundState(WinDoorBase.RotateAroundState.State_Z);
-                    }
-                    else
-                    {
-                        winDoor.SetRotateAroundState(WinDoorBase.RotateAroundState.State_X);
-                    }
+                    // The rotation state is restored to the value recorded at the start of the drag.
+                    winDoor.SetRotateAroundState(m_StartRotateState);
                 }
             }
         }
@@ -114,14 +119,7 @@ namespace MinoLix.PelvaRo
                 WinDoorBase winDoor = m_DragItem as WinDoorBase;
                 if (winDoor != null)
                 {
-                    if (winDoor.GetRotateAroundState() == WinDoorBase.RotateAroundState.State_X)
-                    {
-                        winDoor.SetRotateAroundState(WinDoorBase.RotateAroundState.State_Z);
-                    }
-                    else
-                    {
-                        winDoor.SetRotateAroundState(WinDoorBase.RotateAroundState.State_X);
-                    }
+                    winDoor.SetRotateAroundState(m_EndRotateState);
                 }
             }
         }
