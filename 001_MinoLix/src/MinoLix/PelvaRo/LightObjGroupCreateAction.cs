@@ -64,7 +64,7 @@ namespace MinoLix.PelvaRo
 
                     // The group rotation is applied after the light's own rotation, and the offset
                     // from the anchor is rotated before the position is added.
-                    Quaternion relativeRotation = singleDetailInfo.GetRelativeRotation() * m_qRotation;
+                    Quaternion relativeRotation = m_qRotation * singleDetailInfo.GetRelativeRotation();
                     Vector3 vPos = (m_qRotation * (singleDetailInfo.GetRelativePosition() - vMaxYPos)) + m_vPosition;
 
                     Vector3 vScale = singleDetailInfo.GetRelativeScale();
