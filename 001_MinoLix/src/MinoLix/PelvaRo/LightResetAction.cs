@@ -335,8 +335,8 @@ namespace MinoLix.PelvaRo
             Sington<UIController>.Instance().GetView<LightsEditView>().CurrentLightGroup = m_EndGroup;
             if (StateCall != null)
             {
-                // Passes m_InitIsOp, as Undo does; m_EndIsOp is never passed here.
-                StateCall(m_InitIsOp, m_EndLayoutType);
+                // Passes the end op flag and layout type, mirroring Undo's use of the initial ones.
+                StateCall(m_EndIsOp, m_EndLayoutType);
             }
         }
     }
