@@ -34,8 +34,8 @@ namespace MinoLix.PelvaRo
                     // The three lists are filled together, and so share indices, which Undo relies
                     // on.
                     m_Attaches.Add(parent);
-                    // This stores the object's own Children list, not a copy, so the restored
-                    // children are whatever that list holds at undo time.
+                    // Children gives a copy of the object's child list, so the restored
+                    // children are those attached when the action was created.
                     m_lstChildren.Add(src.Children);
                     m_DeletedObjs.Add(src);
                 }
