@@ -38,9 +38,9 @@ namespace MinoLix.PelvaRo
         {
             for (int i = 0; i < m_lstObjMoving.Count; i++)
             {
-                // A dot product above 0.9999 means the rotation barely changed. In that case true
-                // is returned at once, and the position check in base.Execute is skipped.
-                if (Quaternion.Dot(m_lstObjMoving[i].GetRotation(), m_InitRot[i]) > 0.9999f)
+                // A dot product above 0.9999 means the rotation barely changed. If any rotation
+                // changed, true is returned at once, and the position check in base.Execute is skipped.
+                if (Quaternion.Dot(m_lstObjMoving[i].GetRotation(), m_InitRot[i]) < 0.9999f)
                 {
                     return true;
                 }
