@@ -1,6 +1,7 @@
 using LitJson;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public enum ECameraType
@@ -49,16 +50,16 @@ namespace MinoLix.RenderView
             CameraType = (ECameraType)Enum.Parse(typeof(ECameraType), hashStruct["CameraTag"].ToString());
             Fov = float.Parse(hashStruct["Fov"].ToString());
             // Vectors and rects are stored as comma-joined strings, e.g. "0,0,1,1" for x, y,
-            // width, height. They are parsed with the current culture, so text written with one
-            // decimal separator may not read back under another.
+            // width, height. They are written and parsed with the invariant culture, so the decimal
+            // separator does not depend on the user's locale.
             var viewport = hashStruct["ViewPort"].ToString().Split(',');
-            ViewPort = new Rect(float.Parse(viewport[0]), float.Parse(viewport[1]), float.Parse(viewport[2]), float.Parse(viewport[3]));
+            ViewPort = new Rect(float.Parse(viewport[0], CultureInfo.InvariantCulture), float.Parse(viewport[1], CultureInfo.InvariantCulture), float.Parse(viewport[2], CultureInfo.InvariantCulture), float.Parse(viewport[3], CultureInfo.InvariantCulture));
             viewport = hashStruct["Rotation"].ToString().Split(',');
-            Rotation = new Quaternion(float.Parse(viewport[0]), float.Parse(viewport[1]), float.Parse(viewport[2]), float.Parse(viewport[3]));
+            Rotation = new Quaternion(float.Parse(viewport[0], CultureInfo.InvariantCulture), float.Parse(viewport[1], CultureInfo.InvariantCulture), float.Parse(viewport[2], CultureInfo.InvariantCulture), float.Parse(viewport[3], CultureInfo.InvariantCulture));
             viewport = hashStruct["CamrPosition"].ToString().Split(',');
-            CamrPosition = new Vector3(float.Parse(viewport[0]), float.Parse(viewport[1]), float.Parse(viewport[2]));
+            CamrPosition = new Vector3(float.Parse(viewport[0], CultureInfo.InvariantCulture), float.Parse(viewport[1], CultureInfo.InvariantCulture), float.Parse(viewport[2], CultureInfo.InvariantCulture));
             viewport = hashStruct["CharaterPosition"].ToString().Split(',');
-            CharaterPosition = new Vector3(float.Parse(viewport[0]), float.Parse(viewport[1]), float.Parse(viewport[2]));
+            CharaterPosition = new Vector3(float.Parse(viewport[0], CultureInfo.InvariantCulture), float.Parse(viewport[1], CultureInfo.InvariantCulture), float.Parse(viewport[2], CultureInfo.InvariantCulture));
         }
 
         public string SerializeOut()             
@@ -70,10 +71,10 @@ namespace MinoLix.RenderView
             hashStruct["CameraTag"] = CameraType;
             // Fov is widened to double before it is handed to LitJson.
             hashStruct["Fov"] = (double)Fov;
-            hashStruct["ViewPort"] = $"{ViewPort.x},{ViewPort.y},{ViewPort.width},{ViewPort.height}";
-            hashStruct["Rotation"] = $"{Rotation.x},{Rotation.y},{Rotation.z},{Rotation.w}";
-            hashStruct["CamrPosition"] = $"{CamrPosition.x},{CamrPosition.y},{CamrPosition.z}";
-            hashStruct["CharaterPosition"] = $"{CharaterPosition.x},{CharaterPosition.y},{CharaterPosition.z}";
+            hashStruct["ViewPort"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", ViewPort.x, ViewPort.y, ViewPort.width, ViewPort.height);
+            hashStruct["Rotation"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", Rotation.x, Rotation.y, Rotation.z, Rotation.w);
+            hashStruct["CamrPosition"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", CamrPosition.x, CamrPosition.y, CamrPosition.z);
+            hashStruct["CharaterPosition"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", CharaterPosition.x, CharaterPosition.y, CharaterPosition.z);
             return JsonMapper.ToJson(hashStruct);
         }
     }
