@@ -64,6 +64,7 @@ namespace MinoLix.RenderView
 
         private bool m_bOnHideBottomPanel = false;
         private Coroutine m_OnHideBottomPanelCor;
+        private Coroutine m_HideScrollRatePanelCor;
 
         private Vector2 m_vImgInitSize = Vector2.zero;
 
@@ -421,23 +422,29 @@ namespace MinoLix.RenderView
 
         private void OnSetImgSprite()
         {
-            // Stops every coroutine on this view, including fades and any other pending loads,
-            // before starting new fades.
-            StopAllCoroutines();
+            // Stops the running fades, leaving pending loads alone, before starting new fades.
+            if (m_OnHideBottomPanelCor != null)
+            {
+                StopCoroutine(m_OnHideBottomPanelCor);
+            }
+            if (m_HideScrollRatePanelCor != null)
+            {
+                StopCoroutine(m_HideScrollRatePanelCor);
+            }
             m_BottomBtnsPanel.SetActive(true);
             m_OnHideBottomPanelCor = StartCoroutine(HideBottomBtnsPanel(1f));
             UpdateScrollRateText();
             m_ScrollRatePanel.SetActive(true);
-            StartCoroutine(HideScrollRatePanel(0.3f));
+            m_HideScrollRatePanelCor = StartCoroutine(HideScrollRatePanel(0.3f));
             UpdatePageText();
         }
 
         private void CloseView()
         {
-            // Destroys the cached sprites created by Sprite.Create; their textures are not
-            // destroyed here.
+            // Destroys the cached sprites created by Sprite.Create and their textures.
             foreach (var sprite in m_dicGuidToSprite)
             {
+                DestroyImmediate(sprite.Value.texture);
                 DestroyImmediate(sprite.Value);
             }
             m_dicGuidToSprite.Clear();
@@ -521,11 +528,21 @@ namespace MinoLix.RenderView
             if (www != null && string.IsNullOrEmpty(www.error))
             {
                 Texture2D t2d = www.texture;
-                Sprite sp = Sprite.Create(t2d, new Rect(0f, 0f, t2d.width, t2d.height), new Vector2(0.5f, 0.5f));
-                // Dictionary.Add throws if the guid is already cached, for example when two loads
-                // for the same guid both finish.
-                m_dicGuidToSprite.Add(guid, sp);
-                SetImgSprite(sp);
+                Sprite sp;
+                // Keeps the sprite already cached when two loads for the same guid both finish.
+                if (m_dicGuidToSprite.TryGetValue(guid, out sp) && sp != null)
+                {
+                    Destroy(t2d);
+                }
+                else
+                {
+                    sp = Sprite.Create(t2d, new Rect(0f, 0f, t2d.width, t2d.height), new Vector2(0.5f, 0.5f));
+                    m_dicGuidToSprite[guid] = sp;
+                }
+                if (m_curImgIndex < m_lstGuidToUrl.Count && m_lstGuidToUrl[m_curImgIndex].Key == guid)
+                {
+                    SetImgSprite(sp);
+                }
             }
         }
 
