@@ -187,8 +187,8 @@ namespace MinoLix.RenderView
         {
             m_renderIn3DView.InTopView = false;
             m_renderTaskView.CameraType = ECameraType.Roam;
-            // The height slider is relative to the floor. SetRoamCameraHeight later adds the floor
-            // start height back on.
+            // The height slider is relative to the floor, as is the roam camera's height: the
+            // camera sits in the character, which stands on the current floor.
             float currentValue = (Sington<CameraManager>.Instance().GetCtrl(CameraState.Roam) as RoamCamera).GetCameraHeight();
             m_cameraSettingPanel.SetActive(true);
             m_camrHeightSimpleSlider.value = currentValue;
@@ -373,9 +373,8 @@ namespace MinoLix.RenderView
             // Both the camera height and the input text follow the slider, whichever control
             // changed first.
             m_camrHeightInput.text = height.ToString("f3");
-            Floor currentFloor = Sington<House>.Instance().GetCurrentFloor();
             if (Sington<CameraManager>.Instance().Current is RoamCamera)
-                SetRoamCameraHeight(currentFloor.GetStartHeight() + height);
+                SetRoamCameraHeight(height);
             else
             {
                 // In the overlook state neither branch applies, so a height change only updates
