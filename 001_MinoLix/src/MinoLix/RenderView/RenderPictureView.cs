@@ -19,6 +19,7 @@ namespace MinoLix.RenderView
         string m_PicturePath;
         object m_AsyncObj = new object();
         Image m_Image;
+        Sprite m_LoadedSprite;
         #endregion
 
         #region - method -
@@ -63,7 +64,13 @@ namespace MinoLix.RenderView
                 if (null != www && string.IsNullOrEmpty(www.error))
                 {
                     var texture = www.texture;
-                    img.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                    if (m_LoadedSprite != null)
+                    {
+                        Destroy(m_LoadedSprite.texture);
+                        Destroy(m_LoadedSprite);
+                    }
+                    m_LoadedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+                    img.sprite = m_LoadedSprite;
                 }
             }
         }
