@@ -33,6 +33,7 @@ namespace MinoLix.RenderView
 
         private GameObject m_ShotCamera;
         private RenderTask m_task;
+        private bool m_OverLookRendering;
         public ECameraType CameraType { get; set; }
         /// <summary>
         /// Builds a new task from the current camera type and resolution, then opens the price
@@ -180,7 +181,12 @@ namespace MinoLix.RenderView
                 CeilingLienHide(true);
                 // Rendering here continues in OnBspBuildComplete, after the wall-hiding pass
                 // rebuilds the house mesh.
+                m_OverLookRendering = true;
                 yield return OverLookWallHide(true, OnBspBuildComplete);
+                while (m_OverLookRendering)
+                {
+                    yield return null;
+                }
             }
             else
             {
@@ -453,6 +459,7 @@ namespace MinoLix.RenderView
                     ()=> {
                         CeilingLienHide(false);
                         SingtonWithComponent<SystemManager>.Instance().StartCoroutine(OverLookWallHide(false));
+                        m_OverLookRendering = false;
                     }));
         }
 
