@@ -77,7 +77,7 @@ namespace MinoLix
 
             //激活渲染状态
             RenderTexture oriRenderTexture = camera.targetTexture;
-            RenderTexture tempRenderTexture = RenderTexture.GetTemporary(nWidth, nHeight);
+            RenderTexture tempRenderTexture = RenderTexture.GetTemporary(nWidth, nHeight, 24);
             camera.targetTexture = tempRenderTexture;
             bool bRet = TakeOriginal(camera, filePath);
             camera.targetTexture = oriRenderTexture;
