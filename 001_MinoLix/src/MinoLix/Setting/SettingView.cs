@@ -483,9 +483,9 @@ namespace MinoLix.Setting
                 //只对家具做开关
                 if (meshRenderer.gameObject.GetComponentInParent<MonoActor>() != null)
                 {
-                    // This reads the light-shadow toggle, not the model toggle, so on Confirm the
-                    // furniture shadow casting follows the light setting.
-                    if (m_tglLightShadows.isOn)
+                    // This reads the model-shadow toggle, so on Confirm the furniture shadow
+                    // casting follows the model setting.
+                    if (m_tglModelShadows.isOn)
                     {
                         meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
                     }
