@@ -136,17 +136,13 @@ namespace MinoLix.SocketClient.Message
                                     length -= 2;
                                 }
 
-                                // An unregistered type drops the rest of this chunk and goes back
-                                // to expecting a length; the unread body bytes of that frame would
-                                // then be parsed as a new length.
-                                if (!m_dicMessage.ContainsKey(type))
+                                // An unregistered type still has its body read, which is then
+                                // discarded without dispatch.
+                                if (!m_dicMessage.TryGetValue(type, out m_curMessage))
                                 {
                                     Debug.Log(" RenderMessageMgr m_dicMessage not ContainKey : " + type);
-                                    m_recvType = RecvType.e_Length;
-                                    return;
                                 }
 
-                                m_curMessage = m_dicMessage[type];
                                 m_recvType = RecvType.e_Data;
                                 // 长度置0，重新计算长度
                                 m_nLength = 0;
@@ -236,7 +232,10 @@ namespace MinoLix.SocketClient.Message
                             {
                                 // Dispatch happens on the receiving thread, synchronously, before
                                 // the next frame is parsed.
-                                m_curMessage.Recv(Encoding.UTF8.GetString(m_dataBuf));
+                                if (m_curMessage != null)
+                                {
+                                    m_curMessage.Recv(Encoding.UTF8.GetString(m_dataBuf));
+                                }
                                 m_recvType = RecvType.e_Length;
                                 m_nLength = 0;
                             }
