@@ -268,6 +268,11 @@ namespace MinoLix.SocketClient
                             Debug.Log("SClient MessageMgr.Recv Exception : " + ex.Message);
                         }
                     }
+                    else
+                    {
+                        DisConnectServer();
+                        return;
+                    }
                 }
             }
             catch(Exception ex)
