@@ -23,8 +23,7 @@ namespace MinoLix.TileSpace
 		public Vector2 V2Center { get; set; }
 		
 		/// <summary>
-		/// Cached on the first GetBoundBox call and never reset in the shown code, so later moves,
-		/// rotations or a different angle argument still return the first box.
+		/// Rebuilt on every GetBoundBox call, so it follows moves, rotations and the angle argument.
 		/// </summary>
 		private List<Vector2> m_BoundBox = null;
 
@@ -54,6 +53,7 @@ namespace MinoLix.TileSpace
 		/// </summary>
 		public List<Vector2> GetBoundBox(float fCoorRotAngle,float fExt =0.1f)
 		{
+			m_BoundBox = null;
 			if (m_BoundBox == null)
 			{
 				m_BoundBox = new List<Vector2>();
@@ -195,11 +195,14 @@ namespace MinoLix.TileSpace
 			// lies outside the area.
 			if (TileComposes.Count == 0)
 			{
-				TileGaps.Clear();
+				if (TileGaps != null)
+				{
+					TileGaps.Clear();
+				}
 				return false;
 			}
 
-			for (var i = 0; i < TileGaps.Count; i++)
+			for (var i = 0; TileGaps != null && i < TileGaps.Count; i++)
 			{
 				result = new Polygon();
 				var worldV = TileGaps[i].WorldVertexs;
