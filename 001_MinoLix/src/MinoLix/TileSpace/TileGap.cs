@@ -168,8 +168,8 @@ namespace MinoLix.TileSpace
             var gap = new TileGap();
             if (LocalVertexs != null)
             {
-                gap.LocalVertexs = new List<Vector2>();
-                gap.LocalVertexs.AddRange(LocalVertexs);
+                gap.m_L2WOffset = m_L2WOffset;
+                gap.LocalVertexs = new List<Vector2>(LocalVertexs);
             }
 
             // UV array is shared with the copy, not duplicated.
