@@ -139,6 +139,7 @@ namespace MinoLix.UploadMgr
                     Uploader uploader = Popup();
                     if (null != uploader)
                     {
+                        m_Uploadings.Add(uploader);
                         uploader.ExecuteAsync(OnEndAsyncOperation);
                     }
                 }
