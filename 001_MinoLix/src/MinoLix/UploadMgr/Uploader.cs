@@ -406,7 +406,7 @@ namespace MinoLix.UploadMgr
                 request.disposeUploadHandlerOnDispose = true;
                 yield return request.SendWebRequest();
 
-                if (request.isNetworkError)
+                if (request.isNetworkError || request.isHttpError)
                 {
                     m_strError = request.error;
                     ret = this.Exception2State(null);
@@ -546,11 +546,12 @@ namespace MinoLix.UploadMgr
                 mapParameters[pair.Key] = pair.Value.ToString();
             }
 
-            // Only the text after the first '=' is used; with "a?r=b=c", r becomes "b".
+            // Only the text after the first '=' and before any '&' is used; with "a?r=b=c" or
+            // "a?r=b&c=d", r becomes "b".
             string[] arrUrls = m_strUrl.Split(new char[] { '=' });
             if (arrUrls.Length > 1)
             {
-                mapParameters["r"] = arrUrls[1];
+                mapParameters["r"] = arrUrls[1].Split(new char[] { '&' })[0];
             }
 
             string strAuthorization = HttpHeader.createHeaders(mapParameters);
