@@ -459,8 +459,9 @@ namespace MinoLix.WallFace
                 return;
             }
 
-            // Refreshes only after as many successful loads as there are slots; empty materials
-            // never count, so one failed load can keep the refresh from happening.
+            // Refreshes only once successful loads, plus the slots InitTileDataMats skipped for a
+            // short guid, reach the slot count; empty materials never count, so one failed load
+            // can keep the refresh from happening.
             m_AutoChangeMatCnt++;
             if (m_AutoChangeMatCnt >= TileData.MatData.MatInfos.Count)
             {
@@ -480,9 +481,9 @@ namespace MinoLix.WallFace
         /// </summary>
         public bool ChangeTileDataMaterial(EmMaterial mat, int index)
         {
-            // Unlike ChangeTileMaterial, this requires an existing tile zone and keeps the current
-            // material object, replacing only the guid until the load finishes.
-            if (mat == null || TileZone == null)
+            // Unlike ChangeTileMaterial, this keeps the current material object, replacing only
+            // the guid until the load finishes.
+            if (mat == null)
             {
                 Debug.LogError("[Area.ChangeMaterial] can't change material. because of mat or tilezone is null");
                 return false;
@@ -543,6 +544,10 @@ namespace MinoLix.WallFace
             bool isWallFaceToolState = curState is WallFaceToolEnterState;
 
             var matInfos = TileData.MatData.MatInfos;
+            if (!isWallFaceToolState)
+            {
+                m_AutoChangeMatCnt += matInfos.Count(info => info.Guid.Length < 5);
+            }
             for (int i = 0; i < matInfos.Count; i++)
             {
                 // Guids shorter than 5 characters are skipped and never loaded.
@@ -561,6 +566,17 @@ namespace MinoLix.WallFace
                         ChangeTileMaterial(mat, i);
                     }
                 }
+            }
+
+            if (!isWallFaceToolState && matInfos.Count > 0 && m_AutoChangeMatCnt >= matInfos.Count)
+            {
+                RefreshTileZone();
+                if (m_bAutoCreateObjInLoadHpack)
+                {
+                    RequestRebuildTileZoneObj();
+                    m_bAutoCreateObjInLoadHpack = false;
+                }
+                m_AutoChangeMatCnt = 0;
             }
         }
         #endregion // 贴图区域
