@@ -189,6 +189,7 @@ namespace MinoLix.WallFace
                 for (int i = 0; i < separatedPolygon.Count; i++)
                 {
                     List<WallFaceArea> areas = CreateWallFaceAreas(separatedPolygon[i]);
+                    AddHoleDataForWallFaceAreas(areas, separatedPolygon[i]);
                     for (int j = 0; j < areas.Count; j++)
                     {
                         TileStyleInfo info = new TileStyleInfo();
@@ -546,6 +547,11 @@ namespace MinoLix.WallFace
 
             // Only the first outer contour is kept; any other pieces of the clipped area are
             // dropped.
+            if (arrea_polygon.NofNoHoleContour < 1)
+            {
+                area.DeleteMe();
+                return;
+            }
             List<Vector2> arrea_points = arrea_polygon.GetContourNotHole(0).ToList();
             arrea_points = CGMath.MergeCollinearPoints(arrea_points, 0.05f);
             if (arrea_points.Count < 3)
