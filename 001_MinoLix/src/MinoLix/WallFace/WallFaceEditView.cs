@@ -562,7 +562,7 @@ namespace MinoLix.WallFace
             {
                 if (m_RaiseToggle.isOn)
                 {
-                    ShowAreaRaisePanel();
+                    ShowAndInitAreaRaiseText(GetSelectedDefaultAreaWithTileZone());
                 }
                 else
                 {
