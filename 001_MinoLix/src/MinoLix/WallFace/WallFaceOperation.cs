@@ -1106,6 +1106,7 @@ namespace MinoLix.WallFace
             {
                 if (m_ClickMode == ClickMode.CM_Second)
                 {
+                    AbsorbNewLineFirstPoint(ref pos);
                     m_vSecond = pos;
                     SetLengthInputViewVector(m_vFirst, m_vSecond);
                 }
