@@ -155,10 +155,14 @@ namespace MinoLix.WallFace
                         UIHelper.Instance().LogMessage("弧墙暂不可编辑.", MessageColor.Black);
                         return false;
                     }
+                    var prevData = m_WallFaceData;
                     InitWallFaceData(wall, hr.HitInfo.normal);
                     // The right-click menu is shown only when this click produced a new valid
                     // pick.
-                    ShowWallFaceRightMenu();
+                    if (m_WallFaceData != prevData)
+                    {
+                        ShowWallFaceRightMenu();
+                    }
                 }
             }
 
