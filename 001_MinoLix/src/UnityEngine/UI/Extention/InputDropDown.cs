@@ -20,6 +20,7 @@ namespace UnityEngine.UI.Extention
         #region Fields
 
         private DropDownExt m_dropDownExt;
+        private string m_lastText;
 
         #endregion
 
@@ -79,7 +80,10 @@ namespace UnityEngine.UI.Extention
                 // index.
                 if (value != -1)
                 {
-                    m_dropDown.value = value;
+                    if (m_disSelect && m_dropDown.value == value && value < m_dropDown.options.Count)
+                        OnValueChange(value);
+                    else
+                        m_dropDown.value = value;
                 }
                 else
                 {
@@ -138,6 +142,7 @@ namespace UnityEngine.UI.Extention
             // Options is null until this runs, so calling AddOptions or ClearOptions earlier
             // throws on the lock.
             Options = m_dropDown.options;
+            m_lastText = m_inputField.text;
             m_mask.SetActive(m_onlyRead);
         }
 
@@ -171,7 +176,7 @@ namespace UnityEngine.UI.Extention
         {
             var data = m_dropDown.options[index];
             m_inputField.text = data.text;
-            m_OnValueChanged.Invoke(gameObject);
+            m_lastText = data.text;
             m_disSelect = false;
             onValueChanged.Invoke(gameObject);
             Refresh();
@@ -181,6 +186,7 @@ namespace UnityEngine.UI.Extention
         {
             var data = m_dropDown.options[index];
             m_inputField.text = data.text;
+            m_lastText = data.text;
             m_OnValueUpdated.Invoke(gameObject);
             m_disSelect = false;
             Refresh();
@@ -210,8 +216,9 @@ namespace UnityEngine.UI.Extention
             }
             // The old text is kept so that onValueChanged fires only when the typed text differs
             // from what was shown.
-            var tmp = m_inputField.text;
+            var tmp = m_lastText;
             m_inputField.text = value;
+            m_lastText = value;
             m_OnValueUpdated.Invoke(gameObject);
             if (string.CompareOrdinal(tmp, value) != 0)
             {
