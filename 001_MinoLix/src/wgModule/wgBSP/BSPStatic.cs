@@ -29,6 +29,19 @@ namespace wgModule.wgBSP
         private static SetPostSetting wgBSPSetPostSetting { get; set; }
         private static SetOnPolygonCreated wgBSPSetOnPolygonCreated { get; set; }
 
+        private static CB_OnCreateMeshFailed cbOnCreateMeshFailed;
+        private static CB_OnMeshCreated cbOnMeshCreated;
+        private static CB_InsertVertex cbInsertVertex;
+        private static CB_InsertVertexIndex cbInsertVertexIndex;
+        private static CB_Reset cbReset;
+        private static CB_InsertNormal cbInsertNormal;
+        private static CB_InsertTangent cbInsertTangent;
+        private static CB_InsertBinormal cbInsertBinormal;
+        private static CB_InsertUV cbInsertUV;
+        private static CB_InsertMaterial cbInsertMaterial;
+        private static CB_PostSetting cbPostSetting;
+        private static CB_OnPolygonCreated cbOnPolygonCreated;
+
         private static ModelStartDelegate wgBSPModelStart { get; set; }
         /// <summary>
         /// Returns IntPtr.Zero when the export was not bound, so callers must treat a zero handle
@@ -442,75 +455,75 @@ namespace wgModule.wgBSP
         {
             {
                 wgBSPSetOnCreateMeshFailed = GetDelegate<SetOnCreateMeshFailed>("wgBSPSetOnCreateMeshFailed");
-                // Only the function pointer is passed to native code; the delegate is held by a
-                // local, so nothing here keeps it alive for the engine.
-                CB_OnCreateMeshFailed callback = new CB_OnCreateMeshFailed(OnCreateMeshFailed);
+                // Only the function pointer is passed to native code; the delegate is also held by
+                // a static field, which keeps it alive for the engine.
+                CB_OnCreateMeshFailed callback = cbOnCreateMeshFailed = new CB_OnCreateMeshFailed(OnCreateMeshFailed);
                 if (wgBSPSetOnCreateMeshFailed != null)
                     wgBSPSetOnCreateMeshFailed(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetOnMeshCreated = GetDelegate<SetOnMeshCreated>("wgBSPSetOnMeshCreated");
-                CB_OnMeshCreated callback = new CB_OnMeshCreated(OnMeshCreated);
+                CB_OnMeshCreated callback = cbOnMeshCreated = new CB_OnMeshCreated(OnMeshCreated);
                 if (wgBSPSetOnMeshCreated != null)
                     wgBSPSetOnMeshCreated(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetInsertVertex = GetDelegate<SetInsertVertex>("wgBSPSetInsertVertex");
-                CB_InsertVertex callback = new CB_InsertVertex(OnInsertVertex);
+                CB_InsertVertex callback = cbInsertVertex = new CB_InsertVertex(OnInsertVertex);
                 if (wgBSPSetInsertVertex != null)
                     wgBSPSetInsertVertex(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
 				wgBSPSetInsertVertexIndex = GetDelegate<SetInsertVertexIndex>("wgBSPSetInsertVertexIndex");
-                CB_InsertVertexIndex callback = new CB_InsertVertexIndex(OnInsertVertexIndex);
+                CB_InsertVertexIndex callback = cbInsertVertexIndex = new CB_InsertVertexIndex(OnInsertVertexIndex);
                 if (wgBSPSetInsertVertexIndex != null)
                     wgBSPSetInsertVertexIndex(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetReset = GetDelegate<SetReset>("wgBSPSetReset");
-                CB_Reset callback = new CB_Reset(Reset);
+                CB_Reset callback = cbReset = new CB_Reset(Reset);
                 if (wgBSPSetReset != null)
                     wgBSPSetReset(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetInsertNormal = GetDelegate<SetInsertNormal>("wgBSPSetInsertNormal");
-                CB_InsertNormal callback = new CB_InsertNormal(OnInsertNormal);
+                CB_InsertNormal callback = cbInsertNormal = new CB_InsertNormal(OnInsertNormal);
                 if (wgBSPSetInsertNormal != null)
                     wgBSPSetInsertNormal(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetInsertTangent = GetDelegate<SetInsertTangent>("wgBSPSetInsertTangent");
-                CB_InsertTangent callback = new CB_InsertTangent(OnInsertTangent);
+                CB_InsertTangent callback = cbInsertTangent = new CB_InsertTangent(OnInsertTangent);
                 if (wgBSPSetInsertTangent != null)
                     wgBSPSetInsertTangent(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetInsertBinormal = GetDelegate<SetInsertBinormal>("wgBSPSetInsertBinormal");
-                CB_InsertBinormal callback = new CB_InsertBinormal(OnInsertBinormal);
+                CB_InsertBinormal callback = cbInsertBinormal = new CB_InsertBinormal(OnInsertBinormal);
                 if (wgBSPSetInsertBinormal != null)
                     wgBSPSetInsertBinormal(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetInsertUV = GetDelegate<SetInsertUV>("wgBSPSetInsertUV");
-                CB_InsertUV callback = new CB_InsertUV(OnInsertUV);
+                CB_InsertUV callback = cbInsertUV = new CB_InsertUV(OnInsertUV);
                 if (wgBSPSetInsertUV != null)
                     wgBSPSetInsertUV(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetInsertMaterial = GetDelegate<SetInsertMaterial>("wgBSPSetInsertMaterial");
-                CB_InsertMaterial callback = new CB_InsertMaterial(OnInsertMaterial);
+                CB_InsertMaterial callback = cbInsertMaterial = new CB_InsertMaterial(OnInsertMaterial);
                 if (wgBSPSetInsertMaterial != null)
                     wgBSPSetInsertMaterial(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetPostSetting = GetDelegate<SetPostSetting>("wgBSPSetPostSetting");
-                CB_PostSetting callback = new CB_PostSetting(OnPostSetting);
+                CB_PostSetting callback = cbPostSetting = new CB_PostSetting(OnPostSetting);
                 if (wgBSPSetPostSetting != null)
                     wgBSPSetPostSetting(Marshal.GetFunctionPointerForDelegate(callback));
             }
             {
                 wgBSPSetOnPolygonCreated = GetDelegate<SetOnPolygonCreated>("wgBSPSetOnPolygonCreated");
-                CB_OnPolygonCreated callback = new CB_OnPolygonCreated(OnPolygonCreated);
+                CB_OnPolygonCreated callback = cbOnPolygonCreated = new CB_OnPolygonCreated(OnPolygonCreated);
                 if (wgBSPSetOnPolygonCreated != null)
                     wgBSPSetOnPolygonCreated(Marshal.GetFunctionPointerForDelegate(callback));
             }
@@ -581,6 +594,11 @@ namespace wgModule.wgBSP
             wgBSPModelOnDestroy = null;
             wgBSPBrushCreate = null;
             wgBSPBrushOnDestroy = null;
+            wgBSPBrushEnable = null;
+            wgBSPBrushSetType = null;
+            wgBSPBrushSetPosition = null;
+            wgBSPBrushSetRotation = null;
+            wgBSPBrushSetScale = null;
             wgBSPBuilderApplyData = null;
             wgBSPBuilderApplyDefault = null;
 
