@@ -107,18 +107,22 @@ namespace wgModule.wgBSP
 	public class CubeBuilder : Builder
 	{
         /// <summary>
-        /// Marshalled by value to the engine; Hollow and Tessellated are marshalled as 8-byte
-        /// fields, so field order and marshal types must match the native layout.
+        /// Marshalled by value to the engine; Hollow and Tessellated each fill an 8-byte native
+        /// field (value plus zero padding), so field order and marshal types must match the native layout.
         /// </summary>
         [Serializable]
 		public struct AttributeData
 		{
             public Vector3 Size;
             public float WallThickness;
-            [MarshalAs(UnmanagedType.U8)]
+            [MarshalAs(UnmanagedType.I4)]
             public int Hollow;
-            [MarshalAs(UnmanagedType.U8)]
+            [NonSerialized]
+            private int HollowHigh;
+            [MarshalAs(UnmanagedType.I4)]
             public int Tessellated;
+            [NonSerialized]
+            private int TessellatedHigh;
 		};
 
         [SerializeField]
