@@ -94,7 +94,7 @@ namespace wgModule.wgBSP
         static Material DefaultMaterial {
             get {
                 if (m_DefaultMaterial == null)
-                    m_DefaultMaterial = Resources.Load("Materials/DefaultBSPMaterial.mat") as Material;
+                    m_DefaultMaterial = Resources.Load("Materials/DefaultBSPMaterial") as Material;
                 return m_DefaultMaterial;
             }
         }
