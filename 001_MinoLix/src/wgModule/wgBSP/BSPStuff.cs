@@ -51,7 +51,7 @@ namespace wgModule.wgBSP
         /// </summary>
         /// <param name="modelData"> 브러시 그룹 </param>
         /// <param name="attr"> 초기화에 쓰일 데이터 </param>
-        protected void InitData<T>(IntPtr modelData, T attr)
+        protected void InitData<T>(IntPtr modelData, ref T attr)
         {
             {
                 // The struct is marshalled into unmanaged memory that is freed here; the engine
@@ -60,9 +60,8 @@ namespace wgModule.wgBSP
 				PritaDex.Utility.StaticFuncs.InitIntPtrFromStruct(ref ptr, attr);
 
                 BSPStatic.BuilderApplyDefault(modelData, (int)builderType, ptr);
-                // The engine may write defaults into the buffer, but the read-back is not stored,
-                // so attr stays unchanged.
-                var retAttr = Marshal.PtrToStructure<T>(ptr);
+                // The engine may write defaults into the buffer; they are read back into attr.
+                attr = Marshal.PtrToStructure<T>(ptr);
                 Marshal.FreeHGlobal(ptr);
             }
         }
@@ -136,7 +135,7 @@ namespace wgModule.wgBSP
         public override void InitData(System.IntPtr modelData)
         {
             // Sends the serialized attributes as the starting point for the engine's defaults.
-            InitData(modelData, m_Attribute);
+            InitData(modelData, ref m_Attribute);
         }
         public override void ApplyData(System.IntPtr modelData, System.IntPtr brushData)
         {

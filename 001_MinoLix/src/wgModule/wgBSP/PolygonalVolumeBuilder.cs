@@ -43,7 +43,7 @@ namespace wgModule.wgBSP
         public override void InitData(IntPtr modelData)
         {
             var attribute = new AttributeData();
-            InitData(modelData, attribute);
+            InitData(modelData, ref attribute);
             Height = attribute.Height;
             Vertices=StaticFuncs.ReadPtrToObjects<Vector3>(attribute.Polygon, (int)attribute.Count);
         }

@@ -37,7 +37,7 @@ namespace wgModule.wgBSP
         /// </summary>
         public override void InitData(IntPtr modelData)
         {
-            InitData(modelData, m_Attribute);
+            InitData(modelData, ref m_Attribute);
         }
     }
 }
