@@ -82,6 +82,7 @@ namespace PritaDex.OM
             GetRingVertexIDArray(m_inst, ptr);
             // The IDs are read back from the unmanaged buffer and replace the placeholder array.
             temp = StaticFuncs.ReadPtrToObjectsArray<int>(ptr, tempNum);
+            Marshal.FreeHGlobal(ptr);
             return temp;
         }
 
@@ -93,6 +94,7 @@ namespace PritaDex.OM
             StaticFuncs.InitIntPtrFromStructArray(ref ptr, temp);
             GetRingSegmentIDs(m_inst, ptr);
             temp = StaticFuncs.ReadPtrToObjectsArray<int>(ptr, tempNum);
+            Marshal.FreeHGlobal(ptr);
             return temp;
         }
 
@@ -109,6 +111,7 @@ namespace PritaDex.OM
             if (tempPtr != IntPtr.Zero)
             {
                 temp = Marshal.PtrToStructure<GpcWrapper.gpc_polygon>(tempPtr);
+                Marshal.FreeHGlobal(tempPtr);
                 return GpcWrapper.gpc_polygon_ToPolygon(temp);
             }
             return null;
@@ -198,6 +201,7 @@ namespace PritaDex.OM
             StaticFuncs.InitIntPtrFromStructArray(ref ptr, array);
             GetSegmentPoints(m_inst, ptr);
             array = StaticFuncs.ReadPtrToObjectsArray<FVector2D>(ptr, num);
+            Marshal.FreeHGlobal(ptr);
             return array;
         }
 
@@ -218,6 +222,7 @@ namespace PritaDex.OM
             StaticFuncs.InitIntPtrFromStructArray(ref ptr, temp);
             GetSegmentReleatedRingIDs(m_inst, ptr);
             temp = StaticFuncs.ReadPtrToObjectsArray<int>(ptr, releatedRingIDsNum);
+            Marshal.FreeHGlobal(ptr);
             return temp;
         }
 
