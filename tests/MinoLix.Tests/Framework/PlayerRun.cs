@@ -25,6 +25,9 @@ namespace MinoLix.Tests.Framework
 
         public string PersistentPath { get { return Path.Combine(m_strRoot, "persistent"); } }
 
+        /// <summary>The system locale the player runs under (LANG and LC_ALL); null keeps the test's own.</summary>
+        public string Locale { get; set; }
+
         public PlayerRun(int nServerPort)
         {
             foreach (string strFile in Directory.GetFiles(ProjectLayout.DataPath, "*", SearchOption.AllDirectories))
@@ -57,6 +60,11 @@ namespace MinoLix.Tests.Framework
             if (null != strOpenFile)
             {
                 info.EnvironmentVariables["MINOLIX_OPEN_FILE"] = strOpenFile;
+            }
+            if (null != Locale)
+            {
+                info.EnvironmentVariables["LANG"] = Locale;
+                info.EnvironmentVariables["LC_ALL"] = Locale;
             }
             StringBuilder output = new StringBuilder();
             ManualResetEvent done = new ManualResetEvent(false);

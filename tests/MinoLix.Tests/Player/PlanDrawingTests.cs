@@ -131,6 +131,26 @@ namespace MinoLix.Tests.Player
             }
         }
 
+        /// <summary>
+        /// A wall drawn with its length typed as 800.5 on a system whose locale writes a decimal
+        /// comma: the typed point is still the decimal point, so the wall is 801 mm long, not 8005.
+        /// </summary>
+        [Fact]
+        public void TypedWallLengthKeepsItsDecimalPointUnderACommaLocale()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port) { Locale = "de_DE.UTF-8" })
+            {
+                string strOutput = run.Run(false, null, Lines(IntoTheEditor, new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_tglDrawWall", "mouse 500 300", "down 0", "up 0", "mouse 700 300",
+                    "key Alpha8", "key Alpha0", "key Alpha0", "key Period", "key Alpha5", "key Return",
+                    "down 1", "up 1", "down 1", "up 1", "frames 10", "dump SegmentDescribe(Clone)"
+                }));
+
+                Assert.Contains("Panel  [InputField \"\"]  [Text \"801\"]", strOutput);
+            }
+        }
+
         /// <summary>The measure tool's button clicked with the pointer left on the rooms: two clicked points give their distance.</summary>
         [Fact]
         public void MeasureToolGivesTheDistanceOfTwoClickedPoints()
