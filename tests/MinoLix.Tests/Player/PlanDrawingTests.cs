@@ -178,6 +178,29 @@ namespace MinoLix.Tests.Player
             Assert.Contains("Create Spawn! name : SingleDoor_0", strOutput);
         }
 
+        /// <summary>
+        /// Three doors on one 8.6 m wall, at 600, 450 and 900 px: the first one, picked, may widen
+        /// only up to the nearer end of its near neighbour (2340 mm), so a typed 3000 is refused and
+        /// 900 comes back; the far neighbour, placed last, does not set the limit.
+        /// </summary>
+        [Fact]
+        public void DoorWidthIsLimitedByTheNearestOtherDoor()
+        {
+            const string strPanel = "UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/WindoorPanel";
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 200 200", "down 0", "up 0", "mouse 1000 600", "down 0", "up 0", "frames 10",
+                "mouse 1100 700", "down 1", "up 1", "down 1", "up 1",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 450 200", "down 0", "up 0", "frames 5",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 900 200", "down 0", "up 0", "frames 5",
+                "key Escape", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "type " + strPanel + "/m_txtWidth 3000", "frames 5", "dump " + strPanel + "/m_txtWidth"
+            }));
+
+            Assert.Contains("m_txtWidth  [InputField \"900\"]", strOutput);
+        }
+
         /// <summary>The new house's dialog: a province picked by its index in the list fills the city list with its cities.</summary>
         [Fact]
         public void ProvincePickedFromItsListFillsTheCityList()
