@@ -201,6 +201,25 @@ namespace MinoLix.Tests.Player
             Assert.Contains("m_txtWidth  [InputField \"900\"]", strOutput);
         }
 
+        /// <summary>
+        /// Dimension lines set to divided, then hidden; a door added to the 8642 mm wall meanwhile;
+        /// shown again, that wall's lines are divided at the door: two stretches of 3871.
+        /// </summary>
+        [Fact]
+        public void DividedLinesShownAgainFollowADoorAddedWhileHidden()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 200 200", "down 0", "up 0", "mouse 1000 600", "down 0", "up 0", "frames 10",
+                "mouse 1100 700", "down 1", "up 1", "down 1", "up 1",
+                "click UIRoot/Draw2DCanvas/m_btnDivideWall", "frames 5", "click UIRoot/Draw2DCanvas/m_btnShowLine", "frames 5",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "key Escape", "click UIRoot/Draw2DCanvas/m_btnShowLine", "frames 5", "dump"
+            }));
+
+            Assert.Equal(2, Regex.Matches(strOutput, "Panel  \\[InputField \"\"\\]  \\[Text \"3871\"\\]  \\[Image").Count);
+        }
+
         /// <summary>The new house's dialog: a province picked by its index in the list fills the city list with its cities.</summary>
         [Fact]
         public void ProvincePickedFromItsListFillsTheCityList()
