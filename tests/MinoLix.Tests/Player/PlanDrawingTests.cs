@@ -220,6 +220,26 @@ namespace MinoLix.Tests.Player
             Assert.Equal(2, Regex.Matches(strOutput, "Panel  \\[InputField \"\"\\]  \\[Text \"3871\"\\]  \\[Image").Count);
         }
 
+        /// <summary>
+        /// A wall opening placed in a 2200 mm wall and picked: 1000 mm high on a 500 mm base, it
+        /// shows 700 mm up to the wall top and 500 mm down to the floor.
+        /// </summary>
+        [Fact]
+        public void WallOpeningShowsItsGapsToTheWallTopAndFloor()
+        {
+            const string strPanel = "UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/WallHolePanel";
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 200 200", "down 0", "up 0", "mouse 1000 600", "down 0", "up 0", "frames 10",
+                "mouse 1100 700", "down 1", "up 1", "down 1", "up 1",
+                "click UIRoot/Draw2DCanvas/m_tglAddWallOpening", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "key Escape", "mouse 600 200", "down 0", "up 0", "frames 5", "dump " + strPanel
+            }));
+
+            Assert.Contains("m_UpText  [Text \"700\"]", strOutput);
+            Assert.Contains("m_DownText  [Text \"500\"]", strOutput);
+        }
+
         /// <summary>The new house's dialog: a province picked by its index in the list fills the city list with its cities.</summary>
         [Fact]
         public void ProvincePickedFromItsListFillsTheCityList()
