@@ -140,5 +140,33 @@ namespace MinoLix.Tests.Goods
                 Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0f, 1f);
             }
         }
+
+        /// <summary>
+        /// A good deleted with Delete while its move axis's X handle is held: the drag ends with it, so a second good
+        /// given its move axis then stays where it was placed while the pointer only moves over the floor.
+        /// </summary>
+        [Fact]
+        public void DragOfAGoodDeletedWhileHeldEndsWithIt()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "key 3", "frames 30", "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0004\"]", "frames 60", "mouse 520 360", "down 0", "up 0", "frames 120",
+                    "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0005\"]", "frames 60", "mouse 760 300", "down 0", "up 0", "frames 120",
+                    "mouse 540 350", "down 1", "up 1", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#1", "frames 10",
+                    "mouse 611 360", "frames 5", "down 0", "frames 5", "mouse 641 360", "frames 5", "key Delete", "frames 5", "mouse 671 360", "frames 5", "up 0", "frames 20",
+                    "mouse 780 290", "down 1", "up 1", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#1", "frames 10",
+                    "mouse 700 250", "frames 5", "mouse 600 200", "frames 5", "mouse 500 150", "frames 5",
+                    "click UIRoot/Edit3DCanvas/m_SaveBtn", "frames 100"
+                }).ToArray());
+
+                string strHouse = run.SavedHouse();
+                Assert.DoesNotContain("name=\"Furniture_0\"", strHouse);
+                Match location = Regex.Match(strHouse, @"name=""Furniture_1"">\s*<owner>[^<]*</owner>\s*<PlaceType>0</PlaceType>\s*<Location>([^,]*),");
+                Assert.True(location.Success);
+                Assert.InRange(float.Parse(location.Groups[1].Value, CultureInfo.InvariantCulture), 0f, 1f);
+            }
+        }
     }
 }
