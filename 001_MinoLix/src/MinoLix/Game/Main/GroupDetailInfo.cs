@@ -1,6 +1,7 @@
 using LitJson;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MinoLix.Game.Main
 {
@@ -120,11 +121,10 @@ namespace MinoLix.Game.Main
             string[] sVec = p_sVec3.Split(',');
             if (sVec != null && sVec.Length == 3)
             {
-                // float.Parse follows the current culture and throws on a non-numeric part, for
-                // example "1,5" under a comma-decimal locale.
-                float x = float.Parse(sVec[0]);
-                float y = float.Parse(sVec[1]);
-                float z = float.Parse(sVec[2]);
+                // float.Parse uses the invariant culture and throws on a non-numeric part.
+                float x = float.Parse(sVec[0], CultureInfo.InvariantCulture);
+                float y = float.Parse(sVec[1], CultureInfo.InvariantCulture);
+                float z = float.Parse(sVec[2], CultureInfo.InvariantCulture);
                 return new UnityEngine.Vector3(x, y, z);
             }
 
