@@ -187,7 +187,7 @@ namespace MinoLix.PelvaRo
                 var tmpRes = Sington<DatabaseHelper>.Instance().SelectDataOne<Resource>(strTableName, dictIndexs);
                 // Relative rotation is applied before the placement rotation, so each piece keeps
                 // its orientation inside the group.
-                Quaternion qRotation = tmpInfo.GetRelativeRotation() * m_qRotation;
+                Quaternion qRotation = m_qRotation * tmpInfo.GetRelativeRotation();
                 // The relative offset is rotated by the placement rotation, then translated.
                 // Example: offset (1,0,0), a 90° turn about Y and position (5,0,0) give (5,0,-1).
                 Vector3 vPosition = m_qRotation * tmpInfo.GetRelativePosition() + m_vPosition;
