@@ -42,6 +42,31 @@ namespace MinoLix.Tests.Player
         }
 
         /// <summary>
+        /// A good's X-mirrored copy (its right menu's 复制, then X轴镜像) is picked once the original is deleted, and the
+        /// goods panel's length button lengthens it by 10 mm, as it does an unmirrored good.
+        /// </summary>
+        [Fact]
+        public void TheLengthButtonLengthensAMirroredGood()
+        {
+            string strOutput = PlanDrawingTests.RunPlayer(m_Fixture, PlanDrawingTests.IntoTheEditor.Concat(RoomIn3D).Concat(new[]
+            {
+                "key 3", "frames 30", "js UIRoot/GoodsWebCanvas MH_ClickGoodsItem [\"res0001\"]", "frames 60",
+                "mouse 640 360", "frames 2", "down 0", "up 0", "frames 120", "down 1", "frames 2", "up 1", "frames 10",
+                "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#3", "frames 10",
+                "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)/Attach/RightMenuContent(Clone)/RightMenuItem(Clone)#2", "frames 30",
+                // Away from the copy's move handles a right-click takes the original, and its menu's 删除 deletes it.
+                "mouse 540 440", "frames 2", "down 1", "frames 2", "up 1", "frames 10",
+                "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)#4", "frames 10",
+                "mouse 540 440", "frames 2", "down 0", "up 0", "frames 30", "down 0", "up 0", "frames 10",
+                "dump GoodsContextPanel/m_txtName", "click GoodsContextPanel/m_LengthUpBtn", "frames 5", "dump GoodsContextPanel/m_txtLength"
+            }).ToArray());
+
+            Assert.Contains("m_txtName  [Text \"Furniture_1\"]", strOutput);
+            // The sofa is 1.9 m long.
+            Assert.Contains("m_txtLength  [InputField \"1910\"]", strOutput);
+        }
+
+        /// <summary>
         /// The mouse wheel zooms: turned forward in the overlook view the camera comes nearer; turned
         /// back in the top view (which starts at its closest on one room) its size grows.
         /// </summary>
