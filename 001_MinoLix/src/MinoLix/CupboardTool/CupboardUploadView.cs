@@ -98,7 +98,7 @@ namespace MinoLix.CupboardTool
             Debug.Log(m_Dropdown1.options[m_Dropdown1.value].text);
             model.SetCupboardType(m_Dropdown1.options[m_Dropdown1.value].text);
             model.SetCupboardBrand(m_BrandDropdown.options[m_BrandDropdown.value].text);
-            model.SetMainScale(model.GetCurMainObj().GetSpawnInfo().GetScale().ToString());
+            model.SetMainScale(model.GetCurMainObj().GetSpawnInfo().GetScale().ToString("f10"));
             List<Object3D> objs = Sington<SelectionManager>.Instance().Selected;
             // The check uses the live scene selection, not the items stored in the model.
             if (!IsRightCupboard(objs))
