@@ -197,5 +197,37 @@ namespace MinoLix.Tests.Decoration
                 Assert.DoesNotContain("\nSimpleCeilingBsp_", parts[1]);
             }
         }
+
+        /// <summary>
+        /// The thickness typed in the lamp-strip dialog is kept: the dialog opened again from the
+        /// ceiling menu shows it.
+        /// </summary>
+        [Fact]
+        public void ThicknessTypedInTheLampDialogIsKept()
+        {
+            string[] click = { "frames 2", "down 0", "up 0" };
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, PlanDrawingTests.IntoTheEditor.Concat(new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 400 300", "down 0", "up 0", "mouse 600 450", "down 0", "up 0",
+                    "click UIRoot/Draw2DCanvas/m_FinishBtn", "frames 150",
+                    "click UIRoot/Edit3DCanvas/m_CondoletopBtn", "frames 20", "mouse 640 340"
+                }).Concat(click).Concat(new[]
+                {
+                    "click UIRoot/DropCeilingCanvas/m_BtnEnter", "frames 10", "js UIRoot/DropCeilWebCanvas MH_ClickDrawRectLamp []", "mouse 640 300"
+                }).Concat(click).Concat(new[] { "mouse 740 380" }).Concat(click).Concat(new[]
+                {
+                    "mouse 690 340", "frames 2", "down 1", "up 1", "down 1", "up 1", "frames 5",
+                    "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
+                    "dump UIRoot/SimpleCeilingSettingCanvas/m_thicknessField",
+                    "type UIRoot/SimpleCeilingSettingCanvas/m_thicknessField 200", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn",
+                    "mouse 690 340", "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 5",
+                    "dump UIRoot/SimpleCeilingSettingCanvas/m_thicknessField", "click UIRoot/SimpleCeilingSettingCanvas/m_okBtn"
+                }).ToArray());
+
+                Assert.Equal(new[] { "90", "200" }, Regex.Matches(strOut, "m_thicknessField  \\[InputField \"(\\d*)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+            }
+        }
     }
 }
