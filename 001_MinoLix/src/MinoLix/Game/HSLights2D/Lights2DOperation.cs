@@ -858,8 +858,8 @@ namespace MinoLix.Game.HSLights2D
         }
 
         /// <summary>
-        /// Order is min, (max x, min y), max, (min x, max y) after index shuffling, going round the
-        /// rect once.
+        /// Order is min, (max x, min y), (min x, max y), max: a triangle strip that fills the rect,
+        /// as GLDraw.DrawTritrip2D takes it, not an outline going round it.
         /// </summary>
         public Vector2[] GetRectPoints(Rect rect)
         {
