@@ -753,7 +753,6 @@ namespace MinoLix.CupboardTool
                 m_widthSlider.value = width;
                 m_depthSlider.value = thickness;
                 m_heightSlider.value = height;
-                m_disFloorSlider.value = fHeightFromFloor;
                 m_leftSlider.value = 0;
                 m_frontSlider.value = 0;
 
@@ -771,6 +770,7 @@ namespace MinoLix.CupboardTool
 
                 m_disFloorSlider.maxValue = fFloorHeight;
                 m_disFloorSlider.minValue = 0;
+                m_disFloorSlider.value = fHeightFromFloor;
 
                 m_leftSlider.maxValue = 1.0f;
                 m_leftSlider.minValue = -1.0f;
