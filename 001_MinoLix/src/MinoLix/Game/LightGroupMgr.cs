@@ -411,8 +411,8 @@ namespace MinoLix.Game
             for (int i = 0; i < lightGroup.HSLights.Count; i++)
             {
                 // Works on copies so the stored group's lights and fixture groups stay untouched
-                // and can be applied again. Only the copies are recovered and registered. Each
-                // copy is not passed to floor.AddLight here.
+                // and can be applied again. Only the copies are recovered and registered. The
+                // house puts each spawned copy on its floor, so floor.AddLight is not called here.
                 EmLight light = EmLight.CopyLights(lightGroup.HSLights[i]);
                 light.Recover();
                 m_AssociatedLight.AddAssociatedLights(light, light.AssociatedLightsIndex);
