@@ -111,7 +111,8 @@ namespace MinoLix.Tests.Cupboard
         /// kept places the cabinet with both parts as one undoable step, and a good's guid places the
         /// good alone. One click shows the measure lines: the lone part picked draws none, the wall
         /// cabinet picked shows its distances, and 0.5 typed into the first moves it along its wall
-        /// (empty text and -1 are refused).
+        /// (empty text and -1 are refused). The wall cabinet raised 0.3 above the floor and stepped
+        /// up once stands 0.31 above it.
         /// </summary>
         [Fact]
         public void TwoPartsUploadedAsACabinetArePlacedBackFromTheCabinetPage()
@@ -177,6 +178,23 @@ namespace MinoLix.Tests.Cupboard
                 Assert.Equal(0.50m, moved[0]);
                 Assert.Equal(measured[1] + measured[0] - 0.50m, moved[1]);
                 Assert.Equal(moved, Distances(strOut.Substring(strOut.IndexOf("> # moved"))));
+
+                // Raised by four steps, one undone (the panel is rebuilt from the cabinet), stepped up
+                // once; an undo and a redo rebuild the panel from where the cabinet stands.
+                strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
+                    "js UIRoot/CupLeftPanel MH_ClickCupboardItem [\"" + strWall + "\"]", "frames 120",
+                    "mouse 640 360", "down 0", "up 0", "frames 30",
+                    "click UIRoot/CupnboardCanvas/m_btnUpDisFloor", "click UIRoot/CupnboardCanvas/m_btnUpDisFloor",
+                    "click UIRoot/CupnboardCanvas/m_btnUpDisFloor", "click UIRoot/CupnboardCanvas/m_btnUpDisFloor",
+                    "click UIRoot/CupnboardCanvas/m_BtnUndo", "frames 5",
+                    "click UIRoot/CupnboardCanvas/m_btnUpUp", "frames 5",
+                    "click UIRoot/CupnboardCanvas/m_BtnUndo", "click UIRoot/CupnboardCanvas/m_BtnRedo", "frames 5",
+                    "dump UIRoot/CupnboardCanvas/m_disFloorText"
+                }).ToArray());
+
+                Assert.Contains("m_disFloorText  [InputField \"310\"]", strOut);
             }
         }
     }
