@@ -106,6 +106,36 @@ namespace MinoLix.Tests.Cupboard
         }
 
         /// <summary>
+        /// A base cabinet placed, moved along its X axis by a drag of the axis handle, and the
+        /// editor's undo pressed: the cabinet stays, back where it was placed (a right-click there
+        /// finds it, and none where the drag took it).
+        /// </summary>
+        [Fact]
+        public void UndoMovesADraggedCabinetBack()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port))
+            {
+                string strOut = run.Run(false, null, LightEditorTests.Into3D.Concat(new[]
+                {
+                    "click UIRoot/Edit3DCanvas/m_AmbryBtn", "frames 60",
+                    "js UIRoot/CupLeftPanel MH_ClickSelfDefineBtn []", "frames 100",
+                    "type UIRoot/NewCupnboardCanvas/m_SearchText base cabinet 60", "click UIRoot/NewCupnboardCanvas/SearchBtn", "frames 60",
+                    "click UIRoot/NewCupnboardCanvas/GoodsListBtn[0]", "frames 60", "mouse 450 360", "down 0", "up 0", "frames 30",
+                    "mouse 437 347", "down 1", "up 1", "frames 5", "click UIRoot/RightMenuCanvas/m_BaseMenu/RightMenuItem(Clone)", "frames 10",
+                    "mouse 590 360", "frames 6", "down 0", "frames 3", "mouse 620 360", "frames 3", "mouse 650 360", "frames 3", "up 0", "frames 10",
+                    "click UIRoot/NewCupnboardCanvas/m_BtnRevocation", "frames 10", "# undone",
+                    "mouse 437 347", "down 1", "up 1", "frames 5", "dump UIRoot/RightMenuCanvas/m_txtTitle", "# at the start",
+                    "mouse 640 347", "down 1", "up 1", "frames 5", "dump UIRoot/RightMenuCanvas/m_txtTitle"
+                }).ToArray());
+
+                int nUndone = strOut.IndexOf("> # undone");
+                int nStart = strOut.IndexOf("> # at the start");
+                Assert.Contains("m_txtTitle  [Text \"橱柜\"]", strOut.Substring(nUndone, nStart - nUndone));
+                Assert.Contains("no active object at UIRoot/RightMenuCanvas", strOut.Substring(nStart));
+            }
+        }
+
+        /// <summary>
         /// A wall cabinet and a base cabinet, each with its door, placed in the designer, selected
         /// with Ctrl and uploaded; at the next start the cabinet page's choice of the guid the server
         /// kept places the cabinet with both parts as one undoable step, and a good's guid places the
