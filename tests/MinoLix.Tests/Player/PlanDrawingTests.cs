@@ -131,6 +131,26 @@ namespace MinoLix.Tests.Player
             }
         }
 
+        /// <summary>
+        /// A wall drawn with its length typed as 800.5 on a system whose locale writes a decimal
+        /// comma: the typed point is still the decimal point, so the wall is 801 mm long, not 8005.
+        /// </summary>
+        [Fact]
+        public void TypedWallLengthKeepsItsDecimalPointUnderACommaLocale()
+        {
+            using (PlayerRun run = new PlayerRun(m_Fixture.Server.Port) { Locale = "de_DE.UTF-8" })
+            {
+                string strOutput = run.Run(false, null, Lines(IntoTheEditor, new[]
+                {
+                    "click UIRoot/Draw2DCanvas/m_tglDrawWall", "mouse 500 300", "down 0", "up 0", "mouse 700 300",
+                    "key Alpha8", "key Alpha0", "key Alpha0", "key Period", "key Alpha5", "key Return",
+                    "down 1", "up 1", "down 1", "up 1", "frames 10", "dump SegmentDescribe(Clone)"
+                }));
+
+                Assert.Contains("Panel  [InputField \"\"]  [Text \"801\"]", strOutput);
+            }
+        }
+
         /// <summary>The measure tool's button clicked with the pointer left on the rooms: two clicked points give their distance.</summary>
         [Fact]
         public void MeasureToolGivesTheDistanceOfTwoClickedPoints()
@@ -156,6 +176,68 @@ namespace MinoLix.Tests.Player
             }));
 
             Assert.Contains("Create Spawn! name : SingleDoor_0", strOutput);
+        }
+
+        /// <summary>
+        /// Three doors on one 8.6 m wall, at 600, 450 and 900 px: the first one, picked, may widen
+        /// only up to the nearer end of its near neighbour (2340 mm), so a typed 3000 is refused and
+        /// 900 comes back; the far neighbour, placed last, does not set the limit.
+        /// </summary>
+        [Fact]
+        public void DoorWidthIsLimitedByTheNearestOtherDoor()
+        {
+            const string strPanel = "UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/WindoorPanel";
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 200 200", "down 0", "up 0", "mouse 1000 600", "down 0", "up 0", "frames 10",
+                "mouse 1100 700", "down 1", "up 1", "down 1", "up 1",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 450 200", "down 0", "up 0", "frames 5",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 900 200", "down 0", "up 0", "frames 5",
+                "key Escape", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "type " + strPanel + "/m_txtWidth 3000", "frames 5", "dump " + strPanel + "/m_txtWidth"
+            }));
+
+            Assert.Contains("m_txtWidth  [InputField \"900\"]", strOutput);
+        }
+
+        /// <summary>
+        /// Dimension lines set to divided, then hidden; a door added to the 8642 mm wall meanwhile;
+        /// shown again, that wall's lines are divided at the door: two stretches of 3871.
+        /// </summary>
+        [Fact]
+        public void DividedLinesShownAgainFollowADoorAddedWhileHidden()
+        {
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 200 200", "down 0", "up 0", "mouse 1000 600", "down 0", "up 0", "frames 10",
+                "mouse 1100 700", "down 1", "up 1", "down 1", "up 1",
+                "click UIRoot/Draw2DCanvas/m_btnDivideWall", "frames 5", "click UIRoot/Draw2DCanvas/m_btnShowLine", "frames 5",
+                "click UIRoot/Draw2DCanvas/m_tglAddDoor", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "key Escape", "click UIRoot/Draw2DCanvas/m_btnShowLine", "frames 5", "dump"
+            }));
+
+            Assert.Equal(2, Regex.Matches(strOutput, "Panel  \\[InputField \"\"\\]  \\[Text \"3871\"\\]  \\[Image").Count);
+        }
+
+        /// <summary>
+        /// A wall opening placed in a 2200 mm wall and picked: 1000 mm high on a 500 mm base, it
+        /// shows 700 mm up to the wall top and 500 mm down to the floor.
+        /// </summary>
+        [Fact]
+        public void WallOpeningShowsItsGapsToTheWallTopAndFloor()
+        {
+            const string strPanel = "UIRoot/SidePanel2DCanvas/m_RightBgPanel/SidePanelItem(Clone)/m_ContentPanel/WallHolePanel";
+            string strOutput = RunPlayer(m_Fixture, Lines(IntoTheEditor, new[]
+            {
+                "click UIRoot/Draw2DCanvas/m_tglDrawRoom", "mouse 200 200", "down 0", "up 0", "mouse 1000 600", "down 0", "up 0", "frames 10",
+                "mouse 1100 700", "down 1", "up 1", "down 1", "up 1",
+                "click UIRoot/Draw2DCanvas/m_tglAddWallOpening", "mouse 600 200", "down 0", "up 0", "frames 5",
+                "key Escape", "mouse 600 200", "down 0", "up 0", "frames 5", "dump " + strPanel
+            }));
+
+            Assert.Contains("m_UpText  [Text \"700\"]", strOutput);
+            Assert.Contains("m_DownText  [Text \"500\"]", strOutput);
         }
 
         /// <summary>The new house's dialog: a province picked by its index in the list fills the city list with its cities.</summary>

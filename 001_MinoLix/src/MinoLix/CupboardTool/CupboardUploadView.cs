@@ -98,7 +98,7 @@ namespace MinoLix.CupboardTool
             Debug.Log(m_Dropdown1.options[m_Dropdown1.value].text);
             model.SetCupboardType(m_Dropdown1.options[m_Dropdown1.value].text);
             model.SetCupboardBrand(m_BrandDropdown.options[m_BrandDropdown.value].text);
-            model.SetMainScale(model.GetCurMainObj().GetSpawnInfo().GetScale().ToString());
+            model.SetMainScale(model.GetCurMainObj().GetSpawnInfo().GetScale().ToString("f10"));
             List<Object3D> objs = Sington<SelectionManager>.Instance().Selected;
             // The check uses the live scene selection, not the items stored in the model.
             if (!IsRightCupboard(objs))
@@ -126,6 +126,7 @@ namespace MinoLix.CupboardTool
                 return false;
             }
             int num = 0;
+            bool reduced = false;
             foreach (Object3D obj in objs)
             {
                 if (obj is CupboardItem)
@@ -135,10 +136,11 @@ namespace MinoLix.CupboardTool
                         || cupboard.GetSpawnInfo().GetPlaceType() == PlaceType.Regular)
                     {
                         num++;
-                        // From the second counted cabinet on, this runs for every counted one, so
-                        // items with category "1842" are taken off again each time.
-                        if (num >= 2)
+                        // Runs once, when the second cabinet is counted, so items with category
+                        // "1842" are taken off a single time.
+                        if (num >= 2 && !reduced)
                         {
+                            reduced = true;
                             //计算除了强制挂墙的柜体个数，如果不大于1个就刚刚好只是墙柜
                             foreach(Object3D o in objs)
                             {    
