@@ -1,6 +1,6 @@
 // Namespaces of the library that the application imports (using directives in House.cs,
 // GoodsContextMenuModel.cs, WallLengthInputView.cs, SettingView.cs, CubboardEditState.cs,
-// Draw2DView.2.cs, RenderCameraSettingView.cs, NewCupboardEditModel.cs) but takes no type from.
+// Draw2DView.ShowAndLeftButton.cs, RenderCameraSettingView.cs, NewCupboardEditModel.cs) but takes no type from.
 // A namespace reaches another assembly only through a type in it, so each holds its NamespaceDoc.
 namespace PritaDex.Tween
 {
