@@ -8,7 +8,7 @@ using MinoLix.Game.Main;
 using MinoLix.CameraMgr;
 using MinoLix.UIMgr;
 using MinoLix.Edit3D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix
 {

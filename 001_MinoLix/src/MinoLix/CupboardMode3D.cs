@@ -2,7 +2,7 @@ using AutodeskAPI;
 using MinoLix.CupboardTool;
 using MinoLix.Game;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Main;
 using MinoLix.OM;
 using MinoLix.StatMgr;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace MinoLix
 {
-    public class GroupDeleteAction : MinoLix.PelvaRo.ActionBase
+    public class GroupDeleteAction : MinoLix.Actions.ActionBase
     {
         List<MinoLix.Game.Main.Group> m_delList = new List<MinoLix.Game.Main.Group>();
         List<MinoLix.Game.Object3D> m_attachList = new List<MinoLix.Game.Object3D>();

@@ -1,6 +1,6 @@
 using UnityEngine;
 using MinoLix.Game;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix
 {

@@ -5,7 +5,7 @@ using MinoLix.Game.AreaOpe;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.States;
 using PritaDex.OM.GPCWrapper;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Main;
 using MinoLix.OM;
 using MinoLix.StatMgr;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game;
 using MinoLix.Game.Main;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.HUD;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using UnityEngine;
 using Xunit;

@@ -1,7 +1,7 @@
 using System.IO;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using UnityEngine;
 using Xunit;

@@ -1,6 +1,6 @@
 using Common;
 using MinoLix.ResManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game;
 using MinoLix.Game.Main;
 using MinoLix.Game.HouseManager;

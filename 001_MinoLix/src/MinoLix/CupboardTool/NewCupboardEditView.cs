@@ -11,7 +11,7 @@ using MinoLix.Edit3D;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Impl;
 using MinoLix.Main;
 using MinoLix.Manager.ConfigMgr;

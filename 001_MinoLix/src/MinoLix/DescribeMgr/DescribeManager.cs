@@ -3,7 +3,7 @@ using UnityEngine;
 using MinoLix.Game.HouseManager;
 using MinoLix.OM;
 using PritaDex.OM.GPCWrapper;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.DropCeilings;
 using MinoLix.UIMgr;
 

@@ -1,6 +1,6 @@
 using MinoLix.DropCeilings;
 using PritaDex.OM.GPCWrapper;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game.HouseManager;
 using MinoLix.UIMgr;
 using System.Collections.Generic;

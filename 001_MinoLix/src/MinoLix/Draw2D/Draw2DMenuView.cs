@@ -2,7 +2,7 @@ using System;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;

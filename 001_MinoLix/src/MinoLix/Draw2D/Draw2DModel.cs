@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using UnityEngine;
 using MinoLix.OM;
 using System;

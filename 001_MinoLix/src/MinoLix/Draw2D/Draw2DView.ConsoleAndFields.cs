@@ -13,7 +13,7 @@ using MinoLix.ImportImage;
 using MinoLix.Game.InnerLine;
 using PritaDex;
 using PritaDex.Utility;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.StatMgr;
 using MinoLix.MainBar;
 using MinoLix.Utility;

@@ -601,7 +601,7 @@ namespace MinoLix.Draw2D
         {
             // The buttons' interactable state is the gate Undo and Redo read, so this must run
             // after every change to the action stacks.
-            var actionMgr = MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_2D);
+            var actionMgr = MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_2D);
             m_UndoBtn.GetComponent<Button>().interactable = actionMgr.UndoCount > 0;
             m_RecoverBtn.GetComponent<Button>().interactable = actionMgr.RedoCount > 0;
         }
@@ -754,7 +754,7 @@ namespace MinoLix.Draw2D
                 //撤销动作前，清空描述
                 Sington<DescribeMgr.DescribeManager>.Instance().OnClear();
                 //执行撤销动作
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_2D).Undo(UpdateUndoRedo);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_2D).Undo(UpdateUndoRedo);
             }
             // The context menu is hidden even when nothing could be undone.
             Sington<Game.RightMenu.RightMenuImplement>.Instance().HideMenu();
@@ -770,7 +770,7 @@ namespace MinoLix.Draw2D
                 //恢复动作前，清空描述
                 Sington<DescribeMgr.DescribeManager>.Instance().OnClear();
                 //执行恢复动作
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_2D).Redo(UpdateUndoRedo);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_2D).Redo(UpdateUndoRedo);
             }
             Sington<Game.RightMenu.RightMenuImplement>.Instance().HideMenu();
         }
@@ -832,7 +832,7 @@ namespace MinoLix.Draw2D
 
             // The clearing steps are wrapped between Begin and End so that the undo system can
             // record the structure change. End must follow every Begin.
-            MinoLix.PelvaRo.FloorBaseStructureChangeAction.Begin(floor);
+            MinoLix.Actions.FloorBaseStructureChangeAction.Begin(floor);
             floor.ClearFlues();
             floor.ClearPillars();
             floor.DeleteAllLights();
@@ -842,7 +842,7 @@ namespace MinoLix.Draw2D
 
             // 开始新的绘制准备
             floor.OpLayer.Reset(OnFinishFloorDraw);
-            MinoLix.PelvaRo.FloorBaseStructureChangeAction.End();
+            MinoLix.Actions.FloorBaseStructureChangeAction.End();
         }
 
         void OnClearCallBack(GameObject obj)

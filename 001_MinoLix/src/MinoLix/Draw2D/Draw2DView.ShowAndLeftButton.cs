@@ -20,7 +20,7 @@ using MinoLix.MainBar;
 using MinoLix.Game.InnerLine;
 using MinoLix.HUD;
 using MinoLix.Common;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using LitJson;
 
 namespace MinoLix.Draw2D

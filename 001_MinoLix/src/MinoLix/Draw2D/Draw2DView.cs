@@ -11,7 +11,7 @@ using MinoLix.Game.WinDoor;
 using MinoLix.StatMgr;
 using MinoLix.Arithmetic;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.DescribeMgr;
 using MinoLix.Tool;
 

@@ -1,5 +1,5 @@
 using MinoLix.Game;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using MinoLix.Tool;
 using PritaDex.Utility;

@@ -2,7 +2,7 @@ using UnityEngine;
 using MinoLix.UIMgr;
 using UnityEngine.UI;
 using MinoLix.Game;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using System;
 using HouseManager = MinoLix.Game.HouseManager;

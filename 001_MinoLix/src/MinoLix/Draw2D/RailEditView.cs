@@ -7,7 +7,7 @@ using MinoLix.Game;
 using MinoLix.Game.WinDoor;
 using MinoLix.Tool;
 using MinoLix.Game.HouseManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix.Draw2D
 {

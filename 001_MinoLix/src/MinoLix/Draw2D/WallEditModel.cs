@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using MinoLix.Tool;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix.Draw2D
 {

@@ -5,7 +5,7 @@ using MinoLix.UIMgr;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.DescribeMgr;
 using MinoLix.HUD;
 
@@ -267,9 +267,9 @@ namespace MinoLix.Draw2D
 
                 Floor floor = Sington<House>.Instance().GetCurrentFloor();
 
-                MinoLix.PelvaRo.FloorBaseStructureChangeAction.Begin(floor);
+                MinoLix.Actions.FloorBaseStructureChangeAction.Begin(floor);
                 Sington<OpVertexManager>.Instance().DeleteSegment(floor.OpLayer, selectWall.GetSegment(), new OperationLayer.OnEndOperation(Sington<UIController>.Instance().GetView<Draw2DView>().OnFinishFloorDraw));
-                MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(false);
+                MinoLix.Actions.FloorBaseStructureChangeAction.End(false);
             }
             Sington<UIHelper>.Instance().ShowWallEditBox(false);
         }
@@ -512,20 +512,20 @@ namespace MinoLix.Draw2D
                 if (newValue >= m_CurverCtrlSlider.maxValue || newValue <= m_CurverCtrlSlider.minValue )
                     return;
                 Floor floor = Sington<House>.Instance().GetCurrentFloor();
-                MinoLix.PelvaRo.FloorBaseStructureChangeAction.Begin(floor);
+                MinoLix.Actions.FloorBaseStructureChangeAction.Begin(floor);
                 Segment seg = m_SelectedWall.GetSegment();
 
                 if (UpdateCurverWall(seg, newValue))
                 {
                     floor.OpLayer.PostChanged(Sington<UIController>.Instance().GetView<Draw2DView>().OnFinishFloorDraw);
                     m_CurverCtrlSlider.value = newValue;
-                    MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(false);
+                    MinoLix.Actions.FloorBaseStructureChangeAction.End(false);
                     m_CurverCtrlInput.text = newValue.ToString();
                     m_CurverCtrlSlider.value = newValue;
                 }
                 else
                 {
-                    MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(true);
+                    MinoLix.Actions.FloorBaseStructureChangeAction.End(true);
                 }
 
             }
@@ -671,13 +671,13 @@ namespace MinoLix.Draw2D
                 {
                     m_CurverCtrlPanel.SetActive(false);
                     Floor floor = Sington<House>.Instance().GetCurrentFloor();
-                    MinoLix.PelvaRo.FloorBaseStructureChangeAction.Begin(floor);
+                    MinoLix.Actions.FloorBaseStructureChangeAction.Begin(floor);
                     seg.StructType = SegmentStructType.Normal;
                     seg.MarkDirty();
                     Sington<CircleCurverOperation>.Instance().AttechWindoors(m_SelectedWall);
                     floor.OpLayer.UpdateSegmentStruct(seg);
                     floor.OpLayer.PostChanged(Sington<UIController>.Instance().GetView<Draw2DView>().OnFinishFloorDraw);
-                    MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(false);
+                    MinoLix.Actions.FloorBaseStructureChangeAction.End(false);
 
                 }
             }

@@ -1,7 +1,7 @@
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.SidePanel;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

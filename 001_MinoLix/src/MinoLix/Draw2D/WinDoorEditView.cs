@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using MinoLix.UIMgr;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game;
 using HSFrameWork.Common;
 using MinoLix.Game.WinDoor;

@@ -230,14 +230,14 @@ namespace MinoLix.DropCeilings
             if (!m_bIsGotoPreviewMode)// 非跳转三维预览页面，则数据清空
             {
                 // Action 
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Clear(UpdateUndoRedoBtn);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Clear(UpdateUndoRedoBtn);
                 // The temporary save is cleared.
                 Sington<DropCeilingXmlDocOperation>.Instance().ClearTempSave();
                 // The 3D undo history is cleared only when this view was entered through
                 // GotoEditView.
                 if (m_bIsComeFromDrawMode)
                 {
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).Clear(null);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D).Clear(null);
                 }
             }
         }
@@ -1483,7 +1483,7 @@ namespace MinoLix.DropCeilings
             {
                 case "YesBtn":
                     // Action
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).ClearUndoList();
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).ClearUndoList();
 
                     // The editor's dirty flag is cleared once the choice is applied.
                     Sington<DropCeilOpera>.Instance().MarkDirty(false);
@@ -1537,7 +1537,7 @@ namespace MinoLix.DropCeilings
             {
                 case "YesBtn":
                     // Action
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).ClearUndoList();
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).ClearUndoList();
 
                     // The dirty flag is cleared before leaving.
                     Sington<DropCeilOpera>.Instance().MarkDirty(false);
@@ -1781,7 +1781,7 @@ namespace MinoLix.DropCeilings
                     Room curRom = m_viewModel.GetCurOpeRoom();
 
                     // add action
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Begin<MinoLix.PelvaRo.DropCeiling2DAction>(curRom);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Begin<MinoLix.Actions.DropCeiling2DAction>(curRom);
 
                     // Its ceilings.
                     List<DropCeiling> lDropCeil = curRom.GetDropCeils();
@@ -1801,7 +1801,7 @@ namespace MinoLix.DropCeilings
                     Sington<UIHelper>.Instance().ShowLengthInputView(false, MeterToScreen);
                     
                     // add action
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).End(Sington<MinoLix.UIMgr.UIController>.Instance().GetView<DropCeilingEditView>().UpdateUndoRedoBtn);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).End(Sington<MinoLix.UIMgr.UIController>.Instance().GetView<DropCeilingEditView>().UpdateUndoRedoBtn);
                 }
             }
         }
@@ -1818,7 +1818,7 @@ namespace MinoLix.DropCeilings
                 // The dirty flag is cleared before the snapshot is retaken.
                 Sington<DropCeilOpera>.Instance().MarkDirty(false);
                 // Saved edits cannot be undone.
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).ClearUndoList();
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).ClearUndoList();
 
                 // The saved state becomes the new restore point.
                 TempSaveCurrentData();
@@ -1970,7 +1970,7 @@ namespace MinoLix.DropCeilings
             else
             {
                 // Action 
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Clear(UpdateUndoRedoBtn);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Clear(UpdateUndoRedoBtn);
                 ExitToSelectArea();
             }
             
@@ -2005,7 +2005,7 @@ namespace MinoLix.DropCeilings
                 // point to may be replaced.
                 Sington<DescribeMgr.DescribeManager>.Instance().OnClear();
                 // Action
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Undo(UpdateUndoRedoBtn);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Undo(UpdateUndoRedoBtn);
                 // Undo and redo both mark the data dirty, so exiting afterwards always asks to
                 // save.
                 Sington<DropCeilOpera>.Instance().MarkDirty(true);
@@ -2023,7 +2023,7 @@ namespace MinoLix.DropCeilings
                 // The same steps apply for redo.
                 Sington<DescribeMgr.DescribeManager>.Instance().OnClear();
                 // Action
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Redo(UpdateUndoRedoBtn);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Redo(UpdateUndoRedoBtn);
                 Sington<DropCeilOpera>.Instance().MarkDirty(true);
             }
             Sington<RightMenuImplement>.Instance().HideMenu();
@@ -2036,7 +2036,7 @@ namespace MinoLix.DropCeilings
         public void UpdateUndoRedoBtn()
         {
             // action
-            MinoLix.PelvaRo.ActionManager act = MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D);
+            MinoLix.Actions.ActionManager act = MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D);
             // Both buttons are updated together.
             m_BtnUndo.GetComponent<Button>().interactable = act.UndoCount > 0;
             m_BtnRedo.GetComponent<Button>().interactable = act.RedoCount > 0;
@@ -2158,8 +2158,8 @@ namespace MinoLix.DropCeilings
             {
                 TempSaveCurrentData();
                 // Action
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Clear(UpdateUndoRedoBtn);
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).Clear(null);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Clear(UpdateUndoRedoBtn);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D).Clear(null);
             }
             // The bindings are set up for the room now being edited.
             BindDropCeilDescribe();
@@ -2280,7 +2280,7 @@ namespace MinoLix.DropCeilings
                                 // The undo action must begin here, before BeginDragCurver changes
                                 // any geometry, so that the action holds the room's state from
                                 // before the drag. The matching End is in OnLButtonUp.
-                                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).Begin<MinoLix.PelvaRo.DropCeiling2DAction>(m_viewModel.GetCurOpeRoom());
+                                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).Begin<MinoLix.Actions.DropCeiling2DAction>(m_viewModel.GetCurOpeRoom());
                                 Sington<DropCeilOpera>.Instance().BeginDragCurver(floor, m_viewModel.GetCurOpeRoom(), m_viewModel.GetSelectedCurver(), OnFinishDrawDropCeil);
                             }
                         }
@@ -2422,7 +2422,7 @@ namespace MinoLix.DropCeilings
                         if (currRoom.GetDropCeilsLayer().AddCurver(curver, currRoom.GetDropCeilsLayer().GetDefaultSegmentExtent(), true))
                         {
                             Sington<DropCeilOpera>.Instance().PostChange();
-                            MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).End(UpdateUndoRedoBtn);
+                            MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).End(UpdateUndoRedoBtn);
                         }
                         Sington<DropCeilOpera>.Instance().SetOpModel(DropCeilOpera.OpMode.OM_None);
                     }
@@ -2504,7 +2504,7 @@ namespace MinoLix.DropCeilings
                                 // line that leaves the ring count unchanged adds no undo entry.
                                 if (Sington<DropCeilOpera>.Instance().OldCloseRingCount < CurCloseRingCount)
                                 {
-                                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_DropCeiling2D).End(UpdateUndoRedoBtn);
+                                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_DropCeiling2D).End(UpdateUndoRedoBtn);
                                 }
                             }
 

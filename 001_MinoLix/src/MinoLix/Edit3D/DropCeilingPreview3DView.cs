@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Game;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.StatMgr;
 using MinoLix.UIMgr;
 

@@ -9,7 +9,7 @@ using ViewPresenter = MinoLix.UIMgr.ViewPresenter;
 using MinoLix.UIMgr;
 using MinoLix.Game.States;
 using MinoLix.StatMgr;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game.Main;
 using MinoLix.Game;
 using MinoLix.Game.ToolState;

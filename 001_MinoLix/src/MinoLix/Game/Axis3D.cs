@@ -5,7 +5,7 @@ using MinoLix;
 using MinoLix.Game;
 using MinoLix.CameraMgr;
 using MinoLix.Game.Main;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix.Game
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MinoLix.Game;
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.OM;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using System.Linq;
 using UnityEngine;
 using System;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using PritaDex.OM.GPCWrapper;
 using Newtonsoft.Json.Linq;
 

@@ -7,7 +7,7 @@ using System.Linq;
 using MinoLix.MathEx;
 using MinoLix.Base;
 using MinoLix.SceneGame;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game.HouseManager;
 
 namespace MinoLix.Game {

@@ -27,7 +27,7 @@ namespace MinoLix.Game {
             // cursor when a drag starts. It relies on m_vCurPos already holding the press
             // position.
             m_vDPos = m_SelectedFlue.Get2DPos() - m_vCurPos;
-            MinoLix.PelvaRo.FlueMoveAction.Begin(m_SelectedFlue);
+            MinoLix.Actions.FlueMoveAction.Begin(m_SelectedFlue);
         }
 
         public void SelectFlue(Flue flue) {
@@ -75,7 +75,7 @@ namespace MinoLix.Game {
         public void EndOpeStep() {
             if (m_OpeType != EStructure2DOperation.None) {                
                 if (m_OpeType == EStructure2DOperation.Move) {
-                    MinoLix.PelvaRo.FlueMoveAction.End();
+                    MinoLix.Actions.FlueMoveAction.End();
                 }
                 if (m_OpeType != EStructure2DOperation.Selected) {
                     m_OpeType = EStructure2DOperation.None;
@@ -225,7 +225,7 @@ namespace MinoLix.Game {
             flue.SetvPos(vSpawnPos);
             floor.AddFlue(flue);
             
-            MinoLix.PelvaRo.FlueCreateAction.DoAction(flue);
+            MinoLix.Actions.FlueCreateAction.DoAction(flue);
             return flue;
         }
         

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using MinoLix.FilePathMgr;
 using MinoLix.Game.HouseManager;

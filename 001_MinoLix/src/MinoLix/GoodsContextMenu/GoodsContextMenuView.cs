@@ -17,7 +17,7 @@ using MinoLix.Net;
 using MinoLix.UploadMgr;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Edit3D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix.GoodsContextMenu
 {

@@ -4,7 +4,7 @@ using MinoLix.Game;
 using System;
 using UnityEngine.UI;
 using MinoLix.Edit3D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 
 namespace MinoLix.GoodsContextMenu

@@ -8,7 +8,7 @@ using MinoLix.UIMgr;
 using MinoLix.Utility;
 using MinoLix.WebPage;
 using MinoLix.Game.HSLights2D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using System.Collections.Generic;
 
 namespace MinoLix.LightsEdit

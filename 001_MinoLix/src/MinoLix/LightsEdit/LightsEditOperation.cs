@@ -8,7 +8,7 @@ using MinoLix.UIMgr;
 using MinoLix.Game.HSLightLayers;
 using MinoLix.Game.HSLights2D;
 using MinoLix.StatMgr;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using UnityEngine;
 
 namespace MinoLix.LightsEdit

@@ -12,7 +12,7 @@ using MinoLix.Game.HSLightLayers;
 using MinoLix.CameraMgr;
 using MinoLix.HSView.WorkFlow;
 using MinoLix.Game.RightMenu;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 
 namespace MinoLix.LightsEdit{
     /// <summary>

@@ -2,7 +2,7 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.Main;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.HUD;
 using MinoLix.Main;
 using MinoLix.MessageBox;

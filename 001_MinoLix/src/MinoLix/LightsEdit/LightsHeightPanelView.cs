@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;

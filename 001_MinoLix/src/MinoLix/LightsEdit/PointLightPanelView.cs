@@ -4,7 +4,7 @@ using MinoLix.UIMgr;
 using MinoLix.Tool;
 using MinoLix.Game;
 using System.Collections.Generic;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Utility;
 using System;
 using HSData;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Game;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using MinoLix.SidePanel;
 using MinoLix.Game.HouseManager;
@@ -694,7 +694,7 @@ namespace MinoLix.LightsEdit
                 //群组处理
                 if (Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.IsAssociated(m_SelectedLight, out groupName))
                 {
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<MinoLix.PelvaRo.LightAttributeSetAction>(Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.AssociatedLights[groupName]);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<MinoLix.Actions.LightAttributeSetAction>(Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.AssociatedLights[groupName]);
                     return;
                 }
                 else  //单一属性调整
@@ -702,7 +702,7 @@ namespace MinoLix.LightsEdit
                     List<MinoLix.Game.EmLight> selectedLight = new List<MinoLix.Game.EmLight>();
                     selectedLight.Add(m_SelectedLight);
 
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<MinoLix.PelvaRo.LightAttributeSetAction>(selectedLight);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<MinoLix.Actions.LightAttributeSetAction>(selectedLight);
                 }
             }
         }
@@ -725,13 +725,13 @@ namespace MinoLix.LightsEdit
                     {
                           group.Add(Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.AssociatedLights[groupName][i]);
                     }
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<Obj3DMoveAction>(group);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<Obj3DMoveAction>(group);
                     return;
                 }
                 //(旧) 单一群组处理
                 else if (selecteds != null && selecteds.Count > 0)
                 {
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<Obj3DMoveAction>(selecteds);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<Obj3DMoveAction>(selecteds);
                 }
             }
         }
@@ -753,7 +753,7 @@ namespace MinoLix.LightsEdit
                     {
                         group.Add(Sington<MinoLix.Game.HouseManager.House>.Instance().GetCurrentFloor().CurrentHSLightGroupMgr.m_AssociatedLight.AssociatedLights[groupName][i]);
                     }
-                    MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<Obj3DRotateAction>(group);
+                    MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<Obj3DRotateAction>(group);
                 }
                 else //(旧) 单一属性调整
                 {
@@ -761,7 +761,7 @@ namespace MinoLix.LightsEdit
 
                     if (selecteds != null && selecteds.Count > 0)
                     {
-                        MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<Obj3DRotateAction>(m_SelectedLight);
+                        MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<Obj3DRotateAction>(m_SelectedLight);
                     }
                 }
             }

@@ -298,13 +298,13 @@ namespace MinoLix.LightsEdit
             {
                 // Begin captures the sun's state when a slider is pressed; End on release closes
                 // the action and refreshes LightsEditView's undo/redo.
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).Begin<MinoLix.PelvaRo.UnSunAttributAction>(House.Instance().UnrealSun);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).Begin<MinoLix.Actions.UnSunAttributAction>(House.Instance().UnrealSun);
             }
         }
 
         private void OnAttributeUp(GameObject obj)
         {
-            MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_Light2D).End(UIController.Instance().GetView<LightsEditView>().UpdateRedoUndo);
+            MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_Light2D).End(UIController.Instance().GetView<LightsEditView>().UpdateRedoUndo);
         }
 
 

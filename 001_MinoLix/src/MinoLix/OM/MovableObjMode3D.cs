@@ -78,7 +78,7 @@ namespace MinoLix.OM
         {
             if (null != m_MoveInst)
             {
-                MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).Begin<MinoLix.PelvaRo.Obj3DDragAction>(m_obj3D);
+                MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D).Begin<MinoLix.Actions.Obj3DDragAction>(m_obj3D);
                 m_MoveInst.StartMove(m_InitRay, m_InitHit);
             }
         }
@@ -114,7 +114,7 @@ namespace MinoLix.OM
         IEnumerator DoneMove()
         {
             yield return 0;
-            MinoLix.PelvaRo.ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End(m_ActionEndCallBack);
+            MinoLix.Actions.ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D).End(m_ActionEndCallBack);
         }
         public override bool OnLButtonUp(Vector3 pos)
         {

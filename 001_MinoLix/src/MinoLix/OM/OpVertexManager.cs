@@ -4,7 +4,7 @@ using UnityEngine;
 using MinoLix.Draw2D;
 using MinoLix.UIMgr;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game.WinDoor;
 using MinoLix.Game.HouseManager;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using MinoLix.Tool;
 using UnityEngine.UI;

@@ -6,7 +6,7 @@ using BooleanRT;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Sqlite;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Impl;
 using MinoLix.OM;
 using MinoLix.Tool;

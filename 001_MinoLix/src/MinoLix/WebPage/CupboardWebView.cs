@@ -9,7 +9,7 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.Impl;
 using MinoLix.Net;
 using MinoLix.ResManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.StatMgr;
 using MinoLix.UIMgr;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.LightsEdit;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using UnityEngine;
 using ZenFulcrum.EmbeddedBrowser;

@@ -10,7 +10,7 @@ using MinoLix.Game.HouseManager;
 using MinoLix.Game.Main;
 using MinoLix.Impl;
 using MinoLix.Net;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.ResManager;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

@@ -4,7 +4,7 @@ using MinoLix.Edit3D;
 using MinoLix.Game;
 using MinoLix.Game.States;
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.StatMgr;
 using MinoLix.UIMgr;
 using ZenFulcrum.EmbeddedBrowser;

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using MinoLix.OM;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using MinoLix.Draw2D;
 

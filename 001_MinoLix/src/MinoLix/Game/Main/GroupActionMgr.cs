@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MinoLix.Edit3D;
 using MinoLix.LightsEdit;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 
 namespace MinoLix.Game.Main

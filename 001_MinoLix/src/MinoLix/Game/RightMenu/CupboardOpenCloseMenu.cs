@@ -1,6 +1,6 @@
 using MinoLix.Game.Main;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.StatMgr;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

@@ -1,5 +1,5 @@
 using MinoLix.Edit3D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using Furniture = MinoLix.Game.Furniture;
@@ -50,8 +50,8 @@ namespace MinoLix.Game.RightMenu
             if (objectData != null)
             {
                 Sington<MoveObjAxisManager>.Instance().HideAssisAxis();
-                ActionManager am = ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D);
-                am.Begin<MinoLix.PelvaRo.Obj3DCopyAction>(objectData);
+                ActionManager am = ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D);
+                am.Begin<MinoLix.Actions.Obj3DCopyAction>(objectData);
                 am.End((Sington<UIController>.Instance().StateMainView as DropCeilingPreview3DView).UpdateUndoRedo);
             }
         }

@@ -1,5 +1,5 @@
 using MinoLix.Edit3D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using Object3D = MinoLix.Game.Object3D;
 namespace MinoLix.Game.RightMenu
 {
@@ -48,11 +48,11 @@ namespace MinoLix.Game.RightMenu
             Object3D objectData = data.userData as Object3D;
             if (objectData != null)
             {
-                ActionManager am = ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D);
+                ActionManager am = ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D);
                 var data1 = new System.Collections.Generic.List<Object3D>();
                 data1.Add(objectData);
                 am.Begin<Obj3DDeleteAction>(data1);
-                ActionManager.Get(MinoLix.PelvaRo.ActionType.AMT_3D).End((Sington<UIMgr.UIController>.Instance().StateMainView as Edit3DView).UpdateUndoRedo);
+                ActionManager.Get(MinoLix.Actions.ActionType.AMT_3D).End((Sington<UIMgr.UIController>.Instance().StateMainView as Edit3DView).UpdateUndoRedo);
             }
         }
     }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.HUD;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Edit3D;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.HUD;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

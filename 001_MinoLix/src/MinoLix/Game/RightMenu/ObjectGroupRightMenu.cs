@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using MinoLix.Edit3D;
 using MinoLix.Game.Main;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 

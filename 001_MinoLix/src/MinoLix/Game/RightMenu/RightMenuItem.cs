@@ -1,4 +1,4 @@
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using UnityEngine;
 using Action = System.Action;

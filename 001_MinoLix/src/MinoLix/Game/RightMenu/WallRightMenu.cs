@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.RightMenu;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.UIMgr;
 using MinoLix.Edit3D;
 using MinoLix.OM;

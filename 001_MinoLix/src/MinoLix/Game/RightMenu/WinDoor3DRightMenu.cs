@@ -1,5 +1,5 @@
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.HUD;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

@@ -5,7 +5,7 @@ using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game.WinDoor;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;

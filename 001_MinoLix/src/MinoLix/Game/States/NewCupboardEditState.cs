@@ -2,8 +2,8 @@ using UnityEngine;
 
 namespace MinoLix.Game.States
 {
-    using ActionManager = MinoLix.PelvaRo.ActionManager;
-    using ActionType = MinoLix.PelvaRo.ActionType;
+    using ActionManager = MinoLix.Actions.ActionManager;
+    using ActionType = MinoLix.Actions.ActionType;
     using BaseState = StatMgr.BaseState;
     using CameraManager = MinoLix.CameraMgr.CameraManager;
     using CameraState = MinoLix.CameraMgr.CameraState;

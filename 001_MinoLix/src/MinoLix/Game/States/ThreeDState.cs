@@ -6,7 +6,7 @@ using System.Text;
 using MinoLix;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.OM;
 using MinoLix.CameraMgr;
 using MinoLix.StatMgr;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.OM;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using MinoLix;
-using MinoLix.PelvaRo;
+using MinoLix.Actions;
 using MinoLix.Game;
 
 namespace Assets.Scripts.Game.Action
