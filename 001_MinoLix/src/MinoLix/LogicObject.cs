@@ -157,8 +157,7 @@ namespace MinoLix
         /// </summary>
         public void Notify(ObservedEvent e)
         {
-            IObserver[] observers = m_lstObservers.ToArray();
-            foreach (IObserver observer in observers)
+            foreach (IObserver observer in m_lstObservers.ToArray())
             {
                 observer.OnNotify(this, e);
             }

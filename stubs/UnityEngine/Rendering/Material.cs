@@ -76,8 +76,7 @@ namespace UnityEngine
 
         internal override Object CloneAsset()
         {
-            Material copy = new Material(this);
-            return copy;
+            return new Material(this);
         }
     }
 

@@ -615,8 +615,7 @@ namespace MinoLix.Game
         /// </summary>
         public void DetachAll()
         {
-            Object3D[] children = Children.ToArray();
-            foreach (Object3D child in children)
+            foreach (Object3D child in Children.ToArray())
             {
                 child.TryAttach(null);
             }
