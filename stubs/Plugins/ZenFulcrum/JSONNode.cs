@@ -178,7 +178,7 @@ namespace ZenFulcrum.EmbeddedBrowser
             }
             else if (m_objValue == null)
             {
-                writer.Write((string)null);
+                writer.Write(null);
             }
             else
             {
