@@ -786,7 +786,7 @@ namespace MinoLix
             {
                 convexes = new List<List<Vector2>>();
             }
-            List<Vector2> poly = MergeCollinearPoints(polygon, 1e-5f);
+            List<Vector2> poly = MergeCollinearPoints(polygon, EPSILON);
             if (poly.Count < 3)
             {
                 return;

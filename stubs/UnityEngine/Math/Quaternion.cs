@@ -185,11 +185,11 @@ namespace UnityEngine
             Vector3 b = toDirection.normalized;
             if (a.sqrMagnitude < Mathf.Epsilon || b.sqrMagnitude < Mathf.Epsilon) return identity;
             float d = Vector3.Dot(a, b);
-            if (d >= 1f - 1E-6f) return identity;
-            if (d <= -1f + 1E-6f)
+            if (d >= 1f - kEpsilon) return identity;
+            if (d <= -1f + kEpsilon)
             {
                 Vector3 axis = Vector3.Cross(Vector3.right, a);
-                if (axis.sqrMagnitude < 1E-6f) axis = Vector3.Cross(Vector3.up, a);
+                if (axis.sqrMagnitude < kEpsilon) axis = Vector3.Cross(Vector3.up, a);
                 return AngleAxis(180f, axis);
             }
             Vector3 c = Vector3.Cross(a, b);
