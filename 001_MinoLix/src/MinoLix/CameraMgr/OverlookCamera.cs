@@ -109,13 +109,11 @@ namespace MinoLix.CameraMgr
                     case CameraMoveState.Left:
                         CameraObj.transform.localPosition = CameraObj.transform.localPosition + CameraObj.transform.right * Time.deltaTime * m_MoveSpeed * (-1);
                         break;
-                    // Up moves along negative local up and Down along positive, the reverse of
-                    // Forward and Right.
                     case CameraMoveState.Up:
-                        CameraObj.transform.localPosition = CameraObj.transform.localPosition + CameraObj.transform.up * Time.deltaTime * m_MoveSpeed * (-1);
+                        CameraObj.transform.localPosition = CameraObj.transform.localPosition + CameraObj.transform.up * Time.deltaTime * m_MoveSpeed;
                         break;
                     case CameraMoveState.Down:
-                        CameraObj.transform.localPosition = CameraObj.transform.localPosition + CameraObj.transform.up * Time.deltaTime * m_MoveSpeed;
+                        CameraObj.transform.localPosition = CameraObj.transform.localPosition + CameraObj.transform.up * Time.deltaTime * m_MoveSpeed * (-1);
                         break;
                     default:
                         break;

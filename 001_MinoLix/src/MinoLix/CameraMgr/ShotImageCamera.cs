@@ -57,14 +57,12 @@ namespace MinoLix.CameraMgr
                     break;
                 case CameraMoveState.Up:
                     {
-                        // Up moves along -transform.up and Down along +transform.up; the two cases
-                        // are inverse.
-                        transform.localPosition += transform.up * Time.deltaTime * m_MoveSpeed * -1f;
+                        transform.localPosition += transform.up * Time.deltaTime * m_MoveSpeed;
                     }
                     break;
                 case CameraMoveState.Down:
                     {
-                        transform.localPosition += transform.up * Time.deltaTime * m_MoveSpeed;
+                        transform.localPosition += transform.up * Time.deltaTime * m_MoveSpeed * -1f;
                     }
                     break;
 
