@@ -103,9 +103,9 @@ namespace MinoLix.CameraMgr
                                 break;
                             case CameraMoveState.Up:
                                 {
-                                    // Up turns the previous moveDirection into world space again
-                                    // instead of starting from a fresh axis, then sets the
-                                    // vertical speed to the jump speed.
+                                    // Up starts from a still axis, as the other cases start from
+                                    // their own, then sets the vertical speed to the jump speed.
+                                    moveDirection = new Vector3(0, 0, 0);
                                     moveDirection = CameraObj.transform.TransformDirection(moveDirection);
                                     moveDirection *= m_MoveSpeed;
                                     moveDirection.y = m_jumpSpeed;
