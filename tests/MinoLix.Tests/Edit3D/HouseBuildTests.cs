@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.IO;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
+using MinoLix.Game.wgBSP;
 using UnityEngine;
+using wgModule.wgBSP;
 using Xunit;
 
 namespace MinoLix.Tests.Edit3D
@@ -39,6 +41,54 @@ namespace MinoLix.Tests.Edit3D
             List<FlagPolygon> walls = CsgModelFactory.Get("HouseBspToWall").GetPolygons(PolygonFlag.Wall);
             Assert.Equal(8, walls.Count);
             Assert.All(walls, p => Assert.NotNull(Assert.IsType<Wall>(p.ObjRelated).GetFaceOwner(p.GetNormal())));
+        }
+
+        /// <summary>A room volume of the native BSP builder whose builder the test can edit.</summary>
+        public class EditableRoomBrush : HouseBrush<PFRoomSetter>
+        {
+            public PolygonalVolumeBuilder Volume { get { return GetBuilder<PolygonalVolumeBuilder>(); } }
+        }
+
+        /// <summary>A 5 x 4 m room volume 2.8 m high, built into its model's mesh.</summary>
+        private static EditableRoomBrush BuildRoomVolume(out wgModule.wgBSP.Model model)
+        {
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
+            model = new GameObject("wgHouse", typeof(wgModule.wgBSP.Model)).GetComponent<wgModule.wgBSP.Model>();
+            model.isAutoBuild = true;
+            EditableRoomBrush brush = (EditableRoomBrush)model.AddBrush<EditableRoomBrush>(BrushType.Add);
+            brush.Vertices = new List<Vector3> { new Vector3(0, 0, 0), new Vector3(500, 0, 0), new Vector3(500, 400, 0), new Vector3(0, 400, 0) };
+            brush.Thickness = 280;
+            UnityEngine.StandIn.Player.RunFrame();
+            UnityEngine.StandIn.Player.RunFrame();
+            return brush;
+        }
+
+        private static Bounds VolumeBounds(wgModule.wgBSP.Model model)
+        {
+            return model.transform.Find("SurfFlagsMesh").GetComponent<MeshFilter>().sharedMesh.bounds;
+        }
+
+        /// <summary>
+        /// A height edited on the volume's builder after the build reaches the engine: the mesh
+        /// is built again at the new height.
+        /// </summary>
+        [Fact]
+        public void EditedBuilderHeightRebuildsTheVolume()
+        {
+            wgModule.wgBSP.Model model;
+            EditableRoomBrush brush = BuildRoomVolume(out model);
+            try
+            {
+                Assert.Equal(2.8f, VolumeBounds(model).size.y, 3);
+                brush.Volume.Height = 300;
+                UnityEngine.StandIn.Player.RunFrame();
+                UnityEngine.StandIn.Player.RunFrame();
+                Assert.Equal(3f, VolumeBounds(model).size.y, 3);
+            }
+            finally
+            {
+                Object.DestroyImmediate(model.gameObject);
+            }
         }
     }
 }

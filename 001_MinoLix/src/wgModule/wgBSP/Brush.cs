@@ -202,6 +202,7 @@ namespace wgModule.wgBSP
 
 				Notify(new BrushUpdated());
 				RegisterCached();
+				m_Builder.RegisterCached();
 				Debug.Log("Brush build " + this.innerData.ToString());
 			}
 		}
