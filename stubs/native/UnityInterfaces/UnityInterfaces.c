@@ -1,11 +1,12 @@
 /*
  * Stand-in for the native BSP builder (UnityInterfaces.dll) that wgModule/DynamicLoader loads and
- * wgModule/wgBSP/BSPStatic binds 24 wgBSP* exports from. A plain builder, no boolean cuts: each
+ * wgModule/wgBSP/BSPStatic binds 25 wgBSP* exports from. A plain builder, no boolean cuts: each
  * brush keeps its builder data, type and placement; ModelUpdate reports every enabled brush's
  * polygons through the OnPolygonCreated callback (sibling index, brush name, "Bottom", "Top",
  * "Side_<n>") and streams one mesh of the additive brushes' polygons through the mesh callbacks
  * (Reset, vertices, normals, tangents, binormals, uvs, indices, one material range per material
  * and polygon flags, PostSetting, OnMeshCreated), or OnCreateMeshFailed when there is nothing.
+ * Cleanup forgets the callbacks, so the builder calls no more into managed code.
  * Geometry: a PolygonalVolume brush is its outline extruded along engine z by its height, a Cube
  * brush a box of its size around its origin; other builders give no polygons. Engine space is
  * turned into Unity space by the model matrix, then the brush's scale, rotation and position.
@@ -52,6 +53,18 @@ void wgBSPSetInsertUV(void *cb) { s_insertUV = (CB_InsertUV)cb; }
 void wgBSPSetInsertMaterial(void *cb) { s_insertMaterial = (CB_InsertMaterial)cb; }
 void wgBSPSetPostSetting(void *cb) { s_postSetting = (CB_Model)cb; }
 void wgBSPSetOnPolygonCreated(void *cb) { s_onPolygonCreated = (CB_OnPolygonCreated)cb; }
+
+/* Releases the module's own state: every callback is forgotten until it is set again. */
+void wgBSPCleanup(void)
+{
+    s_onCreateMeshFailed = NULL;
+    s_onMeshCreated = s_reset = s_postSetting = NULL;
+    s_insertVertex = s_insertNormal = s_insertTangent = s_insertBinormal = NULL;
+    s_insertVertexIndex = NULL;
+    s_insertUV = NULL;
+    s_insertMaterial = NULL;
+    s_onPolygonCreated = NULL;
+}
 
 enum { CUBE = 0, POLYGONAL_VOLUME = 1 };
 enum { BRUSH_ADD = 1 };

@@ -541,6 +541,7 @@ namespace wgModule.wgBSP
             wgBSPBrushSetScale = GetDelegate<BrushSetScaleDelegate>("wgBSPBrushSetScale");
             wgBSPBuilderApplyData = GetDelegate<BuilderApplyDataDelegate>("wgBSPBuilderApplyData");
             wgBSPBuilderApplyDefault = GetDelegate<BuilderApplyDefaultDelegate>("wgBSPBuilderApplyDefault");
+            wgBSPCleanup = GetDelegate<CleanupDelegate>("wgBSPCleanup");
         }
         /// <summary>
         /// Runs on the finalizer thread; UnInit is called once for each registered model, then the
@@ -601,6 +602,7 @@ namespace wgModule.wgBSP
             wgBSPBrushSetScale = null;
             wgBSPBuilderApplyData = null;
             wgBSPBuilderApplyDefault = null;
+            wgBSPCleanup = null;
 
             wgBSPSetOnCreateMeshFailed = null;
             wgBSPSetOnMeshCreated = null;
