@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -50,6 +51,33 @@ namespace MinoLix.Tests.Decoration
                 }
             }
             Assert.Equal(6.5f, fArea, 3);
+        }
+
+        [Fact]
+        public void PasteThatClipsToNothingKeepsTheWallsAreas()
+        {
+            Segment2D seg = new Segment2D(new Vector2(0, 0), new Vector2(3, 0));
+            WallFaceData wall = new WallFaceData(null, new List<WallFaceBlockData> { new WallFaceBlockData(seg, null, 2.5f) }, seg);
+            wall.HoleDatas = new List<WallFaceHoleData>();
+            wall.InitAllPolygon();
+            WallFaceArea Area(float x0, float x1)
+            {
+                WallFaceArea area = new WallFaceArea(seg.Copy());
+                Polygon poly = new Polygon();
+                poly.AddContour(new VertexList(new[] { new Vector2(x0, 0), new Vector2(x0, -2.5f), new Vector2(x1, -2.5f), new Vector2(x1, 0) }), false);
+                area.SetInnerPolygon(poly);
+                return area;
+            }
+            wall.AreaGroup = new WallFaceAreaGroup(null);
+            wall.AreaGroup.AddWallFaceArea(Area(0, 3));
+
+            // The copied area lies 4 to 5 m along, past this 3 m wall: clipping leaves nothing.
+            WallFaceAreaGroup copy = new WallFaceAreaGroup(null);
+            copy.AddWallFaceArea(Area(4, 5));
+            wall.SetAreaGroupByCopy(copy);
+
+            Assert.False(wall.AreaGroup.IsDeleted());
+            Assert.Equal(1, wall.AreaGroup.GetWallFaceAreaCount());
         }
     }
 

@@ -157,16 +157,15 @@ namespace MinoLix.WallFace
 
         public void SetAreaGroupByCopy(WallFaceAreaGroup areaGroup)
         {
-            // The old group is deleted first; if the copy comes out invalid the wall keeps its
-            // deleted group.
-            AreaGroup.DeleteMe();
-
             // The manager must point at this wall before the copy is clipped against its outline
             // and openings.
             Sington<WallFaceAreaMgr>.Instance().InitWallFaceData(this);
             Sington<WallFaceAreaMgr>.Instance().UpdateWallFaceAreaGroupByCopy(areaGroup);
+            // The old group is deleted only when the copy replaces it; a copy that comes out
+            // invalid leaves the wall's group and areas as they were.
             if (areaGroup.IsVaild)
             {
+                AreaGroup.DeleteMe();
                 AreaGroup = areaGroup;
                 AreaGroup.RebuildAllTileZoneObj();
                 AreaGroup.SetOwner(OwnerRoom);
