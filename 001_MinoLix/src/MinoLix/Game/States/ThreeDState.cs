@@ -749,9 +749,9 @@ namespace MinoLix.Game.States
         {
             if (obj is Furniture)
             {
-                // Inside this branch the item is always a group item, so the goods menu call below
-                // never runs. Only the menu switch and the selection clearing take effect.
-                if (ObjectGroupTemplate.IsObjectGroupItem(obj))
+                // An ungrouped item gets the goods menu; a group item only switches the flag to the
+                // group menu.
+                if (!ObjectGroupTemplate.IsObjectGroupItem(obj))
                 {
                     Furniture fur = obj as Furniture;
                     RightMenuSwitch(View3DFlag.GoodsContextMenuView);
