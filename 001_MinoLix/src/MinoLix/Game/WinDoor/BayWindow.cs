@@ -45,8 +45,9 @@ namespace MinoLix.Game.WinDoor
             else
             {
                 vec = m_GameObject.transform.position;
-                // In this branch dragInfo is null, so calling GetBaseHeight here throws.
-                vec.y = ownerFloor.GetStartHeight() + dragInfo.GetBaseHeight();
+                // Without drag info there is no base height, so the height is the spawn position's,
+                // as the other doors and windows place themselves.
+                vec.y = m_SpawnInfo.GetPosition().y;
             }
             m_GameObject.transform.Translate((vec - m_GameObject.transform.position), null);
 
