@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using MinoLix.Actions;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using UnityEngine;
@@ -51,6 +52,22 @@ namespace MinoLix.Tests.Objects
             fur.Recover();
             Assert.Contains(fur, House.Instance().GetAllFurnitures(true));
             Assert.True(fur.GetRoot().activeSelf);
+        }
+
+        [Fact]
+        public void MaterialResetUndoRunsOverPartsWithoutAMaterial()
+        {
+            House.Instance().CreateFloor();
+            Furniture fur = Goods(4);
+            fur.SetDictChangeMaterialInfos(new Dictionary<int, Object3DMaterialInfo>
+            {
+                { 0, new Object3DMaterialInfo(null, null, "seat", 0, fur) },
+                { 1, new Object3DMaterialInfo(null, new EmMaterial("mat0001", "oak", ""), "leg", 0, fur) },
+            });
+            Obj3DMatResetAction reset = new Obj3DMatResetAction();
+            reset.OnInstantiate(fur);
+            Assert.True(reset.Execute());
+            Assert.Null(Record.Exception(() => reset.Undo()));
         }
 
         [Fact]

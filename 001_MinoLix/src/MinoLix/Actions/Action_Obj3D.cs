@@ -406,8 +406,8 @@ namespace MinoLix.Actions
             if (m_obj3D != null)
             {
                 m_ChangeParts = m_obj3D.GetObject3DMaterialChange();
-                // Old materials are appended only when they are non-null, so indices can shift
-                // against m_ChangeParts and Undo may pair parts with the wrong material.
+                // One old material per part, null for a part without one, so the indices match
+                // m_ChangeParts and Undo skips the nulls.
                 for (int i = 0; i < m_ChangeParts.Count; ++i)
                 {
                     Object3DMaterialChange ChangePart = m_ChangeParts[i];
@@ -415,11 +415,8 @@ namespace MinoLix.Actions
                     if (ChangePart.Owner != null)
                     {
                         m_OldMaterial = ChangePart.Owner.GetPartMaterial(ChangePart.Index);
-                        if (m_OldMaterial != null)
-                        {
-                            m_OldMaterials.Add(m_OldMaterial);
-                        }
                     }
+                    m_OldMaterials.Add(m_OldMaterial);
                 }
             }
         }
