@@ -49,5 +49,15 @@ namespace MinoLix.Tests.UI2D
             Assert.Equal(4, floor.GetWalls().Count);
             Assert.Equal(1, floor.GetRoomsCount());
         }
+
+        [Fact]
+        public void RectangleDrawingViewSharesThe2DModel()
+        {
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
+            Sington<UIHelper>.Instance().DoBindWork();
+            UIModel model = Sington<UIController>.Instance().GetModel<Draw2DView>();
+            Assert.NotNull(model);
+            Assert.Same(model, Sington<UIController>.Instance().GetModel<DrawRectModelView>());
+        }
     }
 }

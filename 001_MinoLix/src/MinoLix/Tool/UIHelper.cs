@@ -46,11 +46,9 @@ namespace MinoLix.Tool
             Sington<UIController>.Instance().Bind<LoginView>("LoginCanvas", new LoginModel(), false);
             Sington<UIController>.Instance().Bind<MainBarView>("MainBarCanvas", new MainBarModel(), false);
 
-            // This runs before Draw2DView is bound below, so GetModel<Draw2DView> is read before
-            // that model exists. The 2D panels that follow are bound after Draw2DView and share
-            // its model.
-            Sington<UIController>.Instance().Bind<DrawRectModelView>("DrawRectModelCanvas", Sington<UIController>.Instance().GetModel<Draw2DView>(), false);                        
+            // The 2D panels that follow are bound after Draw2DView and share its model.
             Sington<UIController>.Instance().Bind<Draw2DView>("Draw2DCanvas", new Draw2DModel(), false);
+            Sington<UIController>.Instance().Bind<DrawRectModelView>("DrawRectModelCanvas", Sington<UIController>.Instance().GetModel<Draw2DView>(), false);                        
             Sington<UIController>.Instance().Bind<MinoLix.Draw2D.WallEditView>("Wall2DPanel", Sington<UIController>.Instance().GetModel<Draw2DView>(), false);
             Sington<UIController>.Instance().Bind<MinoLix.Draw2D.Draw2DGlobalView>("2DGlobalPanel", Sington<UIController>.Instance().GetModel<Draw2DView>(), false);
             Sington<UIController>.Instance().Bind<MinoLix.Draw2D.WinDoorEditView>("WindoorPanel", Sington<UIController>.Instance().GetModel<Draw2DView>(), false);
