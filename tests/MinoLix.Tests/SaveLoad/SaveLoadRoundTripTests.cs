@@ -1,9 +1,12 @@
 using System.Collections;
 using System.IO;
+using MinoLix.Edit3D;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
+using MinoLix.Game.States;
 using MinoLix.HUD;
 using MinoLix.Impl;
+using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;
 using Xunit;
@@ -71,6 +74,40 @@ namespace MinoLix.Tests.SaveLoad
             Assert.Equal("三室两厅", house.GetHouseInfoCopy().m_strName);
             Assert.Equal(HouseType.e_3DType, house.GetHouseInfoCopy().m_eHouseType);
             Assert.Single(house.GetFloors());
+        }
+
+        [Fact]
+        public void FailedScreenshotPopsTheSavesWaitOnly()
+        {
+            if (null == Sington<UIController>.Instance().GetModel<HUDView>())
+            {
+                Sington<UIController>.Instance().Bind<HUDView>("HUDCanvas", new HUDModel(), false);
+            }
+            if (null == Sington<UIController>.Instance().GetModel<Edit3DView>())
+            {
+                Sington<UIController>.Instance().Bind<Edit3DView>("Edit3DCanvas", new Edit3DModel(), false);
+            }
+            Sington<House>.Instance().ForceCreateNew();
+            // A folder where the screenshot file goes: the shot can't be written.
+            string strShot = GameClient.GetScreenshotName();
+            Directory.CreateDirectory(strShot);
+            // Another job's wait is under way while the save runs (as Edit3DView.ClickShowOrder saves).
+            WaitingViewMgr.Instance().PushWaitingStack();
+            int nCount = WaitingViewMgr.Instance().Count, nAfter;
+            SavingOptions options = new SavingOptions(typeof(OverlookState), HouseType.e_3DType);
+            try
+            {
+                Run(SaveState.DoSaveState(options));
+                nAfter = WaitingViewMgr.Instance().Count;
+            }
+            finally
+            {
+                Directory.Delete(strShot);
+                WaitingViewMgr.Instance().PopWaitingStack();
+            }
+
+            Assert.Equal("", options.strScreenShot);
+            Assert.Equal(nCount, nAfter);
         }
     }
 }

@@ -70,8 +70,8 @@ namespace MinoLix.Game.States
         /// </summary>
         public static void DoSave(SavingOptions data)
         {
-            // Every push of the waiting view must be matched by exactly one pop, either on the
-            // failure path or in PostSave or PostSaveOffState.
+            // Every push of the waiting view must be matched by exactly one pop, either on
+            // SaveOffState's failure path or in PostSave or PostSaveOffState.
             WaitingViewMgr.Instance().PushWaitingStack();
 
             SingtonWithComponent<SystemManager>.Instance().StartCoroutine(Save(data));
@@ -199,9 +199,7 @@ namespace MinoLix.Game.States
             {
                 UnityEngine.Debug.LogWarning("[SaveState.Save] Can not take screen shot!");
                  UIHelper.Instance().LogMessage("截图失败，请重试", MessageColor.Black);
-                 // The failure path pops here and PostSave pops again, so the waiting stack is
-                 // popped twice for a single push.
-                 WaitingViewMgr.Instance().PopWaitingStack();
+                 // PostSave pops the waiting stack for this save.
                  Edit3DModel model = UIController.Instance().GetModel<Edit3DView, Edit3DModel>();
                  model.OpenOrder = false;
                  PostSave(data, false);
