@@ -337,8 +337,8 @@ namespace MinoLix.Net
 
                     // An empty reply with no error still reaches the caller, with an empty result
                     // list.
-                    state.CbOnFinished(state);
                     bTraverCallBack = true;
+                    state.CbOnFinished(state);
                 }
                 catch (Exception ex)
                 {
