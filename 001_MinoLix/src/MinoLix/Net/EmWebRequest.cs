@@ -191,6 +191,16 @@ namespace MinoLix.Net
         /// </summary>
         private static Dictionary<IntPtr, HttpWebRequestState> s_Requests = new Dictionary<IntPtr, HttpWebRequestState>();
         /// <summary>
+        /// The delegates handed to native code for every request, kept here so they stay reachable
+        /// while requests are in flight.
+        /// </summary>
+        private static OnResponseWrapper s_cbOnResponseInfo = OnResponseInfo;
+        private static OnProgressChangedWrapper s_cbOnProgressChanged = OnProgressChanged;
+        private static OnFinishedWrapper s_cbOnFinished = OnFinished;
+        private static MemAlloc s_cbAllocateMemory = AllocateMemory;
+        private static MemRelease s_cbReleaseMemory = ReleaseMemory;
+        private static LogMessage s_cbLogMsg = LogMsg;
+        /// <summary>
         /// Copies URL, headers, timeouts, body and tag into unmanaged memory; the returned pointer
         /// owns all of it and is freed through HttpWebRequestStruct.Release.
         /// </summary>
@@ -394,9 +404,9 @@ namespace MinoLix.Net
         {
             HttpWebRequestStateStruct cState = new HttpWebRequestStateStruct();
             cState.pRequest = MarshalData(state.HttpWrap, state.Request, guid);
-            cState.cbOnResponseInfo = OnResponseInfo;
-            cState.cbOnProgressChanged = OnProgressChanged;
-            cState.cbOnFinished = OnFinished;
+            cState.cbOnResponseInfo = s_cbOnResponseInfo;
+            cState.cbOnProgressChanged = s_cbOnProgressChanged;
+            cState.cbOnFinished = s_cbOnFinished;
             cState.pResultBuffer = IntPtr.Zero;
             cState.llErrorCode = 0;
             cState.llBytesRead = 0;
@@ -424,7 +434,7 @@ namespace MinoLix.Net
                     {
                         s_Requests[pRequestState] = state;
                     }
-                    int nRequestId = DispatchWebRequest(pRequestState, AllocateMemory, ReleaseMemory, LogMsg);
+                    int nRequestId = DispatchWebRequest(pRequestState, s_cbAllocateMemory, s_cbReleaseMemory, s_cbLogMsg);
                     // The id is stored even when dispatch fails, so callers can see the returned
                     // value.
                     state.Request.ID = nRequestId;
