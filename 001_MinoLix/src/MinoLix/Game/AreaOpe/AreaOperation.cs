@@ -77,8 +77,8 @@ namespace MinoLix.Game.AreaOpe
         List<Line> m_lstLines = new List<Line>();
         List<OperationVertex> m_lstOpeVertex = new List<OperationVertex>();
         /// <summary>
-        /// CreateIndex values of the tiles that CreateAreas deleted, in deletion order.
-        /// EndOperation hands them back to the areas it recreates.
+        /// For each replacement piece that CreateAreas returned, in the same order, the CreateIndex
+        /// of the deleted tile it was cut from. EndOperation hands them back to those pieces.
         /// </summary>
         List<int> m_lstRefreshIndex = new List<int>();
 
@@ -747,8 +747,9 @@ namespace MinoLix.Game.AreaOpe
                     {
                         TileArea tileArea = TileArea.Create(m_CurOperationRoom, areaList[i], false);
 
-                        // Every area except the last takes a CreateIndex from the tiles deleted
-                        // during splitting. The last one keeps the index TileArea.Create gave it.
+                        // Each replacement piece takes back the CreateIndex of the tile it was cut
+                        // from. The new outline's areas, and always the last one, keep the index
+                        // TileArea.Create gave them.
                         if (i < areaList.Count - 1 && i < m_lstRefreshIndex.Count)
                         {
                             tileArea.CreateIndex = m_lstRefreshIndex[i];
@@ -1196,10 +1197,9 @@ namespace MinoLix.Game.AreaOpe
                             if (arrArea[j] != null)
                             {
                                 areaList.Add(arrArea[j]);
+                                m_lstRefreshIndex.Add(tile.CreateIndex);
                             }
                         }
-
-                        m_lstRefreshIndex.Add(tile.CreateIndex);
 
                         // The old tile is deleted only after its properties were copied into the
                         // replacement areas.
