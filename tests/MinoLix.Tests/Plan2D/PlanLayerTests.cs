@@ -57,5 +57,16 @@ namespace MinoLix.Tests.Plan2D
             Assert.Equal(layer.GetLayerSegmentList().Count, copy.GetLayerSegmentList().Count);
             Assert.Equal(new List<float> { 6f, 6f }, Areas(copy));
         }
+
+        [Fact]
+        public void VertexLookupKeepsToTheToleranceAsked()
+        {
+            OperationLayer layer = new OperationLayer();
+            layer.AddPolygon(new Vector2(0, 0), new Vector2(4, 3));
+            layer.PostChanged(null);
+
+            Assert.True(layer.GetVertexIndex(new Vector2(4, 3), 0.001f) >= 0);
+            Assert.Equal(-1, layer.GetVertexIndex(new Vector2(4.05f, 3), 0.001f));
+        }
     }
 }

@@ -245,7 +245,7 @@ namespace MinoLix.OM
         }
         public int GetVertexIndex(Vector2 vPoint, float fTolerance = 0.001f)
         {
-            return m_mapVertex.GetVertexIndex(vPoint, m_fPointTolerance);
+            return m_mapVertex.GetVertexIndex(vPoint, fTolerance);
         }
 
         /// <summary>
