@@ -54,6 +54,36 @@ namespace MinoLix.Tests.Decoration
             }
             Assert.NotEmpty(ceil.GetBrushManager().GetBrushMeshes());
         }
+
+        /// <summary>
+        /// Deleting the middle one of three ceilings side by side takes both its own edges (top
+        /// and bottom) off the layer; the edges it shares stay with the ceilings beside it.
+        /// </summary>
+        [Fact]
+        public void DeletingTheMiddleCeilingLeavesNoEdgeOfIt()
+        {
+            UnityEngine.StandIn.Player.SetPaths(ProjectLayout.DataPath, Path.GetTempPath());
+            Sington<House>.Instance().ForceCreateNew();
+            Floor floor = Sington<House>.Instance().GetCurrentFloor();
+            floor.OpLayer.AddPolygon(new Vector2(0, 0), new Vector2(5, 4));
+            floor.OpLayer.PostChanged(floor.OnFinishDraw);
+            Room room = floor.GetRooms()[0];
+            OperationLayer layer = room.GetDropCeilsLayer();
+            for (int i = 1; i < 4; i++)
+            {
+                layer.AddPolygon(new Vector2(i, 1), new Vector2(i + 1, 3));
+            }
+            layer.PostChanged(null);
+            Ring middle = layer.GetLayerClosedRingList().Single(r => r.GetBound().Contains(new Vector2(2.5f, 2)));
+            DropCeiling ceil = new DropCeiling(room);
+            ceil.Init(middle);
+            room.AddDropCeil(ceil);
+
+            room.DeleteDropCeil(ceil);
+
+            Assert.Equal(2, layer.GetLayerClosedRingList().Count);
+            Assert.Equal(8, layer.GetLayerSegmentList().Count);
+        }
     
         /// <summary>
         /// The ceiling menu's lamp-strip item opens the size dialog on a lamp ceiling; text that is

@@ -78,8 +78,7 @@ namespace MinoLix.Game.HouseManager
         }
         /// <summary>
         /// Detaches a ring's edges from the layer. An edge still shared by another ring only drops
-        /// this ring. An edge used by this ring alone is queued for deletion, and the scan stops at
-        /// the first such edge, so later shared edges keep their reference to this ring.
+        /// this ring. Every edge used by this ring alone is deleted.
         /// Afterwards, vertices left with fewer than two links are deleted one at a time from the
         /// end of the list until none remain.
         /// </summary>
@@ -98,7 +97,6 @@ namespace MinoLix.Game.HouseManager
                     if (seg.GetReleatedRings().Count < 2)
                     {
                         segToDeleteArr.Add(seg);
-                        break;
                     }
                     else
                     {
